@@ -1,0 +1,327 @@
+using Autodesk.Revit.DB;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SybeZa.Algorithm
+{
+    public class CurveIntersectTool
+    {
+        /// <summary>
+        /// Line与Curve相交，没有交点，返回Empty，有交点，返回交点列表
+        /// </summary>
+        public static List<XYZ> LineIntersectCurve(Line lineL, Curve curveR, double minDistance)
+        {
+            // line与arc相交，需要将线无限延长,arc不会
+            Line lengthenLine = LineUtils.CreateBound2(lineL.Origin - 10000 * lineL.Direction, lineL.Origin + 10000 * lineL.Direction);
+
+            // Both curves become polylines, so hits on arcs are only as exact as the tessellation.
+            var curveRGeometry = curveR.Tessellate().Select(a => a).ToList();
+            var lengthenGeometry = lengthenLine.Tessellate().Select(a => a).ToList();
+            var lst = new List<XYZ>();
+            for (int i = 0; i < curveRGeometry.Count() - 1; i++)
+            {
+                var line = Line.CreateBound(curveRGeometry[i], curveRGeometry[i + 1]);
+
+                for (int j = 0; j < lengthenGeometry.Count() - 1; j++)
+                {
+                    var result = LineIntersectLine(line, Line.CreateBound(lengthenGeometry[j], lengthenGeometry[j + 1]), minDistance, out XYZ intersectPoint);
+                    if (result == LineIntersectState.LineIntersect)
+                    {
+                        lst.Add(intersectPoint);
+                    }
+                    else if (result == LineIntersectState.LineAlapLine)
+                    {
+                        // For collinear segments, the shared endpoints stand in for the
+                        // intersection.
+                        if (line.Distance(lengthenGeometry[j]) <= minDistance) lst.Add(lengthenGeometry[j]);
+                        if (line.Distance(lengthenGeometry[j + 1]) <= minDistance) lst.Add(lengthenGeometry[j + 1]);
+                    }
+                }
+            }
+
+            // Duplicates from adjoining segments are merged, and points off the original,
+            // unextended line are dropped.
+            return lst.Distinct(new PointComparer()).Where(a => lineL.Distance(a) <= minDistance).ToList();
+        }
+
+        /// <summary>
+        /// Line与Line相交
+        /// </summary>
+        public static LineIntersectState LineIntersectLine(Line lineL, Line lineR, double minDistance, out XYZ intersectPoint)
+        {
+            // Each line becomes a unit-length line from its origin, so only direction and position
+            // are compared, not the original extent.
+            Line baseLine = LineUtils.CreateBound2(lineL.Origin, lineL.Origin + lineL.Direction).Uniform();
+            Line rLine = LineUtils.CreateBound2(lineR.Origin, lineR.Origin + lineR.Direction).Uniform();
+
+            // 0.0017 rad is about 0.1°. Lines closer than that to parallel go down the parallel
+            // branch.
+            if (XYZUtils.IsSameDirection(baseLine.Direction, rLine.Direction, 0.0017))
+            {
+                bool isEndPointIntersect = false;
+
+                // 平行的几种情况
+                if (Math.Abs(baseLine.Distance(rLine.Origin)) < minDistance || baseLine.IsAlmostEqualInfinityTo(rLine))
+                {
+                    var lst1 = baseLine.InfinityIntersect(rLine).Where(a => a.DistanceTo(baseLine.Origin) < minDistance).ToList();
+
+                    // Two, three or four hits near the base origin all mean the lines overlap.
+                    if (lst1.Count() == 2)
+                    {
+                        intersectPoint = null;
+                        return LineIntersectState.LineAlapLine;
+                    }
+                    else if (lst1.Count == 4)
+                    {
+                        intersectPoint = null;
+                        return LineIntersectState.LineAlapLine;
+                    }
+                    else if (lst1.Count == 3)
+                    {
+                        intersectPoint = null;
+                        return LineIntersectState.LineAlapLine;
+                    }
+                    else if (lineL.Distance(lineR.GetEndPoint(1)) < minDistance || lineL.Distance(lineR.GetEndPoint(0)) < minDistance)
+                    {
+                        // 出现交点去重错误的情况时
+                        // 1、不共线且在端点相交
+                        // 2、在某种特殊情况下，起点相交，终点相交同一个点，交点去重功能将起点相交和终点相交当作同一个交点返回
+                        isEndPointIntersect = true;
+                    }
+                }
+
+                // Parallel lines that do not touch at an endpoint are reported as not
+                // intersecting.
+                if (!isEndPointIntersect)
+                {
+                    intersectPoint = null;
+                    return LineIntersectState.LineNotIntersect;
+                }
+            }
+
+            SetComparisonResult c1 = baseLine.Intersect(rLine, out IntersectionResultArray r1);
+            if (c1 == SetComparisonResult.Disjoint)
+            {
+                intersectPoint = null;
+                return LineIntersectState.LineNotIntersect;
+            }
+            else if (c1 == SetComparisonResult.Overlap)
+            {
+                intersectPoint = r1.get_Item(0).XYZPoint;
+                return LineIntersectState.LineIntersect;
+            }
+            else
+            {
+                // A remaining case with an endpoint on the other line is treated as not
+                // intersecting; otherwise the lines overlap.
+                if (lineL.Distance(lineR.GetEndPoint(1)) < minDistance || lineL.Distance(lineR.GetEndPoint(0)) < minDistance)
+                {
+                    intersectPoint = null;
+                    return LineIntersectState.LineNotIntersect;
+                }
+
+                intersectPoint = null;
+                return LineIntersectState.LineAlapLine;
+            }
+        }
+
+        public static XYZ LineIntersectLine_Origin(Line line1, Line line2)
+        {
+            if (line1.Intersect(line2, out IntersectionResultArray results) == SetComparisonResult.Disjoint)
+            {
+                return null;
+            }
+
+            return results.get_Item(0).XYZPoint;
+        }
+
+        public static bool RayIntersectLineseg(Line rayLine, Line otherLine, out XYZ intersect)
+        {
+            SetComparisonResult res = rayLine.Intersect(otherLine, out IntersectionResultArray arr);
+            if (arr != null)
+            {
+                var result = new List<XYZ>();
+                for (int i = 0; i < arr.Size; i++)
+                {
+                    result.Add(arr.get_Item(i).XYZPoint);
+                }
+                // Keeps only hits ahead of the origin, within 0.0349 rad (2°) of the ray
+                // direction; the nearest one wins.
+                result = result.Where(a => CurveLoopFittingTool.IsSameDirection((a - rayLine.Origin).Normalize(), rayLine.Direction, 0.03490658503988659)).ToList();
+                result.Sort((a, b) => a.DistanceTo(rayLine.Origin).CompareTo(b.DistanceTo(rayLine.Origin)));
+                if (result.Count > 0)
+                {
+                    intersect = result.First();
+                    return true;
+                }
+            }
+            intersect = null;
+            return false;
+        }
+
+        /// <summary>
+        /// Returns null both when the curves miss and when no points come back.
+        /// </summary>
+        public static List<XYZ> CurveIntersectCurve_Origin(Curve curve1, Curve curve2)
+        {
+            if (curve1.Intersect(curve2, out IntersectionResultArray results) == SetComparisonResult.Disjoint)
+            {
+                return null;
+            }
+
+            int num0 = results.Size;
+            if (num0 > 0)
+            {
+                var lst = new List<XYZ>();
+                for (int i = 0; i < num0; i++)
+                {
+                    lst.Add(results.get_Item(i).XYZPoint);
+                }
+                return lst;
+            }
+            return null;
+        }
+
+        public static bool PointIsOnLine(Line line, XYZ point, double minDistance)
+        {
+            var range = line.Distance(point);
+            return range <= minDistance;
+        }
+
+        /// <summary>
+        /// Returns the shared stretch of two overlapping lines, or null. Lines that start at the
+        /// same point give null.
+        /// </summary>
+        public static Line GetOverlopLine(Line lineL, Line lineR, double minDistance)
+        {
+            if (lineL.Intersect(lineR, out IntersectionResultArray array) == SetComparisonResult.Overlap)
+            {
+                XYZ start0 = lineL.GetEndPoint(0).Round();
+                XYZ end0 = lineL.GetEndPoint(1).Round();
+
+                if (start0.IsAlmostEqualTo(lineR.GetEndPoint(0)))
+                {
+                    return null;
+                }
+
+                if (array.Size == 2)
+                {
+                    return Line.CreateBound(array.get_Item(0).XYZPoint, array.get_Item(1).XYZPoint);
+                }
+                else if (array.Size == 1)
+                {
+                    XYZ start1 = lineR.GetEndPoint(0).Round();
+                    XYZ end1 = lineR.GetEndPoint(1).Round();
+                    // Corners of the axis-aligned box spanned by lineL; the cross-product test
+                    // checks whether an end of lineR lies on lineL's line through that corner.
+                    List<Tuple<double, double>> lineADoubleDourPointSquare = new List<Tuple<double, double>>() {
+                            new Tuple<double, double>(start0.X,start0.Y),
+                            new Tuple<double, double>(start0.X,end0.Y),
+                            new Tuple<double, double>(end0.X,end0.Y),
+                            new Tuple<double, double>(end0.X,start0.Y)
+                };
+
+                    foreach (Tuple<double, double> point in lineADoubleDourPointSquare)
+                    {
+                        foreach (Tuple<double, double> point1 in new List<Tuple<double, double>>() { new Tuple<double, double>(start1.X, start1.Y), new Tuple<double, double>(end1.X, end1.Y) })
+                        {
+                            // 如果某线的起点或四分点落在另一条线之中。
+                            if (Math.Abs((point.Item1 - point1.Item1) * (end0.Y - start0.Y) - (end0.X - start0.X) * (point.Item2 - point1.Item2)).ApproximateLessThan(0.000001))
+                            {
+                                var crossPoint = array.get_Item(0).XYZPoint;
+                                if (point == lineADoubleDourPointSquare[0])
+                                {
+                                    return Line.CreateBound(start0, crossPoint);
+                                }
+                                else if (point == lineADoubleDourPointSquare[1])
+                                {
+                                    return Line.CreateBound(new XYZ(point1.Item1, point1.Item2, 0), crossPoint);
+                                }
+                                else if (point == lineADoubleDourPointSquare[2])
+                                {
+                                    if (end0.DoubleRound() == crossPoint.DoubleRound())
+                                    {
+                                        return lineL;
+                                    }
+                                    return Line.CreateBound(end0, crossPoint);
+                                }
+                                else if (point == lineADoubleDourPointSquare[3])
+                                {
+                                    return Line.CreateBound(new XYZ(point1.Item1, point1.Item2, 0), crossPoint);
+                                }
+                            }
+                        }
+                    }
+
+                    var point0 = array.get_Item(0).XYZPoint;
+                    // Candidate ends are those within minDistance of the single intersection point
+                    // that also lie on both lines.
+                    var b = new List<XYZ>() { start0.DoubleRound(), end0.DoubleRound(), start1.DoubleRound(), end1.DoubleRound() }.Where(r => point0.DistanceTo(r) <= minDistance).ToList();
+                    var res = b.Where(r => lineL.Distance(r) <= minDistance && lineR.Distance(r) <= minDistance).ToList();
+                    if (res.Count == 2)
+                    {
+                        var resLine = Line.CreateBound(res[0], res[1]);
+                        double length = 0;
+                        var boundLine = resLine.Uniform();
+                        switch (b.Count)
+                        {
+                            case 3:
+                                foreach (var sp in b)
+                                {
+                                    if (sp.IsAlmostEqualTo(boundLine.GetEndPoint(0)) == false)
+                                    {
+                                        var l1 = Line.CreateBound(sp, boundLine.GetEndPoint(1)).Length;
+                                        if (l1 > length)
+                                        {
+                                            length = l1;
+                                        }
+                                    }
+                                }
+
+                                // With three candidates, the span is kept only if it is shorter
+                                // than the farthest candidate.
+                                if (length != 0 && resLine.Length.ApproximateLessThan(length))
+                                {
+                                    return resLine;
+                                }
+                                break;
+                            case 4:
+
+                                List<double> rangeList = new List<double>();
+                                foreach (var sp in b)
+                                {
+                                    double ran = boundLine.Distance(sp);
+                                    if (ran != 0)
+                                    {
+                                        rangeList.Add(Line.CreateBound(sp, boundLine.GetEndPoint(0)).Length);
+                                        continue;
+                                    }
+                                    var l1 = Line.CreateBound(sp, boundLine.GetEndPoint(1)).Length;
+                                    if (l1 > length)
+                                    {
+                                        length = l1;
+                                    }
+                                }
+
+                                if (rangeList[0] > length || rangeList[1] > length)
+                                {
+                                    return null;
+                                }
+                                break;
+                        }
+                        return resLine;
+                    }
+                }
+                else
+                {
+                    // An overlap from Intersect is expected to give one or two points; any other
+                    // count throws.
+                    throw new Exception("线与线之间相交为Overlap，刚刚线交点个数不是2");
+                }
+            }
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,946 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.IFC;
+using HWCommonTool.CommonUtil;
+using SybeZa.GeometricTool;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SybeZa.Algorithm
+{
+    /// <summary>
+    /// 曲线环的几何操作等算法
+    /// </summary>
+    public class CurveLoopTool
+    {
+        /// <summary>
+        /// 分解复杂曲线类型列表转为简单曲线类型列表
+        /// 复杂曲线：椭圆，椭圆弧，样条曲线，NURBS
+        /// 简单曲线：线，圆弧
+        /// </summary>
+        /// <param name="complexCurveList"></param>
+        /// <returns></returns>
+        public static List<Curve> ConvertComplexCurveListToSimple(IEnumerable<Curve> complexCurveList)
+        {
+            var simpleCurveList = new List<Curve>();
+
+            foreach (var item in complexCurveList)
+            {
+                // 直线及无界曲线直接返回
+                if (item is Line || item.IsBound == false)
+                {
+                    simpleCurveList.Add(item);
+                    continue;
+                }
+
+                // 为圆弧直接返回
+                if (item is Arc && Math.PI * 2 - ((item as Arc).GetEndParameter(1) - (item as Arc).GetEndParameter(0)) > 1e-6)
+                {
+                    simpleCurveList.Add(item);
+                    continue;
+                }
+
+                // 复杂曲线转简单曲线
+                List<Line> lines = ConvertComplexCurveToLines(item);
+
+                // 如果还是空的
+                if (lines.Count == 0)
+                {
+                    simpleCurveList.Add(item);
+                    continue;
+                }
+
+                foreach (Line _Line in lines)
+                {
+                    simpleCurveList.Add(_Line);
+                }
+            }
+
+            return simpleCurveList;
+        }
+
+        /// <summary>
+        /// 分解曲线环到简单的线或者弧
+        /// 复杂曲线：椭圆，椭圆弧，样条曲线，NURBS
+        /// 简单曲线：线，圆弧
+        /// </summary>
+        /// <param name="complexCurveLoop"></param>
+        /// <returns></returns>
+        public static CurveLoop ConvertComplexCurveLoopToSimple(CurveLoop complexCurveLoop)
+        {
+            // CurveLoop.Create needs the lines to join end to end; the closing segment that
+            // ConvertComplexCurveToLines adds can break this for an open curve.
+            return CurveLoop.Create(ConvertComplexCurveListToSimple(complexCurveLoop.ToList()));
+        }
+
+        /// <summary>
+        /// 转换复杂的曲线 --》转换为线
+        /// </summary>
+        /// <param name="complexCurve"></param>
+        /// <returns></returns>
+        public static List<Line> ConvertComplexCurveToLines(Curve complexCurve)
+        {
+            if(complexCurve is null || complexCurve.GetExactLength() < 0.01)
+            {
+                return new List<Line>();
+            }
+
+            // The last tessellated point is dropped; the lambda below closes back to the first
+            // point, so a closed curve is rebuilt as a closed polygon. For an open curve this adds
+            // a segment from its end back to its start.
+            var result = complexCurve.Tessellate()
+                .Take(complexCurve.Tessellate().Count - 1)
+                .Where(a => !a.IsZeroLength()).ToList();
+
+            // 相邻的点
+            var lines = result.Select((a, i) =>
+            {
+                // The last point wraps around to index 0 to close the polygon; e.g. 4 points give
+                // segments 0-1, 1-2, 2-3 and 3-0.
+                int j = i == result.Count - 1 ? 0 : i + 1;
+                return Line.CreateBound(result[i], result[j]);
+            }).ToList();
+
+            return lines;
+        }
+
+        /// <summary>
+        /// 将一个凹多边形转换为一系列凸多边形
+        /// </summary>
+        /// <param name="points">凹多边形的顶点数组</param>
+        /// <param name="planeNormal">这个多边形所在平面的法向方向</param>
+        /// <returns>一系列凸多边形</returns>
+        public static List<List<XYZ>> SplitConcavePolygonToConvexList(List<XYZ> points, XYZ planeNormal)
+        {
+            // 创建一个以第一个点开始的凹多边形
+            List<XYZ> concavePolygon = new List<XYZ>();
+            // The first point is added again at the end, so concavePolygon has points.Count + 1
+            // entries and index points.Count is the start point.
+            concavePolygon.AddRange(points);
+            concavePolygon.Add(points[0]);
+
+            // 枚举查找分割点开始工作的起点
+            for (int i = 0; i < points.Count; i++)
+            {
+                // 遍历可能的点
+                //
+                //   *------------*
+                //   |        *   |
+                //   |      /     |
+                //   |    v       |
+                //   |            |
+                //   |            |
+                //   *------------*
+                //
+
+                // 这里i的值为1，意味着j从points[2]开始，表示尝试连接[0] -> [2];
+                // 如果这两个点不成功，那么j增加到下一个点points[3]，继续尝试连接[0]->[3];
+                // 直到最后一个点尝试成功，那么直线[0]->[i]就是一个有效的分割线
+                //
+                XYZ p0 = concavePolygon[i];
+
+                // The upper bound shrinks as i grows, so later start points try fewer end points.
+                for (int j = i + 2; j < concavePolygon.Count - i; j++)
+                {
+                    XYZ p1 = concavePolygon[j];
+                    // Any end point that is already a vertex of the input is skipped by this test.
+                    if (true == points.Contains(p1))
+                    {
+                        //
+                        //   *-------------------->*
+                        //   |               ^    |
+                        //   |               |    |
+                        //   |               |    |
+                        //   |               |    |
+                        //   |               |    |
+                        //   *-------------------->*
+                        //
+                        // (点p1在已有的线上，所以我们需要想办法通过其他点将这根线分开)
+                        continue;
+                    }
+
+                    if (true == Line.CreateBound(p0, null == points[p0.GetMyIndex(points) + 1] ? points[0] : points[p0.GetMyIndex(points) + 1]).Contains(p1) ||
+                        true == Line.CreateBound(p0, null == points[p0.GetMyIndex(points) - 1] ? points[points.Count - 1] : points[p0.GetMyIndex(points) - 1]).Contains(p1))
+                    {
+
+                        //
+                        //   *-------------------->*
+                        //   |                     |
+                        //   X                     |
+                        //   ^                     |
+                        //   |                     |
+                        //   |                     |
+                        //   *-------------------->*
+                        //
+                        // (两个点p0和p1在已有的线附件，所以我们需要将线的两端剪短)
+                        continue;
+                    }
+
+                    // This is never true here, since j starts at i + 2.
+                    if(1 == j - i)
+                    {
+                        continue;
+                    }
+
+                    {
+                        //
+                        // 尝试画一条线p0->p1
+                        //
+
+                        Line myLine = Line.CreateBound(p0, p1);
+                        bool tryCreateLineSucc = false;
+                        // The inner vertices between i and j are checked; a vertex on the chord
+                        // sets the flag and the candidate is dropped.
+                        for (int k = i + 1; k < j; ++k)
+                        {
+                            if (true == myLine.Contains(points[k]))
+                            {
+                                //
+                                // 画线尝试失败(因为我们之前创建了一个以p[0]或者p[last]结束的闭合星星，所以这个管线如果是和p[0]或者p[last]相连是符合拆分条件的)
+                                //
+                                //    *-------------------->*
+                                //    |                     |
+                                //    |                     |
+                                //    |                     |
+                                //    |            ---------|-->*
+                                //    |                     |
+                                //    *-------------------->*
+                                //
+                                tryCreateLineSucc = true;
+                                break;
+                            }
+                        }
+                        if(true == tryCreateLineSucc)
+                        {
+                            continue;
+                        }
+
+                        // 检测一下，我连接线经过的点的质心是否在这个多边形内部
+                        // 否则这个两点之间的线环绕的线不存在交叉路径的情况下将不是一个有效的拆分线
+                        // 
+                        // 由于均不存在立体的情况，所以将法向方向摆正以后，内部分析可以等效到2D情况下进行分析
+                        //
+                        //     pj中点 -- * -- pi中点
+                        //      
+                        //                   p2
+                        //                   |
+                        //                   |      /-> pi中线垂直方向
+                        //                   |     /
+                        //                   |    /
+                        //                   |   /
+                        //                   |  /
+                        //      * ___________| /
+                        //     p1
+                        //     ^\
+                        //     |     \
+                        //     |        \
+                        //     |          \-> p1p2的垂直方向
+                        //     |
+                        //    pi
+                        //     <== pi中点的中线方向
+
+                        // 检测向方向是否叉乘内质心方向，内质心方向是否在现有面的内部
+                        XYZ normalCheckNegtive = ((
+                            // p1p2的垂直方向
+                            planeNormal.CrossProduct((p1 - p0).Normalize())) -
+                            // * pi中线垂直方向
+                            (((p0 + p1) / 2.0) - (concavePolygon[i + 1] + concavePolygon[j - 1]) / 2.0).Normalize()
+                            ).Normalize();
+
+                        // When both angle sums equal pi within 1e-6, the chord counts as tangent
+                        // to the neighbouring edges and is skipped.
+                        if (true == FuzzyJudgement.DoubleEqual(Math.PI,
+                            (concavePolygon[i + 1] - p0).AngleTo(normalCheckNegtive) +
+                            (p1 - p0).AngleTo(normalCheckNegtive), 0.000001) &&
+                            true == FuzzyJudgement.DoubleEqual(Math.PI,
+                            (concavePolygon[j - 1] - p1).AngleTo(-1 * normalCheckNegtive) +
+                            (p0 - p1).AngleTo(-1 * normalCheckNegtive), 0.000001))
+                        {
+                            // 相切剪枝
+                            continue;
+                        }
+                    }
+
+                    List<Tuple<int, XYZ>> tuples = new List<Tuple<int, XYZ>>();
+                    {
+                        //
+                        // 尝试找到和此直线相交的对边
+                        //
+
+
+                        for (int k = i + 1; k < j; ++k)
+                        {
+                            var normal = planeNormal.CrossProduct((p1 - p0).Normalize()).Normalize();
+                            Line nLine = Line.CreateBound(concavePolygon[k] + normal * 100, concavePolygon[k] + normal * -100);
+
+                            // The array is new and never filled by an Intersect call, so Size is
+                            // 0, the loop does nothing and tuples stays empty.
+                            IntersectionResultArray ira = new IntersectionResultArray();
+                            {
+                                for (int n = 0; n < ira.Size; ++n)
+                                {
+                                    if (FuzzyJudgement.DoubleGreatOrEqual(ira.get_Item(n).Parameter, i) && n + i <= j)
+                                    {
+                                        tuples.Add(new Tuple<int, XYZ>(k, concavePolygon[k]));
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    // The split below only runs when tuples has entries.
+                    if (0 != tuples.Count)
+                    {
+                        var splitPoint = (p0 + p1) / 2.0;
+                        tuples.Sort((a, b) => a.Item2.DistanceTo(splitPoint).CompareTo(b.Item2.DistanceTo(splitPoint)));
+
+                        int pointIndex = tuples[0].Item1;
+                        // 找到对边之后
+                        // 以对边(最近对边)的索引为起点进行遍历
+                        for (int k = pointIndex + points.Count - 1; k >= j; k = k + points.Count - 1 % points.Count)
+                        {
+                            //
+                            // 检测点到线的距离并求交
+                            //
+                            //      *pi
+                            //      \ *
+                            //       \ *目标点
+                            //        * \
+                            //         *  \
+                            //              \
+                            //              * \
+                            //               *排除目标点
+                            //                 *pj
+
+                            XYZ projCross;
+
+                            // 分割的对边是点，那么point = 对边
+                            if (k == pointIndex)
+                            {
+                                projCross = concavePolygon[k];
+                            }
+                            else
+                            {
+                                // 分割的对边是线，那么投影点为投影线
+                                projCross = concavePolygon[k].ProjectToThisLine(concavePolygon[k], concavePolygon[k + 1 % concavePolygon.Count]);
+                            }
+
+                            // 对边上的点可能是交于分割线上的，判断是否对边投影点也在分割线上
+                            // 所有投影点有在分割线上的，说明点分离为
+                            // *----*------*
+                            // 这种无法形成闭合曲线。
+                            concavePolygon.Insert(k + 1, projCross);
+
+                            List<XYZ> NewPolygon1 = new List<XYZ>();
+                            NewPolygon1.AddRange(concavePolygon.Take(i + 1));
+                            NewPolygon1.AddRange(concavePolygon.Skip(j + 1).Take(k + 1 - j));
+                            NewPolygon1.Add(NewPolygon1[0]);
+
+                            List<XYZ> NewPolygon2 = new List<XYZ>();
+                            for (int tt0 = i, tt1 = projCross.IsAlmostEqualTo(NewPolygon1[NewPolygon1.Count - 2]) ?
+                                k : k + 1;
+                                tt1 >= 0 && FuzzyJudgement.DoubleGreatOrEqual(tt0, 0); --tt0, --tt1)
+                            {
+                                NewPolygon2.Insert(0, concavePolygon[tt1]);
+                            }
+
+
+                            List<List<XYZ>> _ReturnPolygon = new List<List<XYZ>>();
+                            _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon1, planeNormal));
+                            _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon2, planeNormal));
+
+                            return _ReturnPolygon;
+                        }
+                    }
+                }
+            }
+
+            // When no split is found, the input is returned as one polygon, without the repeated
+            // start point.
+            return new List<List<XYZ>> { points };
+        }
+
+        /// <summary>
+        /// 判断点是否在曲线环内部
+        /// </summary>
+        /// <param name="point"></param>
+        /// <param name="curveLoop"></param>
+        /// <returns></returns>
+        public static bool PointIsInLoop(XYZ point, CurveLoop curveLoop, bool bContainPtOnCurveloopSide = false)
+        {
+            try
+            {
+                // A point on any edge counts as inside; for an arc, the test is distance to the
+                // center equal to the radius, so any point on the full circle counts.
+                if (true == curveLoop.Any(a =>
+                    ((a is Arc) ? (FuzzyJudgement.DoubleEqual(((a as Arc).Center.DistanceTo(point) -
+                    (a as Arc).Radius), 0.0)) : (FuzzyJudgement.DoubleEqual(a.Distance(point), 0.0)))))
+                {
+                    // 点落在曲线环上
+                    return true;
+                }
+
+                // Takes the first curve not parallel to Z; if every curve is parallel, First
+                // throws and the catch returns false.
+                XYZ xaxis = curveLoop.First((a) => 
+                ((a.GetEndPoint(0) - a.GetEndPoint(1)).CrossProduct(XYZ.BasisZ)).GetLength() != 0)
+                    .ComputeDerivatives(0, false).BasisX;
+
+                XYZ upDir = XYZ.BasisZ;
+                XYZ rightDir = upDir.CrossProduct(xaxis);
+
+                // The frame is centred on the tested point, so after the inverse transform the
+                // point sits at the origin and the rays run along the local axes.
+                Transform mytrans = Transform.CreateTranslation(point);
+                mytrans.BasisX = rightDir;
+                mytrans.BasisY = upDir;
+                mytrans.BasisZ = xaxis;
+
+                curveLoop = TransformCurveLoop(curveLoop, mytrans.Inverse);
+
+                Plane plane = Plane.CreateByOriginAndBasis(
+                    XYZ.Zero, XYZ.BasisX, XYZ.BasisZ);
+
+                // The rays reach 1e6 units each way, so any loop larger than that is only partly
+                // tested.
+                double distance = Math.Pow(10, 6);
+                Line projX = Line.CreateBound(XYZ.BasisX * distance, XYZ.BasisX * -distance);
+                Line projZ = Line.CreateBound(XYZ.BasisZ * distance, XYZ.BasisZ * -distance);
+
+                List<XYZ> interZProjX = new List<XYZ>();
+                foreach (Curve cv in curveLoop)
+                {
+                    IntersectionResultArray interPoints;
+                    // Only the first intersection of each curve with the ray is kept, so a curve
+                    // the ray crosses twice counts once.
+                    cv.Intersect(projZ, out interPoints);
+                    if (null != interPoints && interPoints.Size > 0 &&
+                        true == FuzzyJudgement.DoubleLess(
+                        interPoints.get_Item(0).XYZPoint.DotProduct(), 0)
+                        && FuzzyJudgement.DoubleGreat(interPoints.get_Item(0).XYZPoint.X, 0))
+                    {
+                        interZProjX.Add(interPoints.get_Item(0).XYZPoint);
+                    }
+
+                    foreach (XYZ pt in interZProjX)
+                    {
+                        foreach (Curve c in curveLoop)
+                        {
+                            if (c is Arc && ((c as Arc).Center.DistanceTo(pt)).IsAlmostZero())
+                            {
+                                continue;
+                            }
+
+                            if (c.Distance(pt).IsAlmostZero())
+                            {
+                                return true;
+                            }
+                        }
+                    }
+
+                    // A single crossing after this curve only returns true when some arc passes
+                    // through the origin; otherwise the next curve is checked.
+                    if (1 == interZProjX.Count)
+                    {
+                        if (curveLoop.Any(a => a is Arc &&
+                        ((a as Arc).Center.DistanceTo(XYZ.Zero) - (a as Arc).Radius).IsAlmostZero()))
+                        {
+                            return true;
+                        }
+
+                        continue;
+                    }
+
+                    // The comparer never returns 0, so close or equal X values are kept as
+                    // separate entries instead of being merged.
+                    SortedDictionary<XYZ, XYZ> sortedXYZs = new SortedDictionary<XYZ, XYZ>(
+                        Comparer<XYZ>.Create(
+                            delegate (XYZ p1, XYZ p2)
+                            {
+                                return FuzzyJudgement.DoubleBigEqual(p1.X, p2.X) ? 1 : -1;
+                            })
+                        );
+                    {
+                            interZProjX.Select((a) => projX.ProjectToBoundLine(a).XYZPoint)
+                            .ToList().ForEach(a => sortedXYZs[a] = a);
+                    }
+
+                    // A crossing at the origin means the ray runs along the loop; the loop is then
+                    // checked again in a second frame.
+                    if (FuzzyJudgement.DoubleLess(sortedXYZs.First().Key.DistanceTo(XYZ.Zero), 1e-6) ||
+                        FuzzyJudgement.DoubleLess(sortedXYZs.Last().Key.DistanceTo(XYZ.Zero), 1e-6))
+                    {
+                        return curveLoopOverlapping(curveLoop);
+                    }
+
+                    // Crossings are taken in pairs sorted by X; the point is inside when its
+                    // projections on a pair have opposite signs.
+                    for (int i = 1; i < sortedXYZs.Count; i += 2)
+                    {
+                        if (FuzzyJudgement.DoubleEqual(sortedXYZs.ElementAt(i).Value.DotProduct(),
+                            sortedXYZs.ElementAt(i - 1).Value.DotProduct()) && i + 1 < sortedXYZs.Count)
+                        {
+                            if (true == FuzzyJudgement.DoubleGreat(0,
+                                sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)
+                                * sortedXYZs.ElementAt(i + 1).Key.DotProduct(point)))
+                            {
+                                if (i < sortedXYZs.Count - 2)
+                                {
+                                    continue;
+                                }
+                                break;
+                            }
+                        }
+
+                        return (true == FuzzyJudgement.DoubleGreat(0,
+                            sortedXYZs.ElementAt(i).Key.DotProduct(point)
+                            * sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)))
+                            ? true : false;
+                    }
+
+                    return curveLoopOverlapping(curveLoop);
+                }
+
+                // Reached only when the loop has no curves.
+                return false;
+            }
+            catch(Exception)
+            {
+                // 求交失败
+                return false;
+            }
+
+            // The local function works on the captured curveLoop; its parameter is unused, and the
+            // captured variable is overwritten.
+            bool curveLoopOverlapping(CurveLoop curves)
+            {
+                // 合并曲线为两条，一条过0，一条不过0
+                {
+                    var box = curveLoop.GetBoundingBox();
+                    if ((box.Max - box.Min).IsZeroLength())
+                    {
+                        return false;
+                    }
+
+                    // The new frame is set along the diagonal of the bounding box, so the ray has
+                    // another direction to run in than the one that grazed an edge.
+                    var newXYZ = (box.Max - box.Min).Normalize();
+
+                    Plane normalplane = Plane.CreateByOriginAndBasis(box.Min,
+                        newXYZ, newXYZ.CrossProduct(XYZ.BasisZ));
+
+                    Transform planeTransform = Transform.Identity;
+                    planeTransform.Origin = normalplane.Origin;
+                    planeTransform.BasisX = normalplane.XVec;
+                    planeTransform.BasisY = normalplane.YVec;
+                    planeTransform.BasisZ = normalplane.Normal;
+
+                    curveLoop = TransformCurveLoop(curveLoop, planeTransform);
+                }
+
+                XYZ xaxis = curveLoop.First((a)
+                    => ((a.GetEndPoint(0) - a.GetEndPoint(1)).CrossProduct(XYZ.BasisZ)).GetLength() != 0)
+                    .ComputeDerivatives(0, false).BasisX;
+
+                XYZ upDir = XYZ.BasisZ;
+                XYZ rightDir = upDir.CrossProduct(xaxis);
+
+                Transform mytrans = Transform.CreateTranslation(point);
+                mytrans.BasisX = rightDir;
+                mytrans.BasisY = upDir;
+                mytrans.BasisZ = xaxis;
+
+                curveLoop = TransformCurveLoop(curveLoop,
+                    mytrans.Inverse);
+
+                Plane plane = Plane.CreateByOriginAndBasis(
+                    XYZ.Zero, XYZ.BasisX, XYZ.BasisZ);
+
+                double distance = Math.Pow(10, 6);
+                Line projX = Line.CreateBound(XYZ.BasisX * distance, XYZ.BasisX * -distance);
+                Line projZ = Line.CreateBound(XYZ.BasisZ * distance, XYZ.BasisZ * -distance);
+
+                List<XYZ> interZProjX = new List<XYZ>();
+
+                foreach (Curve cv in curveLoop)
+                {
+                    IntersectionResultArray interPoints;
+                    cv.Intersect(projZ, out interPoints);
+
+                    if (null != interPoints && interPoints.Size > 0 &&
+                        true == FuzzyJudgement.DoubleLess(
+                        interPoints.get_Item(0).XYZPoint.DotProduct(), 0) &&
+                        true == FuzzyJudgement.DoubleGreat(interPoints.get_Item(0).XYZPoint.X, 0))
+                    {
+                        interZProjX.Add(interPoints.get_Item(0).XYZPoint);
+                    }
+
+                    foreach (XYZ pt in interZProjX)
+                    {
+                        foreach (Curve c in curveLoop)
+                        {
+                            if (c is Arc && ((c as Arc).Center.DistanceTo(pt)).IsAlmostZero())
+                            {
+                                continue;
+                            }
+
+                            if (c.Distance(pt).IsAlmostZero())
+                            {
+                                return true;
+                            }
+                        }
+                    }
+
+                    if (FuzzyJudgement.DoubleEqual(interZProjX.Count, 1))
+                    {
+                        if (curveLoop.Any(a => a is Arc &&
+                        ((a as Arc).Center.DistanceTo(XYZ.Zero) - (a as Arc).Radius).IsAlmostZero()))
+                        {
+                            return true;
+                        }
+
+                        continue;
+                    }
+
+                    SortedDictionary<XYZ, XYZ> sortedXYZs = new SortedDictionary<XYZ, XYZ>(
+                        Comparer<XYZ>.Create(
+                            delegate (XYZ p1, XYZ p2)
+                            {
+                                // Unlike the first pass, this comparer can return 0, so entries
+                                // with equal X replace one another.
+                                return p1.X.CompareTo(p2.X);
+                            })
+                        );
+                    {
+                            interZProjX.Select((a) => projX.ProjectToBoundLine(a).XYZPoint)
+                            .ToList().ForEach(a => sortedXYZs[a] = a);
+                    }
+
+                    if (FuzzyJudgement.DoubleLess(sortedXYZs.First().Key.DistanceTo(XYZ.Zero), 1e-6) ||
+                        FuzzyJudgement.DoubleLess(sortedXYZs.Last().Key.DistanceTo(XYZ.Zero), 1e-6))
+                    {
+                        // Here a crossing at the origin counts as inside; there is no further
+                        // fallback.
+                        return true;
+                    }
+
+                    for (int i = 1; i < sortedXYZs.Count; i += 2)
+                    {
+                        if (FuzzyJudgement.DoubleEqual(sortedXYZs.ElementAt(i).Value.DotProduct(),
+                            sortedXYZs.ElementAt(i - 1).Value.DotProduct()) && i + 1 < sortedXYZs.Count)
+                        {
+                            if (FuzzyJudgement.DoubleGreat(0,
+                                sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)
+                                * sortedXYZs.ElementAt(i + 1).Key.DotProduct(point)))
+                            {
+                                if (i < sortedXYZs.Count - 2)
+                                {
+                                    continue;
+                                }
+                                break;
+                            }
+                        }
+
+                        return FuzzyJudgement.DoubleGreat(0,
+                            sortedXYZs.ElementAt(i).Key.DotProduct(point)
+                            * sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)) ? true : false;
+                    }
+                    return false;
+                }
+
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 将曲线环list转换为坐标系变换后的list
+        /// </summary>
+        /// <param name="_TupleCurveLoopList"></param>
+        /// <param name="transform"></param>
+        /// <returns></returns>
+        public static List<Loop_LoopsData> TransformTupleCurveLoopList(List<Loop_LoopsData> _TupleCurveLoopList, Transform transform)
+        {
+            List<Loop_LoopsData> _CurveLoopTuple_InverByWorkPlane = new List<Loop_LoopsData>();
+
+            foreach (Loop_LoopsData _CurveLoopTuple in _TupleCurveLoopList)
+            {
+                // New loops are built for each input, so the inputs are left unchanged.
+                Loop_LoopsData _CurveLoopTuple_InverByOrigPlane = new Loop_LoopsData(null, new List<CurveLoop>());
+
+                CurveLoop _Curveloop_InverByOrigPlane = TransformCurveLoop(_CurveLoopTuple.outLoop, transform);
+                _CurveLoopTuple_InverByOrigPlane.outLoop = _Curveloop_InverByOrigPlane;
+
+                IList<CurveLoop> _CurveLoopList_inner = _CurveLoopTuple.inLoops.Select(
+                    _CurveLoop => TransformCurveLoop(_CurveLoop, transform)).ToList();
+
+                _CurveLoopTuple_InverByOrigPlane.inLoops.AddRange(_CurveLoopList_inner);
+
+                _CurveLoopTuple_InverByWorkPlane.Add(_CurveLoopTuple_InverByOrigPlane);
+            }
+            return _CurveLoopTuple_InverByWorkPlane;
+        }
+
+        /// <summary>
+        /// 计算变换后得到的交点
+        /// </summary>
+        /// <param name="point"></param>
+        /// <param name="line"></param>
+        /// <returns></returns>
+        private static XYZ GetProjectResultToBoundCurve_Vectical(XYZ point, Curve line)
+        {
+            // 本来应该用光线法，但是没有法向量的时候用不了
+            // 所以用strict = true的ProejctToThisLine
+            var resultProjectStrict = line.ProjectToBoundLine(point);
+
+            // A zero vector from the strict projection is taken as a miss, so the non-strict one
+            // is tried; a real hit at the origin is treated the same way.
+            if (resultProjectStrict.XYZPoint.IsZeroLength())
+            {
+                // 再用非strict的ProjectToThisLine
+                var resultProjectNonStrict = line.ProjectToBoundLine(point, false);
+
+                if (resultProjectNonStrict.XYZPoint.IsZeroLength() == false)
+                {
+                    return resultProjectNonStrict.XYZPoint;
+                }
+            }
+
+            return resultProjectStrict.XYZPoint;        // 如果为空那么就出现问题，后续函数会处理这个问题
+        }
+        private static XYZ GetProjectResultToBoundCurve(XYZ point, Curve line)
+        {
+            IntersectionResult tempResult = line.ProjectToBoundLine(point);
+
+            //Sets found these intersecting the curve. 
+            //Both are null if no intersection or curve is co-planar.
+            if (tempResult.XYZPoint != null)
+            {
+                // Null is returned when the projection has no point; callers must check for it.
+                return tempResult.XYZPoint;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// 获取曲线在点的切线方向
+        /// </summary>
+        /// <param name="curve"></param>
+        /// <param name="pointOnCurve"></param>
+        /// <returns></returns>
+        private static XYZ GetCurveTangentDirection(Curve curve, XYZ pointOnCurve)
+        {
+            // 曲线溢出曲线环 则直接返回 说明曲线环错误
+            double distanceFromCenter = pointOnCurve.DistanceTo(curve.Evaluate(0.5, true));
+
+            // Half the approximate length serves as a radius around the curve's middle; points
+            // farther away fall back to the frame tangent without the bend correction.
+            double radius = curve.ApproximateLength / 2;
+
+            if (radius < distanceFromCenter - 1e-6)
+            {
+                return new FrameInfo(null, curve, pointOnCurve, false).Tangent;
+            }
+
+            // 求相切线方向
+            if (curve.IsBound == false)
+            {
+                // For unbound curves the tangent is a finite difference over a 0.0002 step in
+                // normalized parameter.
+                return (curve.Evaluate(0.5002, true) - curve.Evaluate(0.5, true)).Normalize();
+            }
+            
+            // 圆心在curve弯曲的一边，根据弯曲方向求得矢量方向
+            XYZ center = curve.RawDirection().CrossProduct(
+                    curve.Evaluate(0.5003, true) - curve.Evaluate(0.5, true)).Normalize();
+
+            var frameInfo = new FrameInfo(null, curve, pointOnCurve, false);
+
+            // 切线方向
+            return frameInfo.Normal.CrossProduct(center).Normalize();
+        }
+
+        /// <summary>
+        /// 对曲线环的合集顺时针排序
+        /// </summary>
+        /// <param name="tupleLoos"></param>
+        /// <param name="normal"></param>
+        /// <returns></returns>
+        public static List<Loop_LoopsData> ConvertTupleCurveLoopListToTimeSequence(List<Loop_LoopsData> tupleLoos, XYZ normal)
+        {
+            List<Loop_LoopsData> _Return = new List<Loop_LoopsData>();
+
+            foreach (Loop_LoopsData _loops in tupleLoos)
+            {
+                List<CurveLoop> _loopList = new List<CurveLoop> { _loops.outLoop };
+                _loopList.AddRange(_loops.inLoops);
+
+                List<CurveLoop> _loopResult = ConvertLoopsToTimeSequence(_loopList, normal);
+
+                // Element 0 is the outer loop, since it went into the list first, and the rest are
+                // holes, so order is kept.
+                _Return.Add(new Loop_LoopsData(_loopResult[0], _loopResult.Skip(1).ToList()));
+            }
+
+            return _Return;
+        }
+
+        /// <summary>
+        /// 对曲线环们顺时针排序
+        /// </summary>
+        /// <param name="loops"></param>
+        /// <param name="normal"></param>
+        /// <returns></returns>
+        public static List<CurveLoop> ConvertLoopsToTimeSequence(List<CurveLoop> loops, XYZ normal)
+        {
+            return loops.Select(a => ConvertLoopToTimeSequence(a, normal)).ToList();
+        }
+
+        /// <summary>
+        /// 对曲线环顺时针排序
+        /// </summary>
+        /// <param name="loop"></param>
+        /// <param name="normal"></param>
+        /// <returns></returns>
+        public static CurveLoop ConvertLoopToTimeSequence(CurveLoop loop, XYZ normal)
+        {
+            try
+            {
+                // Counterclockwise loops are flipped in place, so the caller's loop changes too;
+                // the result is clockwise about normal.
+                if (loop.IsCounterclockwise(normal))
+                {
+                    loop.Flip();
+                }
+
+                return loop;
+            }
+            catch(Exception)
+            {
+                // When the winding cannot be found, the loop is returned unchanged.
+                return loop;
+            }
+        }
+
+        /// <summary>
+        /// 变换曲线环
+        /// </summary>
+        /// <param name="cl"></param>
+        /// <param name="transfrom"></param>
+        /// <returns></returns>
+        public static CurveLoop TransformCurveLoop(CurveLoop cl, Transform transfrom)
+        {
+            // Every branch makes the same call; the basis checks do not change the result.
+            if (transfrom.BasisX.IsAlmostEqualTo(transfrom.BasisY))
+            {
+                return CurveLoop.CreateViaTransform(cl, transfrom);
+            }
+            else if (transfrom.BasisX.IsAlmostEqualTo(transfrom.BasisZ))
+            {
+                return CurveLoop.CreateViaTransform(cl, transfrom);
+            }
+            else if (transfrom.BasisZ.IsAlmostEqualTo(transfrom.BasisY))
+            {
+                return CurveLoop.CreateViaTransform(cl, transfrom);
+            }
+
+            return CurveLoop.CreateViaTransform(cl, transfrom);
+        }
+
+        /// <summary>
+        /// 变换曲线，只移动距离
+        /// </summary>
+        /// <param name="cl"></param>
+        /// <param name="height"></param>
+        /// <returns></returns>
+        public static CurveLoop TransformCurveLoop(CurveLoop cl, double height)
+        {
+            // The shift runs along the plane's normal axis when it is Y or X; in every other case
+            // it runs along Z.
+            if (cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisY) ||
+                cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisY.Negate()))
+            {
+                return CurveLoop.CreateViaTransform(cl,
+                        Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisY.Multiply(height))));
+            }
+            else if(cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisX) ||
+                cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisX.Negate()))
+            {
+                return CurveLoop.CreateViaTransform(cl,
+                        Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisX.Multiply(height))));
+            }
+
+            return CurveLoop.CreateViaTransform(cl,
+                       Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisZ.Multiply(height))));
+        }
+
+        /// <summary>
+        /// 复制曲线环，避免沙发板曲线环多个墙执行出错事件
+        /// </summary>
+        /// <param name="cl"></param>
+        /// <returns></returns>
+        public static CurveLoop CloneCurveLoop(CurveLoop cl)
+        {
+            // Each curve is cloned, so later flips or transforms of the copy leave the source loop
+            // unchanged.
+            return CurveLoop.Create(cl.Select(a => a.Clone()).ToList());
+        }
+
+        /// <summary>
+        /// 计算拿到的曲线环alist中所有的面积和
+        /// </summary>
+        /// <param name="tupleLoops"></param>
+        /// <returns></returns>
+        public static double CalculateTupleLoopsArea(List<Loop_LoopsData> tupleLoops)
+        {
+            return tupleLoops.Select(CalcualteTupleLoopArea).Sum();
+        }
+
+        /// <summary>
+        /// 计算Tuple曲线环的面积，包括带洞面积计算
+        /// </summary>
+        /// <param name="tupleLoop"></param>
+        /// <returns></returns>
+        public static double CalcualteTupleLoopArea(Loop_LoopsData tupleLoop)
+        {
+            // Holes are subtracted from the outer area; e.g. an outer area of 100 with holes of 10
+            // and 5 gives 85.
+            if (tupleLoop.inLoops.Count == 0)
+            {
+                return CalCulateArea(tupleLoop.outLoop);
+            }
+
+            double area = 0.0;
+
+            foreach (CurveLoop cl in tupleLoop.inLoops)
+            {
+                area -= CalCulateArea(cl);
+            }
+
+            area += CalCulateArea(tupleLoop.outLoop);
+
+            return area;
+        }
+
+        /// <summary>
+        /// 计算曲线环的面积
+        /// </summary>
+        /// <param name="loop"></param>
+        /// <returns></returns>
+        public static double CalCulateArea(CurveLoop loop)
+        {
+            try
+            {
+                // Any failure in the area computation returns 0, so a bad loop adds nothing to the
+                // total.
+                double result = ExporterIFCUtils.ComputeAreaOfCurveLoops(new List<CurveLoop> { loop });
+
+                return result;
+            }
+            catch(Exception)
+            {
+                return 0.0;
+            }
+        }
+    }
+}

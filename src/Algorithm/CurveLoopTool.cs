@@ -1,0 +1,389 @@
+using Autodesk.Revit.DB;
+using HWCommonTool4ZK;
+using HWUITask;
+using HWUITask.Geometry;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SybeZa.Algorithm
+{
+    /// <summary>
+    /// curveloop的交集和并集合
+    /// </summary>
+    public class ParameterRegion
+    {
+        public double MinValue { get; set; }
+        public double MaxValue { get; set; }
+        public Curve OverLapCurve { get; set; }
+        public ParameterRegion(double parameter0, double parameter1, Curve overLap)
+        {
+            // The constructor sorts its arguments, so MinValue is never greater than MaxValue.
+            if (parameter0 < parameter1)
+            {
+                MinValue = parameter0;
+                MaxValue = parameter1;
+            }
+            else
+            {
+                MinValue = parameter1;
+                MaxValue = parameter0;
+            }
+            OverLapCurve = overLap;
+        }
+    }
+    /// <summary>
+    /// 跟踪当前曲线的OverLap数据
+    /// </summary>
+    public class CurveOverLapData
+    {
+
+        public bool IsCareResverseOverLap { get; set; }
+        public bool IsFull { get; set; }
+        public Curve MainCurve { get; set; }
+        public List<ParameterRegion> ParameterRegionList { get; set; }
+        public double Length { get; set; }
+        public double MaxParameter { get; set; }
+        public double MinParameter { get; set; }
+
+        public CurveOverLapData(Curve mainCurve, bool isCareResverseOverLap = true)
+        {
+            MainCurve = mainCurve;
+            IsCareResverseOverLap = isCareResverseOverLap;
+            ParameterRegionList = new List<ParameterRegion>();
+            // Upper bound of the parameter range. For a curve starting at 0 this is the end
+            // parameter.
+            MaxParameter = MainCurve.GetEndParameter(1) + MainCurve.GetEndParameter(0);
+            MinParameter = 0;
+            IsFull = false;
+        }
+
+        public bool TryProcessCurveLoop(CurveLoop otherCurveLoop)
+        {
+            var isChange = false;
+            foreach (var otherCurve in otherCurveLoop)
+            {
+                var resultParameterRegion = TryProcessCurve(otherCurve);
+                if (resultParameterRegion)
+                {
+                    isChange = true;
+                }
+            }
+            return isChange;
+        }
+
+        public bool TryProcessCurve(Curve otherCurve)
+        {
+            //绘制常规的曲线
+            if (MainCurve is Line && otherCurve is Line)
+            {
+                try
+                {
+                    {
+                        var tryStartToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(0), 1e-4);
+                        var tryStartToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(1), 1e-4);
+
+                        var tryEndToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(0), 1e-4);
+                        var tryEndToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(1), 1e-4);
+
+                        // Both ends match within 1e-4, in either order, so the other line covers
+                        // this one exactly and the whole curve counts as overlapped.
+                        if ((tryStartToStart || tryStartToEnd) && (tryEndToStart || tryEndToEnd))
+                        {
+                            MaxParameter = MinParameter;
+                            IsFull = true;
+                            return true;
+                        }
+                    }
+                }
+                catch
+                {
+
+                }
+
+                var curveLine0 = MainCurve as Line;
+                var curveLine1 = otherCurve as Line;
+                var isSameDirection = curveLine0.Direction.IsSameDirection(curveLine1.Direction);
+                if (isSameDirection == false)
+                {
+                    return false;
+                }
+                var result0 = curveLine0.Direction.IsSameDirection(curveLine1.Direction, 1);
+                if (result0 == false) return false;
+
+                var intersectionResult2 = curveLine0.Project(curveLine1.Evaluate(0, true));
+                var direction = intersectionResult2.XYZPoint - curveLine0.Evaluate(0, false);
+                var projectDistance = direction.GetLength();
+                var crossResult = curveLine0.Direction.CrossProduct(direction.Normalize());
+                // Collinear means the other line's start point projects onto this line's start,
+                // within a distance of 0.0001 and a cross product below 0.001.
+                if (crossResult.GetLength() < 0.001 && projectDistance < 0.0001)
+                {
+                    var tmpCounter = 0;
+                    for (int i = 0; i < 2; i++)
+                    {
+                        var intersectionResult = curveLine0.Project(curveLine1.GetEndPoint(i));
+                        if (intersectionResult != null)
+                        {
+                            // Both end points of the other line must project within [0, Length];
+                            // partial overlaps are not recorded.
+                            if (intersectionResult.Parameter >= 0 && intersectionResult.Parameter <= MainCurve.Length)
+                            {
+                                tmpCounter++;
+                            }
+                        }
+                    }
+
+                    if (tmpCounter == 2)
+                    {
+                        if (IsCareResverseOverLap == false && GalmeRixFunctions.IsEqual_double(-1, curveLine0.Direction.DotProduct(curveLine1.Direction)))
+                        {
+                            return false;
+                        }
+                        // The recorded region always spans the whole main line, not just the
+                        // overlapped part.
+                        ParameterRegionList.Add(new ParameterRegion(0, (Double)MainCurve.Length, otherCurve));
+                        return true;
+                    }
+                }
+            }
+            else if (MainCurve is Arc && otherCurve is Arc)
+            {
+                var arc0 = MainCurve as Arc;
+                var arc1 = otherCurve as Arc;
+                var center0 = arc0.Center;
+                var center1 = arc1.Center;
+                var distance = center0.DistanceTo(center1);
+                if (distance < 1e-4)
+                {
+                    var startPoint = (arc0.GetEndPoint(0) - center0).Normalize();
+                    var endPoint = (arc0.GetEndPoint(1) - center0).Normalize();
+
+                    var arcStartPoint = (arc1.GetEndPoint(0) - center0).Normalize();
+                    var arcEndPoint = (arc1.GetEndPoint(1) - center0).Normalize();
+
+                    // Both end directions of the other arc must be parallel to this arc's start
+                    // direction within 1e-3, otherwise no overlap is recorded.
+                    if (startPoint.CrossProduct(arcStartPoint).GetLength() > 1e-3 ||
+                        startPoint.CrossProduct(arcEndPoint).GetLength() > 1e-3)
+                    {
+                        return false;
+                    }
+
+                    var cosA0 = startPoint.DotProduct(endPoint);
+                    var cosA1 = startPoint.DotProduct(arcStartPoint);
+                    var cosA2 = startPoint.DotProduct(arcEndPoint);
+                    //完全覆盖
+                    if (cosA1 > cosA0 && cosA2 > cosA0)
+                    {
+                        this.MaxParameter = this.MinParameter;
+                        this.IsFull = true;
+                        return true;
+                    }
+                    {
+                        // Overlap bounds are computed as angles in radians from the arc start and
+                        // stored as parameters.
+                        var resultSB = Math.Acos(cosA1);
+                        var resultEA = Math.Acos(cosA2);
+                        if (IsCareResverseOverLap == false &&
+                            arc0.Normal.DotProduct(arc1.Normal).IsEqual_double(1) == false)
+                        {
+                            return false;
+                        }
+                        var resultSA = Math.Acos(cosA0);
+                        if (resultSB > resultEA)
+                        {
+                            ParameterRegionList.Add(new ParameterRegion(0, resultSB, otherCurve));
+                        }
+                        else
+                        {
+                            ParameterRegionList.Add(new ParameterRegion(resultSA, resultEA, otherCurve));
+                        }
+                        return true;
+                    }
+
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// 计算出结果
+        /// </summary>
+        public void ReCalculateOverlapLength()
+        {
+            //左边 为 0，右边为 1
+
+            var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
+            var minValue = this.MinParameter;
+            var maxValue = this.MaxParameter;
+            foreach (var tmpParameter in paramterList)
+            {
+                // minValue rises to the highest region end and maxValue falls to the lowest region
+                // start, so Length is the gap between them, and zero when they cross.
+                if (minValue < tmpParameter.Item2)
+                {
+                    minValue = tmpParameter.Item2;
+                }
+
+                if (maxValue > tmpParameter.Item1)
+                {
+                    maxValue = tmpParameter.Item1;
+                }
+            }
+            if (maxValue < minValue)
+            {
+                maxValue = minValue;
+            }
+
+            //最大值不能超过mainCurveLen
+            var mainCurveLen = MainCurve.Length;
+            // Clamping keeps the result within the main curve's length.
+            if (maxValue > mainCurveLen)
+            {
+                maxValue = mainCurveLen;
+            }
+
+            this.Length = maxValue - minValue;
+        }
+
+        public List<Curve> GetOverLapCurveList()
+        {
+            var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
+
+            var curveList = new List<Curve>();
+
+            // Curves are returned only when IsFull is set, and then one per recorded region.
+            if (IsFull == true)
+            {
+                foreach (var tmpParameter in paramterList)
+                {
+                    var OverCurve0 = MainCurve.Clone();
+                    OverCurve0.MakeBound(tmpParameter.Item1, tmpParameter.Item2);
+                    curveList.Add(OverCurve0);
+                }
+            }
+            return curveList;
+        }
+
+        /// <summary>
+        /// 获取没有覆盖的线段
+        /// </summary>
+        /// <returns></returns>
+        public List<Curve> GetNotOverLapCurveList()
+        {
+            var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
+            var curveList = new List<Curve>();
+
+            var isInitMin = 0.0;
+            var isInitMax = 0 + MainCurve.GetEndParameter(1);
+            // Zero-width sentinels at both ends let the loop find uncovered pieces at the start
+            // and the end of the curve.
+            paramterList.Add(new Tuple<double, double>(isInitMin, isInitMin));
+            paramterList.Add(new Tuple<double, double>(isInitMax, isInitMax));
+            // Regions are sorted by start only and are not merged. A region nested inside an
+            // earlier, longer one can produce a piece that the earlier region actually covers.
+            paramterList = paramterList.OrderBy(a => a.Item1).ToList();
+
+            {
+                for (int i = 0; i < paramterList.Count - 1; i++)
+                {
+                    if (paramterList[i + 1].Item1 <= paramterList[i].Item2)
+                    {
+                        continue; //没有覆盖范围的情况
+                    }
+
+                    try
+                    {
+                        var p0 = MainCurve.Evaluate(paramterList[i].Item2, false);
+                        var p2 = MainCurve.Evaluate(paramterList[i + 1].Item1, false);
+                        // Gaps shorter than 1e-3 are skipped, so tiny slivers do not become
+                        // curves.
+                        if (p0.DistanceTo(p2) < 1e-3)
+                        {
+                            continue;
+                        }
+
+                        if (MainCurve is Line)
+                        {
+                            var NotOverCurve0 = MainCurve.Clone();
+                            NotOverCurve0.MakeBound(paramterList[i].Item2, paramterList[i + 1].Item1);
+                            curveList.Add(NotOverCurve0);
+                        }
+
+                        if (MainCurve is Arc)
+                        {
+                            // Angles are taken from raw XY coordinates, which are measured from
+                            // the world origin rather than the arc centre.
+                            var startAngle = Math.Atan2(p0.Y, p0.X);
+                            var endAngle = Math.Atan2(p2.Y, p2.X);
+                            var arc0 = MainCurve as Arc;
+                            var NotOverCurve0 = Arc.Create(arc0.Center, (arc0.Radius), startAngle, endAngle, arc0.XDirection, arc0.YDirection);
+                            curveList.Add(NotOverCurve0);
+                        }
+                    }
+                    catch
+                    {
+                        // If evaluation or arc creation fails, the piece is cut from the main
+                        // curve by parameter instead.
+                        var NotOverCurve0 = MainCurve.Clone();
+                        NotOverCurve0.MakeBound(paramterList[i].Item2, paramterList[i + 1].Item1);
+                        curveList.Add(NotOverCurve0);
+                    }
+                }
+            }
+
+            return curveList;
+        }
+
+        /// <summary>
+        /// 获取同另外一个线交过的线段列表
+        /// </summary>
+        /// <returns></returns>
+        public List<Curve> GetOverLapCurveListOnAnotherCurve()
+        {
+            var curveList = new List<Curve>();
+            foreach (var tmpParameter in ParameterRegionList)
+            {
+                if (tmpParameter.OverLapCurve == null)
+                {
+                    var OverCurve0 = MainCurve.Clone();
+                    // Both bounds are clamped to the curve's end parameter so MakeBound stays in
+                    // range.
+                    OverCurve0.MakeBound(Math.Min(tmpParameter.MinValue, OverCurve0.GetEndParameter(1)), Math.Min(tmpParameter.MaxValue, OverCurve0.GetEndParameter(1)));
+                    curveList.Add(OverCurve0);
+                }
+                else
+                {
+                    {
+                        var p0 = tmpParameter.OverLapCurve.Evaluate(tmpParameter.MinValue, false);
+                        var p2 = tmpParameter.OverLapCurve.Evaluate(tmpParameter.MaxValue, false);
+                        var result0 = tmpParameter.OverLapCurve.Project(p0);
+                        var result1 = tmpParameter.OverLapCurve.Project(p2);
+                        // When both bounds project strictly before the other curve's end
+                        // parameter, the whole other curve is returned; otherwise the main curve
+                        // is clipped.
+                        if (result0.Parameter < tmpParameter.OverLapCurve.GetEndParameter(1) &&
+                            result1.Parameter < tmpParameter.OverLapCurve.GetEndParameter(1))
+                        {
+                            curveList.Add(tmpParameter.OverLapCurve.Clone());
+                        }
+                        else
+                        {
+                            var OverCurve0 = MainCurve.Clone();
+                            OverCurve0.MakeBound(Math.Min(tmpParameter.MinValue, tmpParameter.OverLapCurve.GetEndParameter(1)), Math.Min(tmpParameter.MaxValue, tmpParameter.OverLapCurve.GetEndParameter(1)));
+                            curveList.Add(OverCurve0);
+                        }
+                    }
+
+                }
+            }
+
+            return curveList;
+        }
+
+
+
+    }  //end of class
+}   //end of namespace

@@ -1,0 +1,132 @@
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SybeZa.Algorithm
+{
+    internal class LoopGeomtory
+    {
+        public List<VexterNode> m_VexterNodes;
+
+        public LoopGeomtory(CurveLoop loop)
+        {
+            // baseV takes the minimum X, Y and Z separately, so it is a bounding-box corner and
+            // need not be a vertex.
+            var lstCurves = loop.ToList().Select(a => a.GetEndPoint(0)).ToList();
+            var lstxs = lstCurves.Select(a => a.X).ToList();
+            lstxs.Sort();
+            var lstys = lstCurves.Select(a => a.Y).ToList();
+            lstys.Sort();
+            var lszs = lstCurves.Select(a => a.Z).ToList();
+            lszs.Sort();
+            XYZ baseV = new XYZ(lstxs.First(), lstys.First(), lszs.First());
+
+            List<VexterNode> lstCLS = new List<VexterNode>();
+
+            // 先乱序
+            foreach (var curve in loop)
+            {
+                foreach (var baseVx in curve.GetEndPoints())
+                {
+                    // Shared endpoints of neighbouring curves are stored once; the style kept
+                    // comes from the first curve that reaches the point.
+                    var findVexter = lstCLS.FirstOrDefault(p => p.m_Vector.IsAlmostEqualTo(baseVx));
+                    if (findVexter != null)
+                    {
+                        continue;
+                    }
+                    VexterNode node = new VexterNode(baseVx, curve.LineStyle());
+                    lstCLS.Add(node);
+                }
+            }
+
+            // 排序
+            m_VexterNodes = lstCLS.OrderBy(p => p.m_Vector.DistanceTo(baseV)).ToList();
+        }
+
+        public bool Compare(LoopGeomtory other, bool isContainsReflect)
+        {
+            if (this.IsEquals(other, false))
+            {
+                return true;
+            }
+            else if (isContainsReflect && this.IsEquals(other, true))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Walks other's vertices backwards from the match of this loop's first vertex, wrapping at
+        /// zero. Both lists must have the same count.
+        /// </summary>
+        private bool IsEquals(LoopGeomtory other, bool isReflect)
+        {
+            if (m_VexterNodes.Count != other.m_VexterNodes.Count)
+            {
+                return false;
+            }
+            else
+            {
+                if (isReflect)
+                {
+                    var point = other.m_VexterNodes[0].m_Vector;
+                    // Mirrors across the line through both loops' first vertices; if those
+                    // coincide, CreateBound throws.
+                    var lsts = other.m_VexterNodes.Select(r => r.m_Vector.Reflect(Line.CreateBound(m_VexterNodes[0].m_Vector, point))).ToList();
+                    var xs = lsts.Select(r => r.X).ToList();
+                    xs.Sort();
+                    var ys = lsts.Select(r => r.Y).ToList();
+                    ys.Sort();
+                    var zs = lsts.Select(r => r.Z).ToList();
+                    zs.Sort();
+                    var baseP = new XYZ(xs.First(), ys.First(), zs.First());
+
+                    //找到loopb 与 loopa 第一个顶点对应的点
+                    var baseIndex = other.m_VexterNodes.IndexOf(other.m_VexterNodes.OrderBy(a => a.m_Vector.DistanceTo(baseP)).FirstOrDefault());
+                    for (int i = 0; i < m_VexterNodes.Count; i++)
+                    {
+                        var verse = baseIndex - i;
+                        if (verse < 0)
+                        {
+                            verse = other.m_VexterNodes.Count + verse;
+                        }
+                        var thisVerse = m_VexterNodes[i];
+                        var otherVerse = other.m_VexterNodes[verse];
+                        XYZ vect = otherVerse.m_Vector;
+                        if (thisVerse.m_Vector.IsAlmostEqualTo(vect.Reflect(Line.CreateBound(m_VexterNodes[0].m_Vector, other.m_VexterNodes[0].m_Vector)), 0.35) == false)
+                        {
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+                else
+                {
+                    XYZ baseP = m_VexterNodes[0].m_Vector;
+
+                    //找到loopb 与 loopa 第一个顶点对应的点
+                    int baseIndex = other.m_VexterNodes.IndexOf(other.m_VexterNodes.OrderBy(a => a.m_Vector.DistanceTo(baseP)).FirstOrDefault());
+
+                    for (int i = 0; i < m_VexterNodes.Count; i++)
+                    {
+                        var verse = baseIndex - i;
+                        if (verse < 0)
+                        {
+                            verse = other.m_VexterNodes.Count + verse;
+                        }
+                        var thisVerse = m_VexterNodes[i];
+                        var otherVerse = other.m_VexterNodes[verse];
+                        if (thisVerse.m_Vector.IsAlmostEqualTo(otherVerse.m_Vector, 0.35) == false)
+                        {
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+            }
+        }
+    }
+}

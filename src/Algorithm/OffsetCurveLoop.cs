@@ -1,0 +1,497 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// 曲线偏移算法类
+/// </summary>
+namespace SybeZa.Algorithm
+{
+    /// <summary>
+    /// Offsets each edge of a closed planar loop by its own distance, then re-trims neighbouring
+    /// edges so the offset loop stays closed.
+    /// </summary>
+    public class OffsetCurveLoop2
+    {
+        //曲线偏移后首尾相接，特殊情况需要AppendTO一下
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool CalculateExtendIntersectPoint(Plane plane, XYZ faceNomal, CurveUnit2 curUnit, CurveUnit2 nexUnit, ref XYZ curEndPoint)
+        {
+            bool flag;
+            if (curUnit.m_OffsetedCurve is Line && nexUnit.m_OffsetedCurve is Line)
+            {
+                XYZ curDir, nexDir;
+                if (plane == null || faceNomal == null)
+                {
+                    curDir = (curUnit.m_OffsetedCurve.GetEndPoint(1)) - (curUnit.m_OffsetedCurve.GetEndPoint(0));
+                    // The next line's direction runs from its end back toward its start. An
+                    // unbound line is the same either way.
+                    nexDir = (nexUnit.m_OffsetedCurve.GetEndPoint(0)) - (nexUnit.m_OffsetedCurve.GetEndPoint(1));
+                }
+                else
+                {
+                    XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
+                    XYZ nexStartPt = nexUnit.m_OffsetedCurve.GetEndPoint(0);
+                    // With a plane given, both joining ends are projected onto it first, so sloped
+                    // edges are intersected within that plane.
+                    curEndPt = plane.ProjectOntoPlane(curEndPt, faceNomal);
+                    nexStartPt = plane.ProjectOntoPlane(nexStartPt, faceNomal);
+
+                    curDir = curEndPt - (curUnit.m_OffsetedCurve.GetEndPoint(0));
+                    nexDir = nexStartPt - (nexUnit.m_OffsetedCurve.GetEndPoint(1));
+                }
+
+                Line curLine = Line.CreateUnbound(curUnit.m_OffsetedCurve.GetEndPoint(0), curDir);
+                Line nexLine = Line.CreateUnbound(nexUnit.m_OffsetedCurve.GetEndPoint(1), nexDir);
+                IntersectionResultArray results;
+                var result = curLine.Intersect(nexLine, out results);
+                if (result == SetComparisonResult.Overlap)
+                {
+                    curEndPoint = results.get_Item(0).XYZPoint;
+                    flag = true;
+                }
+                else
+                {
+                    flag = false;
+                }
+            }
+            else
+            {
+                flag = false;
+            }
+            return flag;
+        }
+
+        //从外到内
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Curve> OffsetWithLength(Plane plane, XYZ faceNomal, List<Curve> curves, List<double> offsets, bool isExpend, Document doc = null)
+        {
+            List<CurveUnit2> curveUnits = new List<CurveUnit2>();
+            for (int i = 0; i < curves.Count; i++)
+            {
+                curveUnits.Add(new CurveUnit2(curves[i], offsets[i], faceNomal));
+            }
+
+            List<Curve> newCurves = new List<Curve>();
+            for (int i = 0; i < curveUnits.Count; i++)
+            {
+                var curUnit = curveUnits[i];
+                var nexUnit = curveUnits[(i + 1) % curveUnits.Count]; //因为单一平面环，最后一个肯定和第一个相接
+
+                XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
+                var isOverlap = CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
+
+                if (isOverlap)
+                {
+                    //和下一个的startpoint相等
+                    if (curUnit.m_OffsetedCurve is Line)
+                    {
+                        newCurves.Add(
+                            Line.CreateBound(
+                                curUnit.m_OffsetedCurve.GetEndPoint(0),
+                                curEndPt
+                            )
+                        );
+                    }
+                    else if (curUnit.m_OffsetedCurve is Arc)
+                    {
+                        var arc = curUnit.m_OffsetedCurve as Arc;
+                        var radius = arc.Radius;
+                        var normal = arc.Normal;
+                        // A normal with non-positive Z is replaced by the document-derived normal,
+                        // so a null doc fails on that path.
+                        normal = normal.Z > 0 ? normal.Normalize() : doc.PlaceNormal().Normalize();
+
+                        try
+                        {
+                            newCurves.Add(
+                        Arc.Create(
+                            curUnit.m_OffsetedCurve.GetEndPoint(0),
+                            curEndPt,
+                            arc.Center + normal.Normalize() * radius
+                        )
+                    );
+                        }
+                        catch
+                        {
+                            newCurves.Add(
+                                Line.CreateBound(
+                                    curUnit.m_OffsetedCurve.GetEndPoint(0),
+                                    curUnit.m_OffsetedCurve.GetEndPoint(1)
+                                )
+                            );
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        continue; //增加一个新的切线
+                    }
+
+                    // After the current curve is added, the previous curve is re-trimmed to end
+                    // exactly where this one starts.
+                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(0);
+                    //上一个的endpoint相接
+                    if (newCurves.Count - 2 >= 0)
+                    {
+                        var lastCurve = newCurves[newCurves.Count - 2];
+                        var lastEndPoint = lastCurve.GetEndPoint(1);
+                        if (lastCurve is Line)
+                        {
+                            newCurves[newCurves.Count - 2] = Line.CreateBound(lastCurve.GetEndPoint(0), curStartPoint);
+                        }
+                        else if (lastCurve is Arc)
+                        {
+                            var arc = lastCurve as Arc;
+                            var middlePoint = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
+                            newCurves[newCurves.Count - 2] = Arc.Create(
+                                lastCurve.GetEndPoint(0),
+                                curStartPoint,
+                                middlePoint
+                            );
+                        }
+                    }
+                    else
+                    {
+                        //曲线分割点，需要新建curve
+                        //标准要求，首位相接
+                        var lastCurve = curUnit.m_OffsetedCurve;
+                        // For the first curve, this picks the end that does not coincide (within
+                        // 1e-4) with the new start, so the new segment has non-zero length.
+                        var lastIndex = curUnit.m_OffsetedCurve.GetEndPoint(0).DistanceTo(curStartPoint) < 0.0001
+                            ? 1
+                            : 0;
+                        if (lastCurve is Line)
+                        {
+                            newCurves.Add(
+                                Line.CreateBound(
+                                    lastCurve.GetEndPoint(lastIndex),
+                                    curStartPoint
+                                )
+                            );
+                        }
+                        else if (lastCurve is Arc)
+                        {
+                            var arc = lastCurve as Arc;
+
+                            try
+                            {
+                                var middlePoint = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
+                                newCurves.Add(
+                                Arc.Create(
+                                    lastCurve.GetEndPoint(lastIndex),
+                                    curStartPoint,
+                                    middlePoint
+                                )
+                                );
+                            }
+                            catch (Exception ex)
+                            {
+                                newCurves.Add(
+                                Line.CreateBound(
+                                    lastCurve.GetEndPoint(lastIndex),
+                                    curStartPoint
+                                )
+                                );
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    newCurves.Add(curUnit.m_OffsetedCurve); //增加一个新的切线
+                }
+            }
+
+            return newCurves;
+        }
+
+        //增加CurveLoop偏移方法 (注意arc的正负)，偏移不符规则的情况下，返回false
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Run(Plane plane, XYZ faceNomal, List<Curve> curves, List<double> offsets, bool isExpend, ref String errorMsg, ref CurveLoop newCurveLoop, Document doc = null)
+        {
+            List<CurveUnit2> curveUnits = new List<CurveUnit2>();
+            for (int i = 0; i < curves.Count; i++)
+            {
+                curveUnits.Add(new CurveUnit2(curves[i], offsets[i], faceNomal));
+            }
+
+            List<Curve> newCurves = new List<Curve>();
+            List<CurveLoop> newCurveLoops = new List<CurveLoop>();
+            //判断路径是否形成，如光滑路径包括顺、逆时针
+            for (int i = 0; i < curveUnits.Count; i++)
+            {
+                var curUnit = curveUnits[i];
+                var nexUnit = curveUnits[(i + 1) % curveUnits.Count]; //因为单一平面环，最后一个肯定和第一个相接
+
+                XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
+                var isOverlap = CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
+
+                if (isOverlap)
+                {
+                    //和下一个的startpoint相等
+                    if (curUnit.m_OffsetedCurve is Line)
+                    {
+                        newCurves.Add(Line.CreateBound(
+                                curUnit.m_OffsetedCurve.GetEndPoint(0),
+                                curEndPt
+                            ));
+                    }
+                    else if (curUnit.m_OffsetedCurve is Arc)
+                    {
+                        var arc = curUnit.m_OffsetedCurve as Arc;
+                        var radius = arc.Radius;
+                        var normal = arc.Normal;
+                        normal = normal.Z > 0 ? normal.Normalize() : doc.PlaceNormal().Normalize();
+
+                        try
+                        {
+                            newCurves.Add(
+                            Arc.Create(
+                                curUnit.m_OffsetedCurve.GetEndPoint(0),
+                                curEndPt,
+                                arc.Center + normal.Normalize()*radius
+                            )
+                        );
+                        }
+                        catch
+                        {
+                            newCurves.Add(
+                                    Line.CreateBound(
+                                        curUnit.m_OffsetedCurve.GetEndPoint(0),
+                                        curUnit.m_OffsetedCurve.GetEndPoint(1)
+                                    )
+                                );
+                            continue;
+                        }
+
+                    }
+                    else
+                    {
+                        errorMsg = "偏移后曲线非Line或Arc类型";
+                        return false; //增加一个新的切线
+                    }
+
+                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(0);
+                    //上一个的endpoint相接
+                    if (newCurves.Count - 1 >= 0)
+                    {
+                        var lastCurve = newCurves[newCurves.Count - 2];
+                        var lastEndPoint = lastCurve.GetEndPoint(1);
+                        if (lastCurve is Line)
+                        {
+                            newCurves[newCurves.Count - 2] = Line.CreateBound(lastCurve.GetEndPoint(0), curStartPoint);
+                        }
+                        else if (lastCurve is Arc)
+                        {
+                            var arc = lastCurve as Arc;
+                            var middlePoint = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
+                            newCurves[newCurves.Count - 2] = Arc.Create(
+                                lastCurve.GetEndPoint(0),
+                                curStartPoint,
+                                middlePoint
+                            );
+                        }
+                    }
+                    else
+                    {
+                        errorMsg = "偏移曲线只有一个";
+                        return false;
+                    }
+                }
+                else
+                {
+                    newCurves.Add(curUnit.m_OffsetedCurve); //增加一个新的切线
+                }
+            }
+
+            //过滤newCureLoops
+            {
+                // Curves shorter than 1e-4 are removed, because CurveLoop rejects near-zero-length
+                // curves.
+                for (int i = 0; i < newCurves.Count;)
+                {
+                    if (newCurves[i].GetEndPoint(0).DistanceTo(newCurves[i].GetEndPoint(1)) < 0.0001)
+                    {
+                        newCurves.RemoveAt(i);
+                    }
+                    else
+                    {
+                        i++;
+                    }
+                }
+
+                const double min_tol = 0.0001; //revit开闭合曲线组的自然下限 v2022
+                // Joins that are not exactly equal but closer than min_tol are merged: curve i
+                // becomes a line to the next curve's start and the next curve is removed. An arc
+                // merged here becomes a straight line.
+                for (int i = 0; i < newCurves.Count;) // 排除闭合时产生的轻微交叉
+                {
+                    var nexi = (i + 1) % newCurves.Count;
+                    if (newCurves[i].GetEndPoint(1) != newCurves[nexi].GetEndPoint(0) &&
+                         newCurves[i].GetEndPoint(1).DistanceTo(newCurves[nexi].GetEndPoint(0)) < min_tol)
+                    {
+                        newCurves[i] = Line.CreateBound(newCurves[i].GetEndPoint(0), newCurves[nexi].GetEndPoint(0));
+                        newCurves.RemoveAt(nexi);
+                    }
+                    else
+                    {
+                        i++;
+                    }
+                }
+            }
+
+            // CurveLoop.Create throws when consecutive curves do not meet end to start.
+            newCurveLoops.Add(CurveLoop.Create(newCurves));
+
+            if (newCurveLoops.Count == 0)
+            {
+                errorMsg = "偏移曲线组闭合失败";
+                return false;
+            }
+
+            //空了或者偏移超过2个，就失败
+            if (newCurveLoops.Count == 0 || newCurveLoops.Count > 1)
+            {
+                errorMsg = "偏移曲线组超过2个";
+                return false;
+            }
+
+            // Orders loops by signed length, largest first.
+            newCurveLoops.Sort((a, b) => CalCulateArea(b).CompareTo(CalCulateArea(a)));
+
+            foreach (var loop in newCurveLoops)
+            {
+                foreach(var curve in loop)
+                {
+                    if (!curve.IsBound)
+                    {
+                        errorMsg = "偏移曲线组闭合不完整";
+                        return false;
+                    }
+
+                    try
+                    {
+                        newCurveLoop.Append(curve);
+                    }
+                    catch
+                    {
+                        // An Append failure after the loop is already closed is tolerated and ends
+                        // that loop.
+                        if(!newCurveLoop.IsOpen())
+                            break;
+                        errorMsg = "偏移曲线组不闭合";
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static double CalCulateArea(CurveLoop loop)
+        {
+            // Returns total length, positive when the loop runs counterclockwise about Z and
+            // negative otherwise.
+            bool flag = loop != null && loop.IsCounterclockwise(XYZ.BasisZ);
+            return flag ? loop.GetExactLength() : -loop.GetExactLength();
+        }
+        #region 计算偏移距离
+        /// <summary>
+        /// 计算偏移距离，考虑竖直方向的放坡
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static double CalOffsetDistance(double height, double slope)
+        {
+            bool flag = slope != 0.0;
+            double result;
+            if (flag)
+            {
+                result = height / ((double)1.0 / 100.0 * slope);
+            }
+            else
+            {
+                result = 0.0;
+            }
+            return result;
+        }
+        #endregion
+
+        #region 浮点数比大小
+        /// <summary>
+        /// Returns 0 when |d| &lt; 0.001 and 1 otherwise, so the sign of d is not reported.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int doubleCmp(double d)
+        {
+            bool flag = d > -0.001 && d < 0.001;
+            int result;
+            if (flag)
+            {
+                result = 0;
+            }
+            else
+            {
+                result = 1;
+            }
+            return result;
+        }
+        #endregion
+    }
+
+    //曲线单元，用于偏移使用
+    public class CurveUnit2
+    {
+        public Curve m_OriginCurve { get; set; }
+        public Curve m_OffsetedCurve { get; set; }
+
+
+        /// <summary>
+        /// A line moves sideways along Direction × normal. With direction +X and normal +Z that is
+        /// -Y, so a positive offset moves the line toward -Y. Arc ends are moved along the normal
+        /// by offset. For any other curve type both properties stay null.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CurveUnit2(Curve curve, double offset, XYZ nomal)
+        {
+            bool flag = curve is Line;
+            if (flag)
+            {
+                XYZ dir = ((Line)curve).Direction;
+                XYZ offsetdir = dir.CrossProduct(nomal).Normalize();
+                bool flag2 = offset > 0.0;
+                Line line;
+                if (flag2)
+                {
+                    line = Line.CreateBound(curve.GetEndPoint(0) + offsetdir * offset, curve.GetEndPoint(1) + offsetdir * offset);
+                }
+                else
+                {
+                    line = Line.CreateBound(curve.GetEndPoint(0) + offsetdir * offset, curve.GetEndPoint(1) + offsetdir * offset);
+                }
+
+                this.m_OriginCurve = curve;
+                this.m_OffsetedCurve = line;
+            }
+            else
+            {
+                bool flag4 = curve is Arc;
+                if (flag4)
+                {
+                    Arc arc = (Arc)curve;
+                    Arc offsetedArc = Arc.Create(curve.GetEndPoint(0) + offset * nomal.Normalize(), curve.GetEndPoint(1) + offset * nomal.Normalize(), arc.Center);
+                    bool flag5 = offsetedArc == null;
+                    if (flag5)
+                    {
+                        throw new Exception(string.Format("偏移后的弧线为空"));
+                    }
+                    this.m_OriginCurve = curve;
+                    this.m_OffsetedCurve = offsetedArc;
+                }
+            }
+        }
+    }
+}

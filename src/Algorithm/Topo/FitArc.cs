@@ -1,0 +1,269 @@
+using Autodesk.Revit.DB;
+using SybeZa.DbrTool;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SybeZa.Algorithm.Topo
+{
+    /// <summary>
+    /// Replaces runs of straight segments in a closed planar loop with arcs and passes the other
+    /// segments through unchanged.
+    /// </summary>
+    internal class FitArc
+    {
+        private List<Autodesk.Revit.DB.Curve> m_outCurves;
+        private CurveLoop m_curveLoop;
+        private Plane m_plane;
+        private XYZ m_xDir;
+        private XYZ m_yDir;
+        private XYZ m_normal;
+        private List<FitEdge> m_fitEdges; 
+        private double m_nTolerance;
+        public List<Autodesk.Revit.DB.Curve> OutCurves
+        {
+            get => m_outCurves;
+        }
+
+        /// <summary>
+        /// Private; callers go through MakeFitArc. CurveLoop.Create needs contiguous curves, and
+        /// GetPlane needs them to lie in one plane; otherwise the constructor throws.
+        /// </summary>
+        private FitArc(List<Autodesk.Revit.DB.Line> lines, double nTolerance=0.0)
+        {
+            List<Autodesk.Revit.DB.Curve> curves = new List<Autodesk.Revit.DB.Curve>();
+            for (int i = 0; i < lines.Count; i++)
+            {
+                curves.Add(lines[i]);
+            }
+
+            m_outCurves = new List<Curve>();
+            m_curveLoop = CurveLoop.Create(curves);
+            m_plane = m_curveLoop.GetPlane();
+            m_xDir = m_plane.XVec;
+            m_yDir = m_plane.YVec;
+            m_normal = m_plane.Normal;
+            m_nTolerance = nTolerance;
+            m_fitEdges = new List<FitEdge>();
+            FitEdge curFitEdge = new FitEdge();
+            // The first preEdge is a placeholder. Its nextEdge points at the first edge and it is
+            // never added to m_fitEdges.
+            FitEdge preEdge = new FitEdge();
+            for (int i = 0; i < lines.Count; i++)
+            {
+                Autodesk.Revit.DB.Line line = lines[i];
+                curFitEdge.m_curLine = line;
+                curFitEdge.m_bUse = false;
+                curFitEdge.m_bArc = false;
+                m_fitEdges.Add(curFitEdge);
+                preEdge.nextEdge = curFitEdge;
+                preEdge = curFitEdge;
+                curFitEdge = new FitEdge();
+            }
+
+            // Closes the ring by pointing the last edge back to the first. With a single line the
+            // body never runs, so that edge's nextEdge stays null.
+            for (int i = 0; i < m_fitEdges.Count - 1; i++)
+            {
+                m_fitEdges[m_fitEdges.Count - 1].nextEdge = m_fitEdges[0];
+            }
+        }
+
+        public static List<Autodesk.Revit.DB.Curve> MakeFitArc(List<Autodesk.Revit.DB.Line> lines, double nTolerance = 0.0)
+        {
+            FitArc fitArc = new FitArc(lines, nTolerance);
+            fitArc.Fit();
+            return fitArc.m_outCurves;
+        }
+
+        /// <summary>
+        /// Walks the edges in order and tries each unused edge with the one after it. With no arc,
+        /// the line is output and the next edge is released for its own turn. With an arc, further
+        /// edges that continue it are absorbed, searching after nIndex first and then wrapping to
+        /// the start.
+        /// </summary>
+        private void Fit()
+        {
+            Arc arc = null;
+            int nIndex = 0;
+            FitEdge curEdge = null, nextEdge = null;
+            while(nIndex < m_fitEdges.Count)
+            {
+                curEdge = m_fitEdges[nIndex];
+                nextEdge = curEdge.nextEdge;
+                if (!curEdge.m_bUse)
+                {
+                    curEdge.m_bUse = true;
+                    nextEdge.m_bUse = true;
+                    TwoEdgeFitArcDo(curEdge, nextEdge, ref arc);
+                    if (arc == null)
+                    {
+                        nextEdge.m_bUse = false;
+                        m_outCurves.Add(curEdge.m_curLine);
+                    }
+                    else
+                    {
+                        bool bFind = false;
+                        for (int i = nIndex + 1; i < m_fitEdges.Count; i++)
+                        {
+                            if (TryFitArc(arc, m_fitEdges[i]))
+                            {
+                                // nIndex moves to the last edge that continued the arc, so the
+                                // walk resumes after it.
+                                nIndex = i;
+                                bFind = true;
+                                continue;
+                            }
+                        }
+
+                        if (!bFind)
+                        {
+                            for (int i = 0; i < nIndex; i++)
+                            {
+                                if (TryFitArc(arc, m_fitEdges[i]))
+                                {
+                                    nIndex = i;
+                                    bFind = true;
+                                    continue;
+                                }
+                            }
+                        }
+                        m_outCurves.Add(arc);
+                    }
+                    arc = null;
+                    nIndex = nIndex + 1;
+                    continue;
+                }
+                nIndex = nIndex + 1;
+            }
+        }
+
+        /// <summary>
+        /// Any exception thrown by the geometry calls leaves curArc null, which Fit treats as no
+        /// arc.
+        /// </summary>
+        private void TwoEdgeFitArcDo(FitEdge firstEdge, FitEdge secEdge, ref Arc curArc)
+        {
+            bool bFind = false;
+            XYZ preCenter = null;
+            double radius = 0.0;
+            try
+            {
+                for (int i = 0; i < m_fitEdges.Count; i++)
+                {
+                    FitEdge edge = m_fitEdges[i];
+                    if (edge.m_bUse)
+                        continue;
+
+                    if (TryFitArc(firstEdge, secEdge, preCenter, radius))
+                    {
+                        break;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                curArc = null;
+            }
+        }
+
+        /// <summary>
+        /// An edge continues the arc when either of its endpoints lies within 2 feet (Revit's
+        /// internal length unit) of the arc's start point. It then becomes used and the test
+        /// recurses along nextEdge.
+        /// </summary>
+        private bool TryFitArc(Arc arc, FitEdge secEdge)
+        {
+            XYZ pt1 = arc.GetEndPoint(0);
+            XYZ pt2 = arc.GetEndPoint(1);
+            double nLength = secEdge.m_curLine.GetEndPoint(0).DistanceTo(pt1);
+            FitEdge curEdge = null;
+            if (nLength < 2)
+            {
+                secEdge.m_bUse = true;
+                curEdge = secEdge.nextEdge;
+                if (TryFitArc(arc, curEdge))
+                    return true;
+            }
+
+            nLength = secEdge.m_curLine.GetEndPoint(1).DistanceTo(pt1);
+            if(nLength < 2)
+            {
+                secEdge.m_bUse = true;
+                curEdge = secEdge.nextEdge;
+                if (TryFitArc(arc, curEdge))
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// A candidate centre is found by intersecting a 1000-long perpendicular at line1's end,
+        /// turned a quarter turn about the plane normal, with a 100-long segment along line2 from
+        /// its start. The edges are marked as arc only when the centre is equally far, within
+        /// 0.0635001, from line1's end, line2's start and the point 100 along line2. With preCenter
+        /// set, the distance from preCenter to the centre must also be within m_nTolerance of
+        /// radius.
+        /// </summary>
+        private bool TryFitArc(FitEdge firEdge, FitEdge secEdge, XYZ preCenter = null, double radius = 0.0)
+        {
+            Autodesk.Revit.DB.Line line1 = firEdge.m_curLine;
+            Autodesk.Revit.DB.Line line2 = secEdge.m_curLine;
+            XYZ line1Dir = line1.Direction;
+            XYZ line1EndPt = line1.GetEndPoint(1);
+            Transform transform = Transform.CreateRotation(m_normal, Math.PI / 2);
+            XYZ rotateDir = transform.OfVector(line1Dir);
+            Autodesk.Revit.DB.Line vertLine = Autodesk.Revit.DB.Line.CreateBound(line1EndPt, line1EndPt.Add(rotateDir * 1000));
+            XYZ line2Dir = line2.Direction;
+            XYZ line2Start = line2.GetEndPoint(0);
+            Transform moveTransform = Transform.CreateTranslation(line2Dir * 100);
+            XYZ line2MoveStart = moveTransform.OfPoint(line2Start);
+            Autodesk.Revit.DB.Line crossLine = Autodesk.Revit.DB.Line.CreateBound(line2Start, line2MoveStart);
+            IntersectionResultArray intersectionResultArray;
+            SetComparisonResult setInter = vertLine.Intersect(crossLine, out intersectionResultArray);
+            if (intersectionResultArray != null && intersectionResultArray.Size > 0)
+            {
+                XYZ pt = intersectionResultArray.get_Item(0).XYZPoint;
+                double nDis = pt.DistanceTo(line2Start);
+                List<XYZ> ptList = new List<XYZ>() { line1EndPt, line2Start, line2MoveStart };
+                bool bIn = true, bInRadius = true;
+                for (int i = 0; i < ptList.Count; i++)
+                {
+                    if (Math.Abs(nDis - pt.DistanceTo(ptList[i])) > 0.0635001d)
+                        bIn = false;
+                }
+                Arc arc = Arc.Create(line2Start, line2MoveStart, pt);
+                if (preCenter != null)
+                {
+                   nDis = preCenter.DistanceTo(pt);
+                   if (Math.Abs(nDis - radius) > m_nTolerance)
+                        bInRadius = false;
+                }
+
+                if(bIn && bInRadius)
+                {
+                    firEdge.m_bUse = true;
+                    firEdge.m_bArc = true;
+                    secEdge.m_bUse = true;
+                }
+
+                // True means only that the two construction lines met, whether or not the edges
+                // were marked.
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// One segment in the ring, with flags for whether it has been consumed and whether it
+        /// became part of an arc.
+        /// </summary>
+        private class FitEdge
+        {
+            internal Autodesk.Revit.DB.Line m_curLine;
+            internal FitEdge nextEdge;
+            internal bool m_bUse;
+            internal bool m_bArc;
+        }
+    }
+}

@@ -1,0 +1,472 @@
+using SybeZa.GeometricTool;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using tRectangle = System.Windows.Shapes.Rectangle;
+using System.IO;
+using Autodesk.Revit.DB;
+using TTransform = Autodesk.Revit.DB.Transform;
+using TXYZ = Autodesk.Revit.DB.XYZ;
+using TLine = Autodesk.Revit.DB.Line;
+using SybeZa.Algorithm.Space;
+using SybeZa.Algorithm.Space.Direction;
+using System.Runtime.CompilerServices;
+
+namespace SybeZa.Algorithm.Topo
+{
+    /// <summary>
+    /// Static geometry helpers used by the profile classes. m_doc is the document passed to every
+    /// TransForm3D built here and in MaxProfile and FaceProfile, so set it before calling CalcuArea
+    /// or any Make* method.
+    /// </summary>
+    public class HWUtils
+    {
+        static public Document m_doc;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static public void DrawModelCurve(List<TLine> lines, Document doc)
+        {
+            // The plane normal comes from the endpoints of the first two lines, so the list needs
+            // at least two lines, or lines[1] throws.
+            TXYZ dirZ = (lines[1].GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct((lines[1].GetEndPoint(0) - lines[0].GetEndPoint(0)).CrossProduct(lines[0].GetEndPoint(1) - lines[1].GetEndPoint(0))).Normalize();
+
+            lines.RemoveAll(l =>
+            {
+                TXYZ dir = (l.GetEndPoint(1) - l.GetEndPoint(0));
+                // A zero-length line has no direction to test, so it is always kept.
+                if (dir.IsAlmostEqualTo(TXYZ.Zero))
+                {
+                    return false;
+                }
+                if (dir.IsAlmostNormalTo(dirZ))
+                {
+                    return true;
+                }
+
+                TLine opLine = l.CreateOpposite();
+                int k = lines.FindIndex(s =>
+                {
+                    if (s.EqualDir(l) || s.EqualDir(opLine))
+                    {
+                        return true;
+                    }
+                    return false;
+                });
+                if (k < 0)
+                {
+                    return false;
+                }
+                if ((lines[k].GetEndPoint(0) - l.GetEndPoint(0)).CrossProduct(lines[k].GetEndPoint(1) - l.GetEndPoint(0)).IsAlmostEqualTo(TXYZ.Zero))
+                {
+                    return true;
+                }
+                return false;
+            });
+            // The sketch plane passes through the start of the last remaining line. If the filter
+            // removed every line, Last() throws.
+            Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, dirZ.CreatePlane(lines.Last().GetEndPoint(0)));
+            foreach (TLine line in lines)
+            {
+                Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(line, destSketchPlane);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Curve> TranslationCurves(List<Curve> curves, XYZ point)
+        {
+            Transform transform = Transform.CreateTranslation(point);
+            List<Curve> entitys = new List<Curve>();
+            // A failure while transforming ends the loop without an error. The caller gets only
+            // the curves transformed before it, which may be an empty list.
+            try
+            {
+                foreach (Curve curve in curves)
+                {
+                    entitys.Add(curve.CreateTransformed(transform));
+                }
+
+            }
+            catch (Exception)
+            {
+            }
+            
+            return entitys;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void DrawModelCurve(List<Curve> curves, Document doc)
+        {
+            // Lines go straight into newLines and every other curve is tessellated into it. Arcs
+            // are also kept in srcArcs, because the plane is built from them.
+            List<Arc> srcArcs = new List<Arc>();
+            List<TLine> newLines = new List<TLine>();
+            foreach (Curve curve in curves)
+            {
+                if (curve as Line != null)
+                {
+                    newLines.Add(curve as Line);
+                    continue;
+                }
+                else if (curve as Arc != null)
+                {
+                    srcArcs.Add(curve as Arc);
+                }
+                Curve2Lines(curve, newLines);
+            }
+
+            // The plane is built from the first two arcs, so at least two arcs are required or
+            // srcArcs[1] throws. Tessellate()[3] also needs the first arc to yield at least four
+            // points.
+            XYZ normal = (srcArcs[1].Center - srcArcs[0].Center).CrossProduct((srcArcs[1].Center - srcArcs[0].Evaluate(0.5, true)).CrossProduct(srcArcs[0].Center - srcArcs[0].Tessellate()[3])).Normalize();
+            XYZ point = srcArcs[0].Center;
+            Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, normal.CreatePlane(point));
+            // The original curves are drawn on the plane, not the tessellated lines.
+            foreach (Curve curve in curves)
+            {
+                Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(curve, destSketchPlane);
+            }
+        }
+
+        /// <summary>
+        /// Triangle test: the point counts as on the segment when the distances to both ends add up
+        /// to no more than the segment length plus tole. Example with ends (0,0,0) and (4,0,0): the
+        /// point (1,0,0) gives 1+3-4=0, so true. The point (2,1,0) gives 2.236*2-4≈0.47, so false.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsPointOnSegment(XYZ point, TLine line, double tole = 1E-9)
+        {
+            XYZ pt1 = line.GetEndPoint(0);
+            XYZ pt2 = line.GetEndPoint(1);
+            double dis1 = point.DistanceTo(pt1);
+            double dis2 = point.DistanceTo(pt2);
+            double dis = pt1.DistanceTo(pt2);
+            if ((dis1 + dis2 - dis) > tole)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Shoelace area. Each segment adds x0*y1 - y0*x1 in the TransForm3D frame, and half the
+        /// sum is the signed area. Example: the square (0,0),(1,0),(1,1),(0,1) gives 0+1+1+0=2, and
+        /// half of that is 1.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static double CalcuArea(List<Curve> curves)
+        {
+            List<TLine> srcLines = new List<TLine>();
+            TransForm3D transForm3 = null;
+            TTransform transform;
+            List<TLine> newLines = new List<TLine>();
+            double area = 0.0;
+            int i = 0;
+            foreach (Curve p in curves)
+            {
+                if (p as TLine != null)
+                {
+                    newLines.Add(p as TLine);
+                    continue;
+                }
+                Curve2Lines(p, newLines);
+            }
+
+            RemoveCollinearLines(newLines, out srcLines);
+            try
+            {
+                // Fewer than three segments after merging enclose nothing, so the area stays 0.
+                if (srcLines.Count > 2)
+                {
+                    transForm3 = new TransForm3D(srcLines[0].GetEndPoint(1) - srcLines[0].GetEndPoint(0),
+                    srcLines[0].GetEndPoint(0), HWUtils.m_doc);
+
+                    srcLines.Sort((l, s) =>
+                    {
+                        XYZ p = (l.GetEndPoint(1) - l.GetEndPoint(0)).CrossProduct(s.GetEndPoint(1) - l.GetEndPoint(0));
+                        // Cross-product Z values with magnitude below 1e-3 compare as equal, so
+                        // nearly collinear segments keep no fixed order.
+                        if (Math.Abs(p.Z) < 1e-3)
+                        {
+                            return 0;
+                        }
+                        else if (p.Z > 0)
+                        {
+                            return 1;
+                        }
+                        else
+                        {
+                            return -1;
+                        }
+                    });
+                    foreach (TLine line in srcLines)
+                    {
+                        transform = transForm3.getCoordinateTransForm(line.GetEndPoint(0));
+                        area += transform.OfPoint(line.GetEndPoint(0)).X * transform.OfPoint(line.GetEndPoint(1)).Y - transform.OfPoint(line.GetEndPoint(0)).Y * transform.OfPoint(line.GetEndPoint(1)).X;
+                    }
+                    // The sum is scaled by convert2mm and then converted from square feet. Its
+                    // sign follows the winding of the loop.
+                    area *= 0.5 * SybeZa.GeometricTool.UnitConvertHelper.convert2mm;
+                    area = UnitConvertHelper.ToPoint(area, DisplayUnitType.DUT_SQUARE_FEET);
+                }
+            }
+            catch (Exception ex)
+            {
+                string str = "";
+                int index = 0;
+                curves.ForEach(p =>
+                {
+                    str += "\r\n线" + index++ + ":\r\n " + p.GetType().ToString() + p.GetEndPoint(0).toStrTip_mm(",起点：") + p.GetEndPoint(1).toStrTip_mm(",终点：");
+                });
+
+                // Only the exception message reaches the console. The method then returns whatever
+                // area had been summed, which is 0 if it failed before the loop.
+                Console.WriteLine(ex.Message);
+            }
+            return area;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<TLine> Tesselate2Lines(List<Curve> curves)
+        {
+            List<TLine> srcLines = new List<TLine>();
+            bool bFit = false;
+            List<TLine> lines = new List<TLine>();
+            foreach (Curve curve in curves)
+            {
+                if (curve as TLine != null)
+                {
+                    lines.Add(curve as TLine);
+                    continue;
+                }
+                Curve2Lines(curve, lines);
+
+            }
+            // Every line is rebuilt with its endpoints swapped, so the result runs opposite to the
+            // input.
+            foreach (TLine line in lines)
+            {
+                XYZ pt2 = line.GetEndPoint(0);
+                XYZ pt1 = line.GetEndPoint(1);
+                TLine l = TLine.CreateBound(pt1, pt2);
+
+                srcLines.Add(l);
+            }
+            return srcLines;
+        }
+
+        /// <summary>
+        /// Appends the chords between consecutive tessellation points. Coincident points and chords
+        /// shorter than 1e-9 are skipped because Line.CreateBound throws on curves that are too
+        /// short.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Curve2Lines(Curve curve, List<TLine> lines)
+        {
+            List<XYZ> xyzArray = curve.Tessellate();
+            for (int k = 0; k < xyzArray.Count - 1; ++k)
+            {
+                XYZ xYZ = xyzArray[k];
+                XYZ pt2 = xyzArray[k + 1];
+                if (!xYZ.IsAlmostEqualTo(pt2))
+                {
+                    TLine l = TLine.CreateBound(xYZ, pt2);
+                    if (!l.Length.IsAlmostEquals(0.0, 1E-09))
+                    {
+                        lines.Add(l);
+                    }
+                }
+            }
+            return;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsAlmostNearZero(double val, double tolerance = 1E-09)
+        {
+            return val.IsAlmostEquals(0.0, tolerance);
+        }
+
+        /// <summary>
+        /// Keeps one representative per direction in outLines. Lines in the same or opposite
+        /// direction as a kept line (EqualDir) are gathered with it in lineX and later spliced back
+        /// in its place. lines must not be empty, because the do-while reads lines[0] first.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void RemoveCollinearLines(List<Line> lines, out List<TLine> outLines)
+        {
+            outLines = new List<TLine>();
+            List<List<TLine>> lineX = new List<List<TLine>>();
+            int i = 0;
+            do
+            {
+                TLine l = lines[i];
+                if (l.Length.IsAlmostEquals(0.0, 1E-09))
+                {
+                    ++i;
+                    continue;
+                }
+                // The first line that is not zero-length always seeds outLines.
+                if (outLines.Count == 0)
+                {
+                    outLines.Add(lines[i++]);
+                    continue;
+                }
+                if (((l.GetEndPoint(1) - l.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero)))
+                {
+                    ++i;
+                    continue;
+                }
+                int j = outLines.FindIndex(p =>
+                {
+                    if (p.EqualDir(l) || p.EqualDir(l.CreateOpposite()))
+                    {
+                        return true;
+                    }
+                    return false;
+                });
+                // A parallel line is not added to outLines. It joins the lineX group that already
+                // holds its matching kept line, or it starts a new group with that line.
+                if (j != -1)
+                {
+                    if (lineX.FindIndex(p => p.Contains(outLines[j])) != -1)
+                    {
+                        lineX[lineX.FindIndex(p => p.Contains(outLines[j]))].Add(l);
+                    }
+                    else
+                    {
+                        lineX.Add(new List<Line>() { outLines[j], l });
+                    }
+                    ++i;
+                    continue;
+                }
+                outLines.Add(lines[i]);
+                ++i;
+            } while (i < lines.Count);
+            outLines.Sort((s, v) =>
+            {
+                return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
+            });
+            foreach (List<TLine> lines2 in lineX)
+            {
+                lines2.Sort((s, v) =>
+                {
+                    return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
+                });
+                int si = outLines.FindIndex(p => p == lines2.First());
+                int ei = outLines.FindIndex(p => p == lines2.Last());
+                // The group's end lines are flipped where needed, so the first starts nearest
+                // outLines[si]'s start and the last ends nearest outLines[ei]'s end.
+                if ((outLines[si].GetEndPoint(0) - lines2.Last().GetEndPoint(0)).GetLength() < (outLines[si].GetEndPoint(0) - lines2.Last().GetEndPoint(1)).GetLength())
+                {
+                    lines2[lines2.Count - 1] = TLine.CreateBound(lines2.Last().GetEndPoint(1), lines2.Last().GetEndPoint(0));
+                }
+                if ((outLines[ei].GetEndPoint(1) - lines2.First().GetEndPoint(1)).GetLength() < (outLines[ei].GetEndPoint(1) - lines2.First().GetEndPoint(0)).GetLength())
+                {
+                    lines2[0] = TLine.CreateBound(lines2.First().GetEndPoint(1), lines2.First().GetEndPoint(0));
+                }
+                // The range is removed from the top index down so the lower indexes stay valid,
+                // then the group is inserted at si.
+                for (int k = ei; k >= si; --k)
+                {
+                    outLines.RemoveAt(k);
+                }
+                outLines.InsertRange(si, lines2);
+            }
+        }
+
+        /// <summary>
+        /// Each loop's host face is taken from its first edge, so an empty loop throws. A loop with
+        /// no inner relation throws ApplicationException and aborts the whole call.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<List<TopoEdge>> GetMaxLoopInnerEdges(List<List<TopoEdge>> loops)
+        {
+            LoopEntity entity;
+            List<List<TopoEdge>> outLoops = new List<List<TopoEdge>>();
+            foreach (List<TopoEdge> edges in loops)
+            {
+                entity = new LoopEntity(edges, (Face)edges[0].HostFace);
+                if (entity.InnerRelation() != null)
+                {
+                    outLoops.AddRange(entity.InnerRelation());
+                }
+                else
+                {
+                    throw new ApplicationException();
+                }
+            }
+            return outLoops;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<List<Line>> MakeStructureMinLoop(List<Curve> curves, XYZ point3)
+        {
+            MinProfile profile = new MinProfile(curves, point3);
+            return profile.WLineLoops;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<List<Curve>> MakeStructureMinLoopFit(List<Curve> curves, XYZ point3)
+        {
+            // Accepted only when at least one curve is not a Line. An input made only of lines
+            // throws ApplicationException.
+            bool bFit = false;
+            foreach (Curve curve in curves)
+            {
+                if (curve as Line != null)
+                {
+                    continue;
+                }
+                else
+                {
+                    bFit = true;
+                    break;
+                }
+            }
+            if (!bFit)
+            {
+                throw new ApplicationException();
+            }
+            MinProfile profile = new MinProfile(curves, point3, true);
+            return profile.WCurveLoops;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<List<Line>> MakeStructureMaxLoop(List<Curve> curves, XYZ point3)
+        {
+            MaxProfile profile = new MaxProfile(curves, point3);
+            return profile.WLineLoops;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<List<Curve>> MakeStructureMaxLoopFit(List<Curve> curves, XYZ point3)
+        {
+            MaxProfile profile = new MaxProfile(curves, point3);
+            return profile.WCurveLoops;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Line> MakeSrcMaxLoop(List<Curve> curves)
+        {
+            MaxProfile profile = new MaxProfile(curves);
+            return profile.WLoop;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Curve> MakeSrcMaxLoopFit(List<Curve> curves)
+        {
+            MaxProfile profile = new MaxProfile(curves);
+            return profile.WCurveloop;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool MakeValidFaceProfile(List<Curve> curves, out List<List<List<Line>>> entitys)
+        {
+            // entitys is filled by LoopRelation whatever the outcome. The return value reports
+            // only DoPreValid.
+            FaceProfile profile = new FaceProfile(curves);
+            entitys = profile.LoopRelation();
+            return profile.DoPreValid();
+        }
+    }
+}

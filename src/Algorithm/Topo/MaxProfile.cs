@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TTransform = Autodesk.Revit.DB.Transform;
+using TXYZ = Autodesk.Revit.DB.XYZ;
+using TLine = Autodesk.Revit.DB.Line;
+using SybeZa.Algorithm.Space;
+using SybeZa.GeometricTool;
+using System.Runtime.CompilerServices;
+using SybeZa.Algorithm.Space.Direction;
+using Autodesk.Revit.DB;
+
+namespace SybeZa.Algorithm.Topo
+{
+    /// <summary>
+    /// Builds outline loops from curves flattened by a TransForm3D frame taken from the first
+    /// curve's direction and start point. curves must not be empty.
+    /// </summary>
+    class MaxProfile
+    {
+        private List<TLine> m_LocalLines = new List<TLine>();
+        private List<List<TLine>> m_wLineLoops = new List<List<TLine>>();
+        private List<TLine> m_wLoop;
+        private List<Curve> m_wCurveLoop;
+        private List<List<Curve>> m_curveLoops;
+        public List<List<TLine>> WLineLoops
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return m_wLineLoops; }
+        }
+        public List<Line> WLoop
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return m_wLoop; }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set { m_wLoop = value; }
+        }
+        public List<Curve> WCurveloop
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return m_wCurveLoop; }
+        }
+        public List<List<Curve>> WCurveLoops
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return m_curveLoops; }
+        }
+
+        /// <summary>
+        /// 轮廓最大化,不带取点
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MaxProfile(List<Curve> curves)
+        {
+            List<TLine> srcLines = new List<TLine>();
+            TransForm3D transForm3 = new TransForm3D(curves[0].GetEndPoint(1) - curves[0].GetEndPoint(0), curves[0].GetEndPoint(0), HWUtils.m_doc);
+            List<TLine> newLines = new List<TLine>();
+            foreach (Curve p in curves)
+            {
+                if (p as TLine != null)
+                {
+                    newLines.Add(p as TLine);
+                    continue;
+                }
+                HWUtils.Curve2Lines(p, newLines);
+            }
+
+            HWUtils.RemoveCollinearLines(newLines, out srcLines);
+
+            TTransform transform;
+
+            srcLines.Sort((l, s) =>
+            {
+                XYZ p = (l.GetEndPoint(1) - l.GetEndPoint(0)).CrossProduct(s.GetEndPoint(1) - l.GetEndPoint(0));
+                if (p.Z.IsAlmostEquals(0.0, 1e-3))
+                {
+                    return 0;
+                }
+                else if (p.Z > 0)
+                {
+                    return 1;
+                }
+                else
+                {
+                    return -1;
+                }
+            });
+            // Each line is mapped by the transform at its own start point and rebuilt end-first,
+            // so local lines run opposite to the source.
+            foreach (TLine line in srcLines)
+            {
+                transform = transForm3.getCoordinateTransForm(line.GetEndPoint(0));
+                m_LocalLines.Add(TLine.CreateBound(transform.OfPoint(line.GetEndPoint(1)), transform.OfPoint(line.GetEndPoint(0))));
+            }
+            
+            // With fewer than three local lines, a second pass adds each line again, mapped at its
+            // end point. Two input lines therefore give four local lines.
+            if(!(m_LocalLines.Count > 2))
+            {
+                foreach (TLine line in srcLines)
+                {
+                    transform = transForm3.getCoordinateTransForm(line.GetEndPoint(1));
+                    m_LocalLines.Add(TLine.CreateBound(transform.OfPoint(line.GetEndPoint(1)), transform.OfPoint(line.GetEndPoint(0))));
+
+                }
+            }
+            
+            List<TLine> values = new List<TLine>();
+            // Keeps the lines whose origin Y is at least RightValues().Y, and retries on X when
+            // fewer than two qualify. A loop is recorded only with two or more lines, so
+            // WLineLoops can stay empty.
+            CombineLine combineLine = new CombineLine(m_LocalLines, 0.5, 0.0, null);
+            foreach (TLine p in m_LocalLines)
+            {
+                if (p.Origin.Y >= combineLine.RightValues().Y)
+                {
+                    values.Add(p);
+                }
+            }
+            if (values.Count < 2)
+            {
+                values.Clear();
+                foreach (TLine p in m_LocalLines)
+                {
+                    if (p.Origin.X >= combineLine.RightValues().X)
+                    {
+                        values.Add(p);
+                    }
+                }
+            }
+            if (values.Count > 1)
+            {
+                m_wLineLoops.Add(values);
+            }
+        }
+
+        /// <summary>
+        /// 轮廓最大化
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MaxProfile(List<Curve> curves, XYZ point3)
+        {
+            List<TLine> srcLines = new List<TLine>();
+            TransForm3D transForm3 = new TransForm3D(curves[0].GetEndPoint(1) - curves[0].GetEndPoint(0), curves[0].GetEndPoint(0), HWUtils.m_doc);
+
+            // origin is the middle curve's direction crossed with the vector toward point3. Local
+            // lines are classified by EqualDir against this vector mapped into two different
+            // frames.
+            XYZ origin = (curves[curves.Count / 2].GetEndPoint(1) - curves[curves.Count / 2].GetEndPoint(0)).CrossProduct(point3 - curves[curves.Count / 2].GetEndPoint(0));
+            List<List<TLine>> lineX = new List<List<TLine>>();
+
+            List<TLine> newLines = new List<TLine>();
+            foreach (Curve p in curves)
+            {
+                if (p as TLine != null)
+                {
+                    newLines.Add(p as TLine);
+                    continue;
+                }
+                HWUtils.Curve2Lines(p, newLines);
+            }
+            HWUtils.RemoveCollinearLines(newLines, out srcLines);
+            TTransform transform;
+            srcLines.Sort((l, s) =>
+            {
+                XYZ p = (l.GetEndPoint(1) - l.GetEndPoint(0)).CrossProduct(s.GetEndPoint(1) - l.GetEndPoint(0));
+                if (Math.Abs(p.Z) < 1e-3)
+                {
+                    return 0;
+                }
+                else if (p.Z > 0)
+                {
+                    return 1;
+                }
+                else
+                {
+                    return -1;
+                }
+            });
+
+            foreach (TLine line in srcLines)
+            {
+                transform = transForm3.getCoordinateTransForm(line.GetEndPoint(0));
+                m_LocalLines.Add(TLine.CreateBound(transform.OfPoint(line.GetEndPoint(1)), transform.OfPoint(line.GetEndPoint(0))));
+            }
+
+            if (m_LocalLines.Count < 3)
+            {
+                foreach (TLine line in srcLines)
+                {
+                    transform = transForm3.getCoordinateTransForm(line.GetEndPoint(1));
+                    m_LocalLines.Add(TLine.CreateBound(transform.OfPoint(line.GetEndPoint(1)), transform.OfPoint(line.GetEndPoint(0))));
+
+                }
+            }
+
+            // The frame used for the first direction test is taken at the middle local line's
+            // origin.
+            transform = transForm3.getCoordinateTransForm(m_LocalLines[m_LocalLines.Count / 2].Origin);
+            XYZ local = transform.OfPoint(point3);
+
+            // Lines matching the first direction are chained: a line joins the chain whose last
+            // end equals its start, or else starts a new chain. Lines matching neither direction
+            // are dropped.
+            foreach (TLine p in m_LocalLines)
+            {
+                if (p.EqualDir(transform.OfVector(origin)))
+                {
+                    if (m_wLineLoops.FindIndex(s => s.Count > 0 && (s.Last().GetEndPoint(1) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero)) != -1)
+                    {
+                        m_wLineLoops[m_wLineLoops.FindIndex(s => s.Count > 0 && (s.Last().GetEndPoint(1) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero))].Add(p);
+                    }
+                    else
+                    {
+                        m_wLineLoops.Add(new List<TLine>() { p });
+                    }
+                }
+                else if (p.EqualDir(transForm3.getCoordinateTransForm(point3).OfVector(origin)))
+                {
+                    // A second-direction line already in a chain moves that chain's last line and
+                    // itself into a lineX group, and the chain is removed.
+                    int k = m_wLineLoops.FindIndex(s => s.Contains(p));
+                    if (k != -1)
+                    {
+                        if (lineX.FindIndex(s => s.Contains(m_wLineLoops[k].Last())) != -1)
+                        {
+                            lineX[lineX.FindIndex(s => s.Contains(m_wLineLoops[k].Last()))].Add(p);
+                        }
+                        else
+                        {
+                            lineX.Add(new List<TLine>() { m_wLineLoops[k].Last(), p });
+                        }
+                        m_wLineLoops.RemoveAt(k);
+                    }
+                    else
+                    {
+                        int i = m_wLineLoops.FindIndex(s => s.Count > 0 && (s.Last().GetEndPoint(1) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero));
+                        if (i != -1)
+                        {
+                            m_wLineLoops[i].Add(p);
+                        }
+                        else
+                        {
+                            m_wLineLoops.Add(new List<TLine>() { p });
+                        }
+                    }
+                }
+            }
+
+            // Each lineX group is extended with the first remaining chain that starts where the
+            // group ends.
+            foreach (List<TLine> lines in lineX)
+            {
+                foreach (List<TLine> lines1 in m_wLineLoops)
+                {
+                    if (lines.Last().GetEndPoint(1).IsAlmostEqualTo(lines1.First().GetEndPoint(0)))
+                    {
+                        lines.AddRange(lines1);
+                        break;
+                    }
+                }
+            }
+
+
+            // The first line of each chain is oriented to end nearer point3, and the last line is
+            // oriented to start nearer it.
+            foreach (List<TLine> p in m_wLineLoops)
+            {
+                if ((point3 - p[0].GetEndPoint(0)).GetLength() < (point3 - p[0].GetEndPoint(1)).GetLength())
+                {
+                    p[0] = TLine.CreateBound(p[0].GetEndPoint(1), p[0].GetEndPoint(0));
+                }
+                int i = p.Count - 1;
+                if ((point3 - p[i].GetEndPoint(1)).GetLength() < (point3 - p[i].GetEndPoint(0)).GetLength())
+                {
+                    p[i] = TLine.CreateBound(p[i].GetEndPoint(1), p[i].GetEndPoint(0));
+                }
+            }
+            // lineX groups are appended after the orientation step, so they keep their own
+            // direction.
+            foreach (List<TLine> p in lineX)
+            {
+                m_wLineLoops.Add(p);
+            }
+            // Loops are ordered by the side of point3 on which the line before the first line not
+            // passing through point3 ends. If a loop's first line misses point3, or every line
+            // contains it, the index goes negative and the sort throws.
+            m_wLineLoops.Sort((p, s) =>
+            {
+                return (s[s.FindIndex(r => !r.PointOnSegment(point3)) - 1].GetEndPoint(1) - p[p.FindIndex(r => !r.PointOnSegment(point3)) - 1].GetEndPoint(1)).CrossProduct(point3 - p[p.FindIndex(r => !r.PointOnSegment(point3)) - 1].GetEndPoint(1)).Z.CompareTo(0);
+            });
+        }
+
+        /// <summary>
+        /// 将线拟合
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Fit2ArcCurve()
+        {
+            foreach (List<TLine> p in m_wLineLoops)
+            {
+                List<Curve> tem = new List<Curve>();
+                foreach (TLine l in p)
+                {
+                    tem.Add(TLine.CreateBound(l.GetEndPoint(0), l.GetEndPoint(1)));
+                }
+                m_curveLoops.Add(tem);
+            }
+        }
+
+    }
+}

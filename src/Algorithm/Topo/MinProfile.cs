@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TTransform = Autodesk.Revit.DB.Transform;
+using TXYZ = Autodesk.Revit.DB.XYZ;
+using TLine = Autodesk.Revit.DB.Line;
+using SybeZa.GeometricTool;
+using SybeZa.Algorithm.Space.Intersection;
+using SybeZa.Algorithm.Space;
+using SybeZa.Algorithm.Space.PLSegment;
+using System.Runtime.CompilerServices;
+using SybeZa.Algorithm.Space.Direction;
+using Autodesk.Revit.DB;
+
+namespace SybeZa.Algorithm.Topo
+{
+    /// <summary>
+    /// Maps the input curves into a local frame built from the first curve's direction and point3.
+    /// </summary>
+    class MinProfile
+    {
+        private List<Line> m_LocalLines = new List<Line>();
+        private List<List<Line>> m_wLineLoops = new List<List<Line>>();
+        private List<List<Curve>> m_curveLoops;
+
+        public List<List<Line>> WLineLoops
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return m_wLineLoops; }
+        }
+
+        public List<List<Curve>> WCurveLoops
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return m_curveLoops; }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MinProfile(List<Curve> curves, XYZ point3, bool bFit = false)
+        {
+            // curves must not be empty. The first curve's start point is the origin of the local
+            // frame.
+            XYZ point1 = curves[0].GetEndPoint(0);
+            XYZ point2 = curves[0].GetEndPoint(1);
+
+            Transform transform = Transform.Identity;
+            transform.BasisX = (point2 - point1).Normalize();
+            transform.BasisY = (point3 - point1).Normalize();
+
+            TTransform transform1 = Transform.CreateTranslation(point1); 
+            TTransform transform2 = TTransform.CreateRotation(XYZ.BasisX, SybeZa.GeometricTool.MathCalculation.AngleBetweenZVector(point1, point2, point3));
+            if (m_LocalLines.Count == 0)
+            {
+                foreach (Curve curve in curves)
+                {
+                    // The order is fixed: first the basis transform, then translation by point1,
+                    // then rotation about the global X axis through the origin. Swapping the steps
+                    // moves the result.
+                    m_LocalLines.Add(curve.CreateTransformed(transform).CreateTransformed(transform1).CreateTransformed(transform2) as TLine);
+                }
+                // A closing segment from the last end back to the first start closes the local
+                // outline.
+                m_LocalLines.Add(Line.CreateBound(m_LocalLines.Last().GetEndPoint(1), m_LocalLines[0].GetEndPoint(0)));
+            }
+
+            if (m_wLineLoops.Count > 0)
+            {
+                if (bFit)
+                {
+                    if (m_curveLoops == null)
+                    {
+                        m_curveLoops = new List<List<Curve>>();
+                        m_curveLoops.Add(curves);
+                    }
+
+                    foreach (List<Line> rs in m_wLineLoops)
+                    {
+                        List<Curve> cs = new List<Curve>();
+                        foreach (Line l in rs)
+                        {
+                            cs.Add(Line.CreateBound(l.GetEndPoint(0), l.GetEndPoint(1)));
+                        }
+                        if (cs.Count > 0)
+                            m_curveLoops.Add(cs);
+
+                    }
+
+                }
+            }
+        }
+
+        /// <summary>
+        /// 截取极小轮廓线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        List<TLine> Curve2LengthLine(List<Curve> curves)
+        {
+            List<TLine> lines = new List<TLine>();
+            bool bFit = false;
+
+            foreach (Curve curve in curves)
+            {
+                if (curve as TLine != null)
+                {
+                    lines.Add(curve as TLine);
+                    continue;
+                }
+                bFit = true;
+                Curve2Line(curve as Arc, lines);
+            }
+            return lines;
+        }
+
+        /// <summary>
+        /// Replaces an arc with two lines that meet at v2. res is the central angle. Example:
+        /// radius 1 with chord √2 gives 2*asin(0.707)=π/2. A chord equal to the diameter gives π.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void Curve2Line(Arc curve, List<TLine> lines)
+        {
+            double res, radio;
+            List<XYZ> vs = curve.Tessellate();
+            if (curve.Radius > (vs[0] - curve.Center).GetLength() + (vs[1] - curve.Center).GetLength() - curve.GetEndPoint(1).DistanceTo(curve.GetEndPoint(0)))
+            {
+                res = Math.Asin((curve.GetEndPoint(1) - curve.GetEndPoint(0)).GetLength() / curve.Radius);
+            }
+            else
+            {
+                if (curve.Radius.IsAlmostEquals(curve.GetEndPoint(1).DistanceTo(curve.GetEndPoint(0)) * 0.5))
+                {
+                    res = Math.PI;
+                }
+                else
+                {
+                    res = 2 * Math.Asin((curve.GetEndPoint(1) - curve.GetEndPoint(0)).GetLength() * 0.5 / curve.Radius);
+                }
+            }
+
+            // radio is tan(res/2). For res=π/2 it is 1, so v2 lies (|v|-radius) beyond v along the
+            // direction v1→v.
+            radio = Math.Tan(res * 0.5);
+
+            TTransform transform = TTransform.CreateTranslation(-curve.Center);
+            TTransform transform1 = TTransform.CreateRotation(XYZ.BasisZ, res * 0.5);
+            TTransform transform2 = transform.Inverse;
+
+            // Each point is moved to the arc centre, rotated by res/2 about Z, and moved back. The
+            // arc must lie in a plane normal to Z for this to stay on its circle.
+            XYZ v = transform2.OfPoint(transform1.OfPoint(transform.OfPoint(curve.Evaluate(0.5, true))));
+            XYZ v1 = transform2.OfPoint(transform1.OfPoint(transform.OfPoint(curve.GetEndPoint(0))));
+            XYZ v2 = (v - v1).Normalize() * (v.GetLength() - curve.Radius) / radio + v;
+            TLine line = TLine.CreateBound(v1, v2);
+            lines.Add(line);
+            lines.Add(TLine.CreateBound(v2, transform2.OfPoint(transform1.OfPoint(transform.OfPoint(curve.GetEndPoint(1))))));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Fit2ArcCurve()
+        {
+            foreach (List<Line> p in m_wLineLoops)
+            {
+                List<Curve> tem = new List<Curve>();
+                foreach (Line l in p)
+                {
+                    tem.Add(Line.CreateBound(l.GetEndPoint(0), l.GetEndPoint(1)));
+                }
+                m_curveLoops.Add(tem);
+            }
+        }
+    }
+}

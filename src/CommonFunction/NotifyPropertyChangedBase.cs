@@ -1,0 +1,14 @@
+namespace SybeZa.CommonFunction
+{
+    using System;
+    using System.ComponentModel;
+
+    [Serializable]
+    public abstract class NotifyPropertyChangedBase : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// WPF bindings subscribe to this event to refresh bound views.
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}

@@ -1,0 +1,9 @@
+namespace SybeZa.EnvironmentSafeCheck
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class EnvironmentSafeCheckTool
+    {
+    }
+}

@@ -1,0 +1,1225 @@
+using SybeZa.Exceptions;
+using Autodesk.Revit.DB;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace SybeZa.GeometricTool
+{
+    public static class CurveExtend
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Line SafeCreate(XYZ spt, XYZ ept)
+        {
+            try
+            {
+                // Coincident points would make Line.CreateBound throw, so null is returned first.
+                // Any other failure from CreateBound is also turned into null.
+                if (spt.IsAlmostEqualTo(ept))
+                    return null;
+                return Line.CreateBound(spt, ept);
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 拼曲线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Line GetMargeLine(List<Line> lines)
+        {
+            if (lines == null || lines.Count <= 1)
+                return null;
+            var line = lines.FirstOrDefault();
+            if (line == null || !line.IsBound)
+                return null;
+
+            //先获得所有点
+            var spt = line.GetEndPoint(0);
+            var ept = line.GetEndPoint(1);
+            var pts = new List<Tuple<XYZ, double>>() { new Tuple<XYZ, double>(spt, 0), new Tuple<XYZ, double>(ept, line.Length) };
+
+            bool bFind = false;
+            foreach (var curve in lines)
+            {
+                if (!curve.IsBound)
+                    return null;
+                var spti = curve.GetEndPoint(0);
+                var epti = curve.GetEndPoint(1);
+                // An endpoint is added only when it is not already in the list and
+                // OperatePositionInLine returns false for it. The position found there is stored
+                // in X and used as the sort key.
+                if (!pts.Exists(p => p.Item1.DistanceTo(spti) < 0.001) && !OperatePositionInLine(spti, line, out XYZ sptSpt))
+                {
+                    pts.Add(new Tuple<XYZ, double>(spti, sptSpt.X));
+                    bFind = true;
+                    // Every newly added point must map to line's end point, or the merge is
+                    // abandoned.
+                    if (!ept.IsAlmostEqualTo(sptSpt))
+                        return null;
+                }
+                if (!pts.Exists(p => p.Item1.DistanceTo(epti) < 0.001) && !OperatePositionInLine(epti, line, out XYZ eptSpt))
+                {
+                    pts.Add(new Tuple<XYZ, double>(epti, eptSpt.X));
+                    bFind = true;
+                    if (!ept.IsAlmostEqualTo(eptSpt))
+                        return null;
+                }
+            }
+
+            // When no curve contributed a new point, nothing extends the first line and null is
+            // returned.
+            if (!bFind)
+                return null;
+
+            //根据pt点的X排序
+            pts.Sort((a, b) => a.Item2.CompareTo(b.Item2));
+
+            var margeSpt = pts.FirstOrDefault().Item1;
+            var margeEpt = pts.LastOrDefault().Item1;
+
+            var margeLine = Line.CreateBound(margeSpt, margeEpt);
+
+            foreach (var curve in lines)
+            {
+                // The merged line must overlap every input. This keeps disjoint collinear pieces
+                // from being joined across a gap.
+                if (!IsOverlopCurve(curve, margeLine))
+                    return null;
+            }
+            return margeLine;
+        }
+
+        /// <summary>
+        /// 拼曲线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Arc GetMargeArc(List<Arc> arcs)
+        {
+            try
+            {
+                if (arcs == null || arcs.Count <= 1)
+                    return null;
+                var arc = arcs.FirstOrDefault();
+                if (arc == null)
+                    return null;
+                var center = arc.Center;
+                var sourSpt = center + arc.XDirection * arc.Radius;
+                var sourDir = arc.XDirection;
+                var nomal = arc.Normal;
+                //先获得所有点
+                var spt = arc.GetEndPoint(0);
+                var ept = arc.GetEndPoint(1);
+                var degree = 0.0;
+                // The first arc's end is keyed by its length, while added points are keyed by the
+                // degree value from OperatePositionInArc. Both keys are sorted together.
+                var pts = new List<Tuple<XYZ, double>>() { new Tuple<XYZ, double>(spt, degree), new Tuple<XYZ, double>(ept, arc.Length) };
+
+
+
+
+                bool bFind = false;
+                foreach (var curve in arcs)
+                {
+                    var spti = curve.GetEndPoint(0);
+                    var epti = curve.GetEndPoint(1);
+                    if (!pts.Exists(p => p.Item1.DistanceTo(spti) < 0.001))
+                    {
+                        if (!OperatePositionInArc(spti, ref arc, out XYZ sptSpt, out double sptdegree))
+                        {
+                            pts.Add(new Tuple<XYZ, double>(spti, sptdegree));
+                            bFind = true;
+                            if (!ept.IsAlmostEqualTo(sptSpt))
+                                return null;
+
+                        }
+                    }
+
+                    if (!pts.Exists(p => p.Item1.DistanceTo(epti) < 0.001))
+                    {
+                        if (!OperatePositionInArc(epti, ref arc, out XYZ eptSpt, out double eptdegree))
+                        {
+                            pts.Add(new Tuple<XYZ, double>(epti, eptdegree));
+                            bFind = true;
+                            if (!ept.IsAlmostEqualTo(eptSpt))
+                                return null;
+                        }
+                    }
+
+                }
+                if (!bFind)
+                    return null;
+
+
+                //根据pt点排序
+                pts.Sort((a, b) => a.Item2.CompareTo(b.Item2));
+
+                var margeSpt = pts.FirstOrDefault().Item1;
+                var margeEpt = pts.LastOrDefault().Item1;
+
+                // The merged arc follows the first arc's circle, from the smallest key to the
+                // largest.
+                var margeArc = GetSubArc(margeSpt, margeEpt, arc);
+                if (margeArc == null)
+                    return null;
+
+                foreach (var curve in arcs)
+                {
+                    if (!IsOverlopCurve(curve, margeArc))
+                        return null;
+                }
+                return margeArc;
+            }
+            catch (Exception ex)
+            {
+                LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+                return null;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Curve GetMarge(List<Curve> curves)
+        {
+            if (curves == null || curves.Count <= 1)
+                return null;
+            var curve = curves.FirstOrDefault();
+            if (curve == null || !curve.IsBound)
+                return null;
+            // Mixed lists of lines and arcs are never merged.
+            if ((curve is Line) && curves.TrueForAll(p => p is Line))
+                return GetMargeLine(curves.ConvertAll(p => p as Line));
+            if ((curve is Arc) && curves.TrueForAll(p => p is Arc))
+                return GetMargeArc(curves.ConvertAll(p => p as Arc));
+            return null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Line GetOverlopLine(Line line1, Line line2)
+        {
+            var spt1 = line1.GetEndPoint(0);
+            var ept1 = line1.GetEndPoint(1);
+            var spt2 = line2.GetEndPoint(0);
+            var ept2 = line2.GetEndPoint(1);
+            var pts = new List<XYZ> { spt1, ept1, spt2, ept2 };
+            pts.Sort((a, b) => a.DistanceTo(spt1).CompareTo(b.DistanceTo(spt1)));
+
+            //中间两个点不重合，算有重叠线
+            if (pts[1].DistanceTo(pts[2]) > LineEx.SameLine)
+                return null;
+            if (!IsProjectPtOnLine(pts[1], line1) || !IsProjectPtOnLine(pts[2], line1))
+                return null;
+            if (!IsProjectPtOnLine(pts[1], line2) || !IsProjectPtOnLine(pts[2], line2))
+                return null;
+
+
+            //靠头的不重合，或靠尾的不重合
+            if (pts[0].DistanceTo(pts[1]) >= LineEx.SameLine || pts[3].DistanceTo(pts[2]) >= LineEx.SameLine)
+            {
+                return Line.CreateBound(pts[1], pts[2]);
+            }
+
+            //是重叠线
+            return null;
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Arc> GetOverlopArc(Arc arc1, Arc arc2)
+        {
+            try
+            {
+                // Radii are compared for exact equality, so arcs whose radii differ only by
+                // rounding are treated as non-overlapping.
+                if (arc1.Radius != arc2.Radius)
+                    return null;
+                var pts = new List<Tuple<XYZ, double>>();
+                var _5mm = MathTool.mmToRevit(5.0);
+
+                if (arc1.IsProjectPtOnArc(arc2.GetEndPoint(0), out XYZ _p1, out double _rate, _5mm))
+                    pts.Add(new Tuple<XYZ, double>(_p1, _rate));
+                else if (!arc2.IsProjectPtOnArc(arc1.GetEndPoint(0), out XYZ _p2, out _rate, _5mm))
+                    return null;
+
+                if (arc1.IsProjectPtOnArc(arc2.GetEndPoint(1), out XYZ _p3, out _rate, _5mm))
+                    pts.Add(new Tuple<XYZ, double>(_p3, _rate));
+                else if (!arc2.IsProjectPtOnArc(arc1.GetEndPoint(1), out XYZ _p4, out _rate, _5mm))
+                    return null;
+
+
+                // The new endpoints are the averages of the matching endpoints of both arcs. Any
+                // that fall within 5 mm of a projected point are snapped onto arc2.
+                var spt = (arc1.GetEndPoint(0) + arc2.GetEndPoint(0)) / 2.0;
+                var ept = (arc1.GetEndPoint(1) + arc2.GetEndPoint(1)) / 2.0;
+
+                if (pts.Exists(p => p.Item1.DistanceTo(spt) < _5mm))
+                    OperatePositionInArc(ref arc2, spt, out spt);
+                if (pts.Exists(p => p.Item1.DistanceTo(ept) < _5mm))
+                    OperatePositionInArc(ref arc2, ept, out ept);
+
+                var sptRate = arc1.GetRateOnArc(spt);
+                var eptRate = arc1.GetRateOnArc(ept);
+
+                // When the averaged start comes before the averaged end along arc1, the single
+                // sub-arc between them is returned.
+                if (sptRate < eptRate)
+                    return new List<Arc> { GetSubArc(spt, ept, arc1) };
+
+                var subArc = GetSubArc(ept, spt, arc1);
+                if (subArc == null)
+                    return null;
+
+//如果空洞小于5mm,就不要了
+if (subArc.Length < _5mm)
+                    return new List<Arc> { arc1 };
+
+return new List<Arc> { arc1, subArc };
+            }
+            catch (Exception ex)
+            {
+                LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 将两个重复线分组成两个独立线(line1,line2)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void MakeIndependent(ref Line line1, ref Line line2)
+        {
+            var spt1 = line1.GetEndPoint(0);
+            var ept1 = line1.GetEndPoint(1);
+            var spt2 = line2.GetEndPoint(0);
+            var ept2 = line2.GetEndPoint(1);
+
+
+            // Z values are compared exactly, so a tiny elevation difference throws.
+            if (spt1.Z != ept1.Z || ept1.Z != spt2.Z || spt2.Z != ept2.Z)
+                throw new Exception("线不在同一个平面上");
+
+            // When the starts already coincide, nothing changes. When spt1 meets ept2 or the ends
+            // coincide, line2's endpoints are swapped so that ept2 lies next to spt1 before the
+            // two lines are rebuilt.
+            if (spt1.DistanceTo(spt2) < LineEx.SameLine)
+            {
+                return;
+            }
+            else if (spt1.DistanceTo(ept2) < LineEx.SameLine)
+            {
+                var a = spt2;
+                var b = ept2;
+                ept2 = a;
+                spt2 = b;
+            }
+            else if (ept1.DistanceTo(ept2) < LineEx.SameLine)
+            {
+                var a = ept2;
+                var b = spt2;
+                ept2 = a;
+                spt2 = b;
+            }
+
+            // The lines are rebuilt crosswise, line1 from spt1 to ept2 and line2 from spt2 to
+            // ept1. This separates the two partly overlapping lines into pieces that no longer
+            // share span.
+            line1 = Line.CreateBound(spt1, ept2);
+            line2 = Line.CreateBound(spt2, ept1);
+        }
+
+        /// <summary>
+        /// 将两个重复线分组成两个独立线(line1,line2)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void MakeIndependent(ref Arc arc1, ref Arc arc2)
+        {
+            try
+            {
+                // Radii are compared for exact equality. Arcs with differing radii, or with a
+                // shared start or end, are returned unchanged.
+                if (arc1.Radius != arc2.Radius)
+                    return;
+
+                
+                var spt1 = arc1.GetEndPoint(0);
+                var spt2 = arc2.GetEndPoint(0);
+                if (spt1.DistanceTo(spt2) < FM_PointSets.distancePh)
+                    return;
+
+                var ept1 = arc1.GetEndPoint(1);
+                var ept2 = arc2.GetEndPoint(1);
+                if (ept1.DistanceTo(ept2) < FM_PointSets.distancedx)
+                    return;
+
+
+                if (spt1.Z != ept1.Z || ept1.Z != spt2.Z || spt2.Z != ept2.Z)
+                    throw new Exception("线不在同一个平面上");
+
+                var mide1 = arc1.Evaluate(0.5, true);
+                var mide2 = arc2.Evaluate(0.5, true);
+
+                var L1 = Line.CreateBound(arc1.Center, mide1);
+                IntersectionResultArray r1;
+                // The ray from arc1's centre through its midpoint is intersected with arc2. The
+                // first hit becomes the third point, so arc1 is rebuilt on the side where arc2
+                // lies.
+                if (L1.Intersect(arc2, out r1) != SetComparisonResult.Overlap)
+                    return;
+
+                if (r1.Size > 0)
+                    arc1 = Arc.Create(spt1, ept1, r1.get_Item(0).XYZPoint);
+                else
+                {
+                    var Line1 = Line.CreateBound(spt1, spt2);
+                    var Line2 = Line.CreateBound(ept1, ept2);
+                    IntersectionResult p1;
+                    IntersectionResultArray r2;
+                    if (Line1.Project(Line2.Evaluate(0.5, true)) is var project && project != null)
+                        p1 = project;
+                    else if (Line2.Project(Line1.Evaluate(0.5, true)) is var project2 && project2 != null)
+                        p1 = project2;
+                    else
+                        return;
+                    // A projection parameter below 1 falls back to projecting in the other
+                    // direction. If it is still below 1, nothing changes.
+                    if (p1.Parameter < 1)
+                        p1 = Line2.Project(Line1.Evaluate(0.5, true));
+
+                    if (p1.Parameter < 1) return;
+
+                    // T1 runs outward from p1, directly away from arc1's centre. Its hit on arc1
+                    // is used as the new arc's third point.
+                    var T1 = Line.CreateBound(p1.XYZPoint, p1.XYZPoint + p1.XYZPoint - arc1.Center);
+                    if (arc1.Intersect(T1, out r2) != SetComparisonResult.Overlap)
+                        return;
+
+
+                    arc1 = Arc.Create(spt1, ept1, r2.get_Item(0).XYZPoint);
+
+                
+
+
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+            }
+        }
+
+
+
+
+        /// <summary>
+        /// 取曲线.终点的中点
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static XYZ GetMidPt(this Curve curve)
+        {
+            try
+            {
+                if (curve == null)
+                    return null;
+                if (!curve.IsBound)
+                    return null;
+                // This is the midpoint of the chord, not a point on the curve. For an arc it lies
+                // inside the bend.
+                return (curve.GetEndPoint(0) + curve.GetEndPoint(1)) / 2.0;
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+        /// <summary>
+        /// 取曲线.终点的中点
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static XYZ GetMidPt(List<Curve> curves)
+        {
+            if (curves == null || curves.Count <= 0)
+                return null;
+            if (curves.Count == 1)
+                return curves.FirstOrDefault().GetMidPt();
+
+            XYZ pt1 = null;
+
+            var length = 0.0;
+            foreach (var curve in curves)
+            {
+                if (curve == null)
+                    return null;
+                length += curve.Length;
+            }
+            // A total length under 1e-7 would make the weighting below divide by nearly zero, so
+            // null is returned.
+            if (length < 1e-7)
+                return null;
+            for (int i = 0; i < curves.Count; i++)
+            {
+                var curvei = curves[i];
+                var lengthi = curvei.Length;
+                if (pt1 == null)
+                {
+                    pt1 = curvei.GetMidPt();
+                }
+                else
+                {
+                    var pt2 = curvei.GetMidPt();
+                    // When one curve carries almost all of the total length, its midpoint is taken
+                    // directly.
+                    if ((length - lengthi) < 1e-7)
+                    {
+                        pt1 = pt2;
+                    }
+                    else
+                    {
+                        // The running point is blended with each curve's chord midpoint, weighted
+                        // by that curve's length over the total. Z is forced to 0.
+                        pt1 = new XYZ((pt1.X * (length - lengthi) + pt2.X * lengthi) / length,
+                       (pt1.Y * (length - lengthi) + pt2.Y * lengthi) / length, 0);
+                    }
+
+
+                }
+            }
+            return pt1;
+        }
+
+
+        /// <summary>
+        /// 如果spt-ept 不同方向,就取补
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Arc GetSubArc(XYZ spt, XYZ ept, Arc sourArc)
+        {
+            try
+            {
+                var _spt = sourArc.Evaluate(0, true);
+                var a1 = (spt - sourArc.Center).Normalize().AngleOnPlaneTo((_spt - sourArc.Center).Normalize(), sourArc.Normal);
+
+                var _ept = sourArc.Evaluate(1, true);
+                var a2 = (ept - sourArc.Center).Normalize().AngleOnPlaneTo((_ept - sourArc.Center).Normalize(), sourArc.Normal);
+
+                var _mid = sourArc.Evaluate(0.5, true);
+                var a3 = (sourArc.Center - _mid).Normalize().AngleOnPlaneTo((_spt - sourArc.Center).Normalize(), sourArc.Normal);
+
+                // The angles from the requested points to the source start and source end having
+                // different signs means spt→ept runs the other way round the source arc. In that
+                // case the complementary arc is built from a tessellated point on the opposite
+                // side.
+                bool flag = Math.Sign(a1) != Math.Sign(a2);
+                if (flag)
+                {
+                    // When ept sits within about 5e-3 rad of the source end, the sign flip is
+                    // treated as rounding and not as reversed order.
+                    if (Math.Abs(a2) < 5e-3)
+                    {
+                        flag = false;
+                        //看第三象限
+                        if (a3 >= 0)
+                        {
+                            ept = sourArc.Evaluate(1, true);
+                        }
+                    }
+                    if (flag)
+                    {
+                        // This compares an angle in radians with a length converted from
+                        // millimetres. Sub-arcs whose end angles are smaller than that value are
+                        // rejected with null.
+                        if (Math.Abs(a2) < MathTool.mmToRevit(TransCommon.MINARCLENGTH))
+                            return null;
+                        if (Math.Abs(a1) < MathTool.mmToRevit(TransCommon.MINARCLENGTH))
+                            return null;
+                        // The third point must lie strictly on one side of the spt–ept chord,
+                        // judged by the sign of the cross product along the normal. If no
+                        // tessellated point qualifies, the [0] index throws and the catch returns
+                        // null.
+                        return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) < 0).ToList()[0]);
+                    }
+
+                }
+
+
+                // A positive side selects tessellated points on the arc between spt and ept in the
+                // normal's rotation sense.
+                return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) > 0).ToList()[0]);
+            }
+            catch (Exception ex)
+            {
+                LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+                return null;
+            }
+
+        }
+
+        /// <summary>
+        ///把P点移到XOY面上作为NEW_P
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static XYZ Get2DPtAtXOY(XYZ pt)
+        {
+            if (Math.Abs(pt.Z) < 1e-9)
+                return pt;
+            return new XYZ(pt.X, pt.Y, 0);
+        }
+
+        /// <summary>
+        ///查找曲线.中点(ZVal,不一定是Z=0的中点) 
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static XYZ GetMidPtY(Curve curve)
+        {
+            if (curve == null)
+                return null;
+            try
+            {
+                if (!curve.IsBound)
+                    return null;
+                return curve.Evaluate(0.5, true);
+            }
+            catch (Exception ex)
+            {
+                LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 把曲线移到XOY面上作为平面图边界
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Curve Get2DCurveAtXOY(Curve curve)
+        {
+            if (curve == null)
+                return null;
+            // Curves already within 1e-9 of Z=0 are returned as the same instance.
+            if (Math.Abs(curve.GetEndPoint(0).Z) < 1e-9
+                && Math.Abs(curve.GetEndPoint(1).Z) < 1e-9)
+                return curve;
+            if (curve is Line)
+            {
+                var line = curve.Clone() as Line;
+                return Line.CreateBound(Get2DPtAtXOY(line.GetEndPoint(0)), Get2DPtAtXOY(line.GetEndPoint(1)));
+            }
+            if (curve is Arc)
+            {
+                try
+                {
+
+                    var p1 = curve.GetEndPoint(0);
+                    var p2 = curve.GetEndPoint(1);
+                    var p0 = curve.Origin();
+                    // The endpoints are pushed back onto the radius before flattening. The arc is
+                    // then rebuilt through its flattened midpoint.
+                    p1 = (p1 - p0).Normalize() * curve.Radius() + p0;
+                    p2 = (p2 - p0).Normalize() * curve.Radius() + p0;
+                    return Arc.Create(Get2DPtAtXOY(p1), Get2DPtAtXOY(p2), Get2DPtAtXOY(curve.Evaluate(0.5, true)));
+                }
+                catch (Exception ex)
+                {
+                    LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+                    return null;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// 2D曲线 把曲线移到XOY面上作为平面图边界
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Curve MoveCurve2Zval(Curve curve, double Zval)
+        {
+            if (curve == null)
+                return null;
+            var spt = curve.GetEndPoint(0);
+            var ept = curve.GetEndPoint(1);
+            // A Zval of about 0, or a curve already at Z=0, returns the input unchanged. Such a
+            // curve is therefore not moved to a nonzero Zval.
+            if ((Math.Abs(spt.Z) < 1e-9 && Math.Abs(ept.Z) < 1e-9)
+                || Math.Abs(Zval) < 1e-9
+                )
+                return curve;
+            if (curve is Line line)
+                return Line.CreateBound(new XYZ(spt.X, spt.Y, Zval), new XYZ(ept.X, ept.Y, Zval));
+            if (curve is Arc)
+            {
+                try
+                {
+
+                    var p1 = curve.GetEndPoint(0);
+                    var p2 = curve.GetEndPoint(1);
+                    var p0 = curve.Origin();
+                    p1 = (p1 - p0).Normalize() * curve.Radius() + p0;
+                    p2 = (p2 - p0).Normalize() * curve.Radius() + p0;
+                    var midPt = curve.Evaluate(0.5, true);
+                    return Arc.Create(new XYZ(p1.X, p1.Y, Zval), new XYZ(p2.X, p2.Y, Zval), new XYZ(midPt.X, midPt.Y, Zval));
+                }
+                catch (Exception ex)
+                {
+                    LogTrace.LogError(ExceptionExtend.GetMessage(ex));
+                    return null;
+                }
+            }
+            return null;
+        }
+        /// <summary>
+        /// 线两端延伸
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Curve GetExtensionCurve(this Curve curve, double dStart_Revit, double dEnd_Revit)
+        {
+            // Both distances are in internal units. A zero pair returns the same instance, not a
+            // copy.
+            if (Math.Abs(dEnd_Revit) == 0 && Math.Abs(dStart_Revit) == 0)
+                return curve;
+            if (curve is Line)
+                return GetExtensionLine(curve as Line, dStart_Revit, dEnd_Revit);
+            if (curve is Arc)
+                return GetExtensionArc(curve as Arc, dStart_Revit, dEnd_Revit);
+            // Curve types other than Line and Arc give null.
+            return null;
+        }
+
+        /// <summary>
+        /// 线两端延伸
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Arc GetExtensionArc(this Arc arc, double dStart_Revit, double dEnd_Revit)
+        {
+            if (Math.Abs(dEnd_Revit) == 0 && Math.Abs(dStart_Revit) == 0)
+                return arc;
+
+            var pc = arc.Center;
+            var spt = arc.GetEndPoint(0);
+            var ept = arc.GetEndPoint(1);
+            var normal = arc.Normal;
+
+            // Each rotation angle is the arc length divided by the radius. For example, extending
+            // by 0.5 on a radius of 2 rotates the start point by 0.25 rad against the curve
+            // direction and the end point by 0.25 rad along it.
+            var p1 = Transform.CreateRotationAtPoint(normal, -dStart_Revit / arc.Radius, pc).OfPoint(spt);
+            var p2 = Transform.CreateRotationAtPoint(normal, dEnd_Revit / arc.Radius, pc).OfPoint(ept);
+            // The midpoint is rotated by half the difference of the two extensions, so it stays in
+            // the middle of the new span. With a start of 1 and an end of 3 on a radius of 2, it
+            // moves by (3-1)/2/2 = 0.5 rad.
+            var pm = Transform.CreateRotationAtPoint(normal, (dEnd_Revit - dStart_Revit) / 2.0 / arc.Radius, pc).OfPoint(arc.Evaluate(0.5, true));
+            try
+            {
+                // Arc.Create throws when the new endpoints coincide, for example when the
+                // extension makes the arc close on itself. That failure becomes a null result.
+                return Arc.Create(p1, p2, pm);
+            }
+            catch (Exception ex) { return null; }
+
+        }
+        /// <summary>
+        /// 线两端延伸
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Line GetExtensionLine(this Line line, double dStart_Revit, double dEnd_Revit)
+        {
+            // Exact-zero test: any nonzero extension, however tiny, rebuilds the line.
+            if (Math.Abs(dEnd_Revit) == 0 && Math.Abs(dStart_Revit) == 0)
+                return line;
+            var spt = line.GetEndPoint(0);
+            var ept = line.GetEndPoint(1);
+            var oldLength = line.Length;
+            // This is linear extrapolation along the line. With a length of 10 and dStart of 2, p1
+            // = 1.2·spt − 0.2·ept, which is 2 units beyond spt. A negative value shortens the line
+            // instead.
+            var p1 = ((1 + dStart_Revit / oldLength) * spt
+                + (-dStart_Revit / oldLength) * ept);
+            var p2 = ((1 + dEnd_Revit / oldLength) * ept
+                + (-dEnd_Revit / oldLength) * spt);
+            var line_1 = Line.CreateBound(p1, p2);
+            return line_1;
+        }
+
+        /// <summary>
+        /// 拆分线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Curve> SplitCurveByListCurves(Curve curve, Plane plane, List<Curve> listCurves)
+        {
+            var result = new List<Curve>();
+            Curve proj = null;
+            List<XYZ> listPt;
+            // When the curve has no projection on the plane, it is returned whole, unsplit.
+            proj = curve.BeProjectedByCurve(plane).Cast<Curve>().ToList().FirstOrDefault();
+            if (proj == null)
+                return new List<Curve> { curve };
+            listPt = new List<XYZ>() { proj.GetEndPoint(0), proj.GetEndPoint(1) };
+            foreach (var item in listCurves)
+            {
+                var proji = item.BeProjectedByCurve(plane).Cast<Curve>().ToList().FirstOrDefault();
+                if (proji == null)
+                    continue;
+                if (proji.Intersect(proj, out IntersectionResultArray re) != SetComparisonResult.Overlap)
+                    continue;
+                var reArr = re.Cast<IntersectionResult>().ToList().ToList();
+                if (reArr.Count == 0)
+                {
+
+                    continue;
+                }
+                foreach (var xyz in reArr)
+                {
+                    listPt.Add(xyz.XYZPoint);
+                }
+
+            }
+            result = SplitCurveByListPts(curve, listPt);
+            return result;
+        }
+
+        /// <summary>
+        /// 拆分线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Curve> SplitCurveByListCurves(Curve planeCurve, List<Curve> listCurves)
+        {
+            var result = new List<Curve>();
+            var planecurves = planeCurve.BeProjectedByCurve(XYZ.Zero, XYZ.BasisZ).Cast<Curve>().ToList();
+            List<XYZ> listPt = new List<XYZ>();
+            foreach (var curve in planecurves)
+            {
+                // listPt is shared across all projected pieces, so points gathered for earlier
+                // pieces are also offered to later ones. SplitCurveByListPts drops those that do
+                // not lie on the current piece.
+                listPt.Add(curve.GetEndPoint(0));
+                listPt.Add(curve.GetEndPoint(1));
+                foreach (var item in listCurves)
+                {
+                    Curve proj = curve;
+                    var proji = item.BeProjectedByCurve(XYZ.Zero, XYZ.BasisZ).Cast<Curve>().ToList().FirstOrDefault();
+                    if (proji == null)
+                        continue;
+                    if (proji.Intersect(proj, out IntersectionResultArray re) != SetComparisonResult.Overlap)
+                        continue;
+                    var reArr = re.Cast<IntersectionResult>().ToList().ToList();
+                    if (reArr.Count == 0)
+                    {
+                        continue;
+                    }
+                    foreach (var xyz in reArr)
+                    {
+                        listPt.Add(xyz.XYZPoint);
+                    }
+                }
+                result.AddRange(SplitCurveByListPts(curve, listPt));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 拆分线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static List<Curve> SplitCurveByListPts(Curve curve, List<XYZ> listPts)
+        {
+            var result = new List<Curve>();
+            var pts = new List<XYZ>();
+            var _5mm = MathTool.mmToRevit(5.0);
+            var spt = curve.GetEndPoint(0);
+            var ept = curve.GetEndPoint(1);
+
+            foreach (var pt in listPts)
+            {
+                // Cut points within 5 mm of an end, or of a cut already kept, are ignored. This
+                // prevents slivers shorter than 5 mm.
+                if (pt.DistanceTo(spt) < _5mm || pt.DistanceTo(ept) < _5mm)
+                    continue;
+
+                if (pts.Exists(p => p.DistanceTo(pt) < _5mm))
+                    continue;
+
+                if (curve is Line line)
+                {
+                    if (!OperatePositionInLine(pt, line, out XYZ _pt, MathTool.mmToRevit(5)))
+                        continue;
+                    pts.Add(_pt);
+                    continue;
+                }
+                else if (curve is Arc arc)
+                {
+                    if (!OperatePositionInArc(pt, ref arc, out XYZ _pt, out double rate))
+                        continue;
+                    pts.Add(_pt);
+                    continue;
+                }
+                // Only Line and Arc can be split. Other types throw, but only once a cut point
+                // survives the filters above.
+                throw new Exception("线类型错误");
+            }
+            if (pts.Count == 0)
+                return new List<Curve> { curve };
+            if (curve is Line)
+                pts.Sort((a, b) => a.DistanceTo(spt).CompareTo(b.DistanceTo(spt)));
+            else
+            {
+                var center = curve.Origin();
+                var sDir = (center - spt).Normalize();
+                var nomal = (curve as Arc).Normal;
+
+                // Arc cut points are ordered by their angle from the direction centre→spt around
+                // the normal, so the pieces follow the arc from start to end.
+                pts.Sort((a, b) =>
+                 {
+                     var ar = (center - a).Normalize();
+                     var br = (center - b).Normalize();
+                     var aS = sDir.AngleOnPlaneTo(ar, nomal);
+                     var bS = sDir.AngleOnPlaneTo(br, nomal);
+                     return aS.CompareTo(bS);
+                 });
+            }
+            // The curve's own endpoints bracket the sorted cuts, so n cuts give up to n+1 pieces.
+            // Pieces that fail to build are skipped.
+            pts.Insert(0, spt);
+            pts.Add(ept);
+            for (int i = 0; i < pts.Count - 1; i++)
+            {
+                var subCurve = GetSubCurve(pts[i], pts[i + 1], curve);
+                if (subCurve == null)
+                    continue;
+                result.Add(subCurve);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 两点之间线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Curve GetSubCurve(XYZ pt1, XYZ pt2, Curve curve)
+        {
+            if (curve is Line)
+                return Line.CreateBound(pt1, pt2);
+            if (curve is Arc)
+            {
+                var spt = curve.GetEndPoint(0);
+                var dir = (spt - curve.Origin()).Normalize();
+                var nomal = (curve as Arc).Normal;
+                var dir1 = (pt1 - curve.Origin()).Normalize();
+                var dir2 = (pt2 - curve.Origin()).Normalize();
+                // The points are swapped so pt1 comes first in angle from the arc start. The third
+                // point is taken on the bisector of the two radii, which is only correct while the
+                // span is under 180 degrees.
+                if (dir.AngleOnPlaneTo(dir1, nomal) > dir.AngleOnPlaneTo(dir2, nomal))
+                {
+                    var pt = pt1;
+                    pt1 = pt2;
+                    pt2 = pt;
+                }
+                try
+                {
+                    return
+                        Arc.Create(pt1, pt2, curve.Origin() + (dir1 + dir2).Normalize() * curve.Radius());
+                }
+                catch (Exception ex)
+                {
+                    return null;
+                }
+            }
+            return null;
+        }
+        /// <summary>
+        /// 2D线向平面方向延伸至边界
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Curve GetExCurve(this Curve curve, XYZ pt, out bool bEx2Start)
+        {
+            curve = CurveExtend.Get2DCurveAtXOY(curve);
+            if (curve == null)
+                throw new Exception(ExTransCommon.ERROR_LINE_NULL);
+            var spt = curve.GetEndPoint(0);
+            var ept = curve.GetEndPoint(1);
+
+            if (curve is Line line)
+            {
+
+                var dir = ept - spt;
+                if (dir.IsZeroLength()) throw new Exception(ExTransCommon.ERROR_CURVE_ZERO_LENGTH);
+                try
+                {
+                    // When pt lies within 90 degrees of the start→end direction, the end is
+                    // extended by 1 mm. Otherwise the start is.
+                    if (Math.Abs(dir.XYZClacArc(pt - spt)) <= 0.5 * Math.PI)
+                    {
+                        bEx2Start = false;
+                        return line.GetExtensionLine(0, MathTool.mmToRevit(1));
+                    }
+
+                    bEx2Start = true;
+                    return line.GetExtensionLine(MathTool.mmToRevit(1), 0);
+                }
+                catch
+                {
+                    throw new Exception(ExTransCommon.ERROR_CANNOT_CREATE_LINE);
+                }
+
+            }
+
+
+
+
+            if (curve is Arc)
+            {
+                var p0 = curve.Origin();
+                var dir1 = (spt - p0).Normalize();
+                var dir2 = (ept - p0).Normalize();
+                var dir = (pt - p0).Normalize();
+
+                var radian1 = dir1.XYZClacArc(dir);
+                var radian2 = dir2.XYZClacArc(dir);
+
+                var spance_mm = MathTool.mmToRevit(0.1);
+
+                // When pt is closer in angle to the start radius than to the end radius, the start
+                // is extended by 0.1 mm, and the reverse for the end. Otherwise both trial points
+                // are compared by distance to pt.
+                if (Math.Abs(radian1) < Math.PI / 2 && Math.Abs(radian2) > Math.PI / 2)
+                {
+                    bEx2Start = true;
+                    return curve.GetExtensionCurve(spance_mm, 0);
+                }
+
+                if (Math.Abs(radian1) > Math.PI / 2 && Math.Abs(radian2) < Math.PI / 2)
+                {
+                    bEx2Start = false;
+                    return curve.GetExtensionCurve(0, spance_mm);
+                }
+
+                //判断方向
+                var sign = spance_mm.SignInt();
+                if (sign == 0) sign = 1;
+                // cc is 1 minus the swept angle in radians, used to tilt the trial points.
+                var cc = 1 - curve.Length / curve.Radius();
+
+                var span_A = spance_mm / curve.Radius() * sign;
+                var sptEx = p0 + (dir1 * cc + span_A * (dir2 - dir1 * dir1.DotProduct(dir2))).Normalize() * curve.Radius();
+                var eptEx = p0 + (dir2 * cc - span_A * (dir2 - dir1 * dir1.DotProduct(dir2))).Normalize() * curve.Radius();
+
+                bEx2Start = Math.Abs((sptEx - pt).GetLength()) < Math.Abs((eptEx - pt).GetLength());
+                if (bEx2Start)
+                    return curve.GetExtensionCurve(spance_mm, 0);
+                else
+                    return curve.GetExtensionCurve(0, spance_mm);
+            }
+            throw new Exception("异常");
+        }
+
+        /// <summary>
+        /// 计算点与线关系
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsProjectPtOnLine(XYZ pt, Line line, double dol_mm = 5)
+        {
+            var spt = line.GetEndPoint(0);
+            var dir0 = (line.GetEndPoint(1) - spt);
+            var length0 = dir0.GetLength();
+            var n = dir0 / length0;
+            var pt_spt = (pt - spt);
+            var dis = pt_spt.DotProduct(n);
+
+            var faceLength = MathTool.mmToRevit(dol_mm);
+            // The point passes when its projection along the line falls within dol_mm millimetres
+            // beyond either end. Its perpendicular distance is not checked.
+            if (dis < -faceLength)
+                return false;
+
+            return dis <= length0 + faceLength;
+        }
+
+        /// <summary>
+        /// 判断是否共线
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsParallel(List<Line> listLines)
+        {
+            // The reference direction runs from the first line's start to the last line's end.
+            // Each later line must have almost the same direction, so reversed lines fail.
+            var spt = listLines[0].GetEndPoint(0);
+            var ept = listLines[listLines.Count - 1].GetEndPoint(1);
+
+            var dir = (ept - spt).Normalize();
+
+            for (int i = 1; i < listLines.Count; i++)
+            {
+                var line = listLines[i];
+                if (!dir.IsAlmostEqualTo(line.Direction.Normalize()))
+                    return false;
+            }
+
+
+
+
+            return true;
+        }
+
+        /// <summary>
+        /// 两个线是否有重叠线段
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static Line GetCommonSubLine(List<Line> listLines)
+        {
+            var _5mm = MathTool.mmToRevit(5);
+
+            List<XYZ> pts = new List<XYZ>();
+
+            var line = listLines[0];
+
+            var spt = line.GetEndPoint(0);
+            var ept = line.GetEndPoint(1);
+
+            var pt_projects = new List<Tuple<XYZ, XYZ, double>>();
+
+            var lines = new List<Line>();
+            foreach (var item in listLines)
+            {
+                pts.Add(item.GetEndPoint(0));
+                pts.Add(item.GetEndPoint(1));
+                var proj = item.Project(line.Evaluate(0.5, false));
+                if (pt_projects.Exists(p => p.Item1.DistanceTo(proj.XYZPoint) < _5mm) == true)
+                    continue;
+                var pt_projs = new List<XYZ> { item.GetEndPoint(0), item.GetEndPoint(1), line.Project(item.GetEndPoint(0)).XYZPoint,
+                    line.Project(item.GetEndPoint(1)).XYZPoint };
+                pt_projs.Sort((p1, p2) => p1.DistanceTo(spt).CompareTo(p2.DistanceTo(spt)));
+                pt_projects.Add(new Tuple<XYZ, XYZ, double>(proj.XYZPoint, (pt_projs[1] + pt_projs[2]) / 2.0, pt_projs[1].DistanceTo(pt_projs[2])));
+            }
+
+            // Sub-lines are processed shortest overlap first. Each one trims spt forward or ept
+            // back to its overlap midpoint, the start taking priority.
+            pt_projects.Sort((a, b) => a.Item3.CompareTo(b.Item3));
+
+            foreach (var item in pt_projects)
+            {
+                Line lineK = null;
+                if (spt.DistanceTo(item.Item2) > _5mm)
+                {
+                    lineK = Line.CreateBound(spt, item.Item2);
+                    lines.Add(lineK);
+                    spt = item.Item2;
+                    continue;
+                }
+                if (ept.DistanceTo(item.Item2) > _5mm)
+                {
+                    lineK = Line.CreateBound(item.Item2, ept);
+                    lines.Add(lineK);
+                    ept = item.Item2;
+                    continue;
+                }
+            }
+
+            return Line.CreateBound(spt, ept);
+        }
+
+
+
+        /// <summary>
+        /// 圆曲线分为两个半圆圆弧,不是圆弧返回 false
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool GetCircle2Arc(this Arc circle, out Arc arc1, out Arc arc2)
+        {
+            arc1 = null;
+            arc2 = null;
+            try
+            {
+                if (!circle.IsBound)
+                    return false;
+                // A full circle has Length/Radius of 2π (about 6.28), so the threshold 6 accepts
+                // only curves sweeping more than about 344 degrees. Anything shorter is treated as
+                // an ordinary arc and left alone.
+                if (circle.Length / circle.Radius < 6)
+                    return false;
+
+                var spt = circle.GetEndPoint(0);
+                var dir = (spt - circle.Origin()).Normalize();
+                var r1 = circle.Origin() + (dir * -circle.Radius);
+                var r2 = circle.Origin() + (dir * circle.Radius);
+
+                // The two halves meet at spt and at the opposite point r2, and each passes through
+                // the other's far point, so together they cover the whole circle. r1 and r2 are
+                // diametrically opposite, with r2 equal to spt itself, so arc1 runs from spt
+                // through the far side back toward spt.
+                arc1 = Arc.Create(spt, r1, r2);
+                arc2 = Arc.Create(r2, spt, r1);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        ///判断曲线是否为超过一半的圆弧
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsCircle(this Curve curve)
+        {
+            if (!(curve is Arc))
+                return false;
+            var arc = curve as Arc;
+
+            if (!arc.IsBound)
+                return false;
+            // This uses the same 6-radian threshold as GetCircle2Arc, so a curve reported as a
+            // circle here is also one GetCircle2Arc will try to split.
+            if (arc.Length / arc.Radius < 6)
+                return false;
+            return true;
+        }
+
+        /// <summary>
+        /// 将整圆拆分为两段圆弧
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void ProcessCircle(ref List<Curve> allCurves)
+        {
+            var subcurves = new List<Curve>();
+            // Split arcs are collected separately and appended only after RemoveAll finishes,
+            // because the list cannot be changed while RemoveAll is walking it.
+            allCurves.RemoveAll(p =>
+            {
+                // Any curve that is not a Line is cast to Arc. A curve of another type gives null
+                // here, and the call on it throws.
+                if (p is Line)
+                    return false;
+                if ((p as Arc).GetCircle2Arc(out Arc arc1, out Arc arc2))
+                {
+                    subcurves.Add(arc1);
+                    subcurves.Add(arc2);
+                    return true;
+                }
+                return false;
+            });
+            if (subcurves.Count > 0)
+                allCurves.AddRange(subcurves);
+        }
+
+        static double GetRadians(XYZ dir, bool bStart, XYZ xDirection, XYZ normal, XYZ center, Arc arci)
+        {
+            var degree = xDirection.AngleOnPlaneTo(dir, normal);
+            // An angle of about 0 is ambiguous between 0 and 2π. The arc is stepped 1 mm inward at
+            // that end, and if the angle there is beyond π, the full turn 2π is returned.
+            if (Math.Abs(degree) < 1e-4)
+            {
+                var span_A = -MathTool.mmToRevit(1);
+                var arc1 = CurveExtend.GetExtensionArc(arci, bStart ? span_A : 0, bStart ? 0 : span_A);
+                var pt1 = bStart ? arc1.GetEndPoint(0) : arc1.GetEndPoint(1);
+                var dir2 = (pt1 - center).Normalize();
+                var degree2 = xDirection.AngleOnPlaneTo(dir2, normal);
+                if (degree2 > Math.PI)
+                    return 2 * Math.PI;
+            }
+            return degree;
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using HWCommonTool;
+using System;
+using System.Text;
+
+namespace SybeZa.LogTool
+{
+    /// <summary>
+    /// 日志记录器
+    /// </summary>
+    public class Logger : ILoger
+    {
+        private readonly string LOG_PATH = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+        public static readonly ILoger Instance = new Logger();
+        private Logger()
+        {
+            string now = System.DateTime.Now.ToString("yyyyMMdd");
+            // Every call to Log appends to a single file fixed when the singleton is created, so a
+            // session running past midnight keeps writing to the earlier day's file.
+            LOG_PATH += "/logs/sd-debug-" + now + ".txt";
+        }
+
+        public void Log(string txt)
+        {
+            WriteLine(txt, true);
+        }
+        public void Warnning(string warnning, string detail = null)
+        {
+            string msg = warnning;
+            if (detail != null) msg += ", " + detail;
+            // Warnings and errors are only shown in a pop-up and are never written to the log
+            // file.
+            System.Windows.MessageBox.Show(msg);
+        }
+        public void Error(string error, string detail = null)
+        {
+            string msg = error;
+            if (detail != null) msg += ", " + detail;
+            System.Windows.MessageBox.Show(msg);
+        }
+        public void Error(Exception ex)
+        {
+            System.Windows.MessageBox.Show(ex.Message + "详细信息:" + ex.StackTrace);
+        }
+
+        protected virtual void WriteLine(string line, bool writeToFile)
+        {
+            string text2 = System.DateTime.Now.ToString("H:mm:ss.fffffff") + "  ";
+            text2 += line;
+            text2 += Environment.NewLine;
+
+            if (writeToFile)
+            {
+                WriteToFile(text2);
+            }
+
+        }
+        private void WriteToFile(string line)
+        {
+            //在文件中记录
+            if (System.IO.File.Exists(LOG_PATH))
+            {
+                System.IO.FileInfo fileInfo = new System.IO.FileInfo(LOG_PATH);
+                long num = fileInfo.Length;
+                // The length in characters is doubled to estimate bytes; this is only approximate,
+                // because the file is written as UTF-8.
+                int num2 = line.Length * 2;
+                // Once the file exceeds 10 MB (10485760 bytes), or this line would push it past
+                // that, the file is deleted and restarted, losing all earlier entries.
+                if (num > 10485760L || (long)num2 > 10485760L - num)
+                {
+                    fileInfo.Delete();
+                }
+            }
+            System.IO.StreamWriter streamWriter = null;
+
+            try
+            {
+                streamWriter = new System.IO.StreamWriter(LOG_PATH, true, System.Text.Encoding.UTF8);
+                streamWriter.Write(line);
+                streamWriter.Close();
+            }
+
+            catch (System.Exception)
+            {
+                if (streamWriter != null)
+                {
+                    streamWriter.Close();
+                }
+            }
+
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Security.Permissions;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Windows;
+namespace SybeZa.ProgressTool
+{
+    /// <summary>
+    /// Receiving side of the progress channel. Incoming messages are passed to the
+    /// RemotingProgressControl given at construction.
+    /// </summary>
+    public class InstallIPCRecieverInterface
+    {
+        private IpcServerChannel _serverChannel { get; set; }
+        private RemotingProgressControl _remotingProgressControl { get; set; }
+
+        public InstallIPCRecieverInterface(RemotingProgressControl remotingProgressControl, IpcServerChannel serverChannel)
+        {
+            _remotingProgressControl = remotingProgressControl;
+            _serverChannel = serverChannel;
+        }
+
+        [SecurityPermission(SecurityAction.Demand)]
+        public void InitIpcChannel()
+        {
+            try
+            {
+                FromCommunicationRemotingData remotingObject = new FromCommunicationRemotingData();
+                remotingObject.MarshalEvent += MessageMarshal_SendMessageEvent;
+                // Singleton mode: every client call is served by one shared server object while
+                // the registration lasts.
+                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReciver", WellKnownObjectMode.Singleton);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// 收到另一个进程的远程数据调用
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="msg">另一个进程传递过来的数据信息</param>
+        /// <returns>“Success”或“Failed”</returns>
+        private string MessageMarshal_SendMessageEvent(object sender, string msg)
+        {
+            // For valid data, the sender's process id is bound and the stop and suspend buttons
+            // are enabled only while HandleRecieveData runs. Any exception, including a
+            // non-numeric sender id, returns "Failed" and skips the reset.
+            try
+            {
+                FromCommunicationRemotingDataInfo data = new FromCommunicationRemotingDataInfo(msg);
+                if (data.IsValid)
+                {
+                    _remotingProgressControl.BindProcessId = Convert.ToInt32(data.SenderProcessId);
+                    _remotingProgressControl.ProgressButtons = ProgressButtons.stop | ProgressButtons.suspend;
+                }
+                string resultStr = _remotingProgressControl.HandleRecieveData(data);
+                if (data.IsValid)
+                {
+                    _remotingProgressControl.BindProcessId = 0;
+                    _remotingProgressControl.ProgressButtons = ProgressButtons.None;
+                }
+                
+                return resultStr;
+            }
+            catch (Exception)
+            {
+                return "Failed";
+            }
+        }
+
+        public void Dispose()
+        {
+            // Unregisters only the channel passed to the constructor.
+            if (_serverChannel != null)
+            {
+                ChannelServices.UnregisterChannel(_serverChannel);
+            }
+        }
+    }
+}
