@@ -9,6 +9,24 @@ namespace SybeZa
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
     public static class MathTool
     {
+        /// <summary>
+        /// Tolerance of length comparisons.
+        /// </summary>
+        public const double Epsilon = 1e-6;
+
+        public static bool isEqualWithPrecision(double a, double b)
+        {
+            return Math.Abs(a - b) < Epsilon;
+        }
+
+        /// <summary>
+        /// Distance below which two points count as one: the host's short-curve tolerance.
+        /// </summary>
+        public static double GetTol2()
+        {
+            return 1.0 / 256;
+        }
+
         public static double mmToRevit(this double value)
         {
             value /= 304.8;
@@ -96,8 +114,9 @@ namespace SybeZa
             }
             else
             {
-                XYZ xAxis = new XYZ(input.XDirection.X.mmToRevit(), input.XDirection.Y.mmToRevit(), input.XDirection.Z.mmToRevit());
-                XYZ yAxis = new XYZ(input.YDirection.X.mmToRevit(), input.YDirection.Y.mmToRevit(), input.YDirection.Z.mmToRevit());
+                // The axes are directions and keep their unit length.
+                XYZ xAxis = input.XDirection;
+                XYZ yAxis = input.YDirection;
 
                 // An unbound arc becomes a full circle from 0 to 2π.
                 Arc res = Arc.Create(center, rad, 0, 2 * Math.PI, xAxis, yAxis);
@@ -120,8 +139,8 @@ namespace SybeZa
             }
             else
             {
-                XYZ xAxis = new XYZ(input.XDirection.X.RevitTomm(), input.XDirection.Y.RevitTomm(), input.XDirection.Z.RevitTomm());
-                XYZ yAxis = new XYZ(input.YDirection.X.RevitTomm(), input.YDirection.Y.RevitTomm(), input.YDirection.Z.RevitTomm());
+                XYZ xAxis = input.XDirection;
+                XYZ yAxis = input.YDirection;
 
                 Arc res = Arc.Create(center, rad, 0, 2 * Math.PI, xAxis, yAxis);
                 return res;

@@ -10,6 +10,7 @@ namespace SybeZa.Algorithm
         /// end; "priority average" variants spread it evenly.
         /// </summary>
         FixDistanceAlignCenter,//居中对齐
+        FixDistanceAlignCenterSide = FixDistanceAlignCenter,
         FixDistanceAlignStaSide,//左对齐 优先尾部对齐
         FixDistanceAlignStaSide_AverageInLast,//左对齐 优先平分空间
         FixDistanceAlignEndSide, //右对齐 优先末尾对齐

@@ -48,14 +48,18 @@ namespace SybeZa.Algorithm
         public List<double> CalculatingByPlaceStyle(PlaceStyleEnum placeStyle)
         {
             List<double> returnValue = new List<double>();
-            // FixDistanceAlignStaSide shares the AverageInLast logic. Any other style gives an
-            // empty list.
+            // The two-side styles have no calculation and give an empty list.
             switch (placeStyle)
             {
+                case PlaceStyleEnum.FixDistanceAlignEndSide:
+                    returnValue = FixDistanceAlignEndSide(StaValue, EndValue, GapLength);
+                    break;
                 case PlaceStyleEnum.FixDistanceAlignEndSide_AverageInFirst:
                     returnValue = FixDistanceAlignEndSide_AverageInFirst(StaValue, EndValue, GapLength);
                     break;
                 case PlaceStyleEnum.FixDistanceAlignStaSide:
+                    returnValue = FixDistanceAlignStaSide(StaValue, EndValue, GapLength);
+                    break;
                 case PlaceStyleEnum.FixDistanceAlignStaSide_AverageInLast:
                     returnValue = FixDistanceAlignStaSide_AverageInLast(StaValue, EndValue, GapLength);
                     break;
@@ -189,7 +193,7 @@ namespace SybeZa.Algorithm
         {
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
-            double buildLength = 2000 - 350;
+            double buildLength = gapLength;
             int builds = (int)((endValue - staValue) / buildLength);
 
             bool needContinue = true;
@@ -211,8 +215,7 @@ namespace SybeZa.Algorithm
 
                 for (int buildIndex = 0; buildIndex < builds; buildIndex++)
                 {
-                    // Regular points start at staValue and use the fixed spacing. For 0 to 5000
-                    // the result is 0, 1650, 3300.
+                    // Regular points start at staValue and use the given spacing.
                     double value = staValue + buildLength * buildIndex;
                     returnValue.Add(value);
                 }
@@ -312,11 +315,8 @@ namespace SybeZa.Algorithm
                     lastGap = gapLength;
                     builds--;
                 }
-                else if (lastGap >= MathTool.Epsilon)
-                {
-                    returnValue.Add(staValue + lastGap);
-                }
 
+                // Otherwise the first regular point sits at the leftover.
                 for (int index = 0; index < builds; index++)
                 {
                     double value = staValue + lastGap + gapLength * index;
@@ -369,7 +369,7 @@ namespace SybeZa.Algorithm
                 else if (lastGap >= MathTool.Epsilon)
                 {
                     returnValue.Add(staValue + lastGap / 2);
-                    returnValue.Add(staValue + lastGap / 2 + lastGap);
+                    returnValue.Add(staValue + lastGap / 2 + gapLength * builds);
                 }
 
                 // Starts at 1 because the first point already comes from the branches above. Each

@@ -1,4 +1,4 @@
-using HW.Common.Log;
+using SybeZa.CommonFunction.Log;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 

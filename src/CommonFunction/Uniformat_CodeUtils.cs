@@ -13,7 +13,7 @@ namespace SybeZa.CommonFunction
         {
             // Joins the two parts with "-", so "B20" and "10" give "B20-10". Reading splits on the
             // same "-", so a part that itself contains "-" will not read back as two parts.
-            return $"{uniformat._Big_Code}-{uniformat._Small_Code}";
+            return $"{uniformat.strBigClass}-{uniformat.strSmallClass}";
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -120,8 +120,8 @@ namespace SybeZa.CommonFunction
                 string[] strNumberGroup = strParamval.Split(new string[] { "-" }, StringSplitOptions.RemoveEmptyEntries);//注意：当字符串为空时，Split返回的数组长度是0。
                 if (strNumberGroup.Length != 2) break;
                 uniformat_CodeData = new Uniformat_CodeData();
-                uniformat_CodeData._Big_Code = strNumberGroup[0];
-                uniformat_CodeData._Small_Code = strNumberGroup[1];
+                uniformat_CodeData.strBigClass = strNumberGroup[0];
+                uniformat_CodeData.strSmallClass = strNumberGroup[1];
                 isOk = true;
             } while (false);
             return isOk;

@@ -13,7 +13,7 @@ namespace SybeZa.DetermineStringValidity
         {
             // The pattern is a single character class, so any one listed character anywhere in the
             // text matches; a null input throws.
-            Regex regex = new Regex("[~!#$%^&*()+=|{}':;',//[//]%@//.//<//>/＠＃￥％……＆×——‘；：》《。，～、？㈠|㈡|㈢|㈣]");
+            Regex regex = new Regex(@"[~!#$%^&*()+=|{}':;',\[\]%@.<>/＠＃￥％……＆×——‘；：》《。，～、？㈠|㈡|㈢|㈣]");
             bool hasSpecialCharacters = regex.IsMatch(NickName);
             // True means the text contains a special character, i.e. it is not legal.
             return hasSpecialCharacters;

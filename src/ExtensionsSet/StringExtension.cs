@@ -49,8 +49,8 @@ namespace SybeZa.ExtensionsSet
             return result;
         }
         /// <summary>
-        /// Returns the trailing group as an integer, or -1 when it does not parse. "A12B3" gives
-        /// -1, because the last group "B3" starts with a letter.
+        /// Returns the digits that end the text as an integer, or -1 when there are none. "A12B3"
+        /// gives 3.
         /// </summary>
         public static int LastNumOfString(this string input)
         {
@@ -59,7 +59,7 @@ namespace SybeZa.ExtensionsSet
             {
                 return -1;
             }
-            string last = lstGroup.Last();
+            string last = new string(lstGroup.Last().Reverse().TakeWhile(Char.IsNumber).Reverse().ToArray());
             int result = -1;
             bool success = int.TryParse(last, out result);
             return success ? result : -1;
@@ -107,9 +107,7 @@ namespace SybeZa.ExtensionsSet
             int k = 0;
             if (count > 1)
             {
-                // Only the first two digits are read. For "123" with val 1, k is 13, and writing
-                // it back over three places gives "013".
-                k = Int32.Parse(c[index] + c[index + 1].ToString());
+                k = Int32.Parse(new string(c.GetRange(index, count).ToArray()));
             }
             else
             {

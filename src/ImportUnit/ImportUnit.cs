@@ -28,6 +28,15 @@ namespace SybeZa.ImportUnit
         /// <summary>
         /// IU_INCH
         /// </summary>
-        IU_INCH = 6
+        IU_INCH = 6,
+
+        m = IU_METER,
+        mm = IU_MILLIMETER,
+        ft_in = IU_FEET,
+
+        /// <summary>
+        /// Follows the current display unit.
+        /// </summary>
+        Auto
     }
 }

@@ -17,6 +17,7 @@ namespace SybeZa.LogTool
             // Every call to Log appends to a single file fixed when the singleton is created, so a
             // session running past midnight keeps writing to the earlier day's file.
             LOG_PATH += "/logs/sd-debug-" + now + ".txt";
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(LOG_PATH));
         }
 
         public void Log(string txt)

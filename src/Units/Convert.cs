@@ -334,7 +334,7 @@ namespace SybeZa.Units
             var unit = ImportInstanceUnits.GetImportDisplayUnits(null);
             // Inch (") and foot (') marks are stripped before parsing, so 5'6" becomes the text
             // 56.
-            double dbuff = (strValue.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 304.8 : 12.0)).RU();
+            double dbuff = (strValue.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
             return dbuff;
         }
 
@@ -479,7 +479,7 @@ namespace SybeZa.Units
         {
             // The text is formatted through getPDF and parsed back before it is turned into an int
             // distance.
-            double d3 = strValue.getPDF().UTD().mm2RevitInternal();
+            double d3 = strValue.getPDF().UTD().mmToRevit();
             return d3.round2int();
         }
 
@@ -520,7 +520,7 @@ namespace SybeZa.Units
             if (strValue.Contains("默认长度"))
             {
                 itemMatched = true;
-                result = 15000.0.mm2RevitInternal();
+                result = 15000.0.mmToRevit();
                 return true;
             }
             if (!itemMatched)
@@ -531,10 +531,10 @@ namespace SybeZa.Units
             // "1.5m" gives 1500 mm before mm2RevitInternal.
             if (strValue.Contains("mm") || strValue.Contains("MM"))
             {
-                result = strValue.Replace("mm", "").Replace("MM", "").UTD().mm2RevitInternal();
+                result = strValue.Replace("mm", "").Replace("MM", "").UTD().mmToRevit();
                 return true;
             }
-            result = (strValue.Replace("米", "").Replace("m", "").Replace("M", "").UTD() * 1000).mm2RevitInternal();
+            result = (strValue.Replace("米", "").Replace("m", "").Replace("M", "").UTD() * 1000).mmToRevit();
             return true;
         }
 

@@ -50,7 +50,15 @@ namespace SybeZa.Units
         DUT_DECIMAL_DEGREES,
         DUT_CENTIMETERS,
         UnitTypeId_KilogramsPerMeter,	//	kg/m
-        UnitTypeId_SquareMetersPerMeter	//	m^2/m
+        UnitTypeId_SquareMetersPerMeter,	//	m^2/m
+        Feet,
+        Foot_Inch_No_Fraction,
+        Millimeters = DUT_MILLIMETERS,
+        Inches = DUT_DECIMAL_INCHES,
+        Meters = DUT_METERS,
+        Decimal_Feet = DUT_DECIMAL_FEET,
+        Foot_Inch_Fractional = DUT_FEET_FRACTIONAL_INCHES,
+        Centimeters = DUT_CENTIMETERS
     }
 
 }
