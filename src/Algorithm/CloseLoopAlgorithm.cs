@@ -59,11 +59,11 @@ namespace SybeZa.Algorithm
         public static List<Curve> AdjustCloseProfilesPrecision(List<Curve> closeProfile)
         {
             List<Curve> result = new List<Curve>();
-            for (int i = 0; i < closeProfile.Count - 1; i++)
+            for (int i = 0; i < closeProfile.Count; i++)
             {
                 Curve curCur = closeProfile[i];
                 double curDist = 1;
-                bool bCurOk = false, bNextOk = false;
+                bool bCurOk = false;
                 int nextIndex = i + 1;
                 for (int j = nextIndex; j < closeProfile.Count; j++)
                 {
@@ -85,66 +85,35 @@ namespace SybeZa.Algorithm
                             // start.
                             result.Add(Line.CreateBound(curCur.GetEndPoint(0), startPoint));
                             bCurOk = true;
-                            result.Add(nextCur);
                         }
                         else if (curCur is Arc)
                         {
+                            // The current arc is rebuilt through its own middle to end exactly at
+                            // the next curve's start.
                             Arc arc = curCur as Arc;
-                            double Radius = arc.Radius;
-                            XYZ center = arc.Center;
                             XYZ arcStart = curCur.GetEndPoint(0);
-                            XYZ arcMiddle = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
+                            XYZ arcMiddle = arc.Evaluate(0.5, true);
                             try
                             {
-                                result.Add(Arc.Create(arcStart, center + startPoint.Normalize() * Radius, startPoint));
+                                result.Add(Arc.Create(arcStart, startPoint, arcMiddle));
                                 bCurOk = true;
-                                result.Add(nextCur);
                             }
                             catch
                             { }
                         }
                     }
 
-                    if (bNextOk == false)
-                    {
-                        if (nextCur is Line)
-                        {
-                            // The next line is rebuilt to begin exactly at the current curve's
-                            // end.
-                            result.Add(Line.CreateBound(endPoint, nextCur.GetEndPoint(1)));
-                            bNextOk = true;
-                        }
-                        else if (nextCur is Arc)
-                        {
-                            Arc arc = nextCur as Arc;
-                            double Radius = arc.Radius;
-                            XYZ center = arc.Center;
-                            XYZ arcStart = nextCur.GetEndPoint(0);
-                            XYZ arcMiddle = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
-                            try
-                            {
-                                result.Add(Arc.Create(endPoint, center + endPoint.Normalize() * Radius, arcStart));
-                                bNextOk = true;
-                            }
-                            catch
-                            { }
-                        }
-                    }
-
-                    if (bCurOk && bNextOk)
+                    if (bCurOk)
                     {
                         break;
                     }
                 }
 
-                // Nothing matched within tolerance, so the original curve is kept.
+                // Nothing matched within tolerance, so the original curve is kept; so is the last
+                // curve, which has no next curve.
                 if (bCurOk == false)
                 {
                     result.Add(curCur);
-                }
-                if (bNextOk == false)
-                {
-                    result.Add(closeProfile[nextIndex]);
                 }
             }
             return result;

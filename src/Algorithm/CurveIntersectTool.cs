@@ -13,7 +13,7 @@ namespace SybeZa.Algorithm
         public static List<XYZ> LineIntersectCurve(Line lineL, Curve curveR, double minDistance)
         {
             // line与arc相交，需要将线无限延长,arc不会
-            Line lengthenLine = LineUtils.CreateBound2(lineL.Origin - 10000 * lineL.Direction, lineL.Origin + 10000 * lineL.Direction);
+            Line lengthenLine = GeometricTool.CurveExtend.SafeCreate(lineL.Origin - 10000 * lineL.Direction, lineL.Origin + 10000 * lineL.Direction);
 
             // Both curves become polylines, so hits on arcs are only as exact as the tessellation.
             var curveRGeometry = curveR.Tessellate().Select(a => a).ToList();
@@ -42,7 +42,7 @@ namespace SybeZa.Algorithm
 
             // Duplicates from adjoining segments are merged, and points off the original,
             // unextended line are dropped.
-            return lst.Distinct(new PointComparer()).Where(a => lineL.Distance(a) <= minDistance).ToList();
+            return lst.Distinct(new GeometricTool.HWXYZCompare()).Where(a => lineL.Distance(a) <= minDistance).ToList();
         }
 
         /// <summary>
@@ -50,23 +50,22 @@ namespace SybeZa.Algorithm
         /// </summary>
         public static LineIntersectState LineIntersectLine(Line lineL, Line lineR, double minDistance, out XYZ intersectPoint)
         {
-            // Each line becomes a unit-length line from its origin, so only direction and position
-            // are compared, not the original extent.
-            Line baseLine = LineUtils.CreateBound2(lineL.Origin, lineL.Origin + lineL.Direction).Uniform();
-            Line rLine = LineUtils.CreateBound2(lineR.Origin, lineR.Origin + lineR.Direction).Uniform();
+            // Both lines are rebuilt between their end points and made to run the same way.
+            Line baseLine = GeometricTool.CurveExtend.SafeCreate(lineL.GetEndPoint(0), lineL.GetEndPoint(1)).Uniform();
+            Line rLine = GeometricTool.CurveExtend.SafeCreate(lineR.GetEndPoint(0), lineR.GetEndPoint(1)).Uniform();
 
             // 0.0017 rad is about 0.1°. Lines closer than that to parallel go down the parallel
             // branch.
-            if (XYZUtils.IsSameDirection(baseLine.Direction, rLine.Direction, 0.0017))
+            if (CurveLoopFittingTool.IsSameDirection(baseLine.Direction, rLine.Direction, 0.0017))
             {
                 bool isEndPointIntersect = false;
 
                 // 平行的几种情况
                 if (Math.Abs(baseLine.Distance(rLine.Origin)) < minDistance || baseLine.IsAlmostEqualInfinityTo(rLine))
                 {
-                    var lst1 = baseLine.InfinityIntersect(rLine).Where(a => a.DistanceTo(baseLine.Origin) < minDistance).ToList();
+                    var lst1 = baseLine.InfinityIntersect(rLine).Where(a => baseLine.Distance(a) < minDistance).ToList();
 
-                    // Two, three or four hits near the base origin all mean the lines overlap.
+                    // Two, three or four shared points on the base line all mean the lines overlap.
                     if (lst1.Count() == 2)
                     {
                         intersectPoint = null;
@@ -148,7 +147,7 @@ namespace SybeZa.Algorithm
                 }
                 // Keeps only hits ahead of the origin, within 0.0349 rad (2°) of the ray
                 // direction; the nearest one wins.
-                result = result.Where(a => CurveLoopFittingTool.IsSameDirection((a - rayLine.Origin).Normalize(), rayLine.Direction, 0.03490658503988659)).ToList();
+                result = result.Where(a => (a - rayLine.Origin).Normalize().AngleTo(rayLine.Direction) < 0.03490658503988659).ToList();
                 result.Sort((a, b) => a.DistanceTo(rayLine.Origin).CompareTo(b.DistanceTo(rayLine.Origin)));
                 if (result.Count > 0)
                 {

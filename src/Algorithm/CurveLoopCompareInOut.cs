@@ -75,7 +75,7 @@ namespace SybeZa.Algorithm
                 var curvecountB = loopB.CurveLoop.Count();
 
                 //如果一个点包含了一组不在同一个面上的点
-                if (curveCountA < curvecountB)
+                // Both ways are tested: B's points in A, then A's points in B.
                 {
                     var outPointPair =
                         from a in loopB.CurveLoop
@@ -90,7 +90,6 @@ namespace SybeZa.Algorithm
                         return 100;
                     }
                 }
-                else
                 {
                     var outPointPair =
                         from a in loopA.CurveLoop
@@ -222,6 +221,7 @@ namespace SybeZa.Algorithm
             // Only nodes without a parent start a walk, but hasHoleList returns every loop, nested
             // ones included.
             var tmpLoop = nodeList.Where(a => a.Parent == null).ToList();
+            IntNode.DFS_RemoveOverlap(tmpLoop);
             var hasHoleList = inputLoops.Select(a => new CurveLoopHasHole(a)).ToList();
             foreach (var item in tmpLoop)
             {

@@ -24,8 +24,6 @@ namespace SybeZa.Algorithm
 
             //基本状态数值
             var isConnectedFinish = false;
-            // curveID indexes the remaining curveList and is used only to seed the chain when the
-            // result is empty.
             var curveID = 0;
 
             //First, we need to revise the connect point for current point
@@ -70,11 +68,10 @@ namespace SybeZa.Algorithm
 
                 }
 
-                //if current not connected, move on to the next curveID
+                //if current not connected, the chain ends here; the curves left stay in curveList
                 if (isConnected == false)
                 {
-                    // If nothing connects, the loop does not end until curveList is empty.
-                    curveID++;
+                    isConnectedFinish = true;
                 }
                 //检索完了
                 if (curveList.Count == 0)
@@ -115,12 +112,11 @@ namespace SybeZa.Algorithm
                 var tmpCurve = inputCurve.Clone();
                 try
                 {
+                    // A curve that touches endPoint with its end is reversed so that it starts there.
+                    // If that fails, the catch branch rebuilds the curve from tessellated points
+                    // with the end snapped to endPoint.
                     var resultDistance = tmpCurve.GetEndPoint(0).DistanceTo(endPoint);
-                    // MakeUnbound throws for some curve types; the catch branch then rebuilds the
-                    // curve from tessellated points with the end snapped to endPoint.
-                    tmpCurve.MakeUnbound();
-                    inputCurve.MakeUnbound();
-                    if (resultDistance < inputCurve.Length)
+                    if (resultDistance < tmpCurve.GetEndPoint(1).DistanceTo(endPoint))
                     {
                         {
                             var resultList = new List<Curve> { inputCurve.Clone() };
@@ -130,7 +126,7 @@ namespace SybeZa.Algorithm
                     else
                     {
                         {
-                            var resultList = new List<Curve> { inputCurve.Clone() };
+                            var resultList = new List<Curve> { inputCurve.CreateReversed() };
                             return resultList;
                         }
                     }
@@ -162,7 +158,7 @@ namespace SybeZa.Algorithm
             {
                 for (int i = 0; i < points.Count - 1; i++)
                 {
-                    var line = RevitGeomCommon.CreateLineBound(points[i], points[i + 1]);
+                    var line = GeometricTool.CurveExtend.SafeCreate(points[i], points[i + 1]);
                     curveList.Add(line);
                 }
             }
@@ -187,9 +183,9 @@ namespace SybeZa.Algorithm
                     }
 
                     var distance = startPoint.DistanceTo(endPoint);
-                    if (distance > EnvirConfigParameter.TransCytPointGap())
+                    if (distance > MathTool.GetTol2())
                     {
-                        var line = RevitGeomCommon.CreateLineBound(startPoint, endPoint);
+                        var line = GeometricTool.CurveExtend.SafeCreate(startPoint, endPoint);
                         curveList.Add(line);
                     }
                     else
@@ -476,7 +472,7 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static bool IsSameDirection(XYZ dir0, XYZ dir1, double? angle = null)
         {
-            var angleRadian = angle == null ? CommonStaticParameter.GetRadian(1) : angle.Value;
+            var angleRadian = angle == null ? MathTool.ToRadian(1) : angle.Value;
 
             //仅仅是方向的查看
             var checkAngle = dir0.AngleTo(dir1);

@@ -10,11 +10,39 @@ namespace SybeZa.Algorithm
         public CurveLoop CurveLoop { get; set; }
         public List<System.Tuple<List<XYZ>, XYZ>> ConvexLoopTupleCenterPointList { get; set; }
 
+        /// <summary>
+        /// True when the loop did not have to be split into convex pieces.
+        /// </summary>
+        public bool IsConvex => ConvexLoopTupleCenterPointList.Count == 1;
+
+        /// <summary>
+        /// Vertices of the convex pieces, piece after piece.
+        /// </summary>
+        public List<XYZ> ConvexPointList => ConvexLoopTupleCenterPointList.SelectMany(a => a.Item1).ToList();
+
+        public double CurveLoopArea => CurveLoopTool.CalCulateArea(CurveLoop);
+
+        /// <summary>
+        /// True when both loops lie in planes with the same (or the opposite) normal.
+        /// </summary>
+        public bool AreBelowSameDirection(CurveLoopHasConvexLoops other)
+        {
+            return CurveLoopFittingTool.IsSameDirection(Noraml, other.Noraml);
+        }
+
+        /// <summary>
+        /// True when the other loop lies inside this one.
+        /// </summary>
+        public bool ContainsCurLoop(CurveLoopHasConvexLoops other)
+        {
+            return CurveLoopCompareInOut.ComapreCurveLoopInOrOut(this, other) == 100;
+        }
+
         public CurveLoopHasConvexLoops(CurveLoop curveLoop, XYZ normal)
         {
             // 获取凸出部分
             List<XYZ> polygonPoints = curveLoop.Select(a => a.Tessellate()).SelectMany(a => a.Take(a.Count - 1)).ToList();
-            List<List<XYZ>> convexLoops = polygonPoints.IsConvex(normal);
+            List<List<XYZ>> convexLoops = CurveLoopTool.SplitConcavePolygonToConvexList(polygonPoints, normal);
             ConvexLoopTupleCenterPointList = new List<System.Tuple<List<XYZ>, XYZ>>();
             foreach (List<XYZ> convexLoop in convexLoops)
             {

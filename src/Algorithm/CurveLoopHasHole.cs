@@ -148,24 +148,24 @@ namespace SybeZa.Algorithm
         public static void DFS_ProcessParentAndChildren(List<CurveLoopHasHole> curveLoopHasHoles, IntNode currentNode)
         {
             //父节点的处理，父节点要在列表里面找到自己
-            var currentHole = curveLoopHasHoles[currentNode.LinkID];
+            var currentHole = curveLoopHasHoles[currentNode.Index];
 
             //儿子节点的处理，先在自己的子列表里面找自己
-            foreach (var childNode in currentNode.Children)
+            foreach (var childNode in currentNode.SubNode)
             {
                 //取列表里面的东西，CurveLoopHasHoleList
                 //CurveLoopHasHoleList 还是要确定就是child
-                var childHole = curveLoopHasHoles[childNode.LinkID];
-                // Entries are looked up by LinkID, so the list must be indexed in the same order
+                var childHole = curveLoopHasHoles[childNode.Index];
+                // Entries are looked up by Index, so the list must be indexed in the same order
                 // the IntNode ids were built.
                 currentHole.HoleList.Add(childHole);
             }
 
             //重复调用DFS_ProcessParentAndChildren,这里不能使用Parent，因为Parent有顺序的问题
-            var currentHasParents = currentNode.Children.Any();
+            var currentHasParents = currentNode.SubNode.Any();
             if (currentHasParents)
             {
-                foreach (var childTmpHole in currentNode.Children)
+                foreach (var childTmpHole in currentNode.SubNode)
                 {
                     DFS_ProcessParentAndChildren(curveLoopHasHoles, childTmpHole);
                 }

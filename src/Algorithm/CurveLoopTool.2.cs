@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.IFC;
 using HWCommonTool.CommonUtil;
+using SybeZa.ExtensionsSet;
 using SybeZa.GeometricTool;
 using System;
 using System.Collections.Generic;
@@ -80,7 +81,7 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static List<Line> ConvertComplexCurveToLines(Curve complexCurve)
         {
-            if(complexCurve is null || complexCurve.GetExactLength() < 0.01)
+            if(complexCurve is null || complexCurve.Length < 0.01)
             {
                 return new List<Line>();
             }
@@ -119,6 +120,13 @@ namespace SybeZa.Algorithm
             concavePolygon.AddRange(points);
             concavePolygon.Add(points[0]);
 
+            // 多边形绕turnNormal逆时针；凹点处的转角与之相反
+            int count = points.Count;
+            double area = Enumerable.Range(0, count).Sum(k => points[k].CrossProduct(points[(k + 1) % count]).DotProduct(planeNormal));
+            XYZ turnNormal = area < 0 ? planeNormal.Negate() : planeNormal;
+            Func<int, bool> isReflex = k => (points[k] - points[(k + count - 1) % count])
+                .CrossProduct(points[(k + 1) % count] - points[k]).DotProduct(turnNormal) < -1e-9;
+
             // 枚举查找分割点开始工作的起点
             for (int i = 0; i < points.Count; i++)
             {
@@ -139,12 +147,13 @@ namespace SybeZa.Algorithm
                 //
                 XYZ p0 = concavePolygon[i];
 
-                // The upper bound shrinks as i grows, so later start points try fewer end points.
-                for (int j = i + 2; j < concavePolygon.Count - i; j++)
+                // Every later vertex is tried; the repeated start point at the end is not.
+                for (int j = i + 2; j < concavePolygon.Count - 1; j++)
                 {
                     XYZ p1 = concavePolygon[j];
-                    // Any end point that is already a vertex of the input is skipped by this test.
-                    if (true == points.Contains(p1))
+                    // A chord splits only at a reflex vertex; a vertex repeated at p0's place gives
+                    // no chord.
+                    if (false == (isReflex(i) || isReflex(j)) || true == p1.IsAlmostEqualTo(p0))
                     {
                         //
                         //   *-------------------->*
@@ -159,8 +168,8 @@ namespace SybeZa.Algorithm
                         continue;
                     }
 
-                    if (true == Line.CreateBound(p0, null == points[p0.GetMyIndex(points) + 1] ? points[0] : points[p0.GetMyIndex(points) + 1]).Contains(p1) ||
-                        true == Line.CreateBound(p0, null == points[p0.GetMyIndex(points) - 1] ? points[points.Count - 1] : points[p0.GetMyIndex(points) - 1]).Contains(p1))
+                    if (true == Line.CreateBound(p0, points[(i + 1) % points.Count]).IsOn(p1, FuzzyJudgement.Tolerance) ||
+                        true == Line.CreateBound(p0, points[(i + points.Count - 1) % points.Count]).IsOn(p1, FuzzyJudgement.Tolerance))
                     {
 
                         //
@@ -193,7 +202,7 @@ namespace SybeZa.Algorithm
                         // sets the flag and the candidate is dropped.
                         for (int k = i + 1; k < j; ++k)
                         {
-                            if (true == myLine.Contains(points[k]))
+                            if (true == myLine.IsOn(points[k], FuzzyJudgement.Tolerance))
                             {
                                 //
                                 // 画线尝试失败(因为我们之前创建了一个以p[0]或者p[last]结束的闭合星星，所以这个管线如果是和p[0]或者p[last]相连是符合拆分条件的)
@@ -261,97 +270,30 @@ namespace SybeZa.Algorithm
                         }
                     }
 
-                    List<Tuple<int, XYZ>> tuples = new List<Tuple<int, XYZ>>();
                     {
                         //
-                        // 尝试找到和此直线相交的对边
+                        // 分割线从p0进入多边形内部，且不与其它边相交
+                        // (the chord must leave p0 into the polygon and cross no edge that does not
+                        // end at p0 or p1)
                         //
-
-
-                        for (int k = i + 1; k < j; ++k)
+                        XYZ nextDir = points[(i + 1) % count] - p0;
+                        if (nextDir.AngleOnPlaneTo(p1 - p0, turnNormal) >= nextDir.AngleOnPlaneTo(points[(i + count - 1) % count] - p0, turnNormal) ||
+                            Enumerable.Range(0, count).Any(k => k != i && k != j && (k + 1) % count != i && (k + 1) % count != j &&
+                            Line.CreateBound(p0, p1).Intersect(Line.CreateBound(points[k], points[(k + 1) % count])) != SetComparisonResult.Disjoint))
                         {
-                            var normal = planeNormal.CrossProduct((p1 - p0).Normalize()).Normalize();
-                            Line nLine = Line.CreateBound(concavePolygon[k] + normal * 100, concavePolygon[k] + normal * -100);
-
-                            // The array is new and never filled by an Intersect call, so Size is
-                            // 0, the loop does nothing and tuples stays empty.
-                            IntersectionResultArray ira = new IntersectionResultArray();
-                            {
-                                for (int n = 0; n < ira.Size; ++n)
-                                {
-                                    if (FuzzyJudgement.DoubleGreatOrEqual(ira.get_Item(n).Parameter, i) && n + i <= j)
-                                    {
-                                        tuples.Add(new Tuple<int, XYZ>(k, concavePolygon[k]));
-                                        break;
-                                    }
-                                }
-                            }
+                            continue;
                         }
                     }
-                    // The split below only runs when tuples has entries.
-                    if (0 != tuples.Count)
-                    {
-                        var splitPoint = (p0 + p1) / 2.0;
-                        tuples.Sort((a, b) => a.Item2.DistanceTo(splitPoint).CompareTo(b.Item2.DistanceTo(splitPoint)));
 
-                        int pointIndex = tuples[0].Item1;
-                        // 找到对边之后
-                        // 以对边(最近对边)的索引为起点进行遍历
-                        for (int k = pointIndex + points.Count - 1; k >= j; k = k + points.Count - 1 % points.Count)
-                        {
-                            //
-                            // 检测点到线的距离并求交
-                            //
-                            //      *pi
-                            //      \ *
-                            //       \ *目标点
-                            //        * \
-                            //         *  \
-                            //              \
-                            //              * \
-                            //               *排除目标点
-                            //                 *pj
+                    // 沿分割线拆成两个多边形，再分别拆分
+                    List<XYZ> NewPolygon1 = points.Skip(i).Take(j - i + 1).ToList();
+                    List<XYZ> NewPolygon2 = points.Skip(j).Concat(points.Take(i + 1)).ToList();
 
-                            XYZ projCross;
+                    List<List<XYZ>> _ReturnPolygon = new List<List<XYZ>>();
+                    _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon1, planeNormal));
+                    _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon2, planeNormal));
 
-                            // 分割的对边是点，那么point = 对边
-                            if (k == pointIndex)
-                            {
-                                projCross = concavePolygon[k];
-                            }
-                            else
-                            {
-                                // 分割的对边是线，那么投影点为投影线
-                                projCross = concavePolygon[k].ProjectToThisLine(concavePolygon[k], concavePolygon[k + 1 % concavePolygon.Count]);
-                            }
-
-                            // 对边上的点可能是交于分割线上的，判断是否对边投影点也在分割线上
-                            // 所有投影点有在分割线上的，说明点分离为
-                            // *----*------*
-                            // 这种无法形成闭合曲线。
-                            concavePolygon.Insert(k + 1, projCross);
-
-                            List<XYZ> NewPolygon1 = new List<XYZ>();
-                            NewPolygon1.AddRange(concavePolygon.Take(i + 1));
-                            NewPolygon1.AddRange(concavePolygon.Skip(j + 1).Take(k + 1 - j));
-                            NewPolygon1.Add(NewPolygon1[0]);
-
-                            List<XYZ> NewPolygon2 = new List<XYZ>();
-                            for (int tt0 = i, tt1 = projCross.IsAlmostEqualTo(NewPolygon1[NewPolygon1.Count - 2]) ?
-                                k : k + 1;
-                                tt1 >= 0 && FuzzyJudgement.DoubleGreatOrEqual(tt0, 0); --tt0, --tt1)
-                            {
-                                NewPolygon2.Insert(0, concavePolygon[tt1]);
-                            }
-
-
-                            List<List<XYZ>> _ReturnPolygon = new List<List<XYZ>>();
-                            _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon1, planeNormal));
-                            _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon2, planeNormal));
-
-                            return _ReturnPolygon;
-                        }
-                    }
+                    return _ReturnPolygon;
                 }
             }
 
@@ -384,7 +326,7 @@ namespace SybeZa.Algorithm
                 // throws and the catch returns false.
                 XYZ xaxis = curveLoop.First((a) => 
                 ((a.GetEndPoint(0) - a.GetEndPoint(1)).CrossProduct(XYZ.BasisZ)).GetLength() != 0)
-                    .ComputeDerivatives(0, false).BasisX;
+                    .ComputeDerivatives(0, false).BasisX.Normalize();
 
                 XYZ upDir = XYZ.BasisZ;
                 XYZ rightDir = upDir.CrossProduct(xaxis);
@@ -398,257 +340,44 @@ namespace SybeZa.Algorithm
 
                 curveLoop = TransformCurveLoop(curveLoop, mytrans.Inverse);
 
-                Plane plane = Plane.CreateByOriginAndBasis(
-                    XYZ.Zero, XYZ.BasisX, XYZ.BasisZ);
-
-                // The rays reach 1e6 units each way, so any loop larger than that is only partly
-                // tested.
-                double distance = Math.Pow(10, 6);
-                Line projX = Line.CreateBound(XYZ.BasisX * distance, XYZ.BasisX * -distance);
-                Line projZ = Line.CreateBound(XYZ.BasisZ * distance, XYZ.BasisZ * -distance);
-
-                List<XYZ> interZProjX = new List<XYZ>();
-                foreach (Curve cv in curveLoop)
+                // Even-odd rule on the outline in the frame's plane (local X and Z; the height Y
+                // is left out, so a point above or below the loop is tested as if on it). The ray
+                // runs from the point along local +X, across the first edge's direction: an edge
+                // crosses it when its ends lie on either side of the line Z = 0 (an end on the
+                // line counts as above it), so a ray through a vertex counts once.
+                List<XYZ> outlinePoints = curveLoop.SelectMany(a => a.Tessellate().Skip(1)).ToList();
+                bool isInside = false;
+                for (int i = 0, j = outlinePoints.Count - 1; i < outlinePoints.Count; j = i++)
                 {
-                    IntersectionResultArray interPoints;
-                    // Only the first intersection of each curve with the ray is kept, so a curve
-                    // the ray crosses twice counts once.
-                    cv.Intersect(projZ, out interPoints);
-                    if (null != interPoints && interPoints.Size > 0 &&
-                        true == FuzzyJudgement.DoubleLess(
-                        interPoints.get_Item(0).XYZPoint.DotProduct(), 0)
-                        && FuzzyJudgement.DoubleGreat(interPoints.get_Item(0).XYZPoint.X, 0))
+                    XYZ a = outlinePoints[j], b = outlinePoints[i];
+                    if ((a.Z >= 0) != (b.Z >= 0) && a.X + (b.X - a.X) * (0 - a.Z) / (b.Z - a.Z) > 0)
                     {
-                        interZProjX.Add(interPoints.get_Item(0).XYZPoint);
+                        isInside = !isInside;
                     }
-
-                    foreach (XYZ pt in interZProjX)
-                    {
-                        foreach (Curve c in curveLoop)
-                        {
-                            if (c is Arc && ((c as Arc).Center.DistanceTo(pt)).IsAlmostZero())
-                            {
-                                continue;
-                            }
-
-                            if (c.Distance(pt).IsAlmostZero())
-                            {
-                                return true;
-                            }
-                        }
-                    }
-
-                    // A single crossing after this curve only returns true when some arc passes
-                    // through the origin; otherwise the next curve is checked.
-                    if (1 == interZProjX.Count)
-                    {
-                        if (curveLoop.Any(a => a is Arc &&
-                        ((a as Arc).Center.DistanceTo(XYZ.Zero) - (a as Arc).Radius).IsAlmostZero()))
-                        {
-                            return true;
-                        }
-
-                        continue;
-                    }
-
-                    // The comparer never returns 0, so close or equal X values are kept as
-                    // separate entries instead of being merged.
-                    SortedDictionary<XYZ, XYZ> sortedXYZs = new SortedDictionary<XYZ, XYZ>(
-                        Comparer<XYZ>.Create(
-                            delegate (XYZ p1, XYZ p2)
-                            {
-                                return FuzzyJudgement.DoubleBigEqual(p1.X, p2.X) ? 1 : -1;
-                            })
-                        );
-                    {
-                            interZProjX.Select((a) => projX.ProjectToBoundLine(a).XYZPoint)
-                            .ToList().ForEach(a => sortedXYZs[a] = a);
-                    }
-
-                    // A crossing at the origin means the ray runs along the loop; the loop is then
-                    // checked again in a second frame.
-                    if (FuzzyJudgement.DoubleLess(sortedXYZs.First().Key.DistanceTo(XYZ.Zero), 1e-6) ||
-                        FuzzyJudgement.DoubleLess(sortedXYZs.Last().Key.DistanceTo(XYZ.Zero), 1e-6))
-                    {
-                        return curveLoopOverlapping(curveLoop);
-                    }
-
-                    // Crossings are taken in pairs sorted by X; the point is inside when its
-                    // projections on a pair have opposite signs.
-                    for (int i = 1; i < sortedXYZs.Count; i += 2)
-                    {
-                        if (FuzzyJudgement.DoubleEqual(sortedXYZs.ElementAt(i).Value.DotProduct(),
-                            sortedXYZs.ElementAt(i - 1).Value.DotProduct()) && i + 1 < sortedXYZs.Count)
-                        {
-                            if (true == FuzzyJudgement.DoubleGreat(0,
-                                sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)
-                                * sortedXYZs.ElementAt(i + 1).Key.DotProduct(point)))
-                            {
-                                if (i < sortedXYZs.Count - 2)
-                                {
-                                    continue;
-                                }
-                                break;
-                            }
-                        }
-
-                        return (true == FuzzyJudgement.DoubleGreat(0,
-                            sortedXYZs.ElementAt(i).Key.DotProduct(point)
-                            * sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)))
-                            ? true : false;
-                    }
-
-                    return curveLoopOverlapping(curveLoop);
                 }
-
-                // Reached only when the loop has no curves.
-                return false;
+                return isInside;
             }
             catch(Exception)
             {
                 // 求交失败
                 return false;
             }
+        }
 
-            // The local function works on the captured curveLoop; its parameter is unused, and the
-            // captured variable is overwritten.
-            bool curveLoopOverlapping(CurveLoop curves)
+        /// <summary>
+        /// 曲线环所在平面的法向，不成平面时返回null
+        /// </summary>
+        /// <param name="curveLoop"></param>
+        /// <returns></returns>
+        public static XYZ CalculatePlaneDirection(CurveLoop curveLoop)
+        {
+            try
             {
-                // 合并曲线为两条，一条过0，一条不过0
-                {
-                    var box = curveLoop.GetBoundingBox();
-                    if ((box.Max - box.Min).IsZeroLength())
-                    {
-                        return false;
-                    }
-
-                    // The new frame is set along the diagonal of the bounding box, so the ray has
-                    // another direction to run in than the one that grazed an edge.
-                    var newXYZ = (box.Max - box.Min).Normalize();
-
-                    Plane normalplane = Plane.CreateByOriginAndBasis(box.Min,
-                        newXYZ, newXYZ.CrossProduct(XYZ.BasisZ));
-
-                    Transform planeTransform = Transform.Identity;
-                    planeTransform.Origin = normalplane.Origin;
-                    planeTransform.BasisX = normalplane.XVec;
-                    planeTransform.BasisY = normalplane.YVec;
-                    planeTransform.BasisZ = normalplane.Normal;
-
-                    curveLoop = TransformCurveLoop(curveLoop, planeTransform);
-                }
-
-                XYZ xaxis = curveLoop.First((a)
-                    => ((a.GetEndPoint(0) - a.GetEndPoint(1)).CrossProduct(XYZ.BasisZ)).GetLength() != 0)
-                    .ComputeDerivatives(0, false).BasisX;
-
-                XYZ upDir = XYZ.BasisZ;
-                XYZ rightDir = upDir.CrossProduct(xaxis);
-
-                Transform mytrans = Transform.CreateTranslation(point);
-                mytrans.BasisX = rightDir;
-                mytrans.BasisY = upDir;
-                mytrans.BasisZ = xaxis;
-
-                curveLoop = TransformCurveLoop(curveLoop,
-                    mytrans.Inverse);
-
-                Plane plane = Plane.CreateByOriginAndBasis(
-                    XYZ.Zero, XYZ.BasisX, XYZ.BasisZ);
-
-                double distance = Math.Pow(10, 6);
-                Line projX = Line.CreateBound(XYZ.BasisX * distance, XYZ.BasisX * -distance);
-                Line projZ = Line.CreateBound(XYZ.BasisZ * distance, XYZ.BasisZ * -distance);
-
-                List<XYZ> interZProjX = new List<XYZ>();
-
-                foreach (Curve cv in curveLoop)
-                {
-                    IntersectionResultArray interPoints;
-                    cv.Intersect(projZ, out interPoints);
-
-                    if (null != interPoints && interPoints.Size > 0 &&
-                        true == FuzzyJudgement.DoubleLess(
-                        interPoints.get_Item(0).XYZPoint.DotProduct(), 0) &&
-                        true == FuzzyJudgement.DoubleGreat(interPoints.get_Item(0).XYZPoint.X, 0))
-                    {
-                        interZProjX.Add(interPoints.get_Item(0).XYZPoint);
-                    }
-
-                    foreach (XYZ pt in interZProjX)
-                    {
-                        foreach (Curve c in curveLoop)
-                        {
-                            if (c is Arc && ((c as Arc).Center.DistanceTo(pt)).IsAlmostZero())
-                            {
-                                continue;
-                            }
-
-                            if (c.Distance(pt).IsAlmostZero())
-                            {
-                                return true;
-                            }
-                        }
-                    }
-
-                    if (FuzzyJudgement.DoubleEqual(interZProjX.Count, 1))
-                    {
-                        if (curveLoop.Any(a => a is Arc &&
-                        ((a as Arc).Center.DistanceTo(XYZ.Zero) - (a as Arc).Radius).IsAlmostZero()))
-                        {
-                            return true;
-                        }
-
-                        continue;
-                    }
-
-                    SortedDictionary<XYZ, XYZ> sortedXYZs = new SortedDictionary<XYZ, XYZ>(
-                        Comparer<XYZ>.Create(
-                            delegate (XYZ p1, XYZ p2)
-                            {
-                                // Unlike the first pass, this comparer can return 0, so entries
-                                // with equal X replace one another.
-                                return p1.X.CompareTo(p2.X);
-                            })
-                        );
-                    {
-                            interZProjX.Select((a) => projX.ProjectToBoundLine(a).XYZPoint)
-                            .ToList().ForEach(a => sortedXYZs[a] = a);
-                    }
-
-                    if (FuzzyJudgement.DoubleLess(sortedXYZs.First().Key.DistanceTo(XYZ.Zero), 1e-6) ||
-                        FuzzyJudgement.DoubleLess(sortedXYZs.Last().Key.DistanceTo(XYZ.Zero), 1e-6))
-                    {
-                        // Here a crossing at the origin counts as inside; there is no further
-                        // fallback.
-                        return true;
-                    }
-
-                    for (int i = 1; i < sortedXYZs.Count; i += 2)
-                    {
-                        if (FuzzyJudgement.DoubleEqual(sortedXYZs.ElementAt(i).Value.DotProduct(),
-                            sortedXYZs.ElementAt(i - 1).Value.DotProduct()) && i + 1 < sortedXYZs.Count)
-                        {
-                            if (FuzzyJudgement.DoubleGreat(0,
-                                sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)
-                                * sortedXYZs.ElementAt(i + 1).Key.DotProduct(point)))
-                            {
-                                if (i < sortedXYZs.Count - 2)
-                                {
-                                    continue;
-                                }
-                                break;
-                            }
-                        }
-
-                        return FuzzyJudgement.DoubleGreat(0,
-                            sortedXYZs.ElementAt(i).Key.DotProduct(point)
-                            * sortedXYZs.ElementAt(i - 1).Key.DotProduct(point)) ? true : false;
-                    }
-                    return false;
-                }
-
-                return false;
+                return curveLoop.GetPlane().Normal;
+            }
+            catch (Exception)
+            {
+                return null;
             }
         }
 
@@ -690,14 +419,14 @@ namespace SybeZa.Algorithm
         {
             // 本来应该用光线法，但是没有法向量的时候用不了
             // 所以用strict = true的ProejctToThisLine
-            var resultProjectStrict = line.ProjectToBoundLine(point);
+            var resultProjectStrict = line.Project(point);
 
             // A zero vector from the strict projection is taken as a miss, so the non-strict one
             // is tried; a real hit at the origin is treated the same way.
             if (resultProjectStrict.XYZPoint.IsZeroLength())
             {
                 // 再用非strict的ProjectToThisLine
-                var resultProjectNonStrict = line.ProjectToBoundLine(point, false);
+                var resultProjectNonStrict = line.Project(point);
 
                 if (resultProjectNonStrict.XYZPoint.IsZeroLength() == false)
                 {
@@ -709,7 +438,7 @@ namespace SybeZa.Algorithm
         }
         private static XYZ GetProjectResultToBoundCurve(XYZ point, Curve line)
         {
-            IntersectionResult tempResult = line.ProjectToBoundLine(point);
+            IntersectionResult tempResult = line.Project(point);
 
             //Sets found these intersecting the curve. 
             //Both are null if no intersection or curve is co-planar.
@@ -857,14 +586,14 @@ namespace SybeZa.Algorithm
         {
             // The shift runs along the plane's normal axis when it is Y or X; in every other case
             // it runs along Z.
-            if (cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisY) ||
-                cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisY.Negate()))
+            if (cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisY) ||
+                cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisY.Negate()))
             {
                 return CurveLoop.CreateViaTransform(cl,
                         Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisY.Multiply(height))));
             }
-            else if(cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisX) ||
-                cl.Plane().Normal.IsAlmostEqualTo(XYZ.BasisX.Negate()))
+            else if(cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisX) ||
+                cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisX.Negate()))
             {
                 return CurveLoop.CreateViaTransform(cl,
                         Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisX.Multiply(height))));

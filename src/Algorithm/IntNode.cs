@@ -17,6 +17,15 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
+        /// Makes child a sub node of this node; child's Parent becomes this node.
+        /// </summary>
+        public void AddChildren(IntNode child)
+        {
+            SubNode.Add(child);
+            child.Parent = this;
+        }
+
+        /// <summary>
         /// Depth-first search for any descendant of brotherNode with the same Index as currentNode.
         /// </summary>
         public static bool DFS_IsHasSomeNode(IntNode brotherNode, IntNode currentNode)

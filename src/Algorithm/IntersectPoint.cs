@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using SybeZa.GeometricTool;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -50,7 +50,7 @@ namespace SybeZa.Algorithm
             {
                 return true;
             }
-            else if (isContainsReflect && this.IsEquals(other, true))
+            else if (isContainsReflect && !m_VexterNodes[0].m_Vector.IsAlmostEqualTo(other.m_VexterNodes[0].m_Vector, MathTool.GetTol2()) && this.IsEquals(other, true))
             {
                 return true;
             }
@@ -59,8 +59,8 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Walks other's vertices backwards from the match of this loop's first vertex, wrapping at
-        /// zero. Both lists must have the same count.
+        /// Walks other's vertices forwards from the match of this loop's first vertex, wrapping at
+        /// the end. Both lists must have the same count.
         /// </summary>
         private bool IsEquals(LoopGeomtory other, bool isReflect)
         {
@@ -73,8 +73,8 @@ namespace SybeZa.Algorithm
                 if (isReflect)
                 {
                     var point = other.m_VexterNodes[0].m_Vector;
-                    // Mirrors across the line through both loops' first vertices; if those
-                    // coincide, CreateBound throws.
+                    // Mirrors across the line through both loops' first vertices (Compare skips
+                    // this test when those coincide).
                     var lsts = other.m_VexterNodes.Select(r => r.m_Vector.Reflect(Line.CreateBound(m_VexterNodes[0].m_Vector, point))).ToList();
                     var xs = lsts.Select(r => r.X).ToList();
                     xs.Sort();
@@ -88,10 +88,10 @@ namespace SybeZa.Algorithm
                     var baseIndex = other.m_VexterNodes.IndexOf(other.m_VexterNodes.OrderBy(a => a.m_Vector.DistanceTo(baseP)).FirstOrDefault());
                     for (int i = 0; i < m_VexterNodes.Count; i++)
                     {
-                        var verse = baseIndex - i;
-                        if (verse < 0)
+                        var verse = baseIndex + i;
+                        if (verse >= other.m_VexterNodes.Count)
                         {
-                            verse = other.m_VexterNodes.Count + verse;
+                            verse = verse - other.m_VexterNodes.Count;
                         }
                         var thisVerse = m_VexterNodes[i];
                         var otherVerse = other.m_VexterNodes[verse];
@@ -112,10 +112,10 @@ namespace SybeZa.Algorithm
 
                     for (int i = 0; i < m_VexterNodes.Count; i++)
                     {
-                        var verse = baseIndex - i;
-                        if (verse < 0)
+                        var verse = baseIndex + i;
+                        if (verse >= other.m_VexterNodes.Count)
                         {
-                            verse = other.m_VexterNodes.Count + verse;
+                            verse = verse - other.m_VexterNodes.Count;
                         }
                         var thisVerse = m_VexterNodes[i];
                         var otherVerse = other.m_VexterNodes[verse];

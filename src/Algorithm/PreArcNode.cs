@@ -10,6 +10,15 @@ namespace SybeZa.Algorithm
         public XYZ CenterPoint { get; set; }
         public double Radius { get; set; }
 
+        public PreArcNode(Curve curve) : base(curve)
+        {
+            StaPoint = curve.GetEndPoint(0);
+            EndPoint = curve.GetEndPoint(1);
+            MidPoint = curve.Evaluate(0.5, true);
+            CenterPoint = (curve as Arc).Center;
+            Radius = (curve as Arc).Radius;
+        }
+
         /// <summary>
         /// Adds the same offset to both boxes before comparing, so range does not widen the match.
         /// Equal boxes within the default tolerance count as the same circle.

@@ -10,5 +10,12 @@ namespace SybeZa.Algorithm
         public XYZ EndPoint { get; set; }
         public XYZ StaPoint { get; set; }
         public XYZ Direction { get; set; }
+
+        public PreLineNode(Curve curve) : base(curve)
+        {
+            StaPoint = curve.GetEndPoint(0);
+            EndPoint = curve.GetEndPoint(1);
+            Direction = (curve as Line).Direction;
+        }
     }
 }
