@@ -172,7 +172,7 @@ namespace SybeZa
                         {
                             continue;
                         }
-                        Line line = Line.CreateBound(curves[i].EndPoint(0), curves[0].EndPoint(1));
+                        Line line = Line.CreateBound(curves[i].GetEndPoint(0), curves[0].GetEndPoint(1));
                         if (line.Length < minDistance)
                         {
                             continue;
@@ -255,7 +255,7 @@ namespace SybeZa
                 {
                     // Any exception is logged and becomes null, which callers read as a dropped
                     // loop.
-                    return outList.CreateCurveLoop();
+                    return CurveLoop.Create(outList);
                 }
                 catch (Exception ex)
                 {
@@ -286,7 +286,7 @@ namespace SybeZa
             {
                 txt = txt + " Funtion 【 " + functionName + " 】";
             }
-            Global.PushInformation(txt);
+            CommonFunction.Log.log4netTool.Info(txt);
         }
 
         /// <summary>

@@ -57,6 +57,14 @@ namespace SybeZa
             return new XYZ(input.X.RevitTomm(), input.Y.RevitTomm(), input.Z.RevitTomm());
         }
 
+        /// <summary>
+        /// Unit vector from this point towards the other.
+        /// </summary>
+        public static XYZ DirectionTo(this XYZ from, XYZ to)
+        {
+            return (to - from).Normalize();
+        }
+
         public static Line mmToRevit(Line input)
         {
             if (input.IsBound)

@@ -1,7 +1,7 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using HW.Common.Log;
+using SybeZa.CommonFunction.Log;
 using System;
 using System.Collections.Generic;
 
@@ -22,9 +22,8 @@ namespace SybeZa.CommonFunction
         {
             Transform transform = Transform.Identity;
 
-            // The test is against the plane's X axis; for any plane whose X axis is not exactly
-            // BasisZ the frame becomes the plane's own axes.
-            if (plane.XVec.DotProduct(XYZ.BasisZ) != 1)
+            // A plane whose normal is not BasisZ gets its own axes as the frame.
+            if (plane.Normal.DotProduct(XYZ.BasisZ) != 1)
             {
                 transform.Origin = plane.Origin;
                 transform.BasisX = plane.XVec;
@@ -113,7 +112,7 @@ namespace SybeZa.CommonFunction
                             }
                             catch (Exception e)
                             {
-                                HW.Common.Log.log4netTool.Error("弧线变换到xoy平面异常：" , e);
+                                log4netTool.Error("弧线变换到xoy平面异常：" , e);
                             }
                             break;
                         }
@@ -141,7 +140,7 @@ namespace SybeZa.CommonFunction
             }
             catch (Exception ex)
             {
-                HW.Common.Log.log4netTool.Error("获取线图形在xoy平面上的真实数据异常：", ex);
+                log4netTool.Error("获取线图形在xoy平面上的真实数据异常：", ex);
                 // Callers get null on any failure, and SelectMany over a null result throws.
                 return null;
             }
@@ -158,9 +157,8 @@ namespace SybeZa.CommonFunction
         public static List<Curve> GetCurveListDataInPlane(IEnumerable<Curve> curveList, Plane plane
             ,List<Tuple<XYZ,XYZ>> projectRules = null)
         {
-            Transform originalTransform = TransformTool.GetTransformByPlane(plane);
-            // 变换回去的矩阵
-            Transform transform = originalTransform.Inverse;
+            // Already the model-to-plane transform.
+            Transform transform = TransformTool.GetTransformByPlane(plane);
             return curveList.SelectMany(o => GetCurveDataByTransform(o, transform, projectRules)).ToList();
         }
 

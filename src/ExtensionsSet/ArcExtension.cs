@@ -12,9 +12,9 @@ namespace SybeZa.ExtensionsSet
         /// <returns>Midpoint of Line or Arc.</returns>
         public static XYZ MidPoint(this Arc arc)
         {
-            // A closed arc has no distinct midpoint along its length, so its center is returned
+            // A full circle has no distinct midpoint along its length, so its center is returned
             // instead.
-            if (arc.IsCyclic)
+            if (!arc.IsBound)
             {
                 return arc.Center;
             }

@@ -39,5 +39,10 @@ namespace SybeZa.ExtensionsSet
         {
             return !IsInvalid(elementId);
         }
+
+        public static bool Valid(this ElementId elementId)
+        {
+            return elementId != ElementId.InvalidElementId;
+        }
     }
 }

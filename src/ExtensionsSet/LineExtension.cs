@@ -28,7 +28,7 @@ namespace SybeZa.ExtensionsSet
         public static bool IsColinearTo(this Line line, Line other, double tol)
         {
             XYZ crossResult = line.Direction.CrossProduct(other.Direction);
-            return crossResult.IsZeroLength();
+            return crossResult.IsZeroLength() && line.IsColinearTo(other.GetEndPoint(0), tol);
         }
         public static Line Transform(this Line input, Transform trans)
         {
@@ -276,8 +276,7 @@ namespace SybeZa.ExtensionsSet
 
             endLine.Transform(EndTransform);
 
-            // Both parameter arrays come from the same call, so the box corners are taken at one
-            // parameter on each side line.
+            // The box corners are taken at both ends of the stretch the side lines share.
             double[] startParamArr = LeftLine.IsIntersectline(RightLine);
 
             double[] endParamArr = LeftLine.IsIntersectline(RightLine);
@@ -288,9 +287,9 @@ namespace SybeZa.ExtensionsSet
                                           RightLine.Evaluate(startParamArr[0], true)
                                           );
 
-            outline.AddPoint(LeftLine.Evaluate(endParamArr[0], true));
+            outline.AddPoint(LeftLine.Evaluate(endParamArr[1], true));
 
-            outline.AddPoint(RightLine.Evaluate(endParamArr[0], true));
+            outline.AddPoint(RightLine.Evaluate(endParamArr[1], true));
 
             return outline;
         }
@@ -315,6 +314,47 @@ namespace SybeZa.ExtensionsSet
             Transform ElementMove = default;
             ElementMove = Autodesk.Revit.DB.Transform.CreateTranslation(Vector);//生成角度与形参1相同的平移转置矩阵。
             return line.Transform(ElementMove);
+        }
+
+        public static XYZ Transform(this XYZ point, Transform trans)
+        {
+            return trans.OfPoint(point);
+        }
+
+        public static XYZ YNegate(this XYZ point)
+        {
+            return new XYZ(point.X, -point.Y, point.Z);
+        }
+
+        public static IntersectionResult Project(this XYZ point, Line line)
+        {
+            return line.Project(point);
+        }
+
+        public static bool IsOn(this XYZ point, Line line, double tol)
+        {
+            return line.IsOn(point, tol);
+        }
+
+        public static bool IsParallel(this Line line, Line other, double tol)
+        {
+            return line.Direction.IsParallel(other.Direction, tol);
+        }
+
+        public static bool IsAlmostEqualTo(this Line line, Line other)
+        {
+            return line.GetEndPoint(0).IsAlmostEqualTo(other.GetEndPoint(0)) && line.GetEndPoint(1).IsAlmostEqualTo(other.GetEndPoint(1));
+        }
+
+        /// <summary>
+        /// The normalized parameters on this line of the feet of the other line's ends, in order.
+        /// </summary>
+        public static double[] IsIntersectline(this Line line, Line other)
+        {
+            Line unbound = Line.CreateUnbound(line.GetEndPoint(0), line.Direction);
+            double[] result = { unbound.Project(other.GetEndPoint(0)).Parameter / line.Length, unbound.Project(other.GetEndPoint(1)).Parameter / line.Length };
+            Array.Sort(result);
+            return result;
         }
     }
 }

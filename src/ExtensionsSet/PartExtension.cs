@@ -151,5 +151,18 @@ namespace SybeZa.ExtensionsSet
 
 
         }
+
+        /// <summary>
+        /// References to the curves and faces of the element's geometry.
+        /// </summary>
+        public static IList<Reference> GetReferences(this Element element, FindReferenceTarget target)
+        {
+            var geometry = element.get_Geometry(new Options { ComputeReferences = true });
+            if (geometry == null)
+                return new List<Reference>();
+            return geometry.Where(g => g.Reference != null && (target == FindReferenceTarget.All
+                || (target == FindReferenceTarget.Curve && g is Curve) || (target == FindReferenceTarget.Face && g is Face)))
+                .Select(g => g.Reference).ToList();
+        }
     }
 }

@@ -58,5 +58,11 @@ namespace SybeZa.ExtensionsSet
                 throw new Exception("the line is the axie of trans");
             }
         }
+
+        public static void CheckHasReflection(this Transform trans)
+        {
+            if (trans.HasReflection)
+                throw new Exception("the transform has a reflection");
+        }
     }
 }

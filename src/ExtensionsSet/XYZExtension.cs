@@ -165,5 +165,6 @@ namespace SybeZa.ExtensionsSet
             var trans = Transform.CreateRotation(dir, angle);
             return trans.OfPoint(point);
         }
+
     }
 }

@@ -1,6 +1,7 @@
 using SybeZa.Exceptions;
 using Autodesk.Revit.DB;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -50,12 +51,12 @@ namespace SybeZa.GeometricTool
                     return null;
                 var spti = curve.GetEndPoint(0);
                 var epti = curve.GetEndPoint(1);
-                // An endpoint is added only when it is not already in the list and
-                // OperatePositionInLine returns false for it. The position found there is stored
-                // in X and used as the sort key.
+                // An endpoint is added only when it is not already in the list and lies off the
+                // first line. Its distance from the start is the sort key, like the first line's
+                // 0 and Length.
                 if (!pts.Exists(p => p.Item1.DistanceTo(spti) < 0.001) && !OperatePositionInLine(spti, line, out XYZ sptSpt))
                 {
-                    pts.Add(new Tuple<XYZ, double>(spti, sptSpt.X));
+                    pts.Add(new Tuple<XYZ, double>(spti, spti.DistanceTo(spt)));
                     bFind = true;
                     // Every newly added point must map to line's end point, or the merge is
                     // abandoned.
@@ -64,7 +65,7 @@ namespace SybeZa.GeometricTool
                 }
                 if (!pts.Exists(p => p.Item1.DistanceTo(epti) < 0.001) && !OperatePositionInLine(epti, line, out XYZ eptSpt))
                 {
-                    pts.Add(new Tuple<XYZ, double>(epti, eptSpt.X));
+                    pts.Add(new Tuple<XYZ, double>(epti, epti.DistanceTo(spt)));
                     bFind = true;
                     if (!ept.IsAlmostEqualTo(eptSpt))
                         return null;
@@ -115,9 +116,8 @@ namespace SybeZa.GeometricTool
                 var spt = arc.GetEndPoint(0);
                 var ept = arc.GetEndPoint(1);
                 var degree = 0.0;
-                // The first arc's end is keyed by its length, while added points are keyed by the
-                // degree value from OperatePositionInArc. Both keys are sorted together.
-                var pts = new List<Tuple<XYZ, double>>() { new Tuple<XYZ, double>(spt, degree), new Tuple<XYZ, double>(ept, arc.Length) };
+                // Points are keyed by their angle from the first arc's start.
+                var pts = new List<Tuple<XYZ, double>>() { new Tuple<XYZ, double>(spt, degree), new Tuple<XYZ, double>(ept, arc.Length / arc.Radius) };
 
 
 
@@ -208,7 +208,7 @@ namespace SybeZa.GeometricTool
             pts.Sort((a, b) => a.DistanceTo(spt1).CompareTo(b.DistanceTo(spt1)));
 
             //中间两个点不重合，算有重叠线
-            if (pts[1].DistanceTo(pts[2]) > LineEx.SameLine)
+            if (pts[1].DistanceTo(pts[2]) <= LineEx.SameLine)
                 return null;
             if (!IsProjectPtOnLine(pts[1], line1) || !IsProjectPtOnLine(pts[2], line1))
                 return null;
@@ -446,6 +446,7 @@ return new List<Arc> { arc1, subArc };
                 return curves.FirstOrDefault().GetMidPt();
 
             XYZ pt1 = null;
+            var doneLength = 0.0;
 
             var length = 0.0;
             foreach (var curve in curves)
@@ -462,6 +463,7 @@ return new List<Arc> { arc1, subArc };
             {
                 var curvei = curves[i];
                 var lengthi = curvei.Length;
+                doneLength += lengthi;
                 if (pt1 == null)
                 {
                     pt1 = curvei.GetMidPt();
@@ -477,10 +479,10 @@ return new List<Arc> { arc1, subArc };
                     }
                     else
                     {
-                        // The running point is blended with each curve's chord midpoint, weighted
-                        // by that curve's length over the total. Z is forced to 0.
-                        pt1 = new XYZ((pt1.X * (length - lengthi) + pt2.X * lengthi) / length,
-                       (pt1.Y * (length - lengthi) + pt2.Y * lengthi) / length, 0);
+                        // The running point is the length-weighted mean of the chord midpoints so
+                        // far. Z is forced to 0.
+                        pt1 = new XYZ((pt1.X * (doneLength - lengthi) + pt2.X * lengthi) / doneLength,
+                       (pt1.Y * (doneLength - lengthi) + pt2.Y * lengthi) / doneLength, 0);
                     }
 
 
@@ -639,11 +641,8 @@ return new List<Arc> { arc1, subArc };
                 return null;
             var spt = curve.GetEndPoint(0);
             var ept = curve.GetEndPoint(1);
-            // A Zval of about 0, or a curve already at Z=0, returns the input unchanged. Such a
-            // curve is therefore not moved to a nonzero Zval.
-            if ((Math.Abs(spt.Z) < 1e-9 && Math.Abs(ept.Z) < 1e-9)
-                || Math.Abs(Zval) < 1e-9
-                )
+            // A curve already at Zval is returned unchanged.
+            if (Math.Abs(spt.Z - Zval) < 1e-9 && Math.Abs(ept.Z - Zval) < 1e-9)
                 return curve;
             if (curve is Line line)
                 return Line.CreateBound(new XYZ(spt.X, spt.Y, Zval), new XYZ(ept.X, ept.Y, Zval));
@@ -1142,14 +1141,12 @@ return new List<Arc> { arc1, subArc };
                 var spt = circle.GetEndPoint(0);
                 var dir = (spt - circle.Origin()).Normalize();
                 var r1 = circle.Origin() + (dir * -circle.Radius);
-                var r2 = circle.Origin() + (dir * circle.Radius);
+                var side = circle.Normal.CrossProduct(dir) * circle.Radius;
 
-                // The two halves meet at spt and at the opposite point r2, and each passes through
-                // the other's far point, so together they cover the whole circle. r1 and r2 are
-                // diametrically opposite, with r2 equal to spt itself, so arc1 runs from spt
-                // through the far side back toward spt.
-                arc1 = Arc.Create(spt, r1, r2);
-                arc2 = Arc.Create(r2, spt, r1);
+                // The two halves meet at spt and at the opposite point r1; arc1 passes through the
+                // quarter point ahead of spt, arc2 through the one behind it.
+                arc1 = Arc.Create(spt, r1, circle.Origin() + side);
+                arc2 = Arc.Create(r1, spt, circle.Origin() - side);
                 return true;
             }
             catch (Exception ex)
@@ -1220,6 +1217,120 @@ return new List<Arc> { arc1, subArc };
                     return 2 * Math.PI;
             }
             return degree;
+        }
+
+        /// <summary>
+        /// 点在线上的位置: the foot of pt on the unbound line, clamped to the segment; true when pt
+        /// lies on the segment within tol.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool OperatePositionInLine(XYZ pt, Line line, out XYZ ptOnLine, double tol = 1e-6)
+        {
+            var spt = line.GetEndPoint(0);
+            var dir = line.Direction;
+            var t = Math.Max(0, Math.Min(line.Length, (pt - spt).DotProduct(dir)));
+            ptOnLine = spt + dir * t;
+            return ptOnLine.DistanceTo(pt) <= tol;
+        }
+
+        /// <summary>
+        /// 点在弧上的位置: the point of the arc nearest to pt and the angle from the arc start to
+        /// pt's radius along the arc; true when pt lies on the arc.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool OperatePositionInArc(XYZ pt, ref Arc arc, out XYZ ptOnArc, out double degree)
+        {
+            var center = arc.Center;
+            var spt = arc.GetEndPoint(0);
+            degree = (spt - center).AngleOnPlaneTo(pt - center, arc.Normal);
+            var sweep = arc.Length / arc.Radius;
+            ptOnArc = arc.Project(pt).XYZPoint;
+            return degree <= sweep + 1e-9 && Math.Abs(pt.DistanceTo(center) - arc.Radius) <= 1e-6
+                && Math.Abs((pt - center).DotProduct(arc.Normal)) <= 1e-6;
+        }
+
+        /// <summary>
+        /// 将点移到弧上
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool OperatePositionInArc(ref Arc arc, XYZ pt, out XYZ ptOnArc)
+        {
+            return OperatePositionInArc(pt, ref arc, out ptOnArc, out double degree);
+        }
+
+        /// <summary>
+        /// 两曲线是否重叠: one lies within the other.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool IsOverlopCurve(Curve curve1, Curve curve2)
+        {
+            var result = curve1.Intersect(curve2);
+            return result == SetComparisonResult.Subset || result == SetComparisonResult.Superset || result == SetComparisonResult.Equal;
+        }
+
+        /// <summary>
+        /// 圆心 of an arc, the origin of a line.
+        /// </summary>
+        public static XYZ Origin(this Curve curve)
+        {
+            return curve is Arc arc ? arc.Center : (curve as Line)?.Origin;
+        }
+
+        public static double Radius(this Curve curve)
+        {
+            return curve is Arc arc ? arc.Radius : 0;
+        }
+
+        /// <summary>
+        /// 点投影在弧上: the projection lies within tol of pt; rate is its normalized parameter.
+        /// </summary>
+        public static bool IsProjectPtOnArc(this Arc arc, XYZ pt, out XYZ ptOnArc, out double rate, double tol)
+        {
+            var result = arc.Project(pt);
+            ptOnArc = result.XYZPoint;
+            rate = arc.ComputeNormalizedParameter(result.Parameter);
+            return result.Distance <= tol;
+        }
+
+        public static double GetRateOnArc(this Arc arc, XYZ pt)
+        {
+            return arc.ComputeNormalizedParameter(arc.Project(pt).Parameter);
+        }
+
+        /// <summary>
+        /// 两向量夹角(弧度), signed about +Z, in (−π, π].
+        /// </summary>
+        public static double XYZClacArc(this XYZ dir1, XYZ dir2)
+        {
+            var angle = dir1.AngleOnPlaneTo(dir2, XYZ.BasisZ);
+            return angle > Math.PI ? angle - 2 * Math.PI : angle;
+        }
+
+        public static int SignInt(this double value)
+        {
+            return Math.Sign(value);
+        }
+
+        /// <summary>
+        /// 曲线投影到平面
+        /// </summary>
+        public static IEnumerable BeProjectedByCurve(this Curve curve, Plane plane)
+        {
+            return curve.BeProjectedByCurve(plane.Origin, plane.Normal);
+        }
+
+        public static IEnumerable BeProjectedByCurve(this Curve curve, XYZ origin, XYZ normal)
+        {
+            normal = normal.Normalize();
+            Func<XYZ, XYZ> project = p => p - normal * (p - origin).DotProduct(normal);
+            if (curve is Line)
+            {
+                var line = SafeCreate(project(curve.GetEndPoint(0)), project(curve.GetEndPoint(1)));
+                return line == null ? new List<Curve>() : new List<Curve> { line };
+            }
+            if (curve is Arc arc && arc.Normal.CrossProduct(normal).IsZeroLength())
+                return new List<Curve> { curve.CreateTransformed(Transform.CreateTranslation(project(arc.Center) - arc.Center)) };
+            return new List<Curve>();
         }
     }
 }

@@ -546,9 +546,8 @@ namespace SybeZa.GeometricTool
         /// <returns></returns>
         public int GetHashCode(XYZ pt)
         {
-            // The hash comes from the point's text form, so two points within the tolerance can
-            // still hash differently and be kept apart by hash-based collections.
-            return pt.ToString().GetHashCode();
+            // Points within the tolerance must share a hash, so all points do; Equals decides.
+            return 0;
         }
     }
 }

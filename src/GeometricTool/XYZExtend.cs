@@ -63,5 +63,13 @@ namespace SybeZa.GeometricTool
             double d = UnitUtils.ConvertFromInternalUnits(pt.Z, UnitTypeId.Millimeters);
             return strPreFix + string.Format("({0:F1})", d);
         }
+
+        /// <summary>
+        /// Direction a plan view looks along.
+        /// </summary>
+        public static XYZ ViewDirection()
+        {
+            return XYZ.BasisZ;
+        }
     }
 }

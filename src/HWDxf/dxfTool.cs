@@ -159,7 +159,7 @@ namespace HWDxf
         /// <summary>
         /// Only the origin point and the three basis vectors are drawn, and each vector is drawn
         /// from the world origin rather than from the plane origin; the corner points computed here
-        /// are not used. The colour argument is not applied.
+        /// are not used.
         /// </summary>
         public void Add(Plane ol, AciColor Color = null)
         {
@@ -169,10 +169,10 @@ namespace HWDxf
             XYZ ld = lt.Add(ol.YVec);
             XYZ lt_ = lt.Add(ol.Normal);
             XYZ rd_ = rd.Add(ol.Normal);
-            Add(lt);
-            AddVector(ol.XVec);
-            AddVector(ol.YVec);
-            AddVector(ol.Normal);
+            Add(lt, Color);
+            AddVector(ol.XVec, Color);
+            AddVector(ol.YVec, Color);
+            AddVector(ol.Normal, Color);
         }
         public void Add(Face face, AciColor Color = null)
         {

@@ -61,20 +61,17 @@ namespace SybeZa.RevitTool
                 }
                 catch (Exception ex)
                 {
-                    curveLoop.CreateReversed();
-                    curveLoop.Append(curve);
+                    curveLoop.Append(curve.CreateReversed());
                     adp = true;
                 }
                 finally
                 {
-                    if (adp)
+                    // A closed loop is kept and the next curves start a new one.
+                    if (adp && !curveLoop.IsOpen())
                     {
+                        result.Add(curveLoop);
                         curveLoop = new CurveLoop();
                     }
-                }
-                if (curveLoop.IsOpen())
-                {
-                    result.Add(curveLoop);
                 }
             }
             return result;
@@ -144,7 +141,7 @@ namespace SybeZa.RevitTool
 				{
 					list = ((list != null) ? list.Where((Tuple<int, bool> a) => a.Item1 == i).ToList<Tuple<int, bool>>() : new List<Tuple<int, bool>>());
 				}
-				if ((list == null || func2(list, curveList) == false) && func2(list.Concat(new List<Tuple<int, bool>>
+				if (func2(list.Concat(new List<Tuple<int, bool>>
 				{
 					new Tuple<int, bool>(i, true)
 				}).ToList<Tuple<int, bool>>(), curveList))
@@ -154,7 +151,7 @@ namespace SybeZa.RevitTool
 						new Tuple<int, bool>(i, true)
 					}).ToList<Tuple<int, bool>>();
 				}
-				if ((list == null || func2(list, curveList) == false) && func2(list.Concat(new List<Tuple<int, bool>>
+				else if (func2(list.Concat(new List<Tuple<int, bool>>
 				{
 					new Tuple<int, bool>(i, false)
 				}).ToList<Tuple<int, bool>>(), curveList))

@@ -58,7 +58,7 @@ namespace SybeZa.CommonFunction.Utils
             Level level;
             // The API expects feet, so millimetres are converted first; 3000 mm gives about 9.84
             // ft.
-            level = Level.Create(document, elevation.MmToFeet());
+            level = Level.Create(document, elevation.mmToRevit());
             return level;
         }
 

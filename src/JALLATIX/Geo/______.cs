@@ -102,8 +102,8 @@ namespace JALLATIX.Geo
         {
             // Stored offsets are mapped through the inverse transform and then moved by the new
             // origin, which puts the same shape at a different placement.
-            var spt = this.spt.XYZ.Multiply(CoordinateSystemTrans.Inverse);
-            var ept = this.ept.XYZ.Multiply(CoordinateSystemTrans.Inverse);
+            var spt = CoordinateSystemTrans.Inverse.OfPoint(this.spt.XYZ);
+            var ept = CoordinateSystemTrans.Inverse.OfPoint(this.ept.XYZ);
 
             return Line.CreateBound(
                 spt.Add(CoordinateSystemOrgion), ept.Add(CoordinateSystemOrgion)//经多次测试 建模的xyz点坐标都是世界坐标
@@ -142,9 +142,9 @@ namespace JALLATIX.Geo
         public HWXYZ midPt { get; set; }
         public override Autodesk.Revit.DB.Curve GetCurve(XYZ CoordinateSystemOrgion, Transform CoordinateSystemTrans)
         {
-            var spt = this.spt.XYZ.Multiply(CoordinateSystemTrans.Inverse);
-            var ept = this.ept.XYZ.Multiply(CoordinateSystemTrans.Inverse);
-            var midPt = this.midPt.XYZ.Multiply(CoordinateSystemTrans.Inverse);
+            var spt = CoordinateSystemTrans.Inverse.OfPoint(this.spt.XYZ);
+            var ept = CoordinateSystemTrans.Inverse.OfPoint(this.ept.XYZ);
+            var midPt = CoordinateSystemTrans.Inverse.OfPoint(this.midPt.XYZ);
 
             return Arc.Create(
                 spt.Add(CoordinateSystemOrgion), ept.Add(CoordinateSystemOrgion), midPt.Add(CoordinateSystemOrgion)//经多次测试 建模的xyz点坐标都是世界坐标

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Autodesk.Revit.DB;
+using HWDxf;
+using JALLATIX.Geo;
+using SybeZa.CommonFunction;
+using SybeZa.CommonFunction.Utils;
+using SybeZa.ExtensionsSet;
+using SybeZa.GeometricTool;
+using SybeZa.RevitTool;
+using Xunit;
+
+namespace SybeZa.Tests
+{
+    public class GeometryTests
+    {
+        static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+        static List<Curve> Rect(double x0, double y0, double x1, double y1, double z = 0) => new List<Curve>
+        {
+            Line.CreateBound(P(x0, y0, z), P(x1, y0, z)), Line.CreateBound(P(x1, y0, z), P(x1, y1, z)),
+            Line.CreateBound(P(x1, y1, z), P(x0, y1, z)), Line.CreateBound(P(x0, y1, z), P(x0, y0, z)),
+        };
+
+        static Solid Box(double size, double hole = 0)
+        {
+            var loops = new List<CurveLoop> { CurveLoop.Create(Rect(0, 0, size, size)) };
+            if (hole > 0) loops.Add(CurveLoop.Create(Rect(1, 1, 1 + hole, 1 + hole)));
+            return GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, 1);
+        }
+
+        static PlanarFace Bottom(Solid solid) => solid.Faces.Cast<Face>().OfType<PlanarFace>().First(f => f.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ));
+
+        [Fact]
+        public void B1_CurveExtend()
+        {
+            var line = Line.CreateBound(P(0, 0), P(10, 0));
+            Assert.True(P(1, 0).IsAlmostEqualTo(CurveExtend.GetMidPt(new List<Curve> { Line.CreateBound(P(-1, 0), P(1, 0)), Line.CreateBound(P(1, 0), P(3, 0)), Line.CreateBound(P(3, 0), P(5, 0)) }).Add(P(-1, 0))));
+            Assert.Equal(3, CurveExtend.MoveCurve2Zval(line, 3).GetEndPoint(1).Z);
+            Assert.Equal(0, CurveExtend.Get2DCurveAtXOY(Line.CreateBound(P(0, 0, 5), P(1, 0, 5))).GetEndPoint(0).Z);
+            Assert.Equal(15, line.GetExtensionLine(2, 3).Length, 9);
+            Arc arc = Arc.Create(P(2, 0), P(-2, 0), P(0, 2));
+            Assert.Equal(arc.Length + 1, arc.GetExtensionArc(0.5, 0.5).Length, 6);
+            Assert.Equal(new[] { 3.0, 4, 3 }, CurveExtend.SplitCurveByListPts(line, new List<XYZ> { P(3, 0), P(7, 0), P(5, 1) }).Select(c => Math.Round(c.Length, 6)));
+            Assert.Equal(10, CurveExtend.GetMargeLine(new List<Line> { Line.CreateBound(P(0, 5), P(0, 8)), Line.CreateBound(P(0, 8), P(0, 15)) }).Length, 9);
+            Line overlap = CurveExtend.GetOverlopLine(line, Line.CreateBound(P(5, 0), P(15, 0)));
+            Assert.Equal(5, overlap.Length, 9);
+            Line a = line, b = Line.CreateBound(P(5, 0), P(15, 0));
+            CurveExtend.MakeIndependent(ref a, ref b);
+            Assert.Equal((15.0, 5.0), (Math.Round(a.Length, 9), Math.Round(b.Length, 9)));
+            Arc nearCircle = Arc.Create(P(0, 0), 1, 0, 350.0 / 180 * Math.PI, XYZ.BasisX, XYZ.BasisY);
+            Assert.True(nearCircle.IsCircle());
+            Assert.True(nearCircle.GetCircle2Arc(out Arc half1, out Arc half2));
+            Assert.Equal(Math.PI, half1.Length, 6);
+            Assert.True(half1.GetEndPoint(1).IsAlmostEqualTo(half2.GetEndPoint(0)));
+        }
+
+        [Fact]
+        public void B2_CurveLoopExtend()
+        {
+            var curves = Rect(0, 0, 3, 5);
+            curves.Insert(1, Line.CreateBound(P(3, 0), P(3, 2)));
+            curves[2] = Line.CreateBound(P(3, 2), P(3, 5));
+            CurveLoop loop = CurveLoop.Create(curves);
+            Assert.Equal(4, loop.MergeCollinear().Count());
+            loop.GetXLenAndYWidth(out double x, out double y);
+            Assert.Equal((3.0, 5.0), (x, y));
+            loop.GetMinAndMaxPt(Line.CreateBound(P(0, 0), P(1, 0)), Line.CreateBound(P(0, 0), P(0, 1)), out XYZ min, out XYZ max);
+            Assert.True(min.IsAlmostEqualTo(P(0, 0)) && max.IsAlmostEqualTo(P(3, 5)));
+            Assert.True(MyRectData.IntersectsWith(new MyRectData(2, 2, 0, 0), new MyRectData(3, 3, 2, 2)));
+            Assert.False(MyRectData.IntersectsWith(new MyRectData(2, 2, 0, 0), new MyRectData(4, 4, 3, 3)));
+            var points = new List<XYZ> { P(0, 0), P(0.001, 0), P(1, 0) }.Distinct(new HWXYZCompare()).ToList();
+            Assert.Equal(2, points.Count);
+        }
+
+        [Fact]
+        public void B3_Extensions()
+        {
+            Assert.True(XYZ.BasisX.IsParallel(-XYZ.BasisX));
+            Assert.Equal("(304.8)", P(0, 0, 1).toStrTip_mm());
+            Assert.True(P(2, 0).IsColinearTo(P(5, 0)));
+            Assert.Equal(new[] { P(1, 2), P(1, 7), P(4, 7), P(4, 2) }.Select(p => p.ToString()), new List<XYZ> { P(1, 2), P(4, 7) }.GetRect(XYZ.BasisX, XYZ.BasisY).Select(p => p.ToString()));
+            var xAxis = Line.CreateBound(P(-1, 0), P(1, 0));
+            Assert.True(P(0, 0).IsAlmostEqualTo(xAxis.IntersectWith(Line.CreateBound(P(0, -1), P(0, 1)))));
+            Assert.False(xAxis.IsColinearTo(Line.CreateBound(P(-1, 1), P(1, 1)), 1e-6));
+            Assert.True(xAxis.IsOn(P(0.5, 0), 1e-9));
+            Assert.Equal(1, xAxis.GetOffsetLine(XYZ.BasisY).GetEndPoint(0).Y, 9);
+            Outline box = xAxis.CreateOutline(2, 2);
+            Assert.True(box.MaximumPoint.X - box.MinimumPoint.X > 1.9);
+            Arc arc = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
+            Assert.True(P(0, 1).IsAlmostEqualTo(arc.MidPoint()));
+            Line moved = Transform.CreateTranslation(P(0, 0, 2)).OfLine(xAxis);
+            Assert.Equal(2, moved.GetEndPoint(0).Z, 9);
+            Assert.Equal(4, CurveLoop.Create(Rect(0, 0, 1, 1)).Clone().Count());
+        }
+
+        [Fact]
+        public void B4_JallatixGeoRoundTrip()
+        {
+            var origin = P(10, 10);
+            var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(P(10, 10), P(12, 10)), Arc.Create(P(12, 10), P(10, 10), P(11, 11)) });
+            var serializer = new XmlSerializer(typeof(HWCurveLoop));
+            var text = new StringWriter();
+            serializer.Serialize(text, new HWCurveLoop(loop, origin));
+            var stored = (HWCurveLoop)serializer.Deserialize(new StringReader(text.ToString()));
+            CurveLoop rebuilt = stored.GetCurveLoop(XYZ.Zero, Transform.Identity);
+            Assert.True(P(2, 0).IsAlmostEqualTo(rebuilt.First().GetEndPoint(1)));
+            Assert.IsType<Arc>(rebuilt.Last());
+            Assert.Equal(new GalmeRixform(Transform.CreateTranslation(P(5, 0))), new GalmeRixform(Transform.Identity));
+        }
+
+        [Fact]
+        public void B5_LoopsData()
+        {
+            List<Loop_LoopsData> regions = Loop_LoopsData.FormPlanarFace(Bottom(Box(10, 2)));
+            Assert.Single(regions);
+            Assert.Single(regions[0].inLoops);
+            Assert.Equal(96, Loop_LoopsData.GetArea(regions[0]), 6);
+            var sliver = Rect(0, 0, 10, 10);
+            sliver[1] = Line.CreateBound(P(10, 0), P(10, 0.005));
+            sliver.Insert(2, Line.CreateBound(P(10, 0.005), P(10, 10)));
+            Assert.False(Loop_LoopsData.CheckCurveLoopIsValid(CurveLoop.Create(sliver), 0.01, 0.5));
+            Assert.True(Loop_LoopsData.CheckCurveLoopIsValid(CurveLoop.Create(Rect(0, 0, 1, 1)), 0.01, 0.5));
+        }
+
+        [Fact]
+        public void B6_TransformToXoy()
+        {
+            var plane = Plane.CreateByOriginAndBasis(XYZ.Zero, XYZ.BasisX, P(0, 1, 1).Normalize());
+            var slope = Line.CreateBound(XYZ.Zero, P(0, 1, 1).Normalize());
+            List<Curve> flat = TransformTool.GetCurveListDataInPlane(new[] { slope }, plane);
+            Assert.True(P(0, 1).IsAlmostEqualTo(flat.Single().GetEndPoint(1)));
+            var wall = Plane.CreateByOriginAndBasis(XYZ.Zero, XYZ.BasisZ, XYZ.BasisY);
+            Assert.False(TransformTool.GetTransformByPlane(wall).IsIdentity);
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(ExUtils.CreatePlane(XYZ.BasisX, XYZ.BasisY, XYZ.Zero).Normal));
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(-Bottom(Box(1)).GetFaceNormal()));
+            Assert.Equal(5, CurveLoop.Create(Rect(0, 0, 1, 1)).CreateViaTransform(Transform.CreateTranslation(P(0, 0, 5))).First().GetEndPoint(0).Z);
+        }
+
+        [Fact]
+        public void B7_UtilityToolLoops()
+        {
+            var curves = Rect(0, 0, 2, 2);
+            curves[1] = curves[1].CreateReversed();
+            CurveLoop loop = UtilityTool.CreateCurveLoop(curves);
+            Assert.Equal(4, loop.Count());
+            Assert.False(loop.IsOpen());
+            List<CurveLoop> loops = UtilityTool.CreateCurveLoopList(Rect(0, 0, 1, 1).Concat(Rect(5, 5, 6, 6)).ToList());
+            Assert.Equal(2, loops.Count);
+            XYZ foot = null;
+            Assert.True(UtilityTool.Project(P(3, 4), Line.CreateUnbound(XYZ.Zero, XYZ.BasisX), ref foot));
+            Assert.True(P(3, 0).IsAlmostEqualTo(foot));
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(UtilityTool.CreatePlane(XYZ.Zero, XYZ.BasisX).Normal));
+        }
+
+        [Fact]
+        public void B8_FaceNormals()
+        {
+            Face top = Box(1).Faces.Cast<Face>().OfType<PlanarFace>().First(f => f.Origin.Z > 0.5);
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(((PlanarFace)top).GetPlanarFaceNormal()));
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(top.GetNormal()));
+        }
+
+        [Fact]
+        public void B9_DxfExport()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dxf");
+            var dxf = new dxfTool(path);
+            dxf.Add(Line.CreateBound(XYZ.Zero, P(1, 0)));
+            dxf.Add(Arc.Create(P(1, 0), P(-1, 0), P(0, 1)));
+            dxf.Add(P(0, 0), "A", 100);
+            dxf.Save();
+            string[] lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
+            Assert.Equal("EOF", lines.Last());
+            int vertex = Array.LastIndexOf(lines, "VERTEX");
+            Assert.Equal("304.8", lines[Array.IndexOf(lines, "10", vertex) + 1]);
+            int arc = Array.IndexOf(lines, "ARC");
+            Assert.Equal("304.8", lines[Array.IndexOf(lines, "40", arc) + 1]);
+            Assert.Contains("TEXT", lines);
+        }
+    }
+}
