@@ -102,6 +102,20 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
+        /// Points along the loop from the first curve's start to the last curve's end, each curve
+        /// tessellated and the point two curves share taken once.
+        /// </summary>
+        public static List<XYZ> Tessellate(this CurveLoop curveLoop)
+        {
+            List<XYZ> points = new List<XYZ>();
+            foreach (Curve curve in curveLoop)
+            {
+                points.AddRange(curve.Tessellate().Skip(points.Count == 0 ? 0 : 1));
+            }
+            return points;
+        }
+
+        /// <summary>
         /// The mirror image of the point in the (infinite) line.
         /// </summary>
         public static XYZ Reflect(this XYZ point, Line mirror)

@@ -26,7 +26,7 @@ namespace SybeZa.Algorithm
                 for (int j = 0; j < lengthenGeometry.Count() - 1; j++)
                 {
                     var result = LineIntersectLine(line, Line.CreateBound(lengthenGeometry[j], lengthenGeometry[j + 1]), minDistance, out XYZ intersectPoint);
-                    if (result == LineIntersectState.LineIntersect)
+                    if (result == LineIntersectState.Intersecting)
                     {
                         lst.Add(intersectPoint);
                     }
@@ -95,7 +95,7 @@ namespace SybeZa.Algorithm
                 if (!isEndPointIntersect)
                 {
                     intersectPoint = null;
-                    return LineIntersectState.LineNotIntersect;
+                    return LineIntersectState.NoIntersecting;
                 }
             }
 
@@ -103,12 +103,12 @@ namespace SybeZa.Algorithm
             if (c1 == SetComparisonResult.Disjoint)
             {
                 intersectPoint = null;
-                return LineIntersectState.LineNotIntersect;
+                return LineIntersectState.NoIntersecting;
             }
             else if (c1 == SetComparisonResult.Overlap)
             {
                 intersectPoint = r1.get_Item(0).XYZPoint;
-                return LineIntersectState.LineIntersect;
+                return LineIntersectState.Intersecting;
             }
             else
             {
@@ -117,7 +117,7 @@ namespace SybeZa.Algorithm
                 if (lineL.Distance(lineR.GetEndPoint(1)) < minDistance || lineL.Distance(lineR.GetEndPoint(0)) < minDistance)
                 {
                     intersectPoint = null;
-                    return LineIntersectState.LineNotIntersect;
+                    return LineIntersectState.NoIntersecting;
                 }
 
                 intersectPoint = null;

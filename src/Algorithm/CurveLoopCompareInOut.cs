@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using HWCommonTool4ZK;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

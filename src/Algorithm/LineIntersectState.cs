@@ -13,6 +13,11 @@ namespace SybeZa.Algorithm
         /// <summary>
         /// 线束无相交
         /// </summary>
-        NoIntersecting
+        NoIntersecting,
+
+        /// <summary>
+        /// 线束共线重叠
+        /// </summary>
+        LineAlapLine
     }
 }

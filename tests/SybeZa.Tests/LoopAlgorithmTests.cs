@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using SybeZa.Algorithm;
+using Xunit;
+
+namespace SybeZa.Tests
+{
+    public class LoopAlgorithmTests
+    {
+        static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+        static List<Curve> Polygon(params double[] xy) => Enumerable.Range(0, xy.Length / 2)
+            .Select(i => (Curve)Line.CreateBound(P(xy[2 * i], xy[2 * i + 1]), P(xy[(2 * i + 2) % xy.Length], xy[(2 * i + 3) % xy.Length]))).ToList();
+
+        static CurveLoop Rect(double x0, double y0, double x1, double y1) => CurveLoop.Create(Polygon(x0, y0, x1, y0, x1, y1, x0, y1));
+
+        static CurveLoop LShape() => CurveLoop.Create(Polygon(0, 0, 10, 0, 10, 5, 5, 5, 5, 10, 0, 10));
+
+        static double Area(CurveLoop loop) => CurveLoopTool.CalCulateArea(loop);
+
+        [Fact]
+        public void C1_GetClosedRegions()
+        {
+            var curves = Polygon(0, 0, 10, 0, 10, 10, 0, 10).Select(c => c.CreateTransformed(Transform.CreateTranslation(P(0, 0, 3)))).ToList();
+            curves.Add(Line.CreateBound(P(0, 0, 3), P(10, 10, 3)));
+            foreach (List<CurveLoop> loops in new[] { CloseLoopAlgorithm.GetClosedRegions_Max(curves), CloseLoopAlgorithm.GetClosedRegions_Min(curves) })
+            {
+                Assert.Equal(new[] { 50.0, 50.0 }, loops.Select(l => System.Math.Round(Area(l), 6)));
+                Assert.All(loops, l => Assert.True(l.Count() == 3 && !l.IsOpen() && l.First().GetEndPoint(0).Z == 0));
+            }
+            var fromPoints = CloseLoopAlgorithm.GetClosedRegions_Max(new List<List<XYZ>> { new List<XYZ> { P(0, 0), P(4, 0), P(4, 3) } });
+            Assert.Equal(6, Area(fromPoints.Single()), 6);
+        }
+
+        [Fact]
+        public void C2_AdjustCloseProfilesPrecision()
+        {
+            var profile = new List<Curve>
+            {
+                Line.CreateBound(P(0, 0), P(10, 0)),
+                Arc.Create(P(10.01, 0), P(10, 10), P(15, 5)),
+                Line.CreateBound(P(10, 10.02), P(0, 10)),
+            };
+            List<Curve> result = CloseLoopAlgorithm.AdjustCloseProfilesPrecision(profile);
+            Assert.Equal(3, result.Count);
+            Assert.IsType<Arc>(result[1]);
+            Assert.True(result[0].GetEndPoint(1).IsAlmostEqualTo(result[1].GetEndPoint(0)));
+            Assert.True(result[1].GetEndPoint(1).IsAlmostEqualTo(result[2].GetEndPoint(0)));
+            Assert.True(result[1].Distance(P(15, 5)) < 0.01);
+        }
+
+        [Fact]
+        public void C3_CompareCurveLoopShape()
+        {
+            CurveLoop rect = Rect(0, 0, 2, 1);
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, CurveLoop.CreateViaCopy(rect)));
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0.1, 0, 2, 1.1), false));
+            Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0, 0, 1, 2)));
+            Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
+        }
+
+        [Fact]
+        public void C4_CurveIntersectTool()
+        {
+            Assert.Equal(LineIntersectState.Intersecting, CurveIntersectTool.LineIntersectLine(Line.CreateBound(P(0, 0), P(10, 10)), Line.CreateBound(P(0, 10), P(10, 0)), 1e-6, out XYZ cross));
+            Assert.True(cross.IsAlmostEqualTo(P(5, 5)));
+            Line baseLine = Line.CreateBound(P(0, 0), P(10, 0));
+            Assert.Equal(LineIntersectState.LineAlapLine, CurveIntersectTool.LineIntersectLine(baseLine, Line.CreateBound(P(15, 0), P(5, 0)), 1e-6, out _));
+            Assert.Equal(LineIntersectState.NoIntersecting, CurveIntersectTool.LineIntersectLine(baseLine, Line.CreateBound(P(0, 1), P(10, 2)), 1e-6, out _));
+            Line overlap = CurveIntersectTool.GetOverlopLine(baseLine, Line.CreateBound(P(5, 0), P(15, 0)), 1e-3);
+            Assert.True(overlap.GetEndPoint(0).IsAlmostEqualTo(P(5, 0)) && overlap.GetEndPoint(1).IsAlmostEqualTo(P(10, 0)));
+
+            Line ray = Line.CreateUnbound(P(0, 0), XYZ.BasisX);
+            Assert.False(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(-5, -1), P(-5, 1)), out _));
+            Assert.True(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(5, -1), P(5, 1)), out XYZ hit));
+            Assert.True(hit.IsAlmostEqualTo(P(5, 0)));
+
+            List<XYZ> points = CurveIntersectTool.LineIntersectCurve(Line.CreateBound(P(0, 3), P(10, 3)), Arc.Create(P(10, 0), P(0, 0), P(5, 5)), 1e-6);
+            Assert.Equal(new[] { 1.0, 9.0 }, points.Select(p => System.Math.Round(p.X, 2)).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void C5_PointIsInLoop()
+        {
+            CurveLoop lShape = LShape();
+            Assert.True(CurveLoopTool.PointIsInLoop(P(2, 7), lShape));
+            Assert.True(CurveLoopTool.PointIsInLoop(P(2, 5), lShape));
+            Assert.True(CurveLoopTool.PointIsInLoop(P(10, 2), lShape));
+            Assert.False(CurveLoopTool.PointIsInLoop(P(7, 7), lShape));
+            Assert.False(CurveLoopTool.PointIsInLoop(P(-1, 5), lShape));
+            CurveLoop halfDisc = CurveLoop.Create(new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) });
+            Assert.True(CurveLoopTool.PointIsInLoop(P(0, 4.9), halfDisc));
+            Assert.False(CurveLoopTool.PointIsInLoop(P(4, 4), halfDisc));
+        }
+
+        [Fact]
+        public void C6_LoopNesting()
+        {
+            CurveLoop outer = Rect(0, 0, 20, 20), hole = Rect(5, 5, 10, 10);
+            List<CurveLoopHasHole> groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new List<CurveLoopHasConvexLoops> { new CurveLoopHasConvexLoops(hole, XYZ.BasisZ), new CurveLoopHasConvexLoops(outer, XYZ.BasisZ) });
+            Assert.Same(hole, groups[1].HoleList.Single().OutLoop.CurveLoop);
+            Assert.Empty(groups[0].HoleList);
+            CurveLoopHasHole picked = CurveLoopCompareInOut.GetCurveLoopHasHoleConstainsPoint(new List<CurveLoop> { outer, hole }, P(1, 1), XYZ.BasisZ);
+            Assert.Same(outer, picked.OutLoop.CurveLoop);
+            Assert.Single(picked.HoleList);
+            Assert.True(picked.IsSub(new CurveLoopHasConvexLoops(hole, XYZ.BasisZ)));
+        }
+
+        [Fact]
+        public void LoopNesting_ConcaveOutlineAndIsland()
+        {
+            var lShape = new CurveLoopHasConvexLoops(LShape(), XYZ.BasisZ);
+            Assert.False(lShape.IsConvex);
+            Assert.Equal(new[] { 37.5, 37.5 }, lShape.ConvexLoopTupleCenterPointList.Select(t => System.Math.Round(Area(CurveLoop.Create(Polygon(t.Item1.SelectMany(p => new[] { p.X, p.Y }).ToArray()))), 6)).OrderBy(a => a));
+            var loops = new[] { LShape(), Rect(1, 1, 3, 3), Rect(1.5, 1.5, 2.5, 2.5) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList();
+            List<CurveLoopHasHole> groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(loops);
+            Assert.Same(loops[1], groups[0].HoleList.Single().OutLoop);
+            Assert.Same(loops[2], groups[1].HoleList.Single().OutLoop);
+        }
+
+        [Fact]
+        public void C7_CurveLoopFittingTool()
+        {
+            List<Curve> square = Polygon(0, 0, 10, 0, 10, 10, 0, 10);
+            var shuffled = new List<Curve> { square[2], square[0].CreateReversed(), square[3], square[1] };
+            CurveLoop loop = CurveLoopFittingTool.ConnectCurveListToCurveLoop(shuffled);
+            Assert.True(loop.Count() == 4 && !loop.IsOpen() && shuffled.Count == 0);
+            var withStray = new List<Curve> { square[0], Line.CreateBound(P(50, 50), P(60, 50)), square[1] };
+            Assert.Equal(2, CurveLoopFittingTool.ConnectCurveList(withStray).Count);
+            Assert.Single(withStray);
+
+            CurveLoop fromPoints = CurveLoopFittingTool.ConvertPointsToCurveLoop(new List<XYZ> { P(0, 0), P(10, 0), P(10, 10), P(0, 10) });
+            Assert.True(fromPoints.Count() == 4 && !fromPoints.IsOpen());
+            Assert.True(CurveLoopFittingTool.CheckCurveLoopIsValid(fromPoints, 0.01, 0.01));
+            Assert.False(CurveLoopFittingTool.CheckCurveLoopIsValid(Rect(0, 0, 10, 0.005), 0.01, 0.1));
+
+            var points = new List<XYZ> { P(0, 0), P(0.001, 0), P(5, 0), P(10, 0), P(10, 10) };
+            CurveLoopFittingTool.FitPointList(ref points, true, 0.01, 1.0 / 180 * System.Math.PI);
+            Assert.Equal(new[] { P(0.001, 0), P(10, 0), P(10, 10) }.Select(p => p.ToString()), points.Select(p => p.ToString()));
+        }
+    }
+}
