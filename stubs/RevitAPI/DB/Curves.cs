@@ -471,22 +471,9 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class CurveArray : IEnumerable
+    public class CurveArray : ApiArray<Curve>
     {
-        private readonly List<Curve> items = new List<Curve>();
-
-        public CurveArray() { }
-
-        public int Size => items.Count;
-
-        public Curve get_Item(int index)
-        {
-            if (index < 0 || index >= items.Count) throw new RvtRange("index");
-            return items[index];
-        }
-
         public void Append(Curve item) { GeomTol.NotNull(item, "item"); items.Add(item); }
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     internal static class CurveMath

@@ -416,21 +416,23 @@ namespace Autodesk.Revit.DB
         public double Distance { get; }
     }
 
-    public class IntersectionResultArray : IEnumerable
+    public class IntersectionResultArray : ApiArray<IntersectionResult>
     {
-        private readonly List<IntersectionResult> items = new List<IntersectionResult>();
+        public void Append(IntersectionResult item) { GeomTol.NotNull(item, "item"); items.Add(item); }
+    }
 
-        public IntersectionResultArray() { }
+    public abstract class ApiArray<T> : IEnumerable
+    {
+        internal readonly List<T> items = new List<T>();
 
         public int Size => items.Count;
 
-        public IntersectionResult get_Item(int index)
+        public T get_Item(int index)
         {
             if (index < 0 || index >= items.Count) throw new RvtRange("index");
             return items[index];
         }
 
-        public void Append(IntersectionResult item) { GeomTol.NotNull(item, "item"); items.Add(item); }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 }

@@ -52,56 +52,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class EdgeArray : IEnumerable
-    {
-        internal readonly List<Edge> items = new List<Edge>();
+    public class EdgeArray : ApiArray<Edge> { }
 
-        public EdgeArray() { }
+    public class EdgeArrayArray : ApiArray<EdgeArray> { }
 
-        public int Size => items.Count;
-
-        public Edge get_Item(int index)
-        {
-            if (index < 0 || index >= items.Count) throw new RvtRange("index");
-            return items[index];
-        }
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
-
-    public class EdgeArrayArray : IEnumerable
-    {
-        internal readonly List<EdgeArray> items = new List<EdgeArray>();
-
-        public EdgeArrayArray() { }
-
-        public int Size => items.Count;
-
-        public EdgeArray get_Item(int index)
-        {
-            if (index < 0 || index >= items.Count) throw new RvtRange("index");
-            return items[index];
-        }
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
-
-    public class FaceArray : IEnumerable
-    {
-        internal readonly List<Face> items = new List<Face>();
-
-        public FaceArray() { }
-
-        public int Size => items.Count;
-
-        public Face get_Item(int index)
-        {
-            if (index < 0 || index >= items.Count) throw new RvtRange("index");
-            return items[index];
-        }
-
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-    }
+    public class FaceArray : ApiArray<Face> { }
 
     public class MeshTriangle
     {
