@@ -24,6 +24,8 @@ namespace SybeZa.Algorithm
 
             //基本状态数值
             var isConnectedFinish = false;
+            // curveID indexes the remaining curveList and is used only to seed the chain when the
+            // result is empty.
             var curveID = 0;
 
             //First, we need to revise the connect point for current point

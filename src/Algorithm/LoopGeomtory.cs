@@ -40,8 +40,9 @@ namespace SybeZa.Algorithm
                 }
             }
 
-            // 排序
-            m_VexterNodes = lstCLS.OrderBy(p => p.m_Vector.DistanceTo(baseV)).ToList();
+            // 排序 (vertices as far from the corner, e.g. two corners of a square, by X then Y, so
+            // the order does not depend on where or which way the loop runs)
+            m_VexterNodes = lstCLS.OrderBy(p => p.m_Vector.DistanceTo(baseV).Round(6)).ThenBy(p => p.m_Vector.X.Round(6)).ThenBy(p => p.m_Vector.Y.Round(6)).ToList();
         }
 
         public bool Compare(LoopGeomtory other, bool isContainsReflect)

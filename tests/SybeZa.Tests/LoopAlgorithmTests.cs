@@ -56,6 +56,7 @@ namespace SybeZa.Tests
             CurveLoop rect = Rect(0, 0, 2, 1);
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, CurveLoop.CreateViaCopy(rect)));
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0.1, 0, 2, 1.1), false));
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(Rect(0, 0, 1, 1), CurveLoop.Create(Polygon(0, 1, 1, 1, 1, 0, 0, 0))));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0, 0, 1, 2)));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
         }
