@@ -10,7 +10,7 @@ namespace SybeZa.Algorithm
     /// 曲线环的重叠数据
     /// 作为该曲线环与其他曲线环的重叠数据的管理类
     /// </summary>
-    public class CurveLoopOverlapData
+    public partial class CurveLoopOverlapData
     {
         /// <summary>
         /// 是否正反重叠
@@ -107,7 +107,7 @@ namespace SybeZa.Algorithm
         {
             // The threshold matches TryProcessCurveLoop; a null or degenerate curve counts as no
             // overlap, not as an error.
-            if(curve is null || curve.GetExactLength() < 1e-5)
+            if(curve is null || curve.Length < 1e-5)
             {
                 return false;
             }
@@ -149,7 +149,7 @@ namespace SybeZa.Algorithm
 
             foreach (var item in CurveOverLapDataList)
             {
-                overLapCurveList.AddRange(item.GetOriginalOverlapCurveList());
+                overLapCurveList.AddRange(item.GetOverLapCurveList());
             }
 
             return overLapCurveList;
@@ -165,7 +165,7 @@ namespace SybeZa.Algorithm
 
             foreach (var item in CurveOverLapDataList)
             {
-                notOverLapCurveList.AddRange(item.GetAllNotOverLapCurve());
+                notOverLapCurveList.AddRange(item.GetNotOverLapCurveList());
             }
 
             return notOverLapCurveList;
@@ -181,7 +181,7 @@ namespace SybeZa.Algorithm
 
             foreach (var item in CurveOverLapDataList)
             {
-                overLapCurveOnAnotherCurveList.AddRange(item.OverLapCurveListOnAnotherCurve);
+                overLapCurveOnAnotherCurveList.AddRange(item.GetOverLapCurveListOnAnotherCurve());
             }
 
             return overLapCurveOnAnotherCurveList;

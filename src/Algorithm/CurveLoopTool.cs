@@ -103,12 +103,12 @@ namespace SybeZa.Algorithm
 
                 var curveLine0 = MainCurve as Line;
                 var curveLine1 = otherCurve as Line;
-                var isSameDirection = curveLine0.Direction.IsSameDirection(curveLine1.Direction);
+                var isSameDirection = CurveLoopFittingTool.IsSameDirection(curveLine0.Direction, curveLine1.Direction);
                 if (isSameDirection == false)
                 {
                     return false;
                 }
-                var result0 = curveLine0.Direction.IsSameDirection(curveLine1.Direction, 1);
+                var result0 = CurveLoopFittingTool.IsSameDirection(curveLine0.Direction, curveLine1.Direction, 1);
                 if (result0 == false) return false;
 
                 var intersectionResult2 = curveLine0.Project(curveLine1.Evaluate(0, true));

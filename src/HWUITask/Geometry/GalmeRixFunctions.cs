@@ -42,5 +42,15 @@ namespace HWUITask.Geometry
                 curveList.Add(Line.CreateBound(chainEnd, chainStart));
             }
         }
+
+        public static bool IsEqual_XYZ(XYZ a, XYZ b, double tolerance)
+        {
+            return a.DistanceTo(b) <= tolerance;
+        }
+
+        public static bool IsEqual_double(double a, double b)
+        {
+            return a.IsEqual_double(b);
+        }
     }
 }

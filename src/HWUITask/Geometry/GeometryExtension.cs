@@ -17,5 +17,13 @@ namespace HWUITask.Geometry
                 .First(a => typeof(IList<Curve>).IsAssignableFrom(a.FieldType));
             ((IList<Curve>)curvesField.GetValue(curveLoop)).Clear();
         }
+
+        /// <summary>
+        /// Equal within 1e-6.
+        /// </summary>
+        public static bool IsEqual_double(this double a, double b)
+        {
+            return System.Math.Abs(a - b) < 1e-6;
+        }
     }
 }
