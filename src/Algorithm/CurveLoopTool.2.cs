@@ -69,8 +69,6 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static CurveLoop ConvertComplexCurveLoopToSimple(CurveLoop complexCurveLoop)
         {
-            // CurveLoop.Create needs the lines to join end to end; the closing segment that
-            // ConvertComplexCurveToLines adds can break this for an open curve.
             return CurveLoop.Create(ConvertComplexCurveListToSimple(complexCurveLoop.ToList()));
         }
 
@@ -86,15 +84,15 @@ namespace SybeZa.Algorithm
                 return new List<Line>();
             }
 
-            // The last tessellated point is dropped; the lambda below closes back to the first
-            // point, so a closed curve is rebuilt as a closed polygon. For an open curve this adds
-            // a segment from its end back to its start.
+            // A closed curve drops its repeated last point and the lambda below closes back to the
+            // first point; an open curve keeps its points and is not closed.
+            var isClosed = complexCurve.GetEndPoint(0).IsAlmostEqualTo(complexCurve.GetEndPoint(1));
             var result = complexCurve.Tessellate()
-                .Take(complexCurve.Tessellate().Count - 1)
+                .Take(complexCurve.Tessellate().Count - (isClosed ? 1 : 0))
                 .Where(a => !a.IsZeroLength()).ToList();
 
             // 相邻的点
-            var lines = result.Select((a, i) =>
+            var lines = result.Take(isClosed ? result.Count : result.Count - 1).Select((a, i) =>
             {
                 // The last point wraps around to index 0 to close the polygon; e.g. 4 points give
                 // segments 0-1, 1-2, 2-3 and 3-0.

@@ -86,9 +86,10 @@ namespace SybeZa.Algorithm
                         var tryEndToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(0), 1e-4);
                         var tryEndToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(1), 1e-4);
 
-                        // Both ends match within 1e-4, in either order, so the other line covers
-                        // this one exactly and the whole curve counts as overlapped.
-                        if ((tryStartToStart || tryStartToEnd) && (tryEndToStart || tryEndToEnd))
+                        // Both ends match within 1e-4, so the other line covers this one exactly and
+                        // the whole curve counts as overlapped; a reversed copy only when reverse
+                        // overlap counts.
+                        if ((tryStartToStart && tryEndToEnd) || (IsCareResverseOverLap && tryStartToEnd && tryEndToStart))
                         {
                             MaxParameter = MinParameter;
                             IsFull = true;
@@ -111,38 +112,31 @@ namespace SybeZa.Algorithm
                 var result0 = CurveLoopFittingTool.IsSameDirection(curveLine0.Direction, curveLine1.Direction, 1);
                 if (result0 == false) return false;
 
-                var intersectionResult2 = curveLine0.Project(curveLine1.Evaluate(0, true));
-                var direction = intersectionResult2.XYZPoint - curveLine0.Evaluate(0, false);
-                var projectDistance = direction.GetLength();
-                var crossResult = curveLine0.Direction.CrossProduct(direction.Normalize());
-                // Collinear means the other line's start point projects onto this line's start,
-                // within a distance of 0.0001 and a cross product below 0.001.
-                if (crossResult.GetLength() < 0.001 && projectDistance < 0.0001)
+                var direction = curveLine1.Evaluate(0, true) - curveLine0.Evaluate(0, false);
+                // Collinear means the other line's start lies within 0.0001 of this line.
+                var projectDistance = curveLine0.Direction.CrossProduct(direction).GetLength();
+                if (projectDistance < 0.0001)
                 {
+                    // The other line's ends projected onto this bound line, so clamped to [0, Length].
+                    var tmpParameters = new double[2];
                     var tmpCounter = 0;
                     for (int i = 0; i < 2; i++)
                     {
                         var intersectionResult = curveLine0.Project(curveLine1.GetEndPoint(i));
                         if (intersectionResult != null)
                         {
-                            // Both end points of the other line must project within [0, Length];
-                            // partial overlaps are not recorded.
-                            if (intersectionResult.Parameter >= 0 && intersectionResult.Parameter <= MainCurve.Length)
-                            {
-                                tmpCounter++;
-                            }
+                            tmpParameters[i] = intersectionResult.Parameter;
+                            tmpCounter++;
                         }
                     }
 
-                    if (tmpCounter == 2)
+                    if (tmpCounter == 2 && Math.Abs(tmpParameters[1] - tmpParameters[0]) > 1e-6)
                     {
                         if (IsCareResverseOverLap == false && GalmeRixFunctions.IsEqual_double(-1, curveLine0.Direction.DotProduct(curveLine1.Direction)))
                         {
                             return false;
                         }
-                        // The recorded region always spans the whole main line, not just the
-                        // overlapped part.
-                        ParameterRegionList.Add(new ParameterRegion(0, (Double)MainCurve.Length, otherCurve));
+                        ParameterRegionList.Add(new ParameterRegion(tmpParameters[0], tmpParameters[1], otherCurve));
                         return true;
                     }
                 }
@@ -282,8 +276,7 @@ namespace SybeZa.Algorithm
             // and the end of the curve.
             paramterList.Add(new Tuple<double, double>(isInitMin, isInitMin));
             paramterList.Add(new Tuple<double, double>(isInitMax, isInitMax));
-            // Regions are sorted by start only and are not merged. A region nested inside an
-            // earlier, longer one can produce a piece that the earlier region actually covers.
+            // Regions are sorted by start; overlapping ones are merged as the loop walks them.
             paramterList = paramterList.OrderBy(a => a.Item1).ToList();
 
             {
@@ -291,6 +284,8 @@ namespace SybeZa.Algorithm
                 {
                     if (paramterList[i + 1].Item1 <= paramterList[i].Item2)
                     {
+                        // The covered stretch carries on to the farther of the two ends.
+                        paramterList[i + 1] = new Tuple<double, double>(paramterList[i + 1].Item1, Math.Max(paramterList[i + 1].Item2, paramterList[i].Item2));
                         continue; //没有覆盖范围的情况
                     }
 

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using SybeZa.Algorithm;
+using Xunit;
+
+namespace SybeZa.Tests
+{
+    public class LoopToolTests
+    {
+        static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+        static CurveLoop Poly(params XYZ[] pts) =>
+            CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Length])).ToList());
+
+        [Fact]
+        public void C8_CurveLoopOverlapData()
+        {
+            CurveLoop square = Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2));
+            var data = new CurveLoopOverlapData(square);
+            Assert.True(data.TryProcessCurveLoop(Poly(P(2, 0), P(4, 0), P(4, 1), P(2, 1))));
+            data.ReCalculateOverlapLength();
+            data.UpdateData();
+            Assert.False(data.IsFull);
+            Assert.Equal(7, data.GetNotOverLapCurveList().Sum(c => c.Length), 9);
+            Assert.Contains(data.GetNotOverLapCurveList(), c => c.GetEndPoint(0).IsAlmostEqualTo(P(2, 1)) && c.GetEndPoint(1).IsAlmostEqualTo(P(2, 2)));
+
+            var same = new CurveLoopOverlapData(square);
+            same.TryProcessCurveLoop(Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2)));
+            same.UpdateData();
+            Assert.True(same.IsFull);
+        }
+
+        [Fact]
+        public void CurveOverLapData_CollinearAndDirectionRules()
+        {
+            var edge = new CurveOverLapData(Line.CreateBound(P(0, 0), P(4, 0)));
+            Assert.False(edge.TryProcessCurve(Line.CreateBound(P(1, 1), P(3, 1))));
+            Assert.False(edge.TryProcessCurve(Line.CreateBound(P(5, 0), P(6, 0))));
+            Assert.True(edge.TryProcessCurve(Line.CreateBound(P(1, 0), P(3, 0))));
+            Assert.Equal(new[] { 1.0, 1.0 }, edge.GetNotOverLapCurveList().Select(c => Math.Round(c.Length, 9)));
+
+            CurveLoop square = Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2));
+            Assert.True(CurveLoopOverlapData.IsSameCurveLoop(square, Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2))));
+            Assert.False(CurveLoopOverlapData.IsSameCurveLoop(square, Poly(P(0, 0), P(0, 2), P(2, 2), P(2, 0))));
+        }
+
+        [Fact]
+        public void C9_CurveLoopTool()
+        {
+            Arc half = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
+            List<Line> lines = CurveLoopTool.ConvertComplexCurveToLines(half);
+            Assert.True(lines.First().GetEndPoint(0).IsAlmostEqualTo(P(1, 0)) && lines.Last().GetEndPoint(1).IsAlmostEqualTo(P(-1, 0)));
+            Assert.IsType<Arc>(CurveLoopTool.ConvertComplexCurveLoopToSimple(CurveLoop.Create(new List<Curve> { half, Line.CreateBound(P(-1, 0), P(1, 0)) })).First());
+
+            var lShape = new List<XYZ> { P(0, 0), P(2, 0), P(2, 1), P(1, 1), P(1, 2), P(0, 2) };
+            List<List<XYZ>> convex = CurveLoopTool.SplitConcavePolygonToConvexList(lShape, XYZ.BasisZ);
+            Assert.True(convex.Count >= 2);
+            Assert.Equal(3, convex.Sum(p => CurveLoopTool.CalCulateArea(Poly(p.ToArray()))), 9);
+
+            CurveLoop square = Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2));
+            Assert.False(CurveLoopTool.ConvertLoopToTimeSequence(CurveLoopTool.CloneCurveLoop(square), XYZ.BasisZ).IsCounterclockwise(XYZ.BasisZ));
+            Assert.True(square.IsCounterclockwise(XYZ.BasisZ));
+            Assert.Equal(3, CurveLoopTool.TransformCurveLoop(square, 3).First().GetEndPoint(0).Z);
+            Assert.Equal(1, CurveLoopTool.TransformCurveLoop(square, Transform.CreateTranslation(P(1, 0))).First().GetEndPoint(0).X);
+            var withHole = new Loop_LoopsData(square, new List<CurveLoop> { Poly(P(0.5, 0.5), P(1, 0.5), P(1, 1), P(0.5, 1)) });
+            Assert.Equal(3.75, CurveLoopTool.CalculateTupleLoopsArea(new List<Loop_LoopsData> { withHole }), 9);
+        }
+    }
+}
