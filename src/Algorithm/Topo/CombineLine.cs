@@ -24,6 +24,29 @@ namespace SybeZa.Algorithm.Topo
             m_lines = lines;
         }
 
+        private double m_xRate;
+        private double m_yRate;
+        private Autodesk.Revit.DB.Transform m_transform;
+
+        /// <summary>
+        /// xRate and yRate place RightValues within the plan box of the lines' endpoints;
+        /// transform (may be null) maps that point.
+        /// </summary>
+        public CombineLine(List<Autodesk.Revit.DB.Line> lines, double xRate, double yRate, Autodesk.Revit.DB.Transform transform) : this(lines)
+        {
+            m_xRate = xRate;
+            m_yRate = yRate;
+            m_transform = transform;
+        }
+
+        public Autodesk.Revit.DB.XYZ RightValues()
+        {
+            List<Autodesk.Revit.DB.XYZ> pts = m_lines.SelectMany(p => new[] { p.GetEndPoint(0), p.GetEndPoint(1) }).ToList();
+            double minX = pts.Min(p => p.X), minY = pts.Min(p => p.Y);
+            Autodesk.Revit.DB.XYZ pt = new Autodesk.Revit.DB.XYZ(minX + (pts.Max(p => p.X) - minX) * m_xRate, minY + (pts.Max(p => p.Y) - minY) * m_yRate, pts.Min(p => p.Z));
+            return m_transform == null ? pt : m_transform.OfPoint(pt);
+        }
+
         private void InitialCEdge(CEdge curEdge, Autodesk.Revit.DB.XYZ curPt,
            CEdge preEdge, CEdge nextEdge)
         {

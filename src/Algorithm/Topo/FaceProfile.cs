@@ -77,9 +77,9 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Checks that the source curves chain in list order. Each curve's first overlapping
-        /// neighbour must be the one after the last accepted neighbour, and the neighbouring
-        /// endpoints must meet within 1e-9.
+        /// Checks that the source curves chain in list order into a closed loop. The first curve
+        /// after each curve that touches it must be the next one, and the neighbouring endpoints
+        /// must meet within 1e-9.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DoPreValid()
@@ -87,7 +87,7 @@ namespace SybeZa.Algorithm.Topo
             int i = 0;
             foreach (Curve curve in m_srcCurves)
             {
-                int k = m_srcCurves.FindIndex(p =>
+                int k = m_srcCurves.FindIndex(i + 1, p =>
                   {
                       IntersectionResultArray presultArray;
                       if (!p.Equals(curve) && (curve.Clone().Intersect(p, out presultArray) == SetComparisonResult.Overlap))
@@ -113,7 +113,7 @@ namespace SybeZa.Algorithm.Topo
                         }
                         // For the first curve, closure is checked against the end of the last
                         // curve.
-                        if (k == 0)
+                        if (k == 1)
                         {
                             if ((m_srcCurves.Last().GetEndPoint(1) - curve.GetEndPoint(0)).GetLength() > 1e-9)
                             {
@@ -127,7 +127,7 @@ namespace SybeZa.Algorithm.Topo
                                 return false;
                             }
                         }
-                        if ((m_srcCurves[k + 1].GetEndPoint(1) - curve.GetEndPoint(0)).GetLength() > 1e-9)
+                        if ((m_srcCurves[k].GetEndPoint(0) - curve.GetEndPoint(1)).GetLength() > 1e-9)
                         {
                             return false;
                         }
@@ -151,11 +151,11 @@ namespace SybeZa.Algorithm.Topo
             // ends, and the first two curves must also join.
             if (i == m_srcCurves.Count - 2)
             {
-                if ((m_srcCurves.Last().GetEndPoint(1) - m_srcCurves.GetRange(0, m_srcCurves.Count - 1).Last().GetEndPoint(0)).GetLength() > 1e-9)
+                if ((m_srcCurves.Last().GetEndPoint(0) - m_srcCurves.GetRange(0, m_srcCurves.Count - 1).Last().GetEndPoint(1)).GetLength() > 1e-9)
                 {
                     return false;
                 }
-                if ((m_srcCurves[1].GetEndPoint(1) - m_srcCurves[0].GetEndPoint(0)).GetLength() > 1e-9)
+                if ((m_srcCurves[1].GetEndPoint(0) - m_srcCurves[0].GetEndPoint(1)).GetLength() > 1e-9)
                 {
                     return false;
                 }

@@ -20,6 +20,7 @@ namespace SybeZa.Algorithm.Topo
         private XYZ m_normal;
         private List<FitEdge> m_fitEdges; 
         private double m_nTolerance;
+        private Arc m_arc;
         public List<Autodesk.Revit.DB.Curve> OutCurves
         {
             get => m_outCurves;
@@ -157,6 +158,7 @@ namespace SybeZa.Algorithm.Topo
 
                     if (TryFitArc(firstEdge, secEdge, preCenter, radius))
                     {
+                        curArc = firstEdge.m_bArc ? m_arc : null;
                         break;
                     }
                 }
@@ -232,7 +234,7 @@ namespace SybeZa.Algorithm.Topo
                     if (Math.Abs(nDis - pt.DistanceTo(ptList[i])) > 0.0635001d)
                         bIn = false;
                 }
-                Arc arc = Arc.Create(line2Start, line2MoveStart, pt);
+                Arc arc = m_arc = Arc.Create(line2Start, line2MoveStart, pt);
                 if (preCenter != null)
                 {
                    nDis = preCenter.DistanceTo(pt);

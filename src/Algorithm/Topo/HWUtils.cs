@@ -28,7 +28,7 @@ namespace SybeZa.Algorithm.Topo
         {
             // The plane normal comes from the endpoints of the first two lines, so the list needs
             // at least two lines, or lines[1] throws.
-            TXYZ dirZ = (lines[1].GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct((lines[1].GetEndPoint(0) - lines[0].GetEndPoint(0)).CrossProduct(lines[0].GetEndPoint(1) - lines[1].GetEndPoint(0))).Normalize();
+            TXYZ dirZ = (lines[1].GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(lines[1].GetEndPoint(0) - lines[0].GetEndPoint(0)).Normalize();
 
             lines.RemoveAll(l =>
             {
@@ -38,15 +38,15 @@ namespace SybeZa.Algorithm.Topo
                 {
                     return false;
                 }
-                if (dir.IsAlmostNormalTo(dirZ))
+                if (!dir.IsAlmostNormalTo(dirZ))
                 {
                     return true;
                 }
 
-                TLine opLine = l.CreateOpposite();
+                TLine opLine = l.CreateReversed() as TLine;
                 int k = lines.FindIndex(s =>
                 {
-                    if (s.EqualDir(l) || s.EqualDir(opLine))
+                    if (s != l && (s.EqualDir(l) || s.EqualDir(opLine)))
                     {
                         return true;
                     }
@@ -64,7 +64,7 @@ namespace SybeZa.Algorithm.Topo
             });
             // The sketch plane passes through the start of the last remaining line. If the filter
             // removed every line, Last() throws.
-            Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, dirZ.CreatePlane(lines.Last().GetEndPoint(0)));
+            Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(dirZ, lines.Last().GetEndPoint(0)));
             foreach (TLine line in lines)
             {
                 Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(line, destSketchPlane);
@@ -118,9 +118,9 @@ namespace SybeZa.Algorithm.Topo
             // The plane is built from the first two arcs, so at least two arcs are required or
             // srcArcs[1] throws. Tessellate()[3] also needs the first arc to yield at least four
             // points.
-            XYZ normal = (srcArcs[1].Center - srcArcs[0].Center).CrossProduct((srcArcs[1].Center - srcArcs[0].Evaluate(0.5, true)).CrossProduct(srcArcs[0].Center - srcArcs[0].Tessellate()[3])).Normalize();
+            XYZ normal = (srcArcs[1].Center - srcArcs[0].Evaluate(0.5, true)).CrossProduct(srcArcs[0].Center - srcArcs[0].Tessellate()[3]).Normalize();
             XYZ point = srcArcs[0].Center;
-            Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, normal.CreatePlane(point));
+            Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(normal, point));
             // The original curves are drawn on the plane, not the tessellated lines.
             foreach (Curve curve in curves)
             {
@@ -318,7 +318,7 @@ namespace SybeZa.Algorithm.Topo
                 }
                 int j = outLines.FindIndex(p =>
                 {
-                    if (p.EqualDir(l) || p.EqualDir(l.CreateOpposite()))
+                    if (p.EqualDir(l) || p.EqualDir(l.CreateReversed() as TLine))
                     {
                         return true;
                     }
@@ -328,9 +328,10 @@ namespace SybeZa.Algorithm.Topo
                 // holds its matching kept line, or it starts a new group with that line.
                 if (j != -1)
                 {
-                    if (lineX.FindIndex(p => p.Contains(outLines[j])) != -1)
+                    TLine lj = outLines[j];
+                    if (lineX.FindIndex(p => p.Contains(lj)) != -1)
                     {
-                        lineX[lineX.FindIndex(p => p.Contains(outLines[j]))].Add(l);
+                        lineX[lineX.FindIndex(p => p.Contains(lj))].Add(l);
                     }
                     else
                     {
@@ -352,18 +353,8 @@ namespace SybeZa.Algorithm.Topo
                 {
                     return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
                 });
-                int si = outLines.FindIndex(p => p == lines2.First());
-                int ei = outLines.FindIndex(p => p == lines2.Last());
-                // The group's end lines are flipped where needed, so the first starts nearest
-                // outLines[si]'s start and the last ends nearest outLines[ei]'s end.
-                if ((outLines[si].GetEndPoint(0) - lines2.Last().GetEndPoint(0)).GetLength() < (outLines[si].GetEndPoint(0) - lines2.Last().GetEndPoint(1)).GetLength())
-                {
-                    lines2[lines2.Count - 1] = TLine.CreateBound(lines2.Last().GetEndPoint(1), lines2.Last().GetEndPoint(0));
-                }
-                if ((outLines[ei].GetEndPoint(1) - lines2.First().GetEndPoint(1)).GetLength() < (outLines[ei].GetEndPoint(1) - lines2.First().GetEndPoint(0)).GetLength())
-                {
-                    lines2[0] = TLine.CreateBound(lines2.First().GetEndPoint(1), lines2.First().GetEndPoint(0));
-                }
+                int si = outLines.FindIndex(p => lines2.Contains(p));
+                int ei = si;
                 // The range is removed from the top index down so the lower indexes stay valid,
                 // then the group is inserted at si.
                 for (int k = ei; k >= si; --k)
@@ -375,8 +366,8 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Each loop's host face is taken from its first edge, so an empty loop throws. A loop with
-        /// no inner relation throws ApplicationException and aborts the whole call.
+        /// Each loop is taken with the loops it contains, and the inner loops of that group are
+        /// returned (RootInnerLoop).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<TopoEdge>> GetMaxLoopInnerEdges(List<List<TopoEdge>> loops)
@@ -385,10 +376,11 @@ namespace SybeZa.Algorithm.Topo
             List<List<TopoEdge>> outLoops = new List<List<TopoEdge>>();
             foreach (List<TopoEdge> edges in loops)
             {
-                entity = new LoopEntity(edges, (Face)edges[0].HostFace);
-                if (entity.InnerRelation() != null)
+                entity = new LoopEntity(loops.FindAll(s => s == edges || TopoCommon.OutLoopContainsInnerLoop(edges, s)));
+                entity.CalculateEntityBlock();
+                if (entity.RootInnerLoop != null)
                 {
-                    outLoops.AddRange(entity.InnerRelation());
+                    outLoops.AddRange(entity.RootInnerLoop);
                 }
                 else
                 {

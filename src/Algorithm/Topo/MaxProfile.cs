@@ -22,7 +22,7 @@ namespace SybeZa.Algorithm.Topo
         private List<List<TLine>> m_wLineLoops = new List<List<TLine>>();
         private List<TLine> m_wLoop;
         private List<Curve> m_wCurveLoop;
-        private List<List<Curve>> m_curveLoops;
+        private List<List<Curve>> m_curveLoops = new List<List<Curve>>();
         public List<List<TLine>> WLineLoops
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -130,8 +130,10 @@ namespace SybeZa.Algorithm.Topo
             }
             if (values.Count > 1)
             {
-                m_wLineLoops.Add(values);
+                m_wLineLoops.Add(m_wLoop = values);
             }
+            Fit2ArcCurve();
+            m_wCurveLoop = m_curveLoops.FirstOrDefault();
         }
 
         /// <summary>
@@ -287,8 +289,9 @@ namespace SybeZa.Algorithm.Topo
             // contains it, the index goes negative and the sort throws.
             m_wLineLoops.Sort((p, s) =>
             {
-                return (s[s.FindIndex(r => !r.PointOnSegment(point3)) - 1].GetEndPoint(1) - p[p.FindIndex(r => !r.PointOnSegment(point3)) - 1].GetEndPoint(1)).CrossProduct(point3 - p[p.FindIndex(r => !r.PointOnSegment(point3)) - 1].GetEndPoint(1)).Z.CompareTo(0);
+                return (s[s.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) - 1].GetEndPoint(1) - p[p.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) - 1].GetEndPoint(1)).CrossProduct(point3 - p[p.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) - 1].GetEndPoint(1)).Z.CompareTo(0);
             });
+            Fit2ArcCurve();
         }
 
         /// <summary>

@@ -5,9 +5,7 @@ using TTransform = Autodesk.Revit.DB.Transform;
 using TXYZ = Autodesk.Revit.DB.XYZ;
 using TLine = Autodesk.Revit.DB.Line;
 using SybeZa.GeometricTool;
-using SybeZa.Algorithm.Space.Intersection;
 using SybeZa.Algorithm.Space;
-using SybeZa.Algorithm.Space.PLSegment;
 using System.Runtime.CompilerServices;
 using SybeZa.Algorithm.Space.Direction;
 using Autodesk.Revit.DB;
@@ -61,6 +59,7 @@ namespace SybeZa.Algorithm.Topo
                 // A closing segment from the last end back to the first start closes the local
                 // outline.
                 m_LocalLines.Add(Line.CreateBound(m_LocalLines.Last().GetEndPoint(1), m_LocalLines[0].GetEndPoint(0)));
+                m_wLineLoops.Add(m_LocalLines);
             }
 
             if (m_wLineLoops.Count > 0)

@@ -144,8 +144,6 @@ namespace SybeZa.Algorithm.Topo
                 Autodesk.Revit.DB.Line curLine = Autodesk.Revit.DB.Line.CreateBound(edge.EdgeKey.start, edge.EdgeKey.end);
                 IntersectionResultArray intersectionArray;
                 SetComparisonResult comparelResult = line.Intersect(curLine, out intersectionArray);
-                if (comparelResult == SetComparisonResult.Overlap)
-                    return true;
                 if (intersectionArray != null && intersectionArray.Size > 0)
                 {
                     XYZ ptCross = intersectionArray.get_Item(0).XYZPoint;

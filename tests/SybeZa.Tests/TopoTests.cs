@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using SybeZa.Algorithm.Topo;
+using SybeZa.GeometricTool;
+using Xunit;
+
+namespace SybeZa.Tests
+{
+    public class TopoTests
+    {
+        static XYZ P(double x, double y) => new XYZ(x, y, 0);
+
+        static List<Curve> Poly(params XYZ[] p) => p.Select((q, i) => (Curve)Line.CreateBound(q, p[(i + 1) % p.Length])).ToList();
+
+        static List<TopoEdge> Edges(List<Curve> curves) => curves.Select(c => new TopoEdge(c.GetEndPoint(0), c.GetEndPoint(1))).ToList();
+
+        static int Draw(System.Action<Document> draw)
+        {
+            var doc = new Document();
+            var t = new Transaction(doc, "draw");
+            t.Start();
+            draw(doc);
+            t.Commit();
+            return new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).Count();
+        }
+
+        [Fact]
+        public void C12_HWUtils()
+        {
+            var square = Poly(P(0, 0), P(1, 0), P(1, 1), P(0, 1));
+            Assert.True(HWUtils.TranslationCurves(square, P(2, 0))[1].GetEndPoint(1).IsAlmostEqualTo(P(3, 1)));
+            Assert.True(HWUtils.IsPointOnSegment(P(1, 0), Line.CreateBound(P(0, 0), P(4, 0))));
+            Assert.True(HWUtils.Tesselate2Lines(square)[0].GetEndPoint(0).IsAlmostEqualTo(P(1, 0)));
+            HWUtils.RemoveCollinearLines(square.Cast<Line>().ToList(), out List<Line> lines);
+            Assert.Equal(4, lines.Count);
+            // Area in square feet times UnitConvertHelper.convert2mm, signed by the winding.
+            Assert.Equal(UnitConvertHelper.convert2mm, HWUtils.CalcuArea(square), 6);
+            Assert.Equal(-UnitConvertHelper.convert2mm, HWUtils.CalcuArea(Poly(P(0, 0), P(0, 1), P(1, 1), P(1, 0))), 6);
+            Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
+            Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
+            Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);
+            // An open chain is closed by MinProfile in the frame of its first line and point3.
+            var loop = HWUtils.MakeStructureMinLoop(square.Take(3).ToList(), P(0, 1)).Single();
+            Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 1)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
+            var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
+            Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
+            Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square.Cast<Line>().ToList(), doc)));
+        }
+
+        [Fact]
+        public void C12_DrawModelCurveOnArcsPlane()
+        {
+            var ring = new List<Curve>
+            {
+                Arc.Create(P(2, 0), P(-2, 0), P(0, 2)), Line.CreateBound(P(-2, 0), P(-1, 0)),
+                Arc.Create(P(-1, 0), P(1, 0), P(0, 1)), Line.CreateBound(P(1, 0), P(2, 0)),
+            };
+            Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(ring, doc)));
+        }
+
+        [Fact]
+        public void C12_InnerLoopsOnlyInsideTheirLoop()
+        {
+            var side = Edges(Poly(P(0, 0.2), P(1, 0.2), P(1, 0.8), P(0, 0.8)));
+            var right = Edges(Poly(P(3, 0), P(4, 0), P(4, 1), P(3, 1)));
+            Assert.Empty(HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { right, side }));
+        }
+
+        [Fact]
+        public void C12_ValidFaceProfileNeedsClosedOrderedChain()
+        {
+            var sq = Poly(P(0, 0), P(1, 0), P(1, 1), P(0, 1));
+            Assert.False(HWUtils.MakeValidFaceProfile(sq.Take(3).ToList(), out _));
+            Assert.False(HWUtils.MakeValidFaceProfile(new List<Curve> { sq[0], sq[2], sq[1], sq[3] }, out _));
+            Assert.True(HWUtils.MakeValidFaceProfile(Poly(P(0, 0), P(2, 0), P(0, 2)), out _));
+        }
+    }
+}
