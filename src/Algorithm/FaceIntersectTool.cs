@@ -18,7 +18,7 @@ namespace SybeZa.Algorithm
         /// <summary>
         /// 判断重复交点的最小距离
         /// </summary>
-        public static double MinDistance;
+        public static double MinDistance = MathTool.mmToRevit(1);
 
         /// <summary>
         /// 两个平面求交，计算平面的交线
@@ -42,7 +42,7 @@ namespace SybeZa.Algorithm
             // fails.
             Line boundLine = PlaneIntersect(planeA, planeB);
             // A zero cross product means the normals are parallel. PlaneIntersect returns null in
-            // that case, so this branch returns an empty list and the hole loops are never read.
+            // that case, so this branch returns an empty list and the face loops are never read.
             bool formIntersect = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
             if (formIntersect)
             {
@@ -65,11 +65,8 @@ namespace SybeZa.Algorithm
                 // 求B的有效参数化范围
                 var rangesB = ClaclulateRangeInPlanarFace(tupleLoopsB, boundLine, planarFaceB.FaceNormal);
 
-                // The ranges of A and B are listed together, not intersected. Every range from
-                // either face becomes its own segment, so overlapping pieces can show up twice.
-                List<Tuple<double, double>> rangesAB = new List<Tuple<double, double>>();
-                rangesAB.AddRange(rangesA);
-                rangesAB.AddRange(rangesB);
+                // 求A与B共同的参数化范围
+                List<Tuple<double, double>> rangesAB = CombineRanges(rangesA, rangesB, (inA, inB) => inA && inB);
 
                 if (rangesAB.Any())
                 {
@@ -79,8 +76,6 @@ namespace SybeZa.Algorithm
                         // because it has no normalized range.
                         XYZ pt1 = boundLine.Evaluate(item.Item1, false);
                         XYZ pt2 = boundLine.Evaluate(item.Item2, false);
-                        // CreateBound throws when both ends coincide. A zero-length range from a
-                        // single touching point would make it throw here.
                         Line cutLine = Line.CreateBound(pt1, pt2);
                         returnValue.Add(cutLine);
                     }
@@ -119,11 +114,9 @@ namespace SybeZa.Algorithm
             // 有平面相交交线 才进入求算
             if (boundLine != null)
             {
-                // The whole loop is used here, including its outer boundary. The face version only
-                // looks at hole loops.
                 var rangesA = GetCurveLoopOverLapAndIntersectCurveRanges(curveLoopA, boundLine, planeA.Normal);
                 var rangesB = GetCurveLoopOverLapAndIntersectCurveRanges(curveLoopB, boundLine, planeB.Normal);
-                var rangesAB = rangesA.Concat(rangesB).ToList();
+                var rangesAB = CombineRanges(rangesA, rangesB, (inA, inB) => inA && inB);
 
                 if (rangesAB.Any())
                 {
@@ -148,20 +141,52 @@ namespace SybeZa.Algorithm
         private static List<Tuple<double, double>> ClaclulateRangeInPlanarFace(List<Loop_LoopsData> tupleLoops_A,
             Line boundLine, XYZ normal)
         {
-            // Collects ranges from the inside loops of every outer loop. The outer boundaries
-            // themselves add nothing.
+            // Each outer loop's ranges less the ranges inside its holes.
             List<Tuple<double, double>> returnValue = new List<Tuple<double, double>>();
 
             foreach (Loop_LoopsData outLoopData in tupleLoops_A)
             {
-                var ins = outLoopData.insideLoops;
+                var ranges = GetCurveLoopOverLapAndIntersectCurveRanges(outLoopData.outLoop, boundLine, normal);
+                var ins = outLoopData.inLoops;
                 if (ins != null)
                 {
                     foreach (CurveLoop loop_Item in ins)
                     {
-                        var ranges = GetCurveLoopOverLapAndIntersectCurveRanges(loop_Item, boundLine, normal);
-                        returnValue.AddRange(ranges);
+                        var holeRanges = GetCurveLoopOverLapAndIntersectCurveRanges(loop_Item, boundLine, normal);
+                        ranges = CombineRanges(ranges, holeRanges, (inOut, inHole) => inOut && !inHole);
                     }
+                }
+                returnValue.AddRange(ranges);
+            }
+
+            return returnValue;
+        }
+
+        /// <summary>
+        /// 组合两组参数范围：保留 keep(在A内, 在B内) 为真的分段，短于MinDistance的分段舍去
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static List<Tuple<double, double>> CombineRanges(List<Tuple<double, double>> rangesA,
+            List<Tuple<double, double>> rangesB, Func<bool, bool, bool> keep)
+        {
+            List<Tuple<double, double>> returnValue = new List<Tuple<double, double>>();
+            List<double> cuts = rangesA.Concat(rangesB).SelectMany(a => new[] { a.Item1, a.Item2 }).OrderBy(a => a).ToList();
+            for (int i = 0; i + 1 < cuts.Count; i++)
+            {
+                double middle = (cuts[i] + cuts[i + 1]) / 2;
+                if (cuts[i + 1] - cuts[i] < MinDistance ||
+                    !keep(rangesA.Any(a => a.Item1 <= middle && middle <= a.Item2), rangesB.Any(a => a.Item1 <= middle && middle <= a.Item2)))
+                {
+                    continue;
+                }
+                if (returnValue.Any() && cuts[i] - returnValue.Last().Item2 < MinDistance)
+                {
+                    returnValue[returnValue.Count - 1] = new Tuple<double, double>(returnValue.Last().Item1, cuts[i + 1]);
+                }
+                else
+                {
+                    returnValue.Add(new Tuple<double, double>(cuts[i], cuts[i + 1]));
                 }
             }
 
@@ -589,9 +614,9 @@ namespace SybeZa.Algorithm
                 CurveLoop newOutLoop = TransformCurveLoop(item.outLoop, transfrom);
                 List<CurveLoop> newInLoops = new List<CurveLoop>();
 
-                if (item.insideLoops != null)
+                if (item.inLoops != null)
                 {
-                    foreach (var cl in item.insideLoops)
+                    foreach (var cl in item.inLoops)
                     {
                         CurveLoop tmp = TransformCurveLoop(cl, transfrom);
                         newInLoops.Add(tmp);

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
+using SybeZa.GeometricTool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,8 +38,8 @@ namespace SybeZa.Algorithm
                     XYZ nexStartPt = nexUnit.m_OffsetedCurve.GetEndPoint(0);
                     // With a plane given, both joining ends are projected onto it first, so sloped
                     // edges are intersected within that plane.
-                    curEndPt = plane.ProjectOntoPlane(curEndPt, faceNomal);
-                    nexStartPt = plane.ProjectOntoPlane(nexStartPt, faceNomal);
+                    curEndPt = plane.ProjectOnto(curEndPt);
+                    nexStartPt = plane.ProjectOnto(nexStartPt);
 
                     curDir = curEndPt - (curUnit.m_OffsetedCurve.GetEndPoint(0));
                     nexDir = nexStartPt - (nexUnit.m_OffsetedCurve.GetEndPoint(1));
@@ -131,72 +132,25 @@ namespace SybeZa.Algorithm
                         continue; //增加一个新的切线
                     }
 
-                    // After the current curve is added, the previous curve is re-trimmed to end
-                    // exactly where this one starts.
-                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(0);
+                    // The line just added starts where the previous curve ends (their corner), so
+                    // the chain stays closed; the first line starts at its corner with the last curve.
+                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(1);
                     //上一个的endpoint相接
                     if (newCurves.Count - 2 >= 0)
                     {
                         var lastCurve = newCurves[newCurves.Count - 2];
                         var lastEndPoint = lastCurve.GetEndPoint(1);
-                        if (lastCurve is Line)
-                        {
-                            newCurves[newCurves.Count - 2] = Line.CreateBound(lastCurve.GetEndPoint(0), curStartPoint);
-                        }
-                        else if (lastCurve is Arc)
-                        {
-                            var arc = lastCurve as Arc;
-                            var middlePoint = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
-                            newCurves[newCurves.Count - 2] = Arc.Create(
-                                lastCurve.GetEndPoint(0),
-                                curStartPoint,
-                                middlePoint
-                            );
-                        }
+                        newCurves[newCurves.Count - 1] = Line.CreateBound(lastEndPoint, curStartPoint);
                     }
                     else
                     {
                         //曲线分割点，需要新建curve
                         //标准要求，首位相接
-                        var lastCurve = curUnit.m_OffsetedCurve;
-                        // For the first curve, this picks the end that does not coincide (within
-                        // 1e-4) with the new start, so the new segment has non-zero length.
-                        var lastIndex = curUnit.m_OffsetedCurve.GetEndPoint(0).DistanceTo(curStartPoint) < 0.0001
-                            ? 1
-                            : 0;
-                        if (lastCurve is Line)
+                        var lastUnit = curveUnits[curveUnits.Count - 1];
+                        XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
+                        if (CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint))
                         {
-                            newCurves.Add(
-                                Line.CreateBound(
-                                    lastCurve.GetEndPoint(lastIndex),
-                                    curStartPoint
-                                )
-                            );
-                        }
-                        else if (lastCurve is Arc)
-                        {
-                            var arc = lastCurve as Arc;
-
-                            try
-                            {
-                                var middlePoint = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
-                                newCurves.Add(
-                                Arc.Create(
-                                    lastCurve.GetEndPoint(lastIndex),
-                                    curStartPoint,
-                                    middlePoint
-                                )
-                                );
-                            }
-                            catch (Exception ex)
-                            {
-                                newCurves.Add(
-                                Line.CreateBound(
-                                    lastCurve.GetEndPoint(lastIndex),
-                                    curStartPoint
-                                )
-                                );
-                            }
+                            newCurves[0] = Line.CreateBound(lastEndPoint, curStartPoint);
                         }
                     }
                 }
@@ -275,31 +229,24 @@ namespace SybeZa.Algorithm
                         return false; //增加一个新的切线
                     }
 
-                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(0);
+                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(1);
                     //上一个的endpoint相接
-                    if (newCurves.Count - 1 >= 0)
+                    if (newCurves.Count - 2 >= 0)
                     {
                         var lastCurve = newCurves[newCurves.Count - 2];
                         var lastEndPoint = lastCurve.GetEndPoint(1);
-                        if (lastCurve is Line)
-                        {
-                            newCurves[newCurves.Count - 2] = Line.CreateBound(lastCurve.GetEndPoint(0), curStartPoint);
-                        }
-                        else if (lastCurve is Arc)
-                        {
-                            var arc = lastCurve as Arc;
-                            var middlePoint = arc.Evaluate(arc.GetEndParameter(0) / 2, false);
-                            newCurves[newCurves.Count - 2] = Arc.Create(
-                                lastCurve.GetEndPoint(0),
-                                curStartPoint,
-                                middlePoint
-                            );
-                        }
+                        newCurves[newCurves.Count - 1] = Line.CreateBound(lastEndPoint, curStartPoint);
                     }
                     else
                     {
-                        errorMsg = "偏移曲线只有一个";
-                        return false;
+                        //曲线分割点，需要新建curve
+                        //标准要求，首位相接
+                        var lastUnit = curveUnits[curveUnits.Count - 1];
+                        XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
+                        if (CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint))
+                        {
+                            newCurves[0] = Line.CreateBound(lastEndPoint, curStartPoint);
+                        }
                     }
                 }
                 else
@@ -331,7 +278,7 @@ namespace SybeZa.Algorithm
                 for (int i = 0; i < newCurves.Count;) // 排除闭合时产生的轻微交叉
                 {
                     var nexi = (i + 1) % newCurves.Count;
-                    if (newCurves[i].GetEndPoint(1) != newCurves[nexi].GetEndPoint(0) &&
+                    if (!newCurves[i].GetEndPoint(1).IsAlmostEqualTo(newCurves[nexi].GetEndPoint(0)) &&
                          newCurves[i].GetEndPoint(1).DistanceTo(newCurves[nexi].GetEndPoint(0)) < min_tol)
                     {
                         newCurves[i] = Line.CreateBound(newCurves[i].GetEndPoint(0), newCurves[nexi].GetEndPoint(0));
@@ -451,8 +398,8 @@ namespace SybeZa.Algorithm
 
         /// <summary>
         /// A line moves sideways along Direction × normal. With direction +X and normal +Z that is
-        /// -Y, so a positive offset moves the line toward -Y. Arc ends are moved along the normal
-        /// by offset. For any other curve type both properties stay null.
+        /// -Y, so a positive offset moves the line toward -Y. An arc moves the same way, along its
+        /// tangent × normal, to a concentric arc. For any other curve type both properties stay null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CurveUnit2(Curve curve, double offset, XYZ nomal)
@@ -482,7 +429,9 @@ namespace SybeZa.Algorithm
                 if (flag4)
                 {
                     Arc arc = (Arc)curve;
-                    Arc offsetedArc = Arc.Create(curve.GetEndPoint(0) + offset * nomal.Normalize(), curve.GetEndPoint(1) + offset * nomal.Normalize(), arc.Center);
+                    // Each point moves along tangent × normal, as a line's ends do.
+                    Func<double, XYZ> offsetPoint = t => arc.Evaluate(t, true) + arc.ComputeDerivatives(t, true).BasisX.CrossProduct(nomal).Normalize() * offset;
+                    Arc offsetedArc = Arc.Create(offsetPoint(0), offsetPoint(1), offsetPoint(0.5));
                     bool flag5 = offsetedArc == null;
                     if (flag5)
                     {
