@@ -49,7 +49,7 @@ namespace SybeZa.Tests
         }
 
         [Fact]
-        public void C12_DrawModelCurveOnArcsPlane()
+        public void DrawModelCurve_ArcsKeepTheirPlane()
         {
             var ring = new List<Curve>
             {
@@ -60,7 +60,7 @@ namespace SybeZa.Tests
         }
 
         [Fact]
-        public void C12_InnerLoopsOnlyInsideTheirLoop()
+        public void GetMaxLoopInnerEdges_OnlyLoopsInside()
         {
             var side = Edges(Poly(P(0, 0.2), P(1, 0.2), P(1, 0.8), P(0, 0.8)));
             var right = Edges(Poly(P(3, 0), P(4, 0), P(4, 1), P(3, 1)));
@@ -68,7 +68,7 @@ namespace SybeZa.Tests
         }
 
         [Fact]
-        public void C12_ValidFaceProfileNeedsClosedOrderedChain()
+        public void MakeValidFaceProfile_NeedsClosedOrderedChain()
         {
             var sq = Poly(P(0, 0), P(1, 0), P(1, 1), P(0, 1));
             Assert.False(HWUtils.MakeValidFaceProfile(sq.Take(3).ToList(), out _));
