@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.ApplicationServices
 {
-    public class Application
+    public partial class Application
     {
         public Creation.Application Create { get; } = new Creation.Application();
     }
@@ -12,7 +12,7 @@ namespace Autodesk.Revit.ApplicationServices
 
 namespace Autodesk.Revit.Creation
 {
-    public class Application
+    public partial class Application
     {
         public Options NewGeometryOptions() => new Options();
     }

@@ -6,7 +6,7 @@ namespace Autodesk.Revit.Attributes
     public enum TransactionMode { Automatic = 0, Manual = 1, ReadOnly = 2 }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public class TransactionAttribute : Attribute
+    public partial class TransactionAttribute : Attribute
     {
         public TransactionAttribute(TransactionMode mode) { Mode = mode; }
         public TransactionMode Mode { get; }

@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DB
 {
     public enum TransactionStatus { Uninitialized = 0, Started = 1, RolledBack = 2, Committed = 3 }
 
-    public class Transaction : IDisposable
+    public partial class Transaction : IDisposable
     {
         readonly Document document;
         TransactionStatus status = TransactionStatus.Uninitialized;
@@ -40,7 +40,7 @@ namespace Autodesk.Revit.Creation
 {
     using Autodesk.Revit.DB;
 
-    public class Document
+    public partial class Document
     {
         readonly DB.Document document;
         internal Document(DB.Document document) { this.document = document; }

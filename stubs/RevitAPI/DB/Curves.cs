@@ -17,7 +17,7 @@ namespace Autodesk.Revit.DB
         internal virtual GeometryObject TransformedBy(Transform t) => this;
     }
 
-    public class Point : GeometryObject
+    public partial class Point : GeometryObject
     {
         private Point(XYZ coord) { Coord = coord; }
 
@@ -32,7 +32,7 @@ namespace Autodesk.Revit.DB
         internal override GeometryObject TransformedBy(Transform t) => new Point(t.OfPoint(Coord));
     }
 
-    public abstract class Curve : GeometryObject
+    public abstract partial class Curve : GeometryObject
     {
         internal double t0, t1;
         internal bool bound;
@@ -192,7 +192,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Line : Curve
+    public partial class Line : Curve
     {
         private XYZ origin, dir;
 
@@ -250,7 +250,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Arc : Curve
+    public partial class Arc : Curve
     {
         private XYZ center, xDir, yDir;
         private double radius;
@@ -351,7 +351,7 @@ namespace Autodesk.Revit.DB
         internal override Curve Reversed() => new Arc(center, radius, xDir, -yDir, -t1, -t0) { bound = bound };
     }
 
-    public class CurveLoop : IEnumerable<Curve>
+    public partial class CurveLoop : IEnumerable<Curve>
     {
         private readonly List<Curve> curves = new List<Curve>();
 
@@ -457,7 +457,7 @@ namespace Autodesk.Revit.DB
         internal IList<Curve> Curves => curves;
     }
 
-    public class CurveLoopIterator : IEnumerator<Curve>
+    public partial class CurveLoopIterator : IEnumerator<Curve>
     {
         private readonly List<Curve> curves;
         private int pos = -1;
@@ -471,7 +471,7 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class CurveArray : ApiArray<Curve>
+    public partial class CurveArray : ApiArray<Curve>
     {
         public void Append(Curve item) { GeomTol.NotNull(item, "item"); items.Add(item); }
     }

@@ -39,7 +39,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class XYZ
+    public partial class XYZ
     {
         private readonly double x, y, z;
 
@@ -131,7 +131,7 @@ namespace Autodesk.Revit.DB
             string.Format(CultureInfo.InvariantCulture, "({0:F9}, {1:F9}, {2:F9})", x, y, z);
     }
 
-    public class UV
+    public partial class UV
     {
         private readonly double u, v;
 
@@ -145,7 +145,7 @@ namespace Autodesk.Revit.DB
             string.Format(CultureInfo.InvariantCulture, "({0:F9}, {1:F9})", u, v);
     }
 
-    public class Transform
+    public partial class Transform
     {
         private XYZ origin = XYZ.Zero, bx = XYZ.BasisX, by = XYZ.BasisY, bz = XYZ.BasisZ;
 
@@ -273,11 +273,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public abstract class Surface
+    public abstract partial class Surface
     {
     }
 
-    public class Plane : Surface
+    public partial class Plane : Surface
     {
         private Plane(XYZ origin, XYZ x, XYZ y)
         {
@@ -328,7 +328,7 @@ namespace Autodesk.Revit.DB
         internal double SignedDistance(XYZ p) => (p - Origin).DotProduct(Normal);
     }
 
-    public class BoundingBoxXYZ
+    public partial class BoundingBoxXYZ
     {
         private Transform transform = Transform.Identity;
 
@@ -343,7 +343,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class BoundingBoxUV
+    public partial class BoundingBoxUV
     {
         public BoundingBoxUV() { Min = new UV(); Max = new UV(); }
         public BoundingBoxUV(double minU, double minV, double maxU, double maxV) { Min = new UV(minU, minV); Max = new UV(maxU, maxV); }
@@ -352,7 +352,7 @@ namespace Autodesk.Revit.DB
         public UV Max { get; set; }
     }
 
-    public class Outline
+    public partial class Outline
     {
         public Outline(XYZ minimumPoint, XYZ maximumPoint)
         {
@@ -403,7 +403,7 @@ namespace Autodesk.Revit.DB
         Equal = 64
     }
 
-    public class IntersectionResult
+    public partial class IntersectionResult
     {
         internal IntersectionResult(XYZ point, UV uv, double parameter, double distance)
         {
@@ -416,12 +416,12 @@ namespace Autodesk.Revit.DB
         public double Distance { get; }
     }
 
-    public class IntersectionResultArray : ApiArray<IntersectionResult>
+    public partial class IntersectionResultArray : ApiArray<IntersectionResult>
     {
         public void Append(IntersectionResult item) { GeomTol.NotNull(item, "item"); items.Add(item); }
     }
 
-    public abstract class ApiArray<T> : IEnumerable
+    public abstract partial class ApiArray<T> : IEnumerable
     {
         internal readonly List<T> items = new List<T>();
 

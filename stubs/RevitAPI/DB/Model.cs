@@ -7,19 +7,19 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Category
+    public partial class Category
     {
         public Category(BuiltInCategory id, string name) { Id = new ElementId((int)id); Name = name; }
         public ElementId Id { get; }
         public string Name { get; }
     }
 
-    public class ElementType : Element
+    public partial class ElementType : Element
     {
         public ElementType(Document document) : base(document) { }
     }
 
-    public class Material : Element
+    public partial class Material : Element
     {
         Material(Document document) : base(document) { }
 
@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Level : Element
+    public partial class Level : Element
     {
         Level(Document document, double elevation) : base(document) { Elevation = elevation; }
         public double Elevation { get; set; }
@@ -42,7 +42,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class SketchPlane : Element
+    public partial class SketchPlane : Element
     {
         readonly Plane plane;
         SketchPlane(Document document, Plane plane) : base(document) { this.plane = plane; }
@@ -55,7 +55,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class DirectShape : Element
+    public partial class DirectShape : Element
     {
         DirectShape(Document document) : base(document) { }
 
@@ -74,13 +74,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class LinkElementId
+    public partial class LinkElementId
     {
         public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; }
         public ElementId HostElementId { get; }
     }
 
-    public class Part : Element
+    public partial class Part : Element
     {
         readonly List<ElementId> sources;
         Part(Document document, IEnumerable<ElementId> sources) : base(document) { this.sources = sources.ToList(); }
@@ -101,7 +101,7 @@ namespace Autodesk.Revit.DB
 
     public enum FindReferenceTarget { Element = 0, Mesh = 1, Edge = 2, Curve = 3, Face = 4, All = 5 }
 
-    public class Reference
+    public partial class Reference
     {
         public Reference(Element element) : this(element, null) { }
         internal Reference(Element element, GeometryObject target) { ElementId = element.Id; Target = target; }
@@ -109,26 +109,26 @@ namespace Autodesk.Revit.DB
         internal GeometryObject Target { get; }
     }
 
-    public abstract class ElementFilter
+    public abstract partial class ElementFilter
     {
         public abstract bool PassesFilter(Element element);
     }
 
-    public class ElementClassFilter : ElementFilter
+    public partial class ElementClassFilter : ElementFilter
     {
         readonly Type type;
         public ElementClassFilter(Type type) { this.type = type; }
         public override bool PassesFilter(Element element) => type.IsInstanceOfType(element);
     }
 
-    public class ElementCategoryFilter : ElementFilter
+    public partial class ElementCategoryFilter : ElementFilter
     {
         readonly ElementId category;
         public ElementCategoryFilter(BuiltInCategory category) { this.category = new ElementId(category); }
         public override bool PassesFilter(Element element) => element.Category?.Id == category;
     }
 
-    public class BoundingBoxIntersectsFilter : ElementFilter
+    public partial class BoundingBoxIntersectsFilter : ElementFilter
     {
         readonly Outline outline;
         public BoundingBoxIntersectsFilter(Outline outline) { this.outline = outline; }
@@ -140,7 +140,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class FilteredElementCollector : IEnumerable<Element>
+    public partial class FilteredElementCollector : IEnumerable<Element>
     {
         IEnumerable<Element> elements;
         public FilteredElementCollector(Document document) { elements = document.Elements.ToList(); }
@@ -157,7 +157,7 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class View : Element
+    public partial class View : Element
     {
         public View(Document document) : base(document) { }
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;

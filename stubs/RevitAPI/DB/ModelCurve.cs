@@ -2,7 +2,7 @@
 // curve is an element of a document that holds one geometry curve.
 namespace Autodesk.Revit.DB
 {
-    public class ModelCurve : Element
+    public partial class ModelCurve : Element
     {
         internal ModelCurve(Document document, Curve curve) : base(document)
         {

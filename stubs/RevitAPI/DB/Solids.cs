@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB
         Fine = 3
     }
 
-    public class Options
+    public partial class Options
     {
         public Options() { }
 
@@ -52,13 +52,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class EdgeArray : ApiArray<Edge> { }
+    public partial class EdgeArray : ApiArray<Edge> { }
 
-    public class EdgeArrayArray : ApiArray<EdgeArray> { }
+    public partial class EdgeArrayArray : ApiArray<EdgeArray> { }
 
-    public class FaceArray : ApiArray<Face> { }
+    public partial class FaceArray : ApiArray<Face> { }
 
-    public class MeshTriangle
+    public partial class MeshTriangle
     {
         private readonly Mesh mesh;
         private readonly int[] idx;
@@ -72,7 +72,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Mesh : GeometryObject
+    public partial class Mesh : GeometryObject
     {
         internal readonly List<XYZ> vertices;
         internal readonly List<int[]> triangles;
@@ -134,7 +134,7 @@ namespace Autodesk.Revit.DB
         internal abstract double VolumeTerm { get; }
     }
 
-    public class PlanarFace : Face
+    public partial class PlanarFace : Face
     {
         private readonly Plane plane;
 
@@ -214,7 +214,7 @@ namespace Autodesk.Revit.DB
 
     // Surface swept by the straight segments joining c0(u) to c1(u), u the normalized parameter.
     // Its edge loop runs along c0, up to c1, back along c1 and down again.
-    public class RuledFace : Face
+    public partial class RuledFace : Face
     {
         private readonly Curve c0, c1;
 
@@ -328,7 +328,7 @@ namespace Autodesk.Revit.DB
         internal override double VolumeTerm => Integrate(d => d.Origin.DotProduct(d.BasisZ) / 3);
     }
 
-    public class Solid : GeometryObject
+    public partial class Solid : GeometryObject
     {
         private readonly FaceArray faces = new FaceArray();
 
@@ -368,7 +368,7 @@ namespace Autodesk.Revit.DB
         internal override GeometryObject TransformedBy(Transform t) => new Solid(faces.items.Select(f => f.TransformedFace(t)).ToList());
     }
 
-    public static class SolidUtils
+    public static partial class SolidUtils
     {
         public static Solid CreateTransformed(Solid solid, Transform transform)
         {
@@ -379,7 +379,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public static class GeometryCreationUtilities
+    public static partial class GeometryCreationUtilities
     {
         public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
             => CreateExtrusionGeometry(profileLoops, extrusionDir, extrusionDist, new SolidOptions());
@@ -478,7 +478,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         private readonly List<GeometryObject> objects;
 
@@ -492,7 +492,7 @@ namespace Autodesk.Revit.DB
         internal override GeometryObject TransformedBy(Transform t) => GetTransformed(t);
     }
 
-    public class GeometryInstance : GeometryObject
+    public partial class GeometryInstance : GeometryObject
     {
         private readonly GeometryElement symbol;
         private readonly Transform transform;

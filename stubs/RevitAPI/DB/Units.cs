@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace Autodesk.Revit.DB
 {
-    public class ForgeTypeId : IEquatable<ForgeTypeId>
+    public partial class ForgeTypeId : IEquatable<ForgeTypeId>
     {
         public ForgeTypeId() : this("") { }
         public ForgeTypeId(string typeId) { TypeId = typeId ?? ""; }
@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => TypeId;
     }
 
-    public static class UnitTypeId
+    public static partial class UnitTypeId
     {
         public static ForgeTypeId Feet { get; } = new ForgeTypeId("autodesk.unit.unit:feet-1.0.1");
         public static ForgeTypeId FeetFractionalInches { get; } = new ForgeTypeId("autodesk.unit.unit:feetFractionalInches-1.0.0");
@@ -34,7 +34,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Degrees { get; } = new ForgeTypeId("autodesk.unit.unit:degrees-1.0.1");
     }
 
-    public static class SpecTypeId
+    public static partial class SpecTypeId
     {
         public static ForgeTypeId Length { get; } = new ForgeTypeId("autodesk.spec.aec:length-1.0.0");
         public static ForgeTypeId Area { get; } = new ForgeTypeId("autodesk.spec.aec:area-1.0.0");
@@ -52,7 +52,7 @@ namespace Autodesk.Revit.DB
 
     public enum UnitSystem { Imperial = 0, Metric = 1 }
 
-    public static class UnitUtils
+    public static partial class UnitUtils
     {
         // Internal units: feet for lengths, radians for angles; factor = internal value per unit.
         static readonly Dictionary<ForgeTypeId, double> PerUnit = new Dictionary<ForgeTypeId, double>
@@ -86,7 +86,7 @@ namespace Autodesk.Revit.DB
         public static bool IsUnit(ForgeTypeId id) => id != null && PerUnit.ContainsKey(id);
     }
 
-    public class FormatOptions
+    public partial class FormatOptions
     {
         public FormatOptions() : this(UnitTypeId.Feet) { }
         public FormatOptions(ForgeTypeId unitTypeId) { unit = unitTypeId; }
@@ -98,7 +98,7 @@ namespace Autodesk.Revit.DB
         public void SetUnitTypeId(ForgeTypeId unitTypeId) => unit = unitTypeId;
     }
 
-    public class Units
+    public partial class Units
     {
         readonly Dictionary<ForgeTypeId, FormatOptions> options = new Dictionary<ForgeTypeId, FormatOptions>();
         public Units(UnitSystem unitSystem)
@@ -112,7 +112,7 @@ namespace Autodesk.Revit.DB
         public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions formatOptions) => options[specTypeId] = formatOptions;
     }
 
-    public static class UnitFormatUtils
+    public static partial class UnitFormatUtils
     {
         static readonly Dictionary<ForgeTypeId, string> Symbols = new Dictionary<ForgeTypeId, string>
         {

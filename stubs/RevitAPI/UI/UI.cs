@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.UI
 {
-    public class UIDocument
+    public partial class UIDocument
     {
         public UIDocument(Document document) { Document = document; }
         public Document Document { get; }
@@ -18,18 +18,18 @@ namespace Autodesk.Revit.UI
 {
     using System.Collections.Generic;
 
-    public class UIApplication
+    public partial class UIApplication
     {
         public UIDocument ActiveUIDocument { get; set; }
     }
 
-    public class UIView
+    public partial class UIView
     {
         public ElementId ViewId { get; set; }
         public IList<XYZ> GetZoomCorners() => new List<XYZ> { new XYZ(-1, -1, 0), new XYZ(1, 1, 0) };
     }
 
-    public static class TaskDialog
+    public static partial class TaskDialog
     {
         public static TaskDialogResult Show(string title, string mainInstruction)
         {

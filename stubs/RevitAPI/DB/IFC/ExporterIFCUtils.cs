@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.IFC
 {
-    public static class ExporterIFCUtils
+    public static partial class ExporterIFCUtils
     {
         // Groups planar loops into an outer loop followed by its holes. Outer loops come back
         // counterclockwise and holes clockwise about the loops' normal taken to its positive side
