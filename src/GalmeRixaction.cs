@@ -45,7 +45,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 // Regenerate after rollback keeps derived model data consistent for later callers.
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 // Rethrowing with "throw ex" resets the stack trace to this method.
                 throw ex;
@@ -74,7 +74,7 @@ namespace SybeZa
             }
             catch (Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -113,7 +113,7 @@ namespace SybeZa
                 {
                 }
 
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -148,7 +148,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -187,7 +187,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -213,14 +213,14 @@ namespace SybeZa
                 // Always true here, since a non-started status already threw above.
                 if(trans_status == TransactionStatus.Started)
                 {
-                    trans_status = trans.Commit();
+                    trans_status = trans.Assimilate();
                     if (trans_status != TransactionStatus.Committed)
                         throw new Exception("关闭TransactionGroup异常");
                 }
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -276,7 +276,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -313,7 +313,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 //批量插入时出现异常，数据会全部回滚掉
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -348,7 +348,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -393,7 +393,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }
@@ -427,7 +427,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 //本方法一定返回错误，由外面的流程统一控制数据修改
                 throw ex;
@@ -474,7 +474,7 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
 
                 return TransactionStatus.Error;
@@ -505,7 +505,7 @@ namespace SybeZa
             }
             catch (Exception ex)
             {
-                trans.RollBack();
+                if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
                 curDoc.Regenerate();
                 throw ex;
             }

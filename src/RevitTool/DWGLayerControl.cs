@@ -21,7 +21,7 @@ using System.Windows.Forms;
 
 namespace SybeZa.RevitTool
 {
-    public class DWGLayerControl
+    public class DWGLayerControl : HWCommonTool.Singleton<DWGLayerControl>
     {
         private static object _lock = new object();
         private static DWGLayerControl instance { get; set; }
@@ -34,7 +34,7 @@ namespace SybeZa.RevitTool
         /// 构造函数
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private DWGLayerControl()
+        public DWGLayerControl()
         {
         }
 
@@ -42,7 +42,7 @@ namespace SybeZa.RevitTool
         public void ShowSelectElement(UIApplication uiapp, List<SelLayerInfo> AllSelect)
         {
             Document doc = uiapp.ActiveUIDocument.Document;
-            GalmeRixaction.executeWithAutoStartAndCommit(HWCultureInfo.TextExtension.T("显示选择图层"), delegate
+            GalmeRixaction.Process(doc, HWCultureInfo.TextExtension.T("显示选择图层"), delegate
             {
                 foreach (SelLayerInfo item in AllSelect)
                 {
@@ -53,7 +53,7 @@ namespace SybeZa.RevitTool
                     }
                     catch (Exception ex)
                     {
-                        JALLATIX.Common.Log.log4netTool.Error(HWCultureInfo.TextExtension.T("显示指定的图层 ShowSelectElement  ： "), ex);
+                        CommonFunction.Log.log4netTool.Error(HWCultureInfo.TextExtension.T("显示指定的图层 ShowSelectElement  ： "), ex);
                     }
                 }
             });
@@ -63,7 +63,7 @@ namespace SybeZa.RevitTool
         public void HideSelectElement(UIApplication uiapp, List<SelLayerInfo> AllSelect)
         {
             Document doc = uiapp.ActiveUIDocument.Document;
-            GalmeRixaction.executeWithAutoStartAndCommit(HWCultureInfo.TextExtension.T("隐藏选择图层"), delegate
+            GalmeRixaction.Process(doc, HWCultureInfo.TextExtension.T("隐藏选择图层"), delegate
             {
                 foreach (SelLayerInfo item in AllSelect)
                 {
@@ -73,7 +73,7 @@ namespace SybeZa.RevitTool
                     }
                     catch (Exception ex)
                     {
-                        JALLATIX.Common.Log.log4netTool.Error(HWCultureInfo.TextExtension.T("隐藏指定的图层 HideSelectElement  ： "), ex);
+                        CommonFunction.Log.log4netTool.Error(HWCultureInfo.TextExtension.T("隐藏指定的图层 HideSelectElement  ： "), ex);
                     }
                 }
             });

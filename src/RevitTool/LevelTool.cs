@@ -88,9 +88,8 @@ namespace SybeZa.RevitTool
             {
                 return levelBigest;
             }
-            // The list is sorted ascending, so for any height at or above the lowest storey this
-            // returns the lowest storey, not the nearest one below.
-            foreach (Level level in LevelList)
+            // Walks down from the highest storey, so the nearest storey at or below is returned.
+            foreach (Level level in Enumerable.Reverse(LevelList))
             {
                 if (dZ_R >= level.Elevation)
                 {
@@ -153,7 +152,7 @@ namespace SybeZa.RevitTool
             {
                 if (!bIsSectionOrElevation || (view.ViewType != ViewType.Section && view.ViewType != ViewType.Detail && view.ViewType != ViewType.Elevation && view.ViewType != ViewType.Detail))
                 {
-                    View3D view3D = _doc.ActiveView as View3D;
+                    View3D view3D = view as View3D;
                     if (view3D == null || !view3D.IsLocked)
                     {
                         bErr = bPrompt && (view3D == null || !view3D.IsLocked);
@@ -211,7 +210,7 @@ namespace SybeZa.RevitTool
             Level upLevel = GetUpLevel(curDoc, curLevel);
             if (upLevel == null || upLevel.Id.Equals(curLevel.Id))
             {
-                return UnitTool.UnitySwitch(4000);
+                return MathTool.mmToRevit(4000);
             }
             return upLevel.Elevation - curLevel.Elevation;
         }
@@ -234,7 +233,7 @@ namespace SybeZa.RevitTool
             {
                 return curLevel;
             }
-            if (filterHeight_R < UnitTool.mmTofeet(100))
+            if (filterHeight_R < MathTool.mmToRevit(100))
             {
                 return LevelList[levelIndex + 1];
             }
@@ -338,7 +337,7 @@ namespace SybeZa.RevitTool
             lowZ = currentlevel.ProjectElevation;
             // The search band runs from this storey up by 2 × 3000 mm. downLevel is not used in
             // it.
-            upZ = lowZ + 2 * UnitTool.mmTofeet(3000);
+            upZ = lowZ + 2 * MathTool.mmToRevit(3000);
             // 1E5 ft covers the whole plan area for the filter and is the seed for min/max.
             double diameter = 1E5;
             FilteredElementCollector collector = new FilteredElementCollector(doc);
@@ -368,7 +367,7 @@ namespace SybeZa.RevitTool
                 }
                 // Boxes under 5 mm tall are skipped, which drops flat items such as
                 // annotation-like components.
-                if (boxTemp.Max.Z - boxTemp.Min.Z < UnitTool.mmTofeet(5))
+                if (boxTemp.Max.Z - boxTemp.Min.Z < MathTool.mmToRevit(5))
                 {
                     continue;
                 }
@@ -412,14 +411,14 @@ namespace SybeZa.RevitTool
                 {
                     box.Min = new XYZ(-50, -50, 0);
                 }
-                box.Max = new XYZ(50, 50, UnitTool.mmTofeet(3000 - 2) - box.Min.Z);
+                box.Max = new XYZ(50, 50, MathTool.mmToRevit(3000 - 2) - box.Min.Z);
                 if (doc.IsFamilyDocument)
                 {
                     // Family documents have no storeys to work with, so the active view's crop box
                     // is used instead, clamped to ±1000 mm in Z.
                     box = doc.ActiveView.CropBox;
-                    box.Min = new XYZ(box.Min.X, box.Min.Y, -UnitTool.mmTofeet(1000));
-                    box.Max = new XYZ(box.Max.X, box.Max.Y, UnitTool.mmTofeet(1000));
+                    box.Min = new XYZ(box.Min.X, box.Min.Y, -MathTool.mmToRevit(1000));
+                    box.Max = new XYZ(box.Max.X, box.Max.Y, MathTool.mmToRevit(1000));
                 }
                 return box;
             }
@@ -457,7 +456,7 @@ namespace SybeZa.RevitTool
                 {
                     continue;
                 }
-                if (boxTemp.Max.Z - boxTemp.Min.Z < UnitTool.mmTofeet(5))
+                if (boxTemp.Max.Z - boxTemp.Min.Z < MathTool.mmToRevit(5))
                 {
                     continue;
                 }

@@ -23,7 +23,7 @@ namespace SybeZa.RevitTool
             LinePatternElement linePatternElem = new FilteredElementCollector(doc).OfClass(typeof(LinePatternElement)).ToList().Find(p => p.Name.Equals(strLinePatternName)) as LinePatternElement;
             // Matches the English category name, so this lookup fails in other UI languages and
             // NewSubcategory then throws.
-            string category = "Line Styles";
+            string category = "Lines";
             foreach (Category item in categories)
             {
                 if (category.Equals(item.Name))
@@ -53,7 +53,7 @@ namespace SybeZa.RevitTool
             }
             catch (Exception err)
             {
-                JALLATIX.Common.Log.log4netTool.Error("CreateLineStyle 创建线型样式事务内操作异常", err);
+                CommonFunction.Log.log4netTool.Error("CreateLineStyle 创建线型样式事务内操作异常", err);
             }
             finally
             {
@@ -71,7 +71,7 @@ namespace SybeZa.RevitTool
             Category lineCat = null;
             foreach (Category item in categories)
             {
-                if ("Line Styles".Equals(item.Name))
+                if ("Lines".Equals(item.Name))
                 {
                     lineCat = item;
                     break;

@@ -29,6 +29,7 @@ namespace SybeZa.RevitTool
             }
             foreach (FailureMessageAccessor failure in failList)
             {
+                if (failure.GetSeverity() != FailureSeverity.Warning) continue;
                 // The cast gives null if the returned collection is not a List. IsHaveThisFailure
                 // then reports no match, so the failure is added again rather than counted.
                 List<ElementId> ids = failure.GetFailingElementIds() as List<ElementId>;
@@ -61,7 +62,7 @@ namespace SybeZa.RevitTool
                 if (id == BuiltInFailures.InaccurateFailures.PositionLockedMove
                     || id == BuiltInFailures.OverlapFailures.ModelsOverlap)
                 {
-                    return FailureProcessingResult.Continue;
+                    continue;
                 }
                 if (failure.HasResolutions())
                 {

@@ -33,32 +33,32 @@ namespace SybeZa.RevitTool{
                 return false;
             }
 
-            // Unmatched storage types keep OtherType and return false.
-            storageType = EParamType.OtherType;
+            // Unmatched storage types keep eNone and return false.
+            storageType = EParamType.eNone;
 
             StorageType revitType = parameter.StorageType;
             if (revitType == StorageType.Double) {
-                storageType = EParamType.DoubleType;
+                storageType = EParamType.eDouble_R;
                 obj_Value = parameter.AsDouble();
                 return true;
             } else if (revitType == StorageType.Integer) {
                 obj_Value = parameter.AsInteger();
 
                 // AsInteger always gives an int, so the bool branch is never taken and yes/no
-                // parameters come back as IntType.
+                // parameters come back as eInt.
                 if (obj_Value is int) {
-                    storageType = EParamType.IntType;
+                    storageType = EParamType.eInt;
                 } else if (obj_Value is bool) {
-                    storageType = EParamType.BoolType;
+                    storageType = EParamType.eInt;
                 }
 
                 return true;
             } else if (revitType == StorageType.ElementId) {
-                storageType = EParamType.ElementType;
+                storageType = EParamType.eElementId;
                 obj_Value = parameter.AsElementId();
                 return true;
             } else if (revitType == StorageType.String) {
-                storageType = EParamType.StringType;
+                storageType = EParamType.eString;
                 obj_Value = parameter.AsString();
                 return true;
             }
@@ -582,9 +582,7 @@ namespace SybeZa.RevitTool{
 
         [SkipObfus]
         public static StorageType GetParamterStorageType(this Element ele, string strParameterName) {
-            // Uses the default read-only filter, so a parameter that is only read-only reports
-            // StorageType.None.
-            Parameter parameter = ele.GetParameterByName(strParameterName);
+            Parameter parameter = ele.GetParameterByName(strParameterName, false);
             if (parameter == null) return StorageType.None;
             return parameter.StorageType;
         }

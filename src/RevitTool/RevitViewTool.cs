@@ -51,7 +51,7 @@ namespace SybeZa.RevitTool {
         public static void SetCurrentViewMassVisibility(UIApplication uiapp,bool isStartTransation = true) {
             if (isStartTransation) {
                 Document doc = uiapp.ActiveUIDocument.Document;
-                DocumentAction.RunInTransaction(uiapp, delegate {
+                GalmeRixaction.Process(doc, "Revit工具：显示/隐藏体量", delegate {
                     Categories categories = doc.Settings.Categories;
 
                     // Show the mass category 
@@ -59,7 +59,7 @@ namespace SybeZa.RevitTool {
                     doc.ActiveView.SetCategoryHidden(elementCategory.Id, false);
 
                     return true;
-                }, "Revit工具：显示/隐藏体量");
+                });
             }
             else {
                 Document doc = uiapp.ActiveUIDocument.Document;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Schema;
 using Autodesk.Revit.DB.Visual;
+using SybeZa.ExtensionsSet;
 namespace SybeZa.RevitTool
 {
 	/// <summary>

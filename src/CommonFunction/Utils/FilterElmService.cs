@@ -18,8 +18,7 @@ namespace SybeZa.CommonFunction.Utils
     {
         /// <summary>
         /// Category INVALID means no category filter, and a null view searches the whole document.
-        /// Element types are chosen only when T is exactly ElementType, and OfType&lt;T&gt; then
-        /// silently drops any collected element that is not a T.
+        /// Element types are chosen when T is ElementType or derives from it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<T> FilterElement<T>(this Document document,
@@ -37,9 +36,7 @@ namespace SybeZa.CommonFunction.Utils
                 elements = new FilteredElementCollector(document);
             }
 
-            // This is an exact type comparison, so a T that derives from ElementType takes the
-            // instance branches below.
-            bool isElmType = typeof(T) == typeof(ElementType);
+            bool isElmType = typeof(ElementType).IsAssignableFrom(typeof(T));
             ElementCategoryFilter element = null;
             if (category != BuiltInCategory.INVALID)
             {
@@ -116,7 +113,7 @@ namespace SybeZa.CommonFunction.Utils
         }
 
         /// <summary>
-        /// true orders by rising Elevation and false by falling Elevation.
+        /// true orders by falling Elevation and false by rising Elevation.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<Level> GetLevel(this Document document, bool descending = false)
@@ -125,12 +122,12 @@ namespace SybeZa.CommonFunction.Utils
             if (descending)
             {
                 
-                result = document.FilterElement<Level>(BuiltInCategory.OST_Levels).OrderBy(o => o.Elevation);
+                result = document.FilterElement<Level>(BuiltInCategory.OST_Levels).OrderByDescending(o => o.Elevation);
             }
             else
             {
                 
-                result = document.FilterElement<Level>(BuiltInCategory.OST_Levels).OrderByDescending(o => o.Elevation);
+                result = document.FilterElement<Level>(BuiltInCategory.OST_Levels).OrderBy(o => o.Elevation);
             }
             
             return result;

@@ -5,33 +5,75 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    public enum TransactionStatus { Uninitialized = 0, Started = 1, RolledBack = 2, Committed = 3 }
+    public enum TransactionStatus
+    {
+        Uninitialized = 0,
+        Started = 1,
+        RolledBack = 2,
+        Committed = 3,
+        Pending = 4,
+        Error = 5,
+    }
 
+    // A transaction opens the document for changes. Commit hands the failures posted meanwhile to the
+    // failures preprocessor and rolls back when an error is left; RollBack undoes what was added or
+    // changed since Start. Start, Commit and RollBack on a transaction in the wrong state throw.
     public partial class Transaction : IDisposable
     {
         readonly Document document;
         TransactionStatus status = TransactionStatus.Uninitialized;
+        FailureHandlingOptions options = new FailureHandlingOptions();
+        int mark;
 
-        public Transaction(Document document, string name) { this.document = document; }
+        public Transaction(Document document, string name) { this.document = document; Name = name; }
+        public Transaction(Document document) : this(document, "") { }
+        public string Name { get; }
+        public TransactionStatus GetStatus() => status;
+        public bool HasStarted() => status == TransactionStatus.Started;
+        public FailureHandlingOptions GetFailureHandlingOptions() => options.Copy();
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.options = options.Copy(); }
 
         public TransactionStatus Start()
         {
             if (status != TransactionStatus.Uninitialized || document.IsModifiable)
                 throw new Exceptions.InvalidOperationException("The transaction has already been started, or another transaction is open in the document.");
+            if (document.IsReadOnly) throw new Exceptions.InvalidOperationException("The document is read-only.");
             document.IsModifiable = true;
+            mark = document.OpenJournal();
             return status = TransactionStatus.Started;
         }
 
+        public TransactionStatus Start(string name) => Start();
+
         public TransactionStatus Commit()
         {
-            if (status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            CheckStarted();
+            if (document.OpenSubTransactions > 0) throw new Exceptions.InvalidOperationException("A sub-transaction is still open.");
+            bool commit = document.ProcessFailures(options.GetFailuresPreprocessor());
+            if (!commit) return RollBack();
             document.IsModifiable = false;
+            document.CloseJournal();
             return status = TransactionStatus.Committed;
+        }
+
+        public TransactionStatus RollBack()
+        {
+            CheckStarted();
+            document.UndoTo(mark);
+            document.OpenSubTransactions = 0;
+            document.IsModifiable = false;
+            document.CloseJournal();
+            return status = TransactionStatus.RolledBack;
+        }
+
+        void CheckStarted()
+        {
+            if (status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
         }
 
         public void Dispose()
         {
-            if (status == TransactionStatus.Started) { document.IsModifiable = false; status = TransactionStatus.RolledBack; }
+            if (status == TransactionStatus.Started) RollBack();
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Autodesk.Revit.DB
         public static SketchPlane Create(Document document, Plane plane)
         {
             document.CheckModifiable();
-            return new SketchPlane(document, plane);
+            return new SketchPlane(document, plane) { Category = new Category(BuiltInCategory.OST_SketchPlanes, "Sketch Planes") };
         }
     }
 

@@ -8,7 +8,7 @@ namespace Autodesk.Revit.UI
     {
         public UIDocument(Document document) { Document = document; }
         public Document Document { get; }
-        public View ActiveView { get; set; }
+        public View ActiveView { get => Document.ActiveView; set => Document.ActiveView = value; }
         public IList<UIView> GetOpenUIViews() => OpenUIViews;
         public List<UIView> OpenUIViews { get; } = new List<UIView>();
     }
