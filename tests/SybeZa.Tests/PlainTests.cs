@@ -98,7 +98,7 @@ namespace SybeZa.Tests
         [Fact]
         public void A5_AppConfig()
         {
-            if (File.Exists(AppConfig.ConfigPath)) File.Delete(AppConfig.ConfigPath);
+            // Not deleted first: another test may have made the shared instance (and its file) already.
             Assert.NotNull(AppConfig.Instance);
             Assert.True(File.Exists(AppConfig.ConfigPath));
             Assert.Contains("View3dName", File.ReadAllText(AppConfig.ConfigPath));
