@@ -329,7 +329,7 @@ namespace SybeZa.RevitTool
         /// <param name="currentlevel"></param>
         /// <param name="upLevelmin_mm"></param>
         /// <returns></returns>
-        public static BoundingBoxXYZ GetCurLevelMaxBox(Document doc, Level currentlevel, int upLevelmin_mm = 1000, Autodesk.Revit.DB.View view = null)
+        public static BoundingBoxXYZ GetCurLevelMaxBox(Document doc, Level currentlevel, int upLevelmin_mm = 1000, Autodesk.Revit.DB.View view = null, bool bDefaultBox = true)
         {
             Level downLevel = LevelTool.GetDownLevel(doc, currentlevel);
             double lowZ = 0;
@@ -400,6 +400,7 @@ namespace SybeZa.RevitTool
             }
             if (!bRight)
             {
+                if (!bDefaultBox) return null;
                 // With no qualifying elements, a default box ±50 ft in plan is built. Its bottom
                 // is set to -Elevation for storeys above zero, so its height is measured from that
                 // Z.
@@ -524,9 +525,8 @@ namespace SybeZa.RevitTool
             xmax = ymax = zmax = int.MinValue;
             foreach (Level level in levels)
             {
-                // GetCurLevelMaxBox never returns null, so every storey, including the default
-                // boxes, takes part in the union.
-                var box = GetCurLevelMaxBox(doc, level);
+                // Storeys with no element are left out instead of adding the default box.
+                var box = GetCurLevelMaxBox(doc, level, bDefaultBox: false);
                 if (box == null)
                 {
                     continue;

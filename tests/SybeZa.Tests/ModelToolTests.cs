@@ -210,6 +210,24 @@ namespace SybeZa.Tests
         }
 
         [Fact]
+        public void D4_ModelExtentsLeaveEmptyStoreysOut()
+        {
+            // GetDocMaxBox used to merge the ±50 ft default box of every storey with nothing on it.
+            var doc = new Document();
+            Level low = Tx(doc, () => Level.Create(doc, 0)), high = Tx(doc, () => Level.Create(doc, 100));
+            Tx(doc, () =>
+            {
+                DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_DetailComponents))
+                    .SetShape(new List<GeometryObject> { Line.CreateBound(new XYZ(0, 0, 1), new XYZ(20, 0, 3)) });
+                return 0;
+            });
+            BoundingBoxXYZ box = LevelTool.GetDocMaxBox(doc);
+            Assert.Equal((0.0, 1.0, 20.0, 3.0), (box.Min.X, box.Min.Z, box.Max.X, box.Max.Z));
+            Assert.Equal(20, LevelTool.GetMaxBox(doc, low, high).Max.X);
+            Assert.Equal(-50, LevelTool.GetCurLevelMaxBox(doc, high).Min.X);
+        }
+
+        [Fact]
         public void D5_Views()
         {
             var doc = new Document();
