@@ -53,6 +53,19 @@ namespace SybeZa.MEPTool
         /// <summary>
         /// 其他配件
         /// </summary>
-        eOtherFitting = 11
+        eOtherFitting = 11,
+
+        /// <summary>
+        /// 连接件规格参数未知
+        /// </summary>
+        Unknown = 0,
+        /// <summary>
+        /// 圆形连接件
+        /// </summary>
+        Circular = 12,
+        /// <summary>
+        /// 矩形连接件
+        /// </summary>
+        Rectangular = 13
     }
 }

@@ -11,6 +11,7 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using HWCommonTool;
+using SybeZa.GeometricTool;
 
 namespace SybeZa.MEPTool
 {
@@ -409,6 +410,9 @@ namespace SybeZa.MEPTool
                         mainParam = GetConnectorAssociatedFamilyParameter(familyDoc, mainConElement, false);
                         if (null != mainParam)
                             rlt._mainName = mainParam.Definition.Name;
+                        Parameter height = mainConElement.get_Parameter(BuiltInParameter.CONNECTOR_HEIGHT);
+                        if (null != mainParam && null != height)
+                            rlt._secondaryName = familyDoc.FamilyManager.GetAssociatedFamilyParameter(height)?.Definition.Name;
                     }
 
                     foreach (ConnectorElement ce in connectorElements)
@@ -544,7 +548,7 @@ namespace SybeZa.MEPTool
             {
                 Line firstL = (mepCurves[0].Location as LocationCurve)?.Curve as Line;
                 Line lastL = (mepCurves[1].Location as LocationCurve)?.Curve as Line;
-                if (null != firstL && null != lastL && MEPCurveCommon.IsParallel(firstL.Direction, lastL.Direction))
+                if (null != firstL && null != lastL && firstL.Direction.IsParallel(lastL.Direction))
                     groupType = RoutingPreferenceRuleGroupType.Transitions;
                 else
                     groupType = RoutingPreferenceRuleGroupType.Elbows;
@@ -641,7 +645,7 @@ namespace SybeZa.MEPTool
 
             try
             {
-                AppLog.Info("fittingSymbol.FamilyName： " + fittingSymbol.FamilyName );
+                SybeZa.CommonFunction.Log.log4netTool.Info("fittingSymbol.FamilyName： " + fittingSymbol.FamilyName );
 
                 RoutingPreferenceRuleGroupType groupType = fitRuleGroupType;
                 if (groupType == RoutingPreferenceRuleGroupType.Undefined)

@@ -39,7 +39,7 @@ namespace SybeZa.MEPTool
             XYZ end = pipeLocation.Curve.GetEndPoint(1);
             XYZ dir = (end - start).Normalize();
             var radian = Math.Asin(Math.Abs(dir.Z));
-            angel = MepHelper.RadionToAngle(radian);
+            angel = radian.ToAngle();
             if (angel <= 40 && angel >= 33)
             {
                 angel = 45;
@@ -103,8 +103,8 @@ namespace SybeZa.MEPTool
 
             if (allInterSection.Count == 1)
             {
-                double selectdistancePoint1 = MepHelper.DistanceTo(selectPt, allInterSection[0]);
-                double distancePoint1 = MepHelper.DistanceTo(pipeLineStart, allInterSection[0]);
+                double selectdistancePoint1 = selectPt.DistanceTo(allInterSection[0]);
+                double distancePoint1 = pipeLineStart.DistanceTo(allInterSection[0]);
                 if (selectdistancePoint1 < distancePoint1) //说明选择的包含管线的起点。
                 {
                     pipeSectInfo._minPoint = allInterSection[0];
@@ -120,8 +120,8 @@ namespace SybeZa.MEPTool
             }
 
             // This assumes at least two hits; with none it indexes an empty list.
-            double distancePoint0 = MepHelper.DistanceTo(allInterSection[0], pipeLineStart);
-            double distancePoint01 = MepHelper.DistanceTo(allInterSection[1], pipeLineStart);
+            double distancePoint0 = allInterSection[0].DistanceTo(pipeLineStart);
+            double distancePoint01 = allInterSection[1].DistanceTo(pipeLineStart);
             pipeSectInfo._minPoint = distancePoint0 > distancePoint01 ? allInterSection[1] : allInterSection[0];
             pipeSectInfo._maxPoint = distancePoint0 > distancePoint01 ? allInterSection[0] : allInterSection[1];
             pipeSectInfo._pipe = pipe;

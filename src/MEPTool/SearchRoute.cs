@@ -45,7 +45,7 @@ namespace SybeZa.MEPTool
                 XYZ endPoint1 = endLine.GetEndPoint(0);
 
                 // The start node takes the first connector of the start pipe, so GetRoute can scan
-                // fittings at that end; the overload below leaves the connector unset.
+                // fittings at that end.
                 var searchNode = new MapNode() { element = startSelect, fromPoint = startPoint1, parentNode=null,connector=startConnectors[0],isTravel= false };
                 // findNode is not used by the search; the end is matched by element id in
                 // FindChild.
@@ -85,7 +85,7 @@ namespace SybeZa.MEPTool
 
                 XYZ endPoint1 = endLine.GetEndPoint(0);
 
-                var searchNode = new MapNode() { element = startSelect, fromPoint = startPoint1 };
+                var searchNode = new MapNode() { element = startSelect, fromPoint = startPoint1, connector = startSelect.GetMepConnectors().FirstOrDefault() };
                 var findNode = new MapNode() { element = endSelect, fromPoint = endPoint1 };
                 List<ElementId> allFind = new List<ElementId>();
                 var retNode = FindChild(ref searchNode, ref endSelect, ref allFind);
@@ -120,8 +120,7 @@ namespace SybeZa.MEPTool
             {
                 route.Add(retNode.element);
                 // Only nodes that have a connector get their attached fittings and side pipes
-                // checked; nodes built by FindChild leave it unset, so in practice only the start
-                // node is scanned.
+                // checked; FindChild gives each node the connector at its entry point.
                 if (retNode.connector != null && retNode.connector.GetMEPConnectorInfo().IsConnector)
                 {
                     var refs = retNode.connector.AllRefs;
@@ -312,7 +311,7 @@ namespace SybeZa.MEPTool
                     fromPoint = itemPoint2;
                 }
 
-                var childNode = new MapNode() { element = item, fromPoint = fromPoint, parentNode = node };
+                var childNode = new MapNode() { element = item, fromPoint = fromPoint, parentNode = node, connector = HWCommonTool.HWEleTool.GetNearestConnector(item, fromPoint) };
                 node.children.Add(childNode);
                 // The first branch to reach the end wins, so the result is one path, not
                 // necessarily the shortest.
