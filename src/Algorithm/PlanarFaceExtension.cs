@@ -20,6 +20,14 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
+        /// The face's plane.
+        /// </summary>
+        public static Plane GetPlane(this PlanarFace face)
+        {
+            return FaceIntersectTool.GetPlanarFaceRealPlane(face);
+        }
+
+        /// <summary>
         /// The edges chained into one loop.
         /// </summary>
         public static CurveLoop ToCurveLoop(this EdgeArray edges)

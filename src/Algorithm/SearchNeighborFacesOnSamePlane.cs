@@ -1,12 +1,8 @@
 using Autodesk.Revit.DB;
 using HWGeomToolKit.Geom;
 using HWGeomToolKit.Test;
-using SybeZa.Geometry.Plane;
 using SybeZa.GeometricTool;
-using SybeZa.RevitComEvents;
-using SybeZa.RevitPlugin;
 using SybeZa.RevitTool;
-using SybeZa.UICommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using System.Collections.Generic;
 
 namespace SybeZa.CommonFunction
 {
@@ -53,6 +54,41 @@ namespace SybeZa.CommonFunction
             _reference = reference;
             this.selectElementInfoExInfo = selectElementInfoExInfo;
         }
+
+        /// <summary>
+        /// 构造函数: 范围查找得到的图元
+        /// </summary>
+        /// <param name="elementId">图元Id</param>
+        /// <param name="categoryName">类别名</param>
+        /// <param name="categoryId">类别Id</param>
+        /// <param name="familyAndType">族与类型</param>
+        /// <param name="linkElementId">链接实例Id, -1 表示当前文档</param>
+        /// <param name="elementTransform">图元所在文档到当前文档的变换</param>
+        /// <param name="ele">得到的图元</param>
+        /// <param name="document">图元所在的文档</param>
+        /// <param name="relativeElements">相关图元</param>
+        public SelectElementInfo(int elementId, string categoryName, int categoryId, string familyAndType, ElementId linkElementId,
+            Transform elementTransform, Element ele, Document document, List<Element> relativeElements = null)
+        {
+            ElementIntegerId = elementId;
+            CategoryName = categoryName;
+            CategoryId = categoryId;
+            FamilyAndType = familyAndType;
+            LinkElementId = linkElementId;
+            ElementTransform = elementTransform;
+            _element = ele;
+            Document = document;
+            RelativeElements = relativeElements;
+        }
+
+        public int ElementIntegerId { get; }
+        public string CategoryName { get; }
+        public int CategoryId { get; }
+        public string FamilyAndType { get; }
+        public ElementId LinkElementId { get; }
+        public Transform ElementTransform { get; set; }
+        public Document Document { get; }
+        public List<Element> RelativeElements { get; }
 
         /// <summary>
         /// Link 图元所选的实景

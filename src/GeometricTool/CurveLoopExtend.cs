@@ -365,6 +365,19 @@ namespace SybeZa.GeometricTool
     public static class FaceExtension
     {
         /// <summary>
+        /// 获取图元几何中所有实体的面(实例几何按其位置), 没有实体时返回null
+        /// </summary>
+        public static System.Collections.Generic.List<Autodesk.Revit.DB.Face> GetAllFacesInElement(Autodesk.Revit.DB.Element element)
+        {
+            var geometry = element.get_Geometry(new Autodesk.Revit.DB.Options());
+            if (geometry == null)
+                return null;
+            var faces = geometry.SelectMany(g => g is Autodesk.Revit.DB.GeometryInstance gi ? gi.GetInstanceGeometry() : (System.Collections.Generic.IEnumerable<Autodesk.Revit.DB.GeometryObject>)new[] { g })
+                .OfType<Autodesk.Revit.DB.Solid>().SelectMany(s => s.Faces.Cast<Autodesk.Revit.DB.Face>()).ToList();
+            return faces.Count == 0 ? null : faces;
+        }
+
+        /// <summary>
         /// 获取PlanarFace的法线
         /// </summary>
         /// <param name="planarFace"></param>

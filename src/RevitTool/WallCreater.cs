@@ -174,7 +174,7 @@ namespace SybeZa.RevitTool
                 }
                 catch (Exception ex) when (ExceptionCapture.Catch(ex))
                 {
-                    JALLATIX.Common.Log.log4netTool.Error("Create2 封装创建墙接口内部异常：", ex);
+                    CommonFunction.Log.log4netTool.Error("Create2 封装创建墙接口内部异常：", ex);
                     errorMsg = ex.Message;
                     result = null;
                 }
