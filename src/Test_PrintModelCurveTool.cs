@@ -55,6 +55,11 @@ namespace SybeZa
 
                     skplane = SketchPlane.Create(curDoc, geomPlane);
                     mca = curDoc.Create.NewModelCurveArray(curveArray, skplane);
+
+                    if (bCreateGroup == true)
+                    {
+                        group = curDoc.Create.NewGroup(mca.Cast<ModelCurve>().Select(m => m.Id).ToList());
+                    }
                 }
                 else
                 {
@@ -143,8 +148,8 @@ namespace SybeZa
                     CurveArray curveArray = new CurveArray();
                     foreach (Edge edge in ea)
                     {
-                        // Edge curves are cloned before being appended to a new array.
-                        Curve curve = edge.AsCurve().Clone();
+                        // Edge curves, run as the face runs them, are cloned before being appended to a new array.
+                        Curve curve = edge.AsCurveFollowingFace(face).Clone();
                         curveArray.Append(curve);
                     }
 
@@ -187,7 +192,7 @@ namespace SybeZa
                 CurveArray curveArray = new CurveArray();
                 foreach (Edge edge in ea)
                 {
-                    Curve curve = edge.AsCurve().Clone();
+                    Curve curve = edge.AsCurveFollowingFace(face).Clone();
                     curveArray.Append(curve);
                 }
 
@@ -230,8 +235,8 @@ namespace SybeZa
                 XYZ startPoint = line.GetEndPoint(0);
                 XYZ endPoint = line.GetEndPoint(1);
                 // The sketch plane is vertical and contains the line, taken through the start
-                // point and a point 1 unit above it.
-                Plane plane = Plane.CreateByThreePoints(startPoint, endPoint, startPoint + new XYZ(0, 0, 1));
+                // point and a point 1 unit above it (beside it, for a vertical line).
+                Plane plane = Plane.CreateByThreePoints(startPoint, endPoint, startPoint + (line.Direction.CrossProduct(XYZ.BasisZ).IsZeroLength() ? XYZ.BasisX : new XYZ(0, 0, 1)));
 
                 //建立方向显示线
                 SketchPlane skplane = SketchPlane.Create(curDoc, plane);
@@ -276,7 +281,7 @@ namespace SybeZa
             {
                 XYZ startPoint = arc.GetEndPoint(0);
                 XYZ endPoint = arc.GetEndPoint(1);
-                Plane plane = Plane.CreateByThreePoints(startPoint, endPoint, startPoint + new XYZ(0, 0, 1));
+                Plane plane = Plane.CreateByNormalAndOrigin(arc.Normal, arc.Center);
 
                 //建立方向显示线
                 SketchPlane skplane = SketchPlane.Create(curDoc, plane);

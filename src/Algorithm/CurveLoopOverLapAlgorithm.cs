@@ -266,8 +266,8 @@ namespace SybeZa.Algorithm
             var loopList = TupleLoops.Select(a => CurveLoopTool.ConvertComplexCurveLoopToSimple(a.outLoop)).Concat(TupleLoops.SelectMany(a => a.inLoops))
                 .Select(a => CurveLoopTool.ConvertComplexCurveLoopToSimple(a)).ToList();
 
-            // Reverse overlap is off, so faces are compared with their loops in their own winding.
-            OverlapDatas = loopList.Select(a => new CurveLoopOverlapData(a, false)).ToList();
+            // Reverse overlap is on: a shared edge runs opposite ways in two neighbouring faces.
+            OverlapDatas = loopList.Select(a => new CurveLoopOverlapData(a, true)).ToList();
 
             // 判断每个线环 - 曲线 状态（重叠状态或者在板另外的端）
             OverlapDatas.ForEach(a => a.UpdateData());
@@ -433,9 +433,8 @@ namespace SybeZa.Algorithm
                 // Only the upper bound is checked; negative indexes are not guarded.
                 bool findIndex0 = index0 < analysePlanarFaceList.Count;
                 bool findIndex1 = index1 < analysePlanarFaceList.Count;
-                // A pair is skipped only when both indexes are out of range; if one is found, the
-                // missing face is replaced by an empty AnalysePlanarFace.
-                bool cannotFindIndex = !(findIndex0 || findIndex1);
+                // A pair is skipped when either index is out of range.
+                bool cannotFindIndex = !(findIndex0 && findIndex1);
 
                 if (cannotFindIndex)
                 {
@@ -445,9 +444,9 @@ namespace SybeZa.Algorithm
                 AnalysePlanarFace analyseFace0 = findIndex0 ? analysePlanarFaceList[index0] : new AnalysePlanarFace(null, index0);
                 AnalysePlanarFace analyseFace1 = findIndex1 ? analysePlanarFaceList[index1] : new AnalysePlanarFace(null, index1);
 
-                // Only the first face of each pair records overlaps, so the pair order from
-                // GetRelativeRelations decides which face is marked.
+                // Both faces of the pair record the edges they share.
                 analyseFace0.TryProcessCurveLoop(analyseFace1);
+                analyseFace1.TryProcessCurveLoop(analyseFace0);
             }
         }
 

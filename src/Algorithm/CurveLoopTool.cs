@@ -91,6 +91,7 @@ namespace SybeZa.Algorithm
                         // overlap counts.
                         if ((tryStartToStart && tryEndToEnd) || (IsCareResverseOverLap && tryStartToEnd && tryEndToStart))
                         {
+                            ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
                             MaxParameter = MinParameter;
                             IsFull = true;
                             return true;

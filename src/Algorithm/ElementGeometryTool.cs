@@ -48,11 +48,9 @@ namespace SybeZa.Algorithm
                 // link, so callers can map between host and link coordinates.
                 Transform transform = curLinkInstance.GetTransform().Inverse;
 
-                // Each link is searched with the link instance's own bounding box, not with
-                // boundingBoxXYZ. This means every element of the link that lies within the link's
-                // extent and passes elementFilter is returned.
+                // Each link is searched with boundingBoxXYZ carried into the link's coordinates.
                 List<SelectElementInfo> elementInfo =
-                    GetElementInfoListByBoundingBox_InCurDocument(linkDoc, curLinkInstance.get_BoundingBox(null),
+                    GetElementInfoListByBoundingBox_InCurDocument(linkDoc, new BoundingBoxXYZ { Min = boundingBoxXYZ.Min, Max = boundingBoxXYZ.Max, Transform = transform.Multiply(boundingBoxXYZ.Transform) },
                         elementFilter);
                 foreach (var element in elementInfo)
                 {
@@ -275,15 +273,11 @@ namespace SybeZa.Algorithm
             }
             else
             {
-                // Only the two stored corners are transformed, then sorted per axis so that
-                // Outline gets a valid min and max. Example: a 90° rotation about Z maps Min
-                // (0,0,0) and Max (2,1,1) to (0,0,0) and (-1,2,1), which gives the outline
-                // (-1,0,0)–(0,2,1).
-                XYZ trMin = boundingBox.Transform.OfPoint(boundingBox.Min);
-                XYZ trMax = boundingBox.Transform.OfPoint(boundingBox.Max);
+                // All eight corners are transformed, and the outline spans them per axis.
+                List<XYZ> corners = GetBoundingBoxConnerPointList(boundingBox);
                 Outline outline = new Outline(
-                    new XYZ(Math.Min(trMin.X, trMax.X), Math.Min(trMin.Y, trMax.Y), Math.Min(trMin.Z, trMax.Z)),
-                    new XYZ(Math.Max(trMin.X, trMax.X), Math.Max(trMin.Y, trMax.Y), Math.Max(trMin.Z, trMax.Z)));
+                    new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), corners.Min(p => p.Z)),
+                    new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), corners.Max(p => p.Z)));
                 return new BoundingBoxIntersectsFilter(outline);
             }
         }
@@ -365,8 +359,8 @@ namespace SybeZa.Algorithm
                     var topLevel = (Level)doc.GetElement(topLevelId);
                     double levelElevation = topLevel.Elevation;
 
-                    // 墙的真实标高   =  约束标高 + 偏移
-                    double wallEleZval = levelElevation + heightOffset;
+                    // 墙的真实标高   =  约束标高 + 顶部偏移
+                    double wallEleZval = levelElevation + wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDoubleX();
                     return wallEleZval;
                 }
                 else
@@ -849,7 +843,7 @@ namespace SybeZa.Algorithm
             ptNodes.Sort((x, y) => x.Item2.CompareTo(y.Item2));
 
             //宽度不合理——来自包围盒的相对分割,防止zero值的出现
-            double doorWidth = ptNodes[1].Item2 - ptNodes[0].Item2;
+            double doorWidth = ptNodes[ptNodes.Count - 1].Item2 - ptNodes[0].Item2;
 
             return doorWidth;
         }
@@ -956,15 +950,14 @@ namespace SybeZa.Algorithm
             }
 
 
-            // For an arc, the measure comes from ArcTool.GetAngleBetween2XYZInOffSet about the
-            // centre and is rounded to 5 decimals. It is therefore not on the same scale as the
-            // straight-line distance returned for a line.
+            // For an arc, the length along it: the angle about the centre times the radius,
+            // rounded to 5 decimals.
             if (wallcurve is Arc arc)
             {
                 //弧
                 XYZ ospt = arc.GetEndPoint(0);
 
-                return Math.Round(ArcTool.GetAngleBetween2XYZInOffSet(arc.Center, ospt, PtOnCurve), 5);
+                return Math.Round(ArcTool.GetAngleBetween2XYZInOffSet(arc.Center, ospt, PtOnCurve) * arc.Radius, 5);
             }
 
             //线
@@ -1066,13 +1059,11 @@ namespace SybeZa.Algorithm
             xyz = new XYZ(minX, maxY, minZ);
             XYZ fourToEight = transform.OfPoint(xyz);
 
-            // The top corners are the transformed bottom corners lifted by the local height along
-            // global Z. For a transform that tilts Z, they differ from transforming the local top
-            // corners.
-            XYZ upOfonetoeight = oneToEight + new XYZ(0, 0, maxZ - minZ);
-            XYZ upOftwotoeight = twoToEight + new XYZ(0, 0, maxZ - minZ);
-            XYZ upOfthreetoeight = threeToEight + new XYZ(0, 0, maxZ - minZ);
-            XYZ upOffourtoeight = fourToEight + new XYZ(0, 0, maxZ - minZ);
+            // The four top corners are mapped through the box transform as well.
+            XYZ upOfonetoeight = transform.OfPoint(new XYZ(minX, minY, maxZ));
+            XYZ upOftwotoeight = transform.OfPoint(new XYZ(maxX, minY, maxZ));
+            XYZ upOfthreetoeight = transform.OfPoint(new XYZ(maxX, maxY, maxZ));
+            XYZ upOffourtoeight = transform.OfPoint(new XYZ(minX, maxY, maxZ));
 
             returnList.Add(oneToEight);
             returnList.Add(twoToEight);
@@ -1227,10 +1218,9 @@ namespace SybeZa.Algorithm
         {
             Profile sectbeam; //梁截面位置
             var beamProfile = new List<Curve>();
-            // A beam whose location is a non-vertical line returns an empty profile immediately.
-            // Only vertical lines and non-line locations go on to the section lookup.
+            // A beam whose location is a vertical line returns an empty profile immediately.
             if (beam.Location is LocationCurve beamLocation && beamLocation.Curve is Line line &&
-                line.Direction.IsAlmostEqualTo(XYZ.BasisZ) == false)
+                line.Direction.IsAlmostEqualTo(XYZ.BasisZ) == true)
             {
                 return beamProfile;
             }
@@ -1316,22 +1306,21 @@ namespace SybeZa.Algorithm
 
             Curve beamaxisCurve = beamLocation.Curve;
 
-            // Only the first top-level Solid is used. Geometry wrapped in a GeometryInstance
-            // yields no solid here, and the loop below then throws.
-            Solid beamSolid = beam.get_Geometry(new Options() { ComputeReferences = true }).OfType<Solid>().FirstOrDefault();
+            // The first solid with faces, from the instance geometry when there is no top-level one.
+            Solid beamSolid = GetElementSolid(beam);
             Face beamFace = null;
 
             foreach (Face face in beamSolid.Faces)
             {
                 // The axis midpoint (normalized parameter 0.5) is projected onto each face. The
-                // first face whose projected point has Z above 0.001 is taken.
+                // first face whose projected point lies off the axis curve by more than 0.001 is taken.
                 IntersectionResult faceProject = face.Project(beamaxisCurve.Evaluate(0.5, false));
                 if (faceProject == null)
                 {
                     continue;
                 }
 
-                double depth = faceProject.XYZPoint.Z;
+                double depth = beamaxisCurve.Distance(faceProject.XYZPoint);
                 if (depth > 0.001)
                 {
                     beamFace = face;
@@ -1528,12 +1517,11 @@ namespace SybeZa.Algorithm
 
             while (geo_enum.MoveNext())
             {
-                // The first GeometryInstance replaces the whole geometry with its symbol geometry.
-                // The symbol geometry is in the family's own coordinates, so the instance
-                // placement is not applied.
+                // The first GeometryInstance replaces the whole geometry with its instance geometry,
+                // placed where the instance stands.
                 if (geo_enum.Current is GeometryInstance)
                 {
-                    geoEle = (geo_enum.Current as GeometryInstance).GetSymbolGeometry();
+                    geoEle = (geo_enum.Current as GeometryInstance).GetInstanceGeometry();
                     break;
                 }
             }
@@ -1591,7 +1579,7 @@ namespace SybeZa.Algorithm
             {
                 if (geo_enum.Current is GeometryInstance geometryInstance)
                 {
-                    geoEle = geometryInstance.GetSymbolGeometry();
+                    geoEle = geometryInstance.GetInstanceGeometry();
                     break;
                 }
             }
@@ -1641,7 +1629,7 @@ namespace SybeZa.Algorithm
             {
                 if (geo_enum.Current is GeometryInstance geometryInstance)
                 {
-                    geoEle = geometryInstance.GetSymbolGeometry();
+                    geoEle = geometryInstance.GetInstanceGeometry();
                     break;
                 }
             }
@@ -1680,10 +1668,9 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static Solid GetRoomSolid(Document doc, Room room, SpatialElementBoundaryOptions option)
         {
-            SpatialElementGeometryCalculator calculator = new(doc);
+            SpatialElementGeometryCalculator calculator = new(doc, option);
             SpatialElementGeometryResults results = calculator.CalculateSpatialElementGeometry(room);
-            // The returned solid always comes from the geometry calculator. The boundary option
-            // affects only the segment query below.
+            // The returned solid comes from the geometry calculator, bounded as the option says.
             Solid roomSolid = results.GetGeometry();
             try
             {

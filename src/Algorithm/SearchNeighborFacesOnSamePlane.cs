@@ -39,6 +39,10 @@ namespace SybeZa.Algorithm
             // Distinct keeps a face that is reached through more than one element from being
             // listed twice.
             selectedFaceList = infos.SelectMany(a => a.Item2).Distinct().ToList();
+
+            // The outline of the connected faces: their edges that no other of them shares.
+            List<Tuple<Element, List<PlanarFace>>> validInfos = null;
+            curveList = CurveLoopOverLapAlgorithm.MergeConnectedPlanarFaceListByOutLoop(planarFace, infos, ref validInfos);
         }
 
         /// <summary>
@@ -211,8 +215,8 @@ namespace SybeZa.Algorithm
                 // the result even though the search went through it.
                 if (planarFaces.Count == 0) continue;
 
-                // The host element is never added here: the search list holds only neighbours,
-                // because the host's id is not filtered and lx leaves nothing else out for it.
+                // The host element is among them: its own box search finds it, as lx does not
+                // leave its id out.
                 SearchedInfos.Add(new Tuple<Element, List<PlanarFace>>(element, planarFaces));
             }
         }

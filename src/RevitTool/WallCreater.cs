@@ -68,7 +68,7 @@ namespace SybeZa.RevitTool
             {
                 if (num == 0)
                 {
-                    if (bigValue[i - 1] > bitMaxValue[i - 1] - 1)
+                    if (bigValue[i - 1] > bitMaxValue[i - 1])
                     {
                         bigValue[i - 1] = 0;
                         bigValue[i]++;
@@ -391,11 +391,8 @@ namespace SybeZa.RevitTool
                             try
                             {
                                 // A trial that throws leaves this group unsplit, and the next
-                                // group is tried.
-                                Create(document, CurveLoop.Create(item3), new List<CurveLoop>
-                            {
-                                CurveLoop.Create(item2)
-                            }, wallTypeId, levelId, structural);
+                                // group is tried; a trial wall is deleted again.
+                                document.Delete(Wall.Create(document, item3.Concat(item2).ToList(), wallTypeId, levelId, structural).Id);
 
                                 List<Curve> list2 = item2.Except(item3).ToList();
                                 list.Add(list2);
@@ -456,7 +453,7 @@ namespace SybeZa.RevitTool
                                         {
                                             CurveLoop.Create(item6)
                                         }, wallTypeId, levelId, structural);
-                                            if (testWall.IsValidObject)
+                                            if (testWall != null && testWall.IsValidObject)
                                             {
                                                 document.Delete(testWall.Id);
                                                 for (int t = 0; t < curLoopAValue0.Count; t++)
@@ -484,7 +481,7 @@ namespace SybeZa.RevitTool
                                         foreach (CurveLoop item9 in list7)
                                         {
                                             Wall testWall = Create(document, item8, new List<CurveLoop> { item9 }, wallTypeId, levelId, structural);
-                                            if (testWall.IsValidObject)
+                                            if (testWall != null && testWall.IsValidObject)
                                             {
                                                 document.Delete(testWall.Id);
                                                 list4 = list5;
@@ -542,12 +539,12 @@ namespace SybeZa.RevitTool
                 // Without a normal, the overload that takes no normal is used.
                 if (normal == null)
                 {
-                    result = Wall.Create(document, profile: wallProfile.ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural);
+                    result = Wall.Create(document, profile: wallProfile.Concat(holeProfiles.SelectMany(p => p)).ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural);
                 }
                 else
                 {
 
-                    result = Wall.Create(document, profile: wallProfile.ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: normal);
+                    result = Wall.Create(document, profile: wallProfile.Concat(holeProfiles.SelectMany(p => p)).ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: normal);
                 }
                 return result;
             }
@@ -703,7 +700,7 @@ namespace SybeZa.RevitTool
                         errorMsg += "\r\n" + ex1.Message;
                         // Last attempt with the original profile and no normal. An exception from
                         // this call propagates to the caller.
-                        Wall result = Wall.Create(document, profile: wallProfile.ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: null);
+                        Wall result = Wall.Create(document, profile: wallProfile.Concat(holeProfiles.SelectMany(p => p)).ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: null);
                         return result;
                     }
                 }

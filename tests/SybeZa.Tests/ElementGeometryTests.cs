@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Structure;
+using SybeZa.Algorithm;
+using SybeZa.RevitTool;
+using Xunit;
+
+namespace SybeZa.Tests
+{
+    public class ElementGeometryTests
+    {
+        static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+        static List<Curve> Poly(params XYZ[] p) => p.Select((q, i) => (Curve)Line.CreateBound(q, p[(i + 1) % p.Length])).ToList();
+
+        static Solid Box(XYZ min, XYZ max) => GeometryCreationUtilities.CreateExtrusionGeometry(
+            new[] { CurveLoop.Create(Poly(min, P(max.X, min.Y, min.Z), P(max.X, max.Y, min.Z), P(min.X, max.Y, min.Z))) }, XYZ.BasisZ, max.Z - min.Z);
+
+        static T Run<T>(Document doc, Func<T> change)
+        {
+            using (var t = new Transaction(doc, "model"))
+            {
+                t.Start();
+                T result = change();
+                t.Commit();
+                return result;
+            }
+        }
+
+        static Wall NewWall(Document doc, Level level, XYZ a, XYZ b, double height = 10)
+            => Run(doc, () => Wall.Create(doc, Line.CreateBound(a, b), WallTypeId(doc, level), level.Id, height, 0, false, false));
+
+        static ElementId WallTypeId(Document doc, Level level)
+        {
+            Wall first = Wall.Create(doc, Line.CreateBound(P(0, -50), P(1, -50)), level.Id, false);
+            ElementId id = first.GetTypeId();
+            doc.Delete(first.Id);
+            return id;
+        }
+
+        static FamilySymbol Symbol(Document doc, BuiltInCategory category, IList<GeometryObject> shape)
+        {
+            var family = new Family(doc) { Name = category.ToString(), FamilyCategory = new Category(category, category.ToString()) };
+            var symbol = new FamilySymbol(family);
+            Run(doc, () => { symbol.Activate(); symbol.SetShape(shape); return symbol; });
+            return symbol;
+        }
+
+        [Fact]
+        public void D2_CollectElementsByBoundingBox()
+        {
+            var doc = new Document();
+            Level level = Run(doc, () => Level.Create(doc, 0));
+            Wall w1 = NewWall(doc, level, P(0, 0), P(10, 0));
+            Wall w2 = NewWall(doc, level, P(0, 5), P(10, 5));
+            Wall w3 = NewWall(doc, level, P(50, 0), P(60, 0));
+            var walls = new ElementCategoryFilter(BuiltInCategory.OST_Walls);
+            var box = new BoundingBoxXYZ { Min = P(-1, -1, 0), Max = P(11, 6, 5) };
+
+            var found = ElementGeometryTool.GetElementInfoListByBoundingBox_IncludeLinkDocument(doc, box, walls);
+            Assert.Equal(new[] { w1.Id, w2.Id }, found.Select(i => i._element.Id).OrderBy(i => i.IntegerValue));
+            Assert.True(found.All(i => i.CategoryName == "Walls" && i.LinkElementId.IntegerValue == -1 && i.ElementTransform.IsIdentity));
+
+            var view = new View(doc);
+            Run(doc, () => { view.HideElements(new[] { w2.Id }); return view; });
+            var visible = ElementGeometryTool.GetVisiableElementInfoList_InView(doc, view, walls);
+            Assert.Equal(new[] { w1.Id, w3.Id }, visible.Select(i => new ElementId(i.ElementIntegerId)).OrderBy(i => i.IntegerValue));
+
+            var near = ElementGeometryTool.GetRelativeElements_ByBB<Wall>(doc, w1, null, 0, 6, 0, new List<BuiltInCategory> { BuiltInCategory.OST_Walls });
+            Assert.Equal(w2.Id, near.Single().Id);
+        }
+
+        [Fact]
+        public void CollectByRotatedBox_OutlineSpansAllCorners()
+        {
+            var doc = new Document();
+            Level level = Run(doc, () => Level.Create(doc, 0));
+            var rotation = Transform.CreateRotation(XYZ.BasisZ, Math.PI / 4);
+            // A short wall in the far corner of a box turned 45° lies beyond the box's two stored corners.
+            Wall corner = NewWall(doc, level, rotation.OfPoint(P(9, 0.5)), rotation.OfPoint(P(9.8, 0.5)));
+            var box = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(10, 2, 5), Transform = rotation };
+            var found = ElementGeometryTool.GetElementInfoListByBoundingBox_InCurDocument(doc, box, new ElementCategoryFilter(BuiltInCategory.OST_Walls));
+            Assert.Equal(corner.Id, found.Single()._element.Id);
+            // The top corners follow the box's transform, not world Z.
+            var tilted = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(1, 1, 2), Transform = Transform.CreateRotation(XYZ.BasisX, Math.PI / 2) };
+            Assert.True(ElementGeometryTool.GetBoundingBoxConnerPointList(tilted)[4].IsAlmostEqualTo(P(0, -2, 0)));
+        }
+
+        [Fact]
+        public void D10_ElementGeometry()
+        {
+            var doc = new Document();
+            Level l0 = Run(doc, () => Level.Create(doc, 0));
+            Level l1 = Run(doc, () => Level.Create(doc, 10));
+            Wall wall = NewWall(doc, l0, P(0, 0), P(10, 0));
+            NewWall(doc, l0, P(10, 0), P(10, 6));
+            NewWall(doc, l0, P(10, 6), P(0, 6));
+            NewWall(doc, l0, P(0, 6), P(0, 0));
+            Guid up = new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"), down = new Guid("B8596E71-7F5C-4919-8151-5AA128B24622");
+            Run(doc, () =>
+            {
+                wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).Set(0.5);
+                wall.get_Parameter(BuiltInParameter.WALL_TOP_CONSTRAINT).Set(l1.Id);
+                wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).Set(-1.0);
+                wall.AddParameter("baoWaiUp", StorageType.Double, up).Set(0.3);
+                return wall.AddParameter("baoWaiDown", StorageType.Double, down).Set(0.2);
+            });
+            Assert.Equal(0.3, ElementGeometryTool.GetWallRealBottomZval(wall), 9);
+            Assert.Equal(9.0, ElementGeometryTool.GetWallRealTopZval(wall), 9);
+            var bottom = ElementGeometryTool.GetWallBottomCurveLoops(wall).Single();
+            Assert.True(bottom.Count() == 4 && bottom.All(c => Math.Abs(c.GetEndPoint(0).Z - 0.5) < 1e-9));
+
+            var box = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(2, 1, 1) };
+            Assert.Equal(2, ElementGeometryTool.CreateBoundingBoxXYZSolid(box).Volume, 9);
+            Assert.Equal(8, ElementGeometryTool.GetBoundingBoxConnerPointList(box).Count);
+
+            FamilySymbol doorType = Symbol(doc, BuiltInCategory.OST_Doors, new GeometryObject[] { Box(P(-1.5, -0.4, 0), P(1.5, 0.4, 7)) });
+            Run(doc, () => doorType.AddParameter("宽度", StorageType.Double, BuiltInParameter.DOOR_WIDTH).Set(3.0));
+            FamilySymbol modelType = Symbol(doc, BuiltInCategory.OST_GenericModel, new GeometryObject[] { Box(P(0, 0, 0), P(1, 1, 1)) });
+            FamilyInstance door = Run(doc, () => doc.Create.NewFamilyInstance(P(5, 0, 0.5), doorType, wall, StructuralType.NonStructural));
+            Run(doc, () => doc.Create.NewFamilyInstance(P(1, 0, 1), modelType, wall, StructuralType.NonStructural));
+            Run(doc, () => door.AddParameter("高度", StorageType.Double, BuiltInParameter.DOOR_HEIGHT).Set(7.0));
+            Opening opening = Run(doc, () => doc.Create.NewOpening(wall, P(7, 0, 1), P(9, 0, 5)));
+
+            Assert.Equal(door.Id, ElementGeometryTool.GetWallWindoors(wall).Single().Id);
+            Assert.Equal(door.Id, ElementGeometryTool.GetWallWindoorsAndDoors(wall).Single().Id);
+            Assert.Equal(new[] { door.Id, opening.Id }, ElementGeometryTool.GetWallInserts(wall).Select(e => e.Id));
+            Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(door), 9);
+            Assert.Equal(7, ElementGeometryTool.GetWindowDoorHeight(door), 9);
+            Curve wallLine = ((LocationCurve)wall.Location).Curve;
+            Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(wallLine, door), 9);
+            Assert.True(ElementGeometryTool.GetWindowDoor2Pt(wallLine, door, out XYZ left, out XYZ right) && Math.Abs(right.X - left.X - 3) < 1e-9);
+            Assert.Equal(2, ElementGeometryTool.GetRectOpeningWidth(opening), 9);
+            Assert.Equal(4, ElementGeometryTool.GetRectOpeningHeight(opening), 9);
+
+            // The door's solid stands where the door stands.
+            Solid doorSolid = ElementGeometryTool.GetElementSolid(door);
+            Assert.Equal(16.8, doorSolid.Volume, 9);
+            Assert.Equal(3.5, HWRevitAlgorithm.GetBoundingBox_ByGeometry(door).Min.X, 9);
+            Assert.Equal(-0.4, ElementGeometryTool.GetMaxBoundingBox(doc, new List<ElementId> { door.Id, wall.Id }).Min.Y, 9);
+
+            // Room between the four walls: on their centre lines, 10 x 6 and 10 high.
+            Room room = Run(doc, () => doc.Create.NewRoom(l0, new UV(5, 3)));
+            var centre = new SpatialElementBoundaryOptions { SpatialElementBoundaryLocation = SpatialElementBoundaryLocation.Center };
+            Assert.Equal(600, ElementGeometryTool.GetRoomSolid(doc, room, centre).Volume, 6);
+            double w = wall.Width;
+            Assert.Equal((10 - w) * (6 - w) * 10, ElementGeometryTool.GetRoomSolid(doc, room, new SpatialElementBoundaryOptions()).Volume, 6);
+
+            // A beam whose type is a 1 x 2 section hanging below its axis.
+            FamilySymbol beamType = Symbol(doc, BuiltInCategory.OST_GenericModel, Poly(P(-0.5, -2), P(0.5, -2), P(0.5, 0), P(-0.5, 0)).Cast<GeometryObject>().ToList());
+            FamilyInstance beam = Run(doc, () => doc.Create.NewFamilyInstance(Line.CreateBound(P(0, 20, 0), P(10, 20, 0)), beamType, l0, StructuralType.Beam));
+            ElementGeometryTool.GetBeamWidthHeight(beam, out double bw, out double bh);
+            Assert.Equal(1, bw, 9);
+            Assert.Equal(2, bh, 9);
+            Assert.NotNull(ElementGeometryTool.GetBeamSideLines(beam, out List<Curve> sides, out List<Curve> ends));
+            Assert.True(sides.Count == 2 && ends.Count == 2 && sides.All(c => Math.Abs(c.Length - 10) < 1e-9));
+            Assert.Equal(20, ElementGeometryTool.GetElementSolids(beam).Single().Volume, 9);
+        }
+
+        [Fact]
+        public void D8_WallFromProfileWithOpening()
+        {
+            var doc = new Document();
+            Level level = Run(doc, () => Level.Create(doc, 0));
+            ElementId typeId = Run(doc, () => WallTypeId(doc, level));
+            var outline = CurveLoop.Create(Poly(P(0, 0, 0), P(10, 0, 0), P(10, 0, 3), P(0, 0, 3)));
+            var hole = CurveLoop.Create(Poly(P(2, 0, 1), P(4, 0, 1), P(4, 0, 2), P(2, 0, 2)));
+            Wall wall = Run(doc, () => WallCreater.Create2(doc, outline, new List<CurveLoop> { hole }, typeId, level.Id, false));
+            Assert.Equal((30 - 2) * wall.Width, ElementGeometryTool.GetElementSolid(wall).Volume, 9);
+            Assert.Equal(wall.Id, new FilteredElementCollector(doc).OfClass(typeof(Wall)).Single().Id);
+        }
+
+        [Fact]
+        public void D11_DebugModelLines()
+        {
+            var doc = new Document();
+            int Count() => new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).Count();
+            Group face = Run(doc, () => Test_PrintModelCurveTool.PrintFaceModelline(doc, XYZ.BasisZ, Poly(P(0, 0), P(1, 0), P(1, 1), P(0, 1)), true));
+            Assert.Equal(4, face.GetMemberIds().Count);
+            // Each face of a box draws its edges as the face runs them.
+            Group solid = Run(doc, () => Test_PrintModelCurveTool.PrintSolidModelLines(doc, Box(P(0, 0, 0), P(1, 2, 3))));
+            Assert.Equal(24, solid.GetMemberIds().Count);
+            Assert.NotNull(Run(doc, () => Test_PrintModelCurveTool.PrintModelline(doc, Line.CreateBound(P(0, 0, 0), P(0, 0, 3)))));
+            Assert.NotNull(Run(doc, () => Test_PrintModelCurveTool.PrintModelArc(doc, Arc.Create(P(1, 0), P(-1, 0), P(0, 1)))));
+            Assert.NotNull(Run(doc, () => Test_PrintModelCurveTool.PrintModelCurve(doc, Line.CreateBound(P(0, 0, 2), P(5, 0, 2)))));
+            Assert.Equal(31, Count());
+        }
+
+        [Fact]
+        public void C13_ConnectedCoplanarFaces()
+        {
+            var doc = new Document();
+            DirectShape Slab(double x0) => Run(doc, () =>
+            {
+                var slab = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Floors));
+                slab.SetShape(new GeometryObject[] { Box(P(x0, 0, -0.5), P(x0 + 2, 2, 0)) });
+                return slab;
+            });
+            DirectShape a = Slab(0), b = Slab(2);
+            Slab(20);
+            PlanarFace top = ElementGeometryTool.GetElementSolid(a).Faces.Cast<Face>().OfType<PlanarFace>().Single(f => f.FaceNormal.Z > 0.5);
+            var view = new View(doc);
+
+            var infos = SearchNeighborFacesOnSamePlane.Run(doc, view, a, top, double.MaxValue, null);
+            Assert.Equal(new[] { a.Id, b.Id }, infos.Select(i => i.Item1.Id).OrderBy(i => i.IntegerValue));
+            Assert.True(infos.All(i => i.Item2.Single().FaceNormal.Z > 0.5));
+
+            var curves = new List<Curve>();
+            var elements = new List<Element>();
+            var faces = new List<PlanarFace>();
+            SearchNeighborFacesOnSamePlane.AnalyseConnectedFaceListAndGetCurveList(doc, a, top, ref curves, ref elements, ref faces);
+            Assert.Equal(2, elements.Count);
+            Assert.Equal(2, faces.Count);
+            // The outline of the 4 x 2 top: the shared edge left out.
+            Assert.Equal(6, curves.Count);
+            Assert.Equal(12, curves.Sum(c => c.Length), 9);
+            Assert.Single(CurveLoopOverLapAlgorithm.GetPlanarFaceOutLoops(top));
+        }
+    }
+}
