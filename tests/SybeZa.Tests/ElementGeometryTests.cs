@@ -139,8 +139,9 @@ namespace SybeZa.Tests
             // The door's solid stands where the door stands.
             Solid doorSolid = ElementGeometryTool.GetElementSolid(door);
             Assert.Equal(16.8, doorSolid.Volume, 9);
-            Assert.Equal(3.5, HWRevitAlgorithm.GetBoundingBox_ByGeometry(door).Min.X, 9);
+            Assert.Equal(3.5, doorSolid.Faces.Cast<Face>().Min(f => ElementGeometryTool.GetFaceBoundingBox(f, 0).Min.X), 9);
             Assert.Equal(-0.4, ElementGeometryTool.GetMaxBoundingBox(doc, new List<ElementId> { door.Id, wall.Id }).Min.Y, 9);
+            Assert.Equal(-30, ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, new View(doc)).Min.X, 9);
 
             // Room between the four walls: on their centre lines, 10 x 6 and 10 high.
             Room room = Run(doc, () => doc.Create.NewRoom(l0, new UV(5, 3)));
