@@ -207,12 +207,12 @@ namespace SybeZa
  
         public static double m2ToRevit(this double value)
         {
-            value /= 304.8 * 304.8;
+            value /= 0.3048 * 0.3048;
             return value;
         }
         public static double RevitTom2(this double value)
         {
-            value *= 304.8 * 304.8;
+            value *= 0.3048 * 0.3048;
             return value;
         }
         /// <summary>
@@ -230,12 +230,12 @@ namespace SybeZa
         }
         public static double m3ToRevit(this double value)
         {
-            value /= 304.8 * 304.8 * 304.8;
+            value /= 0.3048 * 0.3048 * 0.3048;
             return value;
         }
         public static double RevitTom3(this double value)
         {
-            value *= 304.8 * 304.8 * 304.8;
+            value *= 0.3048 * 0.3048 * 0.3048;
             return value;
         }
         /// <summary>

@@ -93,16 +93,12 @@ namespace SybeZa.Algorithm
             while (needContinue)
             {
                 // The leftover length after the whole gaps, placed at the start. For 0 to 1000
-                // with gap 300 the points are 100, 0, 300, 600.
+                // with gap 300 the points are 100, 400, 700, 1000.
                 var firstGap = (endValue - staValue) - gapLength * builds;
-                if (firstGap >= MathTool.Epsilon)
-                {
-                    returnValue.Add(staValue + firstGap);
-                }
 
-                for (int index = 0; index < builds; index++)
+                for (int index = 0; index <= builds; index++)
                 {
-                    double value = staValue + gapLength * index;
+                    double value = staValue + firstGap + gapLength * index;
                     returnValue.Add(value);
                 }
 
@@ -141,15 +137,15 @@ namespace SybeZa.Algorithm
             while (needContinue)
             {
                 // For 0 to 1000 with gap 300, the leftover is 100, which is at most one gap. One
-                // point goes at 50, the rest shift by a full gap, and the result is 50, 300, 600.
+                // point goes at 50, the rest lie on whole gaps from the end: 50, 400, 700, 1000.
                 var firstGap = (endValue - staValue) - gapLength * builds;
                 if (firstGap >= MathTool.Epsilon &&
                     firstGap <= gapLength + MathTool.Epsilon)
                 {
-                    // A leftover of up to one gap is split in half. That whole gap then counts as
-                    // used, so the loop adds one point fewer.
+                    // A leftover of up to one gap is split in half; the other half goes to the
+                    // first gap, so the loop adds one point fewer.
                     returnValue.Add(staValue + firstGap * 0.5);
-                    firstGap = gapLength;
+                    firstGap += gapLength;
                     builds--;
                 }
                 else if (firstGap >= MathTool.Epsilon &&
@@ -160,7 +156,7 @@ namespace SybeZa.Algorithm
                     returnValue.Add(staValue + firstGap);
                 }
 
-                for (int index = 0; index < builds; index++)
+                for (int index = 0; index <= builds; index++)
                 {
                     double value = staValue + firstGap + gapLength * index;
                     returnValue.Add(value);
@@ -213,10 +209,10 @@ namespace SybeZa.Algorithm
                     returnValue.Add(staValue + denocity * index);
                 }
 
-                for (int buildIndex = 0; buildIndex < builds; buildIndex++)
+                for (int buildIndex = 0; buildIndex <= builds + 1; buildIndex++)
                 {
-                    // Regular points start at staValue and use the given spacing.
-                    double value = staValue + buildLength * buildIndex;
+                    // Regular points run from staValue to endValue, one equal part apart.
+                    double value = staValue + buildGap * buildIndex;
                     returnValue.Add(value);
                 }
 
@@ -252,23 +248,11 @@ namespace SybeZa.Algorithm
             bool needContinue = true;
             while (needContinue)
             {
-                var firstGap = (endValue - staValue) - gapLength * builds;
-                // A leftover of up to two gaps is split in half. Up to one gap is the limit in the
-                // end-side version.
-                if (firstGap <= gapLength * 2 + MathTool.Epsilon &&
-                    firstGap >= MathTool.Epsilon)
+                // Whole gaps from the start; the leftover stays at the end. For 0 to 1000 with
+                // gap 300 the points are 0, 300, 600, 900.
+                for (int index = 0; index <= builds; index++)
                 {
-                    returnValue.Add(staValue + firstGap * 0.5);
-                    firstGap = gapLength;
-                    builds--;
-                }
-                else if (firstGap >= MathTool.Epsilon)
-                {
-                    returnValue.Add(staValue + firstGap);
-                }
-                for (int index = 0; index < builds; index++)
-                {
-                    double value = staValue + firstGap + gapLength * index;
+                    double value = staValue + gapLength * index;
                     returnValue.Add(value);
                 }
 
@@ -305,22 +289,18 @@ namespace SybeZa.Algorithm
             while (needContinue)
             {
                 var lastGap = (endValue - staValue) - gapLength * builds;
-                // A leftover of at least one gap, about equal to it after tolerance, puts one
-                // extra point halfway along the span the remaining builds cover. For 0 to 1200
-                // with gap 300, the leftover is 0 and the points are 0, 300, 600, 900.
-                if (lastGap >= gapLength - MathTool.Epsilon &&
-                    builds > 0)
+                // Whole gaps from the start. A leftover is split in half: the last point goes half
+                // of it before the end, the other half to the last gap. For 0 to 1000 with gap 300
+                // the points are 0, 300, 600, 950; for 0 to 1200 they are 0, 300, ..., 1200.
+                int whole = lastGap >= MathTool.Epsilon && builds > 0 ? builds - 1 : builds;
+                for (int index = 0; index <= whole; index++)
                 {
-                    returnValue.Add(staValue + lastGap + gapLength * (builds - 1) * 0.5);
-                    lastGap = gapLength;
-                    builds--;
-                }
-
-                // Otherwise the first regular point sits at the leftover.
-                for (int index = 0; index < builds; index++)
-                {
-                    double value = staValue + lastGap + gapLength * index;
+                    double value = staValue + gapLength * index;
                     returnValue.Add(value);
+                }
+                if (whole < builds)
+                {
+                    returnValue.Add(endValue - lastGap * 0.5);
                 }
 
                 if (returnValue.Last() - staValue < endValue - returnValue.Last() &&
@@ -358,15 +338,15 @@ namespace SybeZa.Algorithm
             {
                 var lastGap = (endValue - staValue) - gapLength * builds;
 
-                // Compares the leftover with one gap. A leftover of at least one gap (needCut ≥ 0)
-                // places both end points half the leftover in from the start, builds gaps apart.
+                // Compares the leftover with one gap. Either way both end points go half the
+                // leftover in from the start, builds gaps apart, also when the leftover is 0.
                 var needCut = lastGap - gapLength;
                 if (needCut >= -MathTool.Epsilon && builds > 0)
                 {
                     returnValue.Add(staValue + lastGap / 2);
                     returnValue.Add(staValue + lastGap / 2 + gapLength * builds);
                 }
-                else if (lastGap >= MathTool.Epsilon)
+                else
                 {
                     returnValue.Add(staValue + lastGap / 2);
                     returnValue.Add(staValue + lastGap / 2 + gapLength * builds);

@@ -116,13 +116,14 @@ namespace SybeZa.ExtensionsSet
 
             k += val;
 
-            // Digits are written from right to left within the original width, so a carry that
-            // needs more places is dropped. For "9" plus 1 the result is "0".
+            // Digits are written from right to left within the original width; a carry that
+            // needs more places goes in front, so "9" plus 1 gives "10".
             for (int i = index + count - 1; i >= index; i--)
             {
                 c[i] = (char)('0' + k % 10);
                 k = k / 10;
             }
+            if (k > 0) c.InsertRange(index, k.ToString());
         }
     }
 }

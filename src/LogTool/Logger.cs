@@ -28,18 +28,20 @@ namespace SybeZa.LogTool
         {
             string msg = warnning;
             if (detail != null) msg += ", " + detail;
-            // Warnings and errors are only shown in a pop-up and are never written to the log
-            // file.
+            // Warnings and errors are written to the log file as Log writes, then shown in a pop-up.
+            WriteLine(msg, true);
             System.Windows.MessageBox.Show(msg);
         }
         public void Error(string error, string detail = null)
         {
             string msg = error;
             if (detail != null) msg += ", " + detail;
+            WriteLine(msg, true);
             System.Windows.MessageBox.Show(msg);
         }
         public void Error(Exception ex)
         {
+            WriteLine(ex.Message + "详细信息:" + ex.StackTrace, true);
             System.Windows.MessageBox.Show(ex.Message + "详细信息:" + ex.StackTrace);
         }
 

@@ -332,9 +332,11 @@ namespace SybeZa.Units
         public static double setCLF(this string strValue)
         {
             var unit = ImportInstanceUnits.GetImportDisplayUnits(null);
-            // Inch (") and foot (') marks are stripped before parsing, so 5'6" becomes the text
-            // 56.
-            double dbuff = (strValue.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
+            // Under ft_in the text before a foot mark (') is feet and the rest inches, so 5'6"
+            // gives 5.5. Other marks are stripped before parsing.
+            int mark = unit == ImportUnit.ft_in ? strValue.IndexOf('\'') : -1;
+            double feet = mark >= 0 ? strValue.Substring(0, mark).UTD() : 0.0;
+            double dbuff = (feet + strValue.Substring(mark + 1).Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
             return dbuff;
         }
 
@@ -442,10 +444,11 @@ namespace SybeZa.Units
             result = 0.0;
             bool ok = false;
 
-            // The number is returned as entered, with no angle unit conversion. result is 0 on
-            // failure.
+            // The number is read in degrees and returned in internal radians, as getAngle
+            // formats it. result is 0 on failure.
             if (TryParse(strValue, out result))
             {
+                result = result.ToRadian();
                 ok = true;
             }
 
@@ -504,9 +507,8 @@ namespace SybeZa.Units
         public static bool setExtendDist(this string strValue, out double result)
         {
             result = 0.0;
-            // Any text containing m or M qualifies, since "mm" contains "m". Text holding only "米"
-            // without m or M returns false.
-            string[] strList = { "m", "M", "MM", "mm" };
+            // Any text containing m, M or 米 qualifies, since "mm" contains "m".
+            string[] strList = { "m", "M", "MM", "mm", "米" };
             bool itemMatched = false;
             for (int i = 0; i < strList.Length; i++)
             {

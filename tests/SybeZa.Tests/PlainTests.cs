@@ -112,6 +112,7 @@ namespace SybeZa.Tests
             log4netTool.Error("broken", new InvalidOperationException("x"));
             log4netTool.Warring("careful");
             Assert.Equal(new[] { "broken", "careful" }, memory.GetEvents().Select(e => e.RenderedMessage));
+            Assert.Equal(log4net.Core.Level.Warn, memory.GetEvents().Last().Level);
 
             string logFile = Path.Combine(Path.GetDirectoryName(typeof(Logger).Assembly.Location), "logs", "sd-debug-" + DateTime.Now.ToString("yyyyMMdd") + ".txt");
             Logger.Instance.Log("hello log");
@@ -142,6 +143,8 @@ namespace SybeZa.Tests
             Assert.Equal(-1, "AB".LastNumOfString());
             Assert.Equal("A124", "A123".Add(1));
             Assert.Equal("W10-3", "W09-3".Add(1));
+            Assert.Equal("Axis10", "Axis9".Add(1));
+            Assert.Equal("A100", "A99".Add(1));
             Assert.Equal(2.5, "2.5".ToDouble());
         }
 
@@ -150,6 +153,10 @@ namespace SybeZa.Tests
         {
             Assert.Equal(1.0, 304.8.mmToRevit(), 9);
             Assert.Equal(1.0, 92903.04.mm2ToRevit(), 9);
+            Assert.Equal(10.7639, 1.0.m2ToRevit(), 4);
+            Assert.Equal(35.3147, 1.0.m3ToRevit(), 4);
+            Assert.Equal(1.0, 10.7639104.RevitTom2(), 6);
+            Assert.Equal(1.0, 35.3146667.RevitTom3(), 6);
             Assert.Equal(Math.PI, 180.0.ToRadian(), 9);
             Assert.Equal(1.24, 1.2449.Round(2));
             Assert.True(MathTool.IsDoubleRangeOverLap(0, 1, 1, 2));
@@ -170,8 +177,12 @@ namespace SybeZa.Tests
             Assert.Equal(2500, mm);
             Assert.True("1.5m".setExtendDist(out double ft));
             Assert.Equal(1500 / 304.8, ft, 9);
+            Assert.True("1.5米".setExtendDist(out ft));
+            Assert.Equal(1500 / 304.8, ft, 9);
             Assert.True("30".setAngle(out double angle));
-            Assert.Equal(30, angle);
+            Assert.Equal(Math.PI / 6, angle, 9);
+            Convert.SetDocument(new Document());
+            Assert.Equal(30, double.Parse(angle.getAngle()));
             Assert.False(Convert.TryParse("x", out _));
             string xml = "25mm".setPDF();
             Assert.Contains("x=\"25.000\"", xml);
@@ -185,6 +196,7 @@ namespace SybeZa.Tests
             Assert.Equal(DisplayUnit.IMPERIAL, ImportInstanceUnits.Instance.GetCurrentImportDisplayUnitType());
             Assert.Equal(1 / 304.8, 12.UI(), 12);
             Assert.Equal(4.5, "54\"".setCLF(), 9);
+            Assert.Equal(5.5, "5'6\"".setCLF(), 9);
             Assert.Equal(new List<double> { 2, 3 }, new List<double> { 2, 3 }.AsUnit());
             ImportInstanceUnits.Instance.SetCurrentImportUnit(SybeZa.ImportUnit.ImportUnit.Auto);
             Assert.Equal(SybeZa.ImportUnit.ImportUnit.ft_in, ImportInstanceUnits.Instance.GetCurrentImportUnit());
@@ -215,18 +227,33 @@ namespace SybeZa.Tests
             var watcher = new Watcher(model);
             model.Change(new ActionData("box1"));
             Assert.Equal(new[] { (ActionType.SETTEXTBOX, "box1") }, watcher.Seen);
+
+            var bound = new Bound();
+            string changed = null;
+            bound.PropertyChanged += (sender, e) => changed = e.PropertyName;
+            bound.Name = "x";
+            Assert.Equal("Name", changed);
+        }
+
+        class Bound : NotifyPropertyChangedBase
+        {
+            string name;
+            public string Name { get => name; set { name = value; OnPropertyChanged(nameof(Name)); } }
         }
 
         [Fact]
         public void A12_PlaceValueCalculator()
         {
             var calc = new PlaceValueCalculator(0, 1000, 300);
-            Assert.Equal(new[] { 50.0, 950, 350, 650 }, calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignCenterSide));
-            Assert.Equal(new[] { 100.0, 400, 700 }, calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignStaSide_AverageInLast));
-            Assert.Equal(new[] { 50.0, 300, 600 }, calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignEndSide_AverageInFirst));
-            Assert.Equal(new[] { 100.0, 0, 300, 600 }, calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignEndSide));
-            Assert.Equal(new[] { 50.0, 300, 600 }, calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignStaSide));
-            Assert.Equal(new[] { 0.0, 300, 600 }, calc.CalculatingByPlaceStyle(PlaceStyleEnum.MaxDistanceAverage));
+            List<double> Place(PlaceValueCalculator c, PlaceStyleEnum style) => c.CalculatingByPlaceStyle(style).OrderBy(v => v).Select(v => Math.Round(v, 6)).ToList();
+            Assert.Equal(new[] { 50.0, 350, 650, 950 }, Place(calc, PlaceStyleEnum.FixDistanceAlignCenterSide));
+            Assert.Equal(new[] { 0.0, 300, 600, 900, 1200 }, Place(new PlaceValueCalculator(0, 1200, 300), PlaceStyleEnum.FixDistanceAlignCenterSide));
+            Assert.Equal(new[] { 0.0, 300, 600, 950 }, Place(calc, PlaceStyleEnum.FixDistanceAlignStaSide_AverageInLast));
+            Assert.Equal(new[] { 50.0, 400, 700, 1000 }, Place(calc, PlaceStyleEnum.FixDistanceAlignEndSide_AverageInFirst));
+            Assert.Equal(new[] { 100.0, 400, 700, 1000 }, Place(calc, PlaceStyleEnum.FixDistanceAlignEndSide));
+            Assert.Equal(new[] { 0.0, 300, 600, 900 }, Place(calc, PlaceStyleEnum.FixDistanceAlignStaSide));
+            Assert.Equal(new[] { 0.0, 250, 500, 750, 1000 }, Place(calc, PlaceStyleEnum.MaxDistanceAverage));
+            Assert.Equal(new[] { 0.0, 200 }, Place(new PlaceValueCalculator(0, 200, 300), PlaceStyleEnum.MaxDistanceAverage));
             Assert.Empty(calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignTwoSide));
         }
     }

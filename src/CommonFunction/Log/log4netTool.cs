@@ -43,10 +43,10 @@ namespace SybeZa.CommonFunction.Log
         /// <param name="ex"></param>
         public static void Warring(string info = "", Exception ex = null)
         {
-            // Despite the name, both the message and the exception are logged at Error level, and
-            // the exception only as its message without the stack trace.
-            if (info != "") Error(info);
-            if (ex != null) Error(ex.Message);
+            // Both the message and the exception are logged at Warn level, and the exception only
+            // as its message without the stack trace.
+            if (info != "") Warn(info);
+            if (ex != null) Warn(ex.Message);
         }
 
         public static void Info(string strInfo)
