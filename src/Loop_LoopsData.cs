@@ -304,12 +304,6 @@ namespace SybeZa
                 if (isOpen)
                 {
                     outList.Add(curve1);
-                    // On the last index, curve2 wraps to list[0], so the first curve is appended a
-                    // second time.
-                    if (i == inputCurveList.Count - 1)
-                    {
-                        outList.Add(curve2);
-                    }
                     continue;
                 }
                 XYZ curveEnd_2 = curve2.GetEndPoint(0);
@@ -318,18 +312,12 @@ namespace SybeZa
                 bool check2 = !check;
                 if (check2)
                 {
-                    XYZ direct = (curveEnd_1 - curveEnd_2).Normalize();
-                    double length = curveEnd_1.DistanceTo(curveEnd_2) / 3;
-                    Curve addCurve = Line.CreateBound(curveEnd_2, curveEnd_2 + direct * length);
-                    Curve addCurve2 = Line.CreateBound(curveEnd_1 - direct * length, curveEnd_1);
-                    outList.Add(addCurve);
-                    outList.Add(addCurve2);
+                    // A gap is closed by moving curve1's end onto curve2's start; an arc keeps its
+                    // mid point.
+                    curve1 = curve1 is Line ? Line.CreateBound(curve1.GetEndPoint(0), curveEnd_2)
+                        : curve1 is Arc ? Arc.Create(curve1.GetEndPoint(0), curveEnd_2, curve1.Evaluate(0.5, true)) : curve1;
                 }
                 outList.Add(curve1);
-                if (i == inputCurveList.Count - 1)
-                {
-                    outList.Add(curve2);
-                }
             }
             return outList;
         }

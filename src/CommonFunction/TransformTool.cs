@@ -48,11 +48,10 @@ namespace SybeZa.CommonFunction
                 var retCurves = new List<Curve>();
                 if (projectRules != null)
                 {
-                    // Only the shortest rule is used, and only its direction; the shift is one
-                    // unit along it, not the rule length. An empty list throws and the method
-                    // returns null.
+                    // Only the shortest rule is used; the shift is the rule's vector from its first
+                    // point to its second. An empty list throws and the method returns null.
                     var nearRule = projectRules.OrderBy(o => (o.Item1.DistanceTo(o.Item2))).First();
-                    var dir = nearRule.Item1.DirectionTo(nearRule.Item2);
+                    var dir = nearRule.Item2 - nearRule.Item1;
                     retCurves = GetCurveDataByTransform(curve, transform, null)
                                 .Select(o => o.CreateTransformed(Transform.CreateTranslation(dir))).ToList();
                 }

@@ -73,33 +73,15 @@ namespace SybeZa.ExtensionsSet
             IntersectionResultArray result;
             SetComparisonResult setRes = tempLine.Intersect(targetTempLine, out result);
 
-            // When the extended lines do not meet, e.g. parallel lines, this returns 0.
-            if (result == null)
+            // When the extended lines meet, e.g. crossing lines, this returns 0.
+            if (result != null)
             {
                 return default;
             }
 
-            IntersectionResult intersection = result.get_Item(0);
-
-            XYZ point1 = intersection.XYZPoint;
-
-            // Perpendiculars through each origin in the horizontal plane are intersected next, and
-            // the distance is measured between the two intersection points.
-            tempLine = Line.CreateUnbound(line.Origin, line.Direction.CrossProduct(XYZ.BasisZ));
-            targetTempLine = Line.CreateUnbound(otherLine.Origin, otherLine.Direction.CrossProduct(XYZ.BasisZ));
-
-            setRes = tempLine.Intersect(targetTempLine, out result);
-
-            if (result == null)
-            {
-                return default;
-            }
-
-            intersection = result.get_Item(0);
-
-            XYZ point2 = intersection.XYZPoint;
-
-            return point1.DistanceTo(point2);
+            // Otherwise, e.g. parallel lines, the distance is measured from this line's origin to
+            // the other extended line.
+            return targetTempLine.Project(line.Origin).Distance;
         }
 
 
@@ -131,22 +113,12 @@ namespace SybeZa.ExtensionsSet
 
             return src.Project(point).Distance <= tol;
         }
+        /// <summary>
+        /// The point's projection on the extended line; tol is not consulted.
+        /// </summary>
         public static XYZ Project(this Line src, XYZ point, double tol)
         {
-            Transform transform = Autodesk.Revit.DB.Transform.CreateTranslation(XYZ.Zero);
-            transform.set_Basis(0, XYZ.BasisX);
-            transform.set_Basis(1, XYZ.BasisY);
-            transform.set_Basis(2, src.Direction.Normalize());
-            var projectT = transform.Inverse.OfPoint(point);
-            Line txLine = src.Transform(transform.Inverse);
-            Transform projectTrans = Autodesk.Revit.DB.Transform.CreateTranslation(projectT.YNegate());
-            Line project = txLine.Transform(projectTrans);
-            Transform backTrans = Autodesk.Revit.DB.Transform.CreateTranslation(XYZ.Zero);
-            backTrans.set_Basis(0, transform.BasisX);
-            backTrans.set_Basis(1, transform.BasisY);
-            backTrans.set_Basis(2, transform.BasisZ);
-            var backPoint = backTrans.OfLine(project);
-            return backPoint.EndPoint();
+            return Line.CreateUnbound(src.GetEndPoint(0), src.Direction).Project(point).XYZPoint;
         }
         /// <summary>
         /// src与des的投影交点
@@ -230,8 +202,8 @@ namespace SybeZa.ExtensionsSet
             XYZ transP = line.MidPoint();
 
             // Helper axis used to find a sideways direction. For non-vertical lines it is a
-            // vertical line at the start point.
-            Line tempLine = Line.CreateBound(line.GetEndPoint(0), line.GetEndPoint(1) + XYZ.BasisZ);
+            // vertical line at the start point, for vertical lines the X axis there.
+            Line tempLine = Line.CreateBound(line.GetEndPoint(0), line.GetEndPoint(0) + XYZ.BasisX);
 
             if (!line.Direction.IsParallel(XYZ.BasisZ))
             {
@@ -241,6 +213,8 @@ namespace SybeZa.ExtensionsSet
             // Half the width along the line direction crossed with the helper axis gives the left
             // offset. Width 2 gives an offset of length 1 for unit vectors.
             XYZ transD = line.Direction.CrossProduct(tempLine.Direction).Multiply(with / 2);//偏左距离
+            // Half the height across both the line and the width; the side lines take it too.
+            XYZ transH = line.Direction.CrossProduct(line.Direction.CrossProduct(tempLine.Direction)).Normalize().Multiply(height / 2);
 
             Line startLine = line.Copy();
             Line endLine = line.Copy();
@@ -253,9 +227,9 @@ namespace SybeZa.ExtensionsSet
 
             if (line.Direction.IsParallel(XYZ.BasisZ))
             {
-                LeftLine = line.GetOffsetLine(transD);
+                LeftLine = line.GetOffsetLine(transD + transH);
 
-                RightLine = line.GetOffsetLine(transD.Negate());
+                RightLine = line.GetOffsetLine((transD + transH).Negate());
 
                 startLine = line.GetOffsetLine(line.Direction.Multiply(-height / 2));
 
@@ -263,9 +237,9 @@ namespace SybeZa.ExtensionsSet
             }
             else
             {
-                LeftLine = line.GetOffsetLine(transD);
+                LeftLine = line.GetOffsetLine(transD + transH);
 
-                RightLine = line.GetOffsetLine(transD.Negate());
+                RightLine = line.GetOffsetLine((transD + transH).Negate());
 
                 StartTransform = Autodesk.Revit.DB.Transform.CreateTranslation(line.StartPoint());
 

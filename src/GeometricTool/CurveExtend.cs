@@ -230,9 +230,9 @@ namespace SybeZa.GeometricTool
         {
             try
             {
-                // Radii are compared for exact equality, so arcs whose radii differ only by
-                // rounding are treated as non-overlapping.
-                if (arc1.Radius != arc2.Radius)
+                // Radii are compared within MathTool.Epsilon, so arcs whose radii differ only by
+                // rounding still overlap.
+                if (!MathTool.isEqualWithPrecision(arc1.Radius, arc2.Radius))
                     return null;
                 var pts = new List<Tuple<XYZ, double>>();
                 var _5mm = MathTool.mmToRevit(5.0);
@@ -248,10 +248,10 @@ namespace SybeZa.GeometricTool
                     return null;
 
 
-                // The new endpoints are the averages of the matching endpoints of both arcs. Any
+                // The new endpoints are arc2's ends where they lie on arc1, else arc1's own. Any
                 // that fall within 5 mm of a projected point are snapped onto arc2.
-                var spt = (arc1.GetEndPoint(0) + arc2.GetEndPoint(0)) / 2.0;
-                var ept = (arc1.GetEndPoint(1) + arc2.GetEndPoint(1)) / 2.0;
+                var spt = _p1.DistanceTo(arc2.GetEndPoint(0)) < _5mm ? _p1 : arc1.GetEndPoint(0);
+                var ept = _p3.DistanceTo(arc2.GetEndPoint(1)) < _5mm ? _p3 : arc1.GetEndPoint(1);
 
                 if (pts.Exists(p => p.Item1.DistanceTo(spt) < _5mm))
                     OperatePositionInArc(ref arc2, spt, out spt);
@@ -336,9 +336,9 @@ return new List<Arc> { arc1, subArc };
         {
             try
             {
-                // Radii are compared for exact equality. Arcs with differing radii, or with a
+                // Radii are compared within MathTool.Epsilon. Arcs with differing radii, or with a
                 // shared start or end, are returned unchanged.
-                if (arc1.Radius != arc2.Radius)
+                if (!MathTool.isEqualWithPrecision(arc1.Radius, arc2.Radius))
                     return;
 
                 
@@ -512,8 +512,8 @@ return new List<Arc> { arc1, subArc };
                 // The angles from the requested points to the source start and source end having
                 // different signs means spt→ept runs the other way round the source arc. In that
                 // case the complementary arc is built from a tessellated point on the opposite
-                // side.
-                bool flag = Math.Sign(a1) != Math.Sign(a2);
+                // side. A start angle of 0 (spt is the source start) is not reversed order.
+                bool flag = a1 != 0 && Math.Sign(a1) != Math.Sign(a2);
                 if (flag)
                 {
                     // When ept sits within about 5e-3 rad of the source end, the sign flip is
@@ -529,26 +529,25 @@ return new List<Arc> { arc1, subArc };
                     }
                     if (flag)
                     {
-                        // This compares an angle in radians with a length converted from
-                        // millimetres. Sub-arcs whose end angles are smaller than that value are
-                        // rejected with null.
-                        if (Math.Abs(a2) < MathTool.mmToRevit(TransCommon.MINARCLENGTH))
+                        // Sub-arcs whose ends lie closer to the source ends, along the arc, than
+                        // the minimum arc length are rejected with null.
+                        if (Math.Abs(a2) * sourArc.Radius < MathTool.mmToRevit(TransCommon.MINARCLENGTH))
                             return null;
-                        if (Math.Abs(a1) < MathTool.mmToRevit(TransCommon.MINARCLENGTH))
+                        if (Math.Abs(a1) * sourArc.Radius < MathTool.mmToRevit(TransCommon.MINARCLENGTH))
                             return null;
                         // The third point must lie strictly on one side of the spt–ept chord,
                         // judged by the sign of the cross product along the normal. If no
                         // tessellated point qualifies, the [0] index throws and the catch returns
                         // null.
-                        return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) < 0).ToList()[0]);
+                        return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) > 0).ToList()[0]);
                     }
 
                 }
 
 
-                // A positive side selects tessellated points on the arc between spt and ept in the
+                // A negative side selects tessellated points on the arc between spt and ept in the
                 // normal's rotation sense.
-                return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) > 0).ToList()[0]);
+                return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) < 0).ToList()[0]);
             }
             catch (Exception ex)
             {
@@ -907,8 +906,7 @@ return new List<Arc> { arc1, subArc };
                 var dir1 = (pt1 - curve.Origin()).Normalize();
                 var dir2 = (pt2 - curve.Origin()).Normalize();
                 // The points are swapped so pt1 comes first in angle from the arc start. The third
-                // point is taken on the bisector of the two radii, which is only correct while the
-                // span is under 180 degrees.
+                // point is pt1 turned by half the angle from pt1 to pt2 about the centre.
                 if (dir.AngleOnPlaneTo(dir1, nomal) > dir.AngleOnPlaneTo(dir2, nomal))
                 {
                     var pt = pt1;
@@ -918,7 +916,7 @@ return new List<Arc> { arc1, subArc };
                 try
                 {
                     return
-                        Arc.Create(pt1, pt2, curve.Origin() + (dir1 + dir2).Normalize() * curve.Radius());
+                        Arc.Create(pt1, pt2, Transform.CreateRotationAtPoint(nomal, (pt1 - curve.Origin()).AngleOnPlaneTo(pt2 - curve.Origin(), nomal) / 2, curve.Origin()).OfPoint(pt1));
                 }
                 catch (Exception ex)
                 {

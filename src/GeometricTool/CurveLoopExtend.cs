@@ -25,14 +25,13 @@ namespace SybeZa.GeometricTool
                 {
                     var curvea_R = iterator.Current;
                     // Tessellate is called twice per edge, once for X and once for Y.
-                    dXCount += curvea_R.Tessellate().Average(p => p.X);
-                    dYCount += curvea_R.Tessellate().Average(p => p.Y);
+                    dXCount += curvea_R.Tessellate().Average(p => p.X) * curvea_R.Length;
+                    dYCount += curvea_R.Tessellate().Average(p => p.Y) * curvea_R.Length;
                 }
 
-                // The result is the mean of per-edge averages, so every edge weighs the same
-                // whatever its length; Z is always 0. Example: edges averaging X 0, 10, 10, 0 give
-                // X 5.
-                return new XYZ(dXCount / curveloop.Count(), dYCount / curveloop.Count(), 0);
+                // The result is the mean of per-edge averages weighted by edge length, so splitting
+                // an edge changes nothing; Z is always 0.
+                return new XYZ(dXCount / curveloop.GetExactLength(), dYCount / curveloop.GetExactLength(), 0);
             }
             else
             {
@@ -145,6 +144,14 @@ namespace SybeZa.GeometricTool
                     }
 
                     listCurveList.Add(listCurveTemp);
+                }
+
+                // A run that the loop's start cuts in two: the last group joins the first.
+                if (listCurveList.Count > 1 && listCurveList[0][0] is Line lineFirst && listCurveList.Last()[0] is Line lineLast
+                    && (lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction) || lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction.Negate())))
+                {
+                    listCurveList[0].InsertRange(0, listCurveList.Last());
+                    listCurveList.RemoveAt(listCurveList.Count - 1);
                 }
 
                 // 根据分组生成新的轮廓

@@ -157,9 +157,8 @@ namespace HWDxf
         }
 
         /// <summary>
-        /// Only the origin point and the three basis vectors are drawn, and each vector is drawn
-        /// from the world origin rather than from the plane origin; the corner points computed here
-        /// are not used.
+        /// Only the origin point and the three basis vectors are drawn, each from the plane origin;
+        /// the far corner points computed here are not used.
         /// </summary>
         public void Add(Plane ol, AciColor Color = null)
         {
@@ -170,9 +169,9 @@ namespace HWDxf
             XYZ lt_ = lt.Add(ol.Normal);
             XYZ rd_ = rd.Add(ol.Normal);
             Add(lt, Color);
-            AddVector(ol.XVec, Color);
-            AddVector(ol.YVec, Color);
-            AddVector(ol.Normal, Color);
+            Add(Autodesk.Revit.DB.Line.CreateBound(lt, rt), Color);
+            Add(Autodesk.Revit.DB.Line.CreateBound(lt, ld), Color);
+            Add(Autodesk.Revit.DB.Line.CreateBound(lt, lt_), Color);
         }
         public void Add(Face face, AciColor Color = null)
         {

@@ -61,7 +61,13 @@ namespace SybeZa.RevitTool
                 }
                 catch (Exception ex)
                 {
-                    curveLoop.Append(curve.CreateReversed());
+                    // A lone first curve may run against the rest: it is turned round first.
+                    if (curveLoop.Count() == 1 && !curveLoop.First().GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(1)))
+                        curveLoop = CurveLoop.Create(new List<Curve> { curveLoop.First().CreateReversed() });
+                    if (curveLoop.Last().GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0)))
+                        curveLoop.Append(curve);
+                    else
+                        curveLoop.Append(curve.CreateReversed());
                     adp = true;
                 }
                 finally
@@ -160,6 +166,14 @@ namespace SybeZa.RevitTool
 					{
 						new Tuple<int, bool>(i, false)
 					}).ToList<Tuple<int, bool>>();
+				}
+				else if (list.Count == 1)
+				{
+					// A lone first curve may run against the rest: it is turned round.
+					foreach (var pair in new[] { true, false }.Select(keep => new List<Tuple<int, bool>> { new Tuple<int, bool>(list[0].Item1, !list[0].Item2), new Tuple<int, bool>(i, keep) }))
+					{
+						if (func2(pair, curveList)) { list = pair; break; }
+					}
 				}
 			}
 			// The list stays null only when curveList is empty, so an empty input returns null.

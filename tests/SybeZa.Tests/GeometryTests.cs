@@ -32,6 +32,10 @@ namespace SybeZa.Tests
             return GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, 1);
         }
 
+        static XYZ Deg(double degrees, double r = 1) => P(r * Math.Cos(degrees * Math.PI / 180), r * Math.Sin(degrees * Math.PI / 180));
+
+        static List<Curve> Poly(params XYZ[] pts) => pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Length])).ToList();
+
         static PlanarFace Bottom(Solid solid) => solid.Faces.Cast<Face>().OfType<PlanarFace>().First(f => f.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ));
 
         [Fact]
@@ -56,6 +60,17 @@ namespace SybeZa.Tests
             Assert.True(nearCircle.GetCircle2Arc(out Arc half1, out Arc half2));
             Assert.Equal(Math.PI, half1.Length, 6);
             Assert.True(half1.GetEndPoint(1).IsAlmostEqualTo(half2.GetEndPoint(0)));
+
+            Curve merged = CurveExtend.GetMarge(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, Math.PI / 2, Math.PI, XYZ.BasisX, XYZ.BasisY) });
+            Assert.Equal(Math.PI, merged.Length, 6);
+            Assert.True(P(0, 1).IsAlmostEqualTo(merged.Evaluate(0.5, true)));
+            Arc other = Arc.Create(Deg(45, 10), Deg(135, 10), Deg(100, 10));
+            Assert.NotEqual(10, other.Radius);
+            Arc shared = CurveExtend.GetOverlopArc(Arc.Create(Deg(0, 10), Deg(90, 10), Deg(45, 10)), other).Single();
+            Assert.True(Deg(45, 10).IsAlmostEqualTo(shared.GetEndPoint(0)) && Deg(90, 10).IsAlmostEqualTo(shared.GetEndPoint(1)));
+            Assert.Equal(10, shared.Radius, 9);
+            Arc arc270 = Arc.Create(XYZ.Zero, 1, 0, 1.5 * Math.PI, XYZ.BasisX, XYZ.BasisY);
+            Assert.Equal(new[] { 250.0, 20 }, CurveExtend.SplitCurveByListPts(arc270, new List<XYZ> { Deg(250) }).Select(c => Math.Round(c.Length * 180 / Math.PI, 6)));
         }
 
         [Fact]
@@ -66,6 +81,8 @@ namespace SybeZa.Tests
             curves[2] = Line.CreateBound(P(3, 2), P(3, 5));
             CurveLoop loop = CurveLoop.Create(curves);
             Assert.Equal(4, loop.MergeCollinear().Count());
+            Assert.Equal(6, CurveLoop.Create(Poly(P(2, 0), P(4, 0), P(4, 2), P(2, 2), P(2, 4), P(0, 4), P(0, 0))).MergeCollinear().Count());
+            Assert.True(P(5, 1).IsAlmostEqualTo(CurveLoop.Create(Poly(P(0, 0), P(5, 0), P(10, 0), P(10, 2), P(0, 2))).GetMidPt()));
             loop.GetXLenAndYWidth(out double x, out double y);
             Assert.Equal((3.0, 5.0), (x, y));
             loop.GetMinAndMaxPt(Line.CreateBound(P(0, 0), P(1, 0)), Line.CreateBound(P(0, 0), P(0, 1)), out XYZ min, out XYZ max);
@@ -88,8 +105,14 @@ namespace SybeZa.Tests
             Assert.False(xAxis.IsColinearTo(Line.CreateBound(P(-1, 1), P(1, 1)), 1e-6));
             Assert.True(xAxis.IsOn(P(0.5, 0), 1e-9));
             Assert.Equal(1, xAxis.GetOffsetLine(XYZ.BasisY).GetEndPoint(0).Y, 9);
-            Outline box = xAxis.CreateOutline(2, 2);
-            Assert.True(box.MaximumPoint.X - box.MinimumPoint.X > 1.9);
+            Assert.Equal(3, xAxis.Distance(Line.CreateBound(P(-1, 3), P(1, 3))), 9);
+            Assert.Equal(0, xAxis.Distance(Line.CreateBound(P(0, -1), P(0, 1))), 9);
+            Assert.True(P(0, 0, 2).IsAlmostEqualTo(Line.CreateBound(XYZ.Zero, P(0, 0, 10)).Project(P(3, 4, 2), 1e-6)));
+            Assert.True(P(3, 0).IsAlmostEqualTo(xAxis.Project(P(3, 4, 2), 1e-6)));
+            Outline box = xAxis.CreateOutline(2, 4);
+            Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(2, 2, 4)));
+            box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(2, 4);
+            Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(4, 2, 10)));
             Arc arc = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
             Assert.True(P(0, 1).IsAlmostEqualTo(arc.MidPoint()));
             Line moved = Transform.CreateTranslation(P(0, 0, 2)).OfLine(xAxis);
@@ -124,6 +147,12 @@ namespace SybeZa.Tests
             sliver.Insert(2, Line.CreateBound(P(10, 0.005), P(10, 10)));
             Assert.False(Loop_LoopsData.CheckCurveLoopIsValid(CurveLoop.Create(sliver), 0.01, 0.5));
             Assert.True(Loop_LoopsData.CheckCurveLoopIsValid(CurveLoop.Create(Rect(0, 0, 1, 1)), 0.01, 0.5));
+            Assert.Equal(4, Loop_LoopsData.MakeCurveListContinue(Rect(0, 0, 10, 10)).Count);
+            var gap = Rect(0, 0, 10, 10);
+            gap[0] = Line.CreateBound(P(0, 0), P(9.5, 0));
+            List<Curve> joined = Loop_LoopsData.MakeCurveListContinue(gap);
+            Assert.Equal(4, joined.Count);
+            Assert.False(CurveLoop.Create(joined).IsOpen());
         }
 
         [Fact]
@@ -138,6 +167,8 @@ namespace SybeZa.Tests
             Assert.True(XYZ.BasisZ.IsAlmostEqualTo(ExUtils.CreatePlane(XYZ.BasisX, XYZ.BasisY, XYZ.Zero).Normal));
             Assert.True(XYZ.BasisZ.IsAlmostEqualTo(-Bottom(Box(1)).GetFaceNormal()));
             Assert.Equal(5, CurveLoop.Create(Rect(0, 0, 1, 1)).CreateViaTransform(Transform.CreateTranslation(P(0, 0, 5))).First().GetEndPoint(0).Z);
+            var rule = new List<Tuple<XYZ, XYZ>> { Tuple.Create(XYZ.Zero, P(0, 3)) };
+            Assert.True(P(0, 3).IsAlmostEqualTo(TransformTool.GetCurveDataByTransform(Line.CreateBound(XYZ.Zero, P(1, 0)), Transform.Identity, rule).Single().GetEndPoint(0)));
         }
 
         [Fact]
@@ -150,6 +181,12 @@ namespace SybeZa.Tests
             Assert.False(loop.IsOpen());
             List<CurveLoop> loops = UtilityTool.CreateCurveLoopList(Rect(0, 0, 1, 1).Concat(Rect(5, 5, 6, 6)).ToList());
             Assert.Equal(2, loops.Count);
+            curves = Rect(0, 0, 2, 2);
+            curves[0] = curves[0].CreateReversed();
+            loop = UtilityTool.CreateCurveLoop(curves);
+            Assert.Equal(4, loop.Count());
+            Assert.False(loop.IsOpen());
+            Assert.Equal(4, UtilityTool.CreateCurveLoopList(curves).Single().Count());
             XYZ foot = null;
             Assert.True(UtilityTool.Project(P(3, 4), Line.CreateUnbound(XYZ.Zero, XYZ.BasisX), ref foot));
             Assert.True(P(3, 0).IsAlmostEqualTo(foot));
@@ -174,6 +211,13 @@ namespace SybeZa.Tests
             dxf.Add(P(0, 0), "A", 100);
             dxf.Save();
             string[] lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
+
+            string planePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dxf");
+            var planeDxf = new dxfTool(planePath);
+            planeDxf.Add(Plane.CreateByOriginAndBasis(P(10, 0, 0), XYZ.BasisX, XYZ.BasisY));
+            planeDxf.Save();
+            string[] planeLines = File.ReadAllLines(planePath).Select(l => l.Trim()).ToArray();
+            Assert.Equal(3048, double.Parse(planeLines[Array.IndexOf(planeLines, "10", Array.IndexOf(planeLines, "VERTEX")) + 1], System.Globalization.CultureInfo.InvariantCulture), 6);
             Assert.Equal("EOF", lines.Last());
             int vertex = Array.LastIndexOf(lines, "VERTEX");
             Assert.Equal("304.8", lines[Array.IndexOf(lines, "10", vertex) + 1]);
