@@ -25,14 +25,13 @@ namespace SybeZa.GeometricTool
                 {
                     var curvea_R = iterator.Current;
                     // Tessellate is called twice per edge, once for X and once for Y.
-                    dXCount += curvea_R.Tessellate().Average(p => p.X);
-                    dYCount += curvea_R.Tessellate().Average(p => p.Y);
+                    dXCount += curvea_R.Tessellate().Average(p => p.X) * curvea_R.Length;
+                    dYCount += curvea_R.Tessellate().Average(p => p.Y) * curvea_R.Length;
                 }
 
-                // The result is the mean of per-edge averages, so every edge weighs the same
-                // whatever its length; Z is always 0. Example: edges averaging X 0, 10, 10, 0 give
-                // X 5.
-                return new XYZ(dXCount / curveloop.Count(), dYCount / curveloop.Count(), 0);
+                // The result is the mean of per-edge averages weighted by edge length, so splitting
+                // an edge changes nothing; Z is always 0.
+                return new XYZ(dXCount / curveloop.GetExactLength(), dYCount / curveloop.GetExactLength(), 0);
             }
             else
             {
@@ -145,6 +144,14 @@ namespace SybeZa.GeometricTool
                     }
 
                     listCurveList.Add(listCurveTemp);
+                }
+
+                // A run that the loop's start cuts in two: the last group joins the first.
+                if (listCurveList.Count > 1 && listCurveList[0][0] is Line lineFirst && listCurveList.Last()[0] is Line lineLast
+                    && (lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction) || lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction.Negate())))
+                {
+                    listCurveList[0].InsertRange(0, listCurveList.Last());
+                    listCurveList.RemoveAt(listCurveList.Count - 1);
                 }
 
                 // 根据分组生成新的轮廓
@@ -364,6 +371,19 @@ namespace SybeZa.GeometricTool
     /// </summary>
     public static class FaceExtension
     {
+        /// <summary>
+        /// 获取图元几何中所有实体的面(实例几何按其位置), 没有实体时返回null
+        /// </summary>
+        public static System.Collections.Generic.List<Autodesk.Revit.DB.Face> GetAllFacesInElement(Autodesk.Revit.DB.Element element)
+        {
+            var geometry = element.get_Geometry(new Autodesk.Revit.DB.Options());
+            if (geometry == null)
+                return null;
+            var faces = geometry.SelectMany(g => g is Autodesk.Revit.DB.GeometryInstance gi ? gi.GetInstanceGeometry() : (System.Collections.Generic.IEnumerable<Autodesk.Revit.DB.GeometryObject>)new[] { g })
+                .OfType<Autodesk.Revit.DB.Solid>().SelectMany(s => s.Faces.Cast<Autodesk.Revit.DB.Face>()).ToList();
+            return faces.Count == 0 ? null : faces;
+        }
+
         /// <summary>
         /// 获取PlanarFace的法线
         /// </summary>

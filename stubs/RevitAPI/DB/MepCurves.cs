@@ -115,15 +115,6 @@ namespace Autodesk.Revit.DB.Electrical
     }
 }
 
-namespace Autodesk.Revit.DB.Architecture
-{
-    // The library imports this namespace without calling into it.
-    public partial class Room : Element
-    {
-        internal Room(Document document) : base(document) { }
-    }
-}
-
 namespace Autodesk.Revit.Creation
 {
     using Autodesk.Revit.DB;
