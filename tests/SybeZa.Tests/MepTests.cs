@@ -32,9 +32,9 @@ namespace SybeZa.Tests
             }
 
             // A fitting family with n connectors: the first (primary) bound to "R" (rectangular: "W" and "H"), the others to "R2".
-            public FamilySymbol Fitting(string name, PartType part, int n, bool rect = false)
+            public FamilySymbol Fitting(string name, PartType part, int n, bool rect = false, Category category = null)
             {
-                var family = new Family(Doc) { Name = name };
+                var family = new Family(Doc) { Name = name, FamilyCategory = category };
                 Document fd = Doc.EditFamily(family);
                 var t = new Transaction(fd, "connectors");
                 t.Start();
@@ -132,6 +132,13 @@ namespace SybeZa.Tests
             ConnectorParamterInfo info = MepFittingUtility.FindConnectorParamterInfoFromCache(tee);
             Assert.Equal(("R", true, 3, "R2"), (info._mainName, info._bIsRadiusParam, info._iConnectorNum, info._otherNames.Single()));
             Assert.Same(info, MepFittingUtility.GetPipeFittingConnectorParamterInfo(net.Doc, tee));
+
+            // Sprinklers are left out of the fitting cache; their family is read on its own.
+            FamilySymbol sprinkler = net.Fitting("G3 Sprinkler", PartType.Undefined, 1, false, new Category(BuiltInCategory.OST_Sprinklers, "Sprinklers"));
+            FamilyInstance head = net.Make(() => net.Doc.Create.NewFamilyInstance(P(0, 0, 3), sprinkler, Autodesk.Revit.DB.Structure.StructuralType.NonStructural));
+            MepFittingUtility.CachePipeFittingConnectorInfos(net.Doc, new List<FamilyInstance> { head });
+            Assert.Null(MepFittingUtility.FindConnectorParamterInfoFromCache(head));
+            Assert.Equal("R", MepFittingUtility.GetSprinklerFamilyInfo(net.Doc, sprinkler.Family)._mainName);
 
             var size = MepFittingUtility.GetFittingNewSize(net.Doc, tee).Single();
             Assert.Equal((tee, "R", 0.15), (size.Item1, size.Item2, Math.Round(size.Item3, 9)));
