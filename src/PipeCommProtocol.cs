@@ -36,6 +36,20 @@ namespace SybeZa
         }
 
         /// <summary>
+        /// Process that hosts the receiver (InstallIPCRecieverInterface); its id names the IPC port.
+        /// </summary>
+        public int CurrentProcessId { set; get; }
+
+        /// <summary>
+        /// Hands the text to the receiver registered in CurrentProcessId and returns its answer.
+        /// </summary>
+        public string Send(string information)
+        {
+            string uri = "ipc://" + CurrentProcessId + "/ServerForProgressMessageReceiver";
+            return ((FromCommunicationRemotingData)Activator.GetObject(typeof(FromCommunicationRemotingData), uri)).SendMessage(information);
+        }
+
+        /// <summary>
         /// Returning null gives the remoted object an infinite lease, so it is never collected
         /// while the channel is alive.
         /// </summary>
@@ -49,14 +63,14 @@ namespace SybeZa
     {
         public static T DeserializeObjectFromString<T>(string builder)
         {
-            return Serializer.DeserializerFromXml<T>(builder);
+            return new CommonFunction.SerializerFactory<T>().LoadFromString(builder);
         }
 
         public static string SerializeStringFromObject<T>(T targe)
         {
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
 
-            Serializer.SerializerInXmlString(targe, ref builder);
+            builder.Append(new CommonFunction.SerializerFactory<T>().Save(targe));
             return builder.ToString();
         }
     }
@@ -360,6 +374,22 @@ namespace SybeZa
 
         private int currentProcessId { set; get; }
 
+        public int BindProcessId { set; get; } // 发送方进程
+        public ProgressButtons ProgressButtons { set; get; }
+
+        /// <summary>
+        /// Takes the counts a sender reports over IPC, as NewProcessNetMQInterface does for the bar.
+        /// </summary>
+        /// <returns>“Success”或“Failed”</returns>
+        public string HandleRecieveData(FromCommunicationRemotingDataInfo data)
+        {
+            if (!data.IsValid || data.process != ProcessInPipe.Progress)
+                return "Failed";
+            CommitSum = data.BarCommitSum;
+            TotalSum = data.BarTotalSum;
+            return "Success";
+        }
+
         public RemotingProgressControl()
         {
         }
@@ -432,7 +462,7 @@ namespace SybeZa
                     Retry = Retry,
                     progressType = _progressType,
                     clientSideScript =
-                        ("DxfProgress.exe" + " " + _remotingCummunicationChannel.GetRequestPort() + " " +
+                        ("DxfProgress.exe" + " " + _newProcessIPCSenderInterface.GetRequestPort() + " " +
                          _remotingCummunicationChannel.GetResponsePort() + " " + currentProcessId + " " +
                          Convert.ToInt32(progressButtons).ToString()).Split(' '),
                     TryTime = 0
@@ -450,8 +480,8 @@ namespace SybeZa
 
                 bool bNomeaningValue = false;
                 // 进度条启动
-                ProgressTool.process = ProgressTool.NewProcess(strSplitted[0], false, false, false);
-                if (ProgressTool.process != null) bNomeaningValue = true;
+                ProcessTool.process = ProcessTool.NewProcess(strSplitted[0], false, false, false);
+                if (ProcessTool.process != null) bNomeaningValue = true;
             }
             catch
             {
@@ -459,7 +489,7 @@ namespace SybeZa
                 {
                     // Fallback launch through the batch file; a second failure is rethrown to the
                     // caller.
-                    ProgressTool.process = ProgressTool.NewProcess(value.morebatFilePath, false, false, false);
+                    ProcessTool.process = ProcessTool.NewProcess(value.morebatFilePath, false, false, false);
                 }
                 catch
                 {
@@ -481,15 +511,15 @@ namespace SybeZa
                 ProgressTool.BarStatue value;
                 // When the process is not matched, it retries with the first process that has the
                 // same name.
-                bool sncbm = ProgressTool.TryGetFromParams(_MyBarStatue, ProgressTool.process, out value);
+                bool sncbm = ProcessTool.TryGetFromParams(_MyBarStatue, ProcessTool.process, out value);
                 if (!sncbm)
                 {
                     System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcesses();
                     foreach (System.Diagnostics.Process sps in processes)
                     {
-                        if (sps.ProcessName == ProgressTool.process.ProcessName)
+                        if (sps.ProcessName == ProcessTool.process.ProcessName)
                         {
-                            ProgressTool.TryGetFromParams(_MyBarStatue, sps, out value);
+                            ProcessTool.TryGetFromParams(_MyBarStatue, sps, out value);
                             break;
                         }
                     }
@@ -506,14 +536,15 @@ namespace SybeZa
                     };
 
                     // 发送信息
-                    if (_remotingCummunicationChannel.SendMessage(SerializerTool.SerializeStringFromObject(data)) ==
+                    if (_newProcessIPCSenderInterface.SendMessage(SerializerTool.SerializeStringFromObject(data)) ==
                         "#?")
                     {
                         _MyBarStatue.Clear();
                         break;
                     }
+                    mayBreak = false;
 
-                    System.Threading.Thread.Sleep(ProgressTool.PROGRESS_CYCLE_UPDATE);
+                    System.Threading.Thread.Sleep(ProcessTool.PROGRESS_CYCLE_UPDATE);
                     if (SendingMessageExit == true)
                     {
                         break;
@@ -531,7 +562,7 @@ namespace SybeZa
 
                     mayBreak = true;
 
-                    System.Threading.Thread.Sleep(ProgressTool.PROGRESS_CYCLE_UPDATE);
+                    System.Threading.Thread.Sleep(ProcessTool.PROGRESS_CYCLE_UPDATE);
                 }
             }
         }
@@ -561,7 +592,7 @@ namespace SybeZa
                             progressType = _progressType
                         };
 
-                        if (_remotingCummunicationChannel.SendMessage(SerializerTool.SerializeStringFromObject(data)) == "#XCZC")
+                        if (_newProcessIPCSenderInterface.SendMessage(SerializerTool.SerializeStringFromObject(data)) == "#XCZC")
                         {
                             Exited = true;
                             KillPrograssBar();
@@ -585,7 +616,7 @@ namespace SybeZa
                                 progressType = _progressType
                             };
 
-                            _remotingCummunicationChannel.SendMessage(SerializerTool.SerializeStringFromObject(data1));
+                            _newProcessIPCSenderInterface.SendMessage(SerializerTool.SerializeStringFromObject(data1));
                         }
                     }
                     catch
@@ -601,7 +632,7 @@ namespace SybeZa
                         continue;
                     }
 
-                    System.Threading.Thread.Sleep(ProgressTool.PROGRESS_CYCLE_UPDATE);
+                    System.Threading.Thread.Sleep(ProcessTool.PROGRESS_CYCLE_UPDATE);
                 }
             }
 
@@ -609,8 +640,8 @@ namespace SybeZa
         }
 
         /// <summary>
-        /// Kills processes whose name holds "DxfProgress" and whose prefix before the last
-        /// underscore matches the configured name.
+        /// Kills the started bar and processes whose name, up to a last underscore, is the
+        /// configured name.
         /// </summary>
         private void KillPrograssBar()
         {
@@ -624,15 +655,15 @@ namespace SybeZa
                     int begin1 = p.ProcessName.LastIndexOf("\\", StringComparison.Ordinal);
                     int end1 = p.ProcessName.LastIndexOf("_", StringComparison.Ordinal);
 
-                    if (p.ProcessName.Contains("DxfProgress") == false)
+                    if (p.ProcessName.Contains("DxfProgress") == false && p.Id != ProcessTool.process.Id)
                         continue;
-                    // Names without a backslash before an underscore are skipped.
-                    if (begin1 < 0 || end1 < 0 || end1 <= begin1)
-                        continue;
+                    // A name without an underscore after the last backslash is taken whole.
+                    if (end1 <= begin1)
+                        end1 = p.ProcessName.Length;
 
-                    string s0 = p.ProcessName.Substring(0, end1);
-                    // 关闭所有进度条命令行窗口
-                    if (s0 == ConstantValue.PROGRESS_PROCESS_NAME)
+                    string s0 = p.ProcessName.Substring(begin1 + 1, end1 - begin1 - 1);
+                    // 关闭所有进度条命令行窗口 (under Mono the bar runs under the runtime's name)
+                    if (s0 == ConstantValue.PROGRESS_PROCESS_NAME || p.Id == ProcessTool.process.Id)
                     {
                         bool bTrue = false;
                         // The loop body runs once, so CloseMainWindow is called exactly once after
@@ -661,8 +692,8 @@ namespace SybeZa
 
             try
             {
-                if (ProgressTool.process != null)
-                    ProgressTool.process.WaitForExit(ProgressTool.PROGRESS_TIMEOUT);
+                if (ProcessTool.process != null)
+                    ProcessTool.process.WaitForExit(ProcessTool.PROGRESS_TIMEOUT);
             }
             catch (Exception )
             {

@@ -16,7 +16,11 @@ namespace SybeZa
         /// <summary>
         /// 退出
         /// </summary>
-        Exit
+        Exit,
+        /// <summary>
+        /// 长时间任务
+        /// </summary>
+        Long
     }
 
     /// <summary>
@@ -37,7 +41,16 @@ namespace SybeZa
         /// <summary>
         /// Also 6; keep distinct from ProgressType.Exit, which is a separate enum.
         /// </summary>
-        Exit = 6
+        Exit = 6,
+        /// <summary>
+        /// No buttons; same value as Already.
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// stop and suspend are bits above the values before, so they combine as flags.
+        /// </summary>
+        stop = 8,
+        suspend = 16
     }
 
     /// <summary>

@@ -10,5 +10,16 @@ namespace SybeZa.ProgressTool
         /// 提供给其他线程判断
         /// </summary>
         public bool _IsProgressBarAlive;
+
+        public SerialStateInformationMessanger PartialStateInformationMessanger;
+        public string morebatFilePath; // 备用批处理文件
+        public string startTime; // 启动时间（InvariantCulture）
+        public string message;
+        public bool Cancel;
+        public bool Abort;
+        public bool Retry;
+        public ProgressType progressType;
+        public string[] clientSideScript; // 命令行
+        public int TryTime;
     }
 }

@@ -27,10 +27,10 @@ namespace SybeZa.ProgressTool
             try
             {
                 FromCommunicationRemotingData remotingObject = new FromCommunicationRemotingData();
-                remotingObject.MarshalEvent += MessageMarshal_SendMessageEvent;
+                FromCommunicationRemotingData.SendMessageEvent += MessageMarshal_SendMessageEvent;
                 // Singleton mode: every client call is served by one shared server object while
                 // the registration lasts.
-                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReciver", WellKnownObjectMode.Singleton);
+                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReceiver", WellKnownObjectMode.Singleton);
             }
             catch (Exception ex)
             {
@@ -54,7 +54,7 @@ namespace SybeZa.ProgressTool
                 FromCommunicationRemotingDataInfo data = new FromCommunicationRemotingDataInfo(msg);
                 if (data.IsValid)
                 {
-                    _remotingProgressControl.BindProcessId = Convert.ToInt32(data.SenderProcessId);
+                    _remotingProgressControl.BindProcessId = Convert.ToInt32(data.SenderID);
                     _remotingProgressControl.ProgressButtons = ProgressButtons.stop | ProgressButtons.suspend;
                 }
                 string resultStr = _remotingProgressControl.HandleRecieveData(data);

@@ -30,8 +30,8 @@ namespace SybeZa.ProgressTool
                 // Activator.GetObject only creates a proxy, so calling Test is what actually
                 // reaches the remote object.
                 string urlStr = GetIpcUri();
-                object remotingObject = Activator.GetObject(typeof(ToCommunicationRemotingData), urlStr);
-                ((ToCommunicationRemotingData)remotingObject).Test();
+                object remotingObject = Activator.GetObject(typeof(FromCommunicationRemotingData), urlStr);
+                ((FromCommunicationRemotingData)remotingObject).Test();
             }
             catch (Exception ex)
             {
@@ -59,14 +59,13 @@ namespace SybeZa.ProgressTool
         /// <returns>“Success”或“Failed”</returns>
         public string SendMessage(string information)
         {
-            // Returns "Success" unless Send throws. Any exception becomes "Failed" and its details
+            // Returns the receiver's answer. Any exception becomes "Failed" and its details
             // are dropped.
             try
             {
                 ToCommunicationRemotingData data = new ToCommunicationRemotingData();
                 data.CurrentProcessId = this._bindProcessId;
-                data.Send(information);
-                return "Success";
+                return data.Send(information);
             }
             catch (Exception ex)
             {
@@ -86,9 +85,9 @@ namespace SybeZa.ProgressTool
         {
             try
             {
-                // The port comes from ProcessTool.RandomPort, and any exception from it
+                // The port comes from NewProcessNetMQInterface.CalcuRandomPort, and any exception from it
                 // propagates.
-                int port = ProcessTool.RandomPort();
+                int port = NewProcessNetMQInterface.CalcuRandomPort();
                 return port;
             }
             catch (Exception ex)

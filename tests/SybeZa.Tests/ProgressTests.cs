@@ -1,0 +1,109 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Threading;
+using System.Threading.Tasks;
+using SybeZa.ProgressTool;
+using Xunit;
+
+namespace SybeZa.Tests
+{
+    public class ProgressTests
+    {
+        // Runs a bar's whole life (start, work, end) bounded by a timeout; returns the bar's process.
+        private static Process RunBar(RemotingProgressControl control, Action work)
+        {
+            Process bar = null;
+            Task run = Task.Run(() =>
+            {
+                control.StartProgressBar(ProgressType.Long, ProgressButtons.None);
+                bar = ProcessTool.process;
+                work();
+                control.EndProgressBar();
+            });
+            try
+            {
+                Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "the progress bar did not end");
+            }
+            finally
+            {
+                if (bar != null && !bar.HasExited)
+                    bar.Kill();
+            }
+            return bar;
+        }
+
+        private static string Bounded(Func<string> call)
+        {
+            Task<string> run = Task.Run(call);
+            Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "no answer");
+            return run.Result;
+        }
+
+        [Fact]
+        public void H1_ProgressBarInAnotherProcess()
+        {
+            var control = new RemotingProgressControl { CommitSum = 4, TotalSum = 10 };
+            control.MessageFormat = () => control.CommitSum + "/" + control.TotalSum;
+            Process bar = RunBar(control, () => Thread.Sleep(5 * ProcessTool.PROGRESS_CYCLE_UPDATE));
+            Assert.True(bar.HasExited);
+            // EndProgressBar sends the full count; the bar's own report of it comes back.
+            Assert.Equal(10, control.CommitSum);
+        }
+
+        [Fact]
+        public void H2_ProgressMessagesOverIpc()
+        {
+            int pid = Process.GetCurrentProcess().Id;
+            var control = new RemotingProgressControl();
+            var serverChannel = new IpcServerChannel("progress receiver", pid.ToString());
+            var clientChannel = new IpcChannel();
+            ChannelServices.RegisterChannel(serverChannel, false);
+            ChannelServices.RegisterChannel(clientChannel, false);
+            var receiver = new InstallIPCRecieverInterface(control, serverChannel);
+            var sender = new NewProcessIPCSenderInterface(clientChannel, control, pid);
+            try
+            {
+                receiver.InitIpcChannel();
+                string report = SerializerTool.SerializeStringFromObject(new FromCommunicationRemotingDataInfo
+                {
+                    SenderID = pid,
+                    process = ProcessInPipe.Progress,
+                    BarCommitSum = 3,
+                    BarTotalSum = 9
+                });
+                Assert.Equal("Success", Bounded(() => sender.SendMessage(report)));
+                Assert.Equal(3, control.CommitSum);
+                Assert.Equal(9, control.TotalSum);
+                Assert.Equal("Failed", Bounded(() => sender.SendMessage("no progress")));
+            }
+            finally
+            {
+                sender.Dispose();
+                receiver.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SenderLoopOutlivesFailuresNotInARow()
+        {
+            // MessageFormat throws on the 2nd and 4th send: two failures, but never two in a row.
+            int calls = 0, callsBeforeEnd = 0;
+            var control = new RemotingProgressControl { CommitSum = 1, TotalSum = 10 };
+            control.MessageFormat = () =>
+            {
+                int n = Interlocked.Increment(ref calls);
+                if (n == 2 || n == 4)
+                    throw new InvalidOperationException();
+                return "x";
+            };
+            RunBar(control, () =>
+            {
+                Thread.Sleep(15 * ProcessTool.PROGRESS_CYCLE_UPDATE);
+                callsBeforeEnd = calls;
+            });
+            Assert.True(callsBeforeEnd > 6, "sends before EndProgressBar: " + callsBeforeEnd);
+        }
+    }
+}
