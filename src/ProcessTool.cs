@@ -60,7 +60,8 @@ namespace SybeZa
         }
 
         /// <summary>
-        /// The state of the bar started last at or before the process's start time.
+        /// The state of the bar started last at or before the process's start time (both read to
+        /// about a second, hence the second's slack).
         /// </summary>
         public static bool TryGetFromParams(List<BarStatue> barStatues, Process barProcess, out BarStatue value)
         {
@@ -71,7 +72,7 @@ namespace SybeZa
                 DateTime started = barProcess.StartTime;
                 foreach (BarStatue barStatue in barStatues)
                 {
-                    if (DateTime.Parse(barStatue.startTime, CultureInfo.InvariantCulture) <= started)
+                    if (DateTime.Parse(barStatue.startTime, CultureInfo.InvariantCulture) <= started.AddSeconds(1))
                     {
                         value = barStatue;
                         found = true;

@@ -47,8 +47,8 @@ namespace SybeZa.ProgressTool
         private string MessageMarshal_SendMessageEvent(object sender, string msg)
         {
             // For valid data, the sender's process id is bound and the stop and suspend buttons
-            // are enabled only while HandleRecieveData runs. Any exception, including a
-            // non-numeric sender id, returns "Failed" and skips the reset.
+            // are enabled only while HandleRecieveData runs. Any exception returns "Failed" and
+            // skips the reset.
             try
             {
                 FromCommunicationRemotingDataInfo data = new FromCommunicationRemotingDataInfo(msg);
