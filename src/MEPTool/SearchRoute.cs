@@ -272,12 +272,14 @@ namespace SybeZa.MEPTool
             //将当前元素筛入
             allFind.Add(currEle.Id);
 
-            //与当前管道直接相连的管道
+            //与当前管道直接相连的管道, and those joined to it through a fitting
             List<MEPCurve> linkedCurves = currEle.GetMepConnectors().OfType<Connector>()
                 .Where(cn => cn.Domain == Domain.DomainPiping)
                 .SelectMany(cn => cn.AllRefs.OfType<Connector>())
                 .Where(c => c.Owner != null)
-                .Select(c => c.Owner)
+                .SelectMany(c => c.Owner is FamilyInstance fit && fit.MEPModel?.ConnectorManager != null
+                    ? fit.MEPModel.ConnectorManager.Connectors.OfType<Connector>().SelectMany(fc => fc.AllRefs.OfType<Connector>()).Select(fc => fc.Owner)
+                    : new[] { c.Owner })
                 .OfType<MEPCurve>()
                 .ToList();
 

@@ -223,9 +223,9 @@ namespace SybeZa.Tests
             List<Element> route = SearchRoute.CreateRoute(a, c, out List<FamilyInstance> fits, out bool found);
             Assert.Equal((3, true), (route.Count, found));
             Assert.Same(elbow, fits.Single());
-            // Only pipes joined to pipes are followed: the pipe beyond the elbow is not reached.
-            Assert.Empty(SearchRoute.CreateRoute(a, side, out fits, out found));
-            Assert.False(found);
+            // The route goes on through the elbow to the side pipe.
+            Assert.Equal(new[] { a.Id, side.Id }, SearchRoute.CreateRoute(a, side, out fits, out found).Select(e => e.Id));
+            Assert.True(found);
         }
 
         [Fact]
