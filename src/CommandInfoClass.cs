@@ -6,7 +6,7 @@ using Autodesk.Windows;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using SybeZa.RevitTool;
-using SybeZa.RevitTool.RibbonTool;
+using static SybeZa.RevitTool.RibbonTool;
 
 namespace SybeZa
 {
@@ -73,6 +73,33 @@ namespace SybeZa
         public List<HWCommandInfo> ItemList { get; set; }
         public List<RibbonItemInfo> CommandItems { get; set; }
 
+        // The names RibbonTool reads the same values under.
+        public string Name { get => CommandId; set => CommandId = value; }
+        public string Text { get => CommandName; set => CommandName = value; }
+        public string ClassName { get => ExternalCommandName; set => ExternalCommandName = value; }
+        public string Image { get => CommandImage; set => CommandImage = value; }
+        public string Group { get => GroupName; set => GroupName = value; }
+        public string AssemblyName { get => assemblyName; set => assemblyName = value; }
+        public string AssemblyPath { get => assemblyName; set => assemblyName = value; }
+        public List<HWCommandInfo> CommandInfos { get => ItemList; set => ItemList = value; }
+        public List<RibbonItemInfo> Items { get => CommandItems; set => CommandItems = value; }
+        /// <summary>
+        /// The combo box's selection counted from 1, as RibbonTool counts it: ComboBoxSelectedIndex + 1.
+        /// </summary>
+        public int CurrentSelectedIndex { get => ComboBoxSelectedIndex + 1; set => ComboBoxSelectedIndex = value - 1; }
+        /// <summary>
+        /// "Push" for a push button; any other value makes RibbonTool stack a combo box.
+        /// </summary>
+        public string Type => CmdType == HWCommandType.Button ? "Push" : CmdType.ToString();
+        public string ToolTips { get; set; }
+        public string LongDescription { get; set; }
+        public string Description { get; set; }
+        /// <summary>
+        /// Item data the caller prepared, added as it is by AddButtonAlone2Panel.
+        /// </summary>
+        public RibbonItemData btnData { get; set; }
+        public bool SeparatorAdd { get; set; }
+
         /// <summary>
         /// Group form. CmdType becomes ToggleButton, so the Button branch of
         /// HWRibbonBtn_UIElementActivated does not raise it.
@@ -80,6 +107,7 @@ namespace SybeZa
         public HWCommandInfo(List<HWCommandInfo> infoList, string name)
         {
             ItemList = infoList;
+            GroupName = name;
             this.CmdType = HWCommandType.ToggleButton;
         }
         /// <summary>
@@ -105,7 +133,7 @@ namespace SybeZa
             this.ExternalCommandName = externalCommandName;
             this.CommandImage = commandImage;
             this.CommandEvent = commandEvent;
-            this.assemblyName = "Framework.WELVOTEC.Plugin.Revit.dll";
+            this.assemblyName = "Framework.WELVOTEC.Plugin.Revit";
         }
         public HWCommandInfo(string commandId, string commandName, string externalCommandName,string assemblyName, string commandImage, ExternalEvent commandEvent = null)
         {
@@ -206,13 +234,10 @@ namespace SybeZa
             try
             {
                 Autodesk.Windows.RibbonButton btn = (Autodesk.Windows.RibbonButton)sender;
-                string tabId = btn.ResourceReferences["tabId"].ToString();
-                string panelId = btn.ResourceReferences["panelId"].ToString();
 
-                // The key is tabId followed by panelId, e.g. "TabA" + "Panel1" → "TabAPanel1".
-                // Commands must be registered under that exact id. A missing key throws and is
-                // caught, so the click does nothing.
-                var hwCommand = _externalEvents[tabId + panelId];
+                // The key is the button's CommandId, as AddButton2Panel sets it and RegisterCommand
+                // keys it. A missing key throws and is caught, so the click does nothing.
+                var hwCommand = _externalEvents[btn.CommandId];
                 if (hwCommand != null)
                 {
                     if (hwCommand.CmdType == HWCommandType.Button)

@@ -9,6 +9,15 @@ namespace SybeZa.CommonFunction
         public string Content { get; set; }
         public bool IsEnable { get; set; }
         public string ItemLID { get; set; }
+        /// <summary>
+        /// TrigerType under the name the XML files use.
+        /// </summary>
+        public ActionType actionType { get => TrigerType; set => TrigerType = value; }
+        /// <summary>
+        /// The control the action acts on.
+        /// </summary>
+        public object data { get; set; }
+        public bool reCompute { get; set; }
         public ActionData()
         {
 
@@ -24,6 +33,7 @@ namespace SybeZa.CommonFunction
         {
             this.TrigerType = trigerType;
             this.ID = id;
+            this.data = data;
             IsEnable = true;
         }
     }

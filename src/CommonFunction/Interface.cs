@@ -40,7 +40,20 @@ namespace SybeZa.CommonFunction
         /// <summary>
         /// 设置列表框
         /// </summary>
-        SETLISTBOX
+        SETLISTBOX,
+        /// <summary>
+        /// Actions the XML UI files name: Expand and EN enable the target, CLose and DN disable it.
+        /// </summary>
+        Expand,
+        CLose,
+        Show,
+        UnShow,
+        EN,
+        DN,
+        /// <summary>
+        /// No action, as DEFAULE.
+        /// </summary>
+        none = DEFAULE
     }
 
     /// <summary>

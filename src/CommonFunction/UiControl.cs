@@ -14,6 +14,24 @@ namespace SybeZa.CommonFunction
         public bool Enable { get; set; }
         public List<ActionData> Trigers { get; set; }
         public List<XYControl> Children;
+        /// <summary>
+        /// The controls a group holds: Children, made on first use.
+        /// </summary>
+        public List<XYControl> Controls => Children ?? (Children = new List<XYControl>());
+        /// <summary>
+        /// Each item carries the triggers of one state of the control.
+        /// </summary>
+        public List<XYListItem> Items { get; set; } = new List<XYListItem>();
+        /// <summary>
+        /// The starting value: the text read from the file, or the checked state Init takes from it.
+        /// </summary>
+        public dynamic DefaultContent { get; set; }
+        public bool RecomputeDirty { get; set; }
+        public bool ableEdit { get; set; }
+        public bool ableDelete { get; set; }
+        public double Height { get; set; }
+        public double Width { get; set; }
+        public string Alignment { get; set; }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYControl()
@@ -52,6 +70,8 @@ namespace SybeZa.CommonFunction
 
     public class XYGroupBox : XYControl
     {
+        public bool IsUILoaded { get; set; }
+
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYGroupBox()
         {
@@ -70,6 +90,17 @@ namespace SybeZa.CommonFunction
         /// class.
         /// </summary>
         public int SelectedID;
+        public string EditName { get; set; }
+        /// <summary>
+        /// The list entries: the items this control holds.
+        /// </summary>
+        public List<XYListItem> ListItems => Items;
+        public List<XYControl> ControlItems => Controls;
+
+        public void AddListItem(XYListItem item)
+        {
+            ListItems.Add(item);
+        }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYListItems()
         {
@@ -96,6 +127,11 @@ namespace SybeZa.CommonFunction
     public class XYListItem : XYControl
     {
         public string Content { get; set; }
+        /// <summary>
+        /// The triggers this item fires: Trigers, made on first use.
+        /// </summary>
+        public List<ActionData> ActionData { get => Trigers ?? (Trigers = new List<ActionData>()); set => Trigers = value; }
+        public bool IsDefault { get; set; }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYListItem()
@@ -150,6 +186,16 @@ namespace SybeZa.CommonFunction
     public class XYListBox : XYControl
     {
         public string SelectedLID { get; set; }
+        public string Content { get; set; }
+        public new XYListItems Items { get; set; } = new XYListItems();
+
+        /// <summary>
+        /// Starts with no item selected.
+        /// </summary>
+        public void Init()
+        {
+            SelectedLID = "";
+        }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYListBox()
@@ -204,6 +250,17 @@ namespace SybeZa.CommonFunction
     public class XYImage : XYControl
     {
         public string ItemSource { get; set; }
+        public string Content { get; set; }
+
+        /// <summary>
+        /// Adds an image item of the given size and returns it.
+        /// </summary>
+        public XYListItem Add(string name, string id, double width, double height)
+        {
+            XYListItem item = new XYListItem(id, name) { Width = width, Height = height };
+            Items.Add(item);
+            return item;
+        }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYImage()
@@ -231,6 +288,16 @@ namespace SybeZa.CommonFunction
     public class XYCheckBox : XYControl
     {
         public bool IsChecked { get; set; }
+        public string Content { get; set; }
+
+        /// <summary>
+        /// Takes the checked state from Content ("True" or "False") and keeps it as DefaultContent.
+        /// </summary>
+        public void Init()
+        {
+            IsChecked = bool.TryParse(Content, out bool isChecked) && isChecked;
+            DefaultContent = IsChecked;
+        }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYCheckBox()
@@ -280,6 +347,19 @@ namespace SybeZa.CommonFunction
     }
     public class XYRadioButtonGroup : XYControl
     {
+        public string Content { get; set; }
+
+        /// <summary>
+        /// Keeps each radio button's checked state as its DefaultContent.
+        /// </summary>
+        public void Init()
+        {
+            foreach (XYControl control in Controls)
+            {
+                control.DefaultContent = ((XYRadioButton)control).IsChecked;
+            }
+        }
+
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYRadioButtonGroup()
         {

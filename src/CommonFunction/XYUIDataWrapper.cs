@@ -26,7 +26,8 @@ namespace SybeZa.CommonFunction
         /// <summary>
         /// WPF需要操作的对象
         /// </summary>
-        private System.Windows.FrameworkElement _wpfPage;
+        private System.Windows.FrameworkElement _wpfPage { get => (System.Windows.FrameworkElement)_wpfPageObject; set => _wpfPageObject = value; }
+        private object _wpfPageObject;
 
         /// <summary>
         /// winForm需要操作的对象
@@ -59,9 +60,9 @@ namespace SybeZa.CommonFunction
         /// <returns></returns>
         private XYControl DFS_GetXYControlByID(XYControl xyControl, string id)
         {
-            // Callers pass only trigger targets here, so the target must be an XYGroupBox or the
-            // cast throws.
-            foreach (XYControl con in ((XYGroupBox)xyControl).Controls)
+            // Callers pass only trigger targets here; a target that holds no controls has nothing
+            // to search.
+            foreach (XYControl con in xyControl.Controls)
             {
                 if (con.ID.Equals(id))
                     return con;
@@ -287,8 +288,8 @@ namespace SybeZa.CommonFunction
             }
             switch (true)
             {
-                // reCompute is true only when the attribute text is literally "reCompute"; "True",
-                // as written by WriteTriger, reads back as false.
+                // reCompute is true only when the attribute text is literally "reCompute", as
+                // WriteTriger writes it.
                 case true when sreCompute.Equals(nameof(ActionData.reCompute)):
                     reCompute = true;
                     break;
@@ -422,7 +423,7 @@ namespace SybeZa.CommonFunction
             {
                 // Any read or parse failure leaves the wrapper empty; the message is shown and
                 // nothing is thrown to the caller.
-                System.Windows.MessageBox.Show("该路径下的UI管理文件可以使用<Notepad++>软件将该文件转为<UTF-8-BOM>格式"+ex.Message);
+                MessageBox.Show("该路径下的UI管理文件可以使用<Notepad++>软件将该文件转为<UTF-8-BOM>格式"+ex.Message);
                 return;
             }
             // A file whose root is not named UIData gives an empty wrapper with no message.
@@ -617,8 +618,7 @@ namespace SybeZa.CommonFunction
             if (_wpfPage.FindName(xyControl.ID) is System.Windows.Controls.CheckBox wpfCheckBox)
             {
                 wpfCheckBox.IsEnabled = xyControl.Enable;
-                // DefaultContent must hold a bool; the reader stores the Content string, so this
-                // cast throws for file-read check boxes.
+                // DefaultContent holds the checked state that Init took from the file's Content.
                 wpfCheckBox.IsChecked = (bool)xyControl.DefaultContent;
             }
             return;
@@ -893,6 +893,7 @@ namespace SybeZa.CommonFunction
             XmlElement xml_radioButton = doc.CreateElement(nameof(XYRadioButtonGroup));
             xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.ID), xYRadioButtonGroup.ID);
             xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.Name), xYRadioButtonGroup.Name);
+            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.Enable), xYRadioButtonGroup.Enable.ToString());
             xml_group.AppendChild(xml_radioButton);
             foreach (XYControl xyControl in xYRadioButtonGroup.Controls)
             {
@@ -904,6 +905,7 @@ namespace SybeZa.CommonFunction
             XmlElement xml_listbox = doc.CreateElement(nameof(XYListBox));
             xml_listbox.SetAttribute(nameof(xYListBox.ID), xYListBox.ID);
             xml_listbox.SetAttribute(nameof(xYListBox.Name), xYListBox.Name);
+            xml_listbox.SetAttribute(nameof(xYListBox.Enable), xYListBox.Enable.ToString());
             WriteListItems(xYListBox.Items, xml_listbox, doc);
             xml_group.AppendChild(xml_listbox);
 
@@ -1003,7 +1005,7 @@ namespace SybeZa.CommonFunction
             string id = this.GetXYControlByID(xyControl.ID).ID;
             xml_acttriger.SetAttribute(nameof(ActionData.actionType), actionType);
             xml_acttriger.SetAttribute(nameof(ActionData.data), id);
-            xml_acttriger.SetAttribute(nameof(ActionData.reCompute), actionData.reCompute.ToString());
+            xml_acttriger.SetAttribute(nameof(ActionData.reCompute), actionData.reCompute ? nameof(ActionData.reCompute) : "");
 
             xml_listitem.AppendChild(xml_acttriger);
         }
@@ -1012,6 +1014,7 @@ namespace SybeZa.CommonFunction
             XmlElement xml_listbox = doc.CreateElement(nameof(XYImage));
             xml_listbox.SetAttribute(nameof(xYImage.ID), xYImage.ID);
             xml_listbox.SetAttribute(nameof(xYImage.Name), xYImage.Name);
+            xml_listbox.SetAttribute(nameof(xYImage.Enable), xYImage.Enable.ToString());
             xml_listbox.SetAttribute(nameof(xYImage.DefaultContent), xYImage.DefaultContent.ToString());
             foreach (XYListItem items in xYImage.Items)
             {
@@ -1035,6 +1038,7 @@ namespace SybeZa.CommonFunction
             XmlElement xml_listbox = doc.CreateElement(nameof(XYTextBox));
             xml_listbox.SetAttribute(nameof(xYTextBox.ID), xYTextBox.ID);
             xml_listbox.SetAttribute(nameof(xYTextBox.Name), xYTextBox.Name);
+            xml_listbox.SetAttribute(nameof(xYTextBox.Enable), xYTextBox.Enable.ToString());
             xml_listbox.SetAttribute(nameof(xYTextBox.Content), xYTextBox.Content.ToString());
             xml_listbox.SetAttribute(nameof(xYTextBox.RecomputeDirty), xYTextBox.RecomputeDirty.ToString());
             foreach (ActionData aciontData in xYTextBox.Items[0].ActionData)

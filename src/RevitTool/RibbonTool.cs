@@ -20,6 +20,7 @@ using RibbonButton = Autodesk.Windows.RibbonButton;
 using RibbonRowPanel = Autodesk.Windows.RibbonRowPanel;
 using RibbonPanelSource = Autodesk.Windows.RibbonPanelSource;
 using RibbonItemSize = Autodesk.Windows.RibbonItemSize;
+using NativeMouseHelper = SybeZa.Win32DllImport.Press;
 
 namespace SybeZa.RevitTool
 {
@@ -670,7 +671,7 @@ namespace SybeZa.RevitTool
                     {
                         // Any exception while filling or wiring the combo box, whatever its cause,
                         // is reported with this same Revit-version message.
-                        HWBox.ShowB("当前Revit版本过低，请更新Revit版本！");
+                        UtilityTool.ShowMessageBox("当前Revit版本过低，请更新Revit版本！");
                     }
 
                 }
@@ -745,7 +746,9 @@ namespace SybeZa.RevitTool
         {
 
             //添加叠加按钮示例
-            IList<RibbonItem> ribbonList = panel.AddStackedItems(pushButtonData1,
+            // Two items stack as two: the host takes no null third item.
+            IList<RibbonItem> ribbonList = pushButtonData3 == null ? panel.AddStackedItems(pushButtonData1, pushButtonData2)
+                                                                 : panel.AddStackedItems(pushButtonData1,
                                                                  pushButtonData2,
                                                                  pushButtonData3);
             int i = 0;
@@ -780,7 +783,9 @@ namespace SybeZa.RevitTool
         {
 
             //添加叠加按钮示例
-            IList<RibbonItem> ribbonList = panel.AddStackedItems(pushButtonData1,
+            // Two items stack as two: the host takes no null third item.
+            IList<RibbonItem> ribbonList = pushButtonData3 == null ? panel.AddStackedItems(pushButtonData1, pushButtonData2)
+                                                                 : panel.AddStackedItems(pushButtonData1,
                                                                  pushButtonData2,
                                                                  pushButtonData3);
             int i = 0;
@@ -830,9 +835,9 @@ namespace SybeZa.RevitTool
         {
             foreach (Autodesk.Windows.RibbonPanel panel in ribbonTab.Panels)
             {
-                // Compares Name exactly, not the source Id. Panels from the first CreatePanelInTab
-                // need the suffixed name.
-                if (panel.Name == panelId)
+                // Compares Name, not the source Id: the id itself or, for panels from the first
+                // CreatePanelInTab, the id with its suffix.
+                if (panel.Name == panelId || panel.Name == panelId + "OBMEVAN")
                 {
                     return panel;
                 }
@@ -877,7 +882,7 @@ namespace SybeZa.RevitTool
             for (int index = 0; index < ribbonTab.Panels.Count; index++)
             {
                 Autodesk.Windows.RibbonPanel panel = ribbonTab.Panels[index];
-                if (panel.Name == panelId)
+                if (panel.Name == panelId || panel.Name == panelId + "OBMEVAN")
                 {
                     // Stops at the first match; the indices of later panels shift after
                     // RemovePanel.
@@ -919,9 +924,9 @@ namespace SybeZa.RevitTool
                     Id = panelId
                 };
                 // Name gets a suffix, so it differs from the source Id: panelId "X" gives Name
-                // "XOBMEVAN". GetPanelInTab and RemovePanelInTab compare Name exactly, so they
-                // need the suffixed value. GetRibbonButtonInTab skips this panel, because it only
-                // looks at panels whose Name is null.
+                // "XOBMEVAN". GetPanelInTab and RemovePanelInTab find it by panelId too.
+                // GetRibbonButtonInTab skips this panel, because it only looks at panels whose
+                // Name is null.
                 Autodesk.Windows.RibbonPanel ribbonPanel = new Autodesk.Windows.RibbonPanel()
                 {
                     Source = panelSource,
@@ -1092,7 +1097,7 @@ namespace SybeZa.RevitTool
                 // If the window is not found, h is IntPtr.Zero, AutomationElement.FromHandle
                 // throws, and the catch returns false. The option is invoked before the button
                 // with id "1", so the choice is in place when the button acts.
-                WindowHandle h = FindWindow("#32770", "标高");
+                IntPtr h = FindWindow("#32770", "标高");
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 //获取"地形表面"单选框：
                 PropertyCondition TopoSurfaceProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1007");
@@ -1143,7 +1148,7 @@ namespace SybeZa.RevitTool
             {
                 // Same sequence as PressButtonTopoSurface, but on the 属性 dialog, with a button
                 // instead of a radio option as the first element.
-                WindowHandle h = FindWindow("#32770", "属性");
+                IntPtr h = FindWindow("#32770", "属性");
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 PropertyCondition TopoSurfaceProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "13603");
                 PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
@@ -1190,7 +1195,7 @@ namespace SybeZa.RevitTool
             try
             {
                 // Falls back to the 楼层标高 dialog when no window titled Revit is found.
-                WindowHandle h = FindWindow("#32770", "Revit");
+                IntPtr h = FindWindow("#32770", "Revit");
 
                 if (h.Equals(IntPtr.Zero))
                 {
@@ -1259,7 +1264,7 @@ namespace SybeZa.RevitTool
                     // A 1 ms pause per pass is the only delay while polling.
                     Thread.Sleep(1);
 
-                    WindowHandle h = FindWindow("#32770", "Revit");
+                    IntPtr h = FindWindow("#32770", "Revit");
 
                     if (h.Equals(IntPtr.Zero))
                     {
@@ -1310,7 +1315,7 @@ namespace SybeZa.RevitTool
         {
             try
             {
-                WindowHandle h = FindWindow("#32770", "Revit");
+                IntPtr h = FindWindow("#32770", "Revit");
 
                 if (h.Equals(IntPtr.Zero))
                 {
@@ -1721,7 +1726,7 @@ namespace SybeZa.RevitTool
                 int count = 0;
                 while (!b)
                 {
-                    WindowHandle h = FindWindow("#32770", "CAD 链接管理");
+                    IntPtr h = FindWindow("#32770", "CAD 链接管理");
                     AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
 
                     if (autoEleNormalDlg != null)
@@ -1806,14 +1811,13 @@ namespace SybeZa.RevitTool
             {
                 // The message test matches the .NET null-reference text only when exception
                 // messages come in Chinese. That text also appears when a found element lacks
-                // ValuePattern or InvokePattern. The retry waits 10 ms and calls again with
-                // default arguments, so strPath is not applied on the retry. This call returns
-                // false whatever the retry does.
+                // ValuePattern or InvokePattern. The retry waits 10 ms and calls again with the
+                // same arguments, and its result is returned.
                 if (ex.Message.Contains("未将对象引用设置到对象的实例"))
                 {
                     Thread.Sleep(10);
 
-                    ButCADLinkManage();
+                    return ButCADLinkManage(strPath, nLinkType, nManageType);
                 }
                 return false;
             }
@@ -1825,7 +1829,7 @@ namespace SybeZa.RevitTool
         {
             try
             {
-                WindowHandle h = FindWindow("#32770", "CAD 格式");
+                IntPtr h = FindWindow("#32770", "CAD 格式");
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 //获取"ACADXX"单选框：
                 PropertyCondition IdProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "65535");
@@ -1841,7 +1845,7 @@ namespace SybeZa.RevitTool
                     // Unlike the other helpers, this moves the real cursor and sends a left click
                     // at the element's clickable point. GetClickablePoint throws when there is
                     // none, which gives false. Coordinates are truncated, so 120.7 becomes 120.
-                    var uiPos = radioOpenBtn.Current.GetClickablePoint();
+                    var uiPos = radioOpenBtn.GetClickablePoint();
                     System.Drawing.Point pos = new System.Drawing.Point((int)uiPos.X, (int)uiPos.Y);
 
                     int iAc = 0;
@@ -1849,8 +1853,8 @@ namespace SybeZa.RevitTool
                     //选中ACAD 2013 DWG (*.dwg)
 
                     NativeMouseHelper.SetCursorPos(pos.X, pos.Y);
-                    NativeMouseHelper.MouseEvent(NativeMouseHelper.MOUSEEVENTF_LEFTDOWN, pos.X, pos.Y, 0, 0);
-                    NativeMouseHelper.MouseEvent(NativeMouseHelper.MOUSEEVENTF_LEFTUP, pos.X, pos.Y, 0, 0);
+                    NativeMouseHelper.mouse_event(NativeMouseHelper.MOUSEEVENTF_LEFTDOWN, pos.X, pos.Y, 0, 0);
+                    NativeMouseHelper.mouse_event(NativeMouseHelper.MOUSEEVENTF_LEFTUP, pos.X, pos.Y, 0, 0);
                     // The 200 ms pause follows the click before the method returns.
                     Thread.Sleep(200);
 
@@ -1868,9 +1872,8 @@ namespace SybeZa.RevitTool
         {
             try
             {
-                // Returns false on every path, so the result does not show whether the element was
-                // clicked.
-                WindowHandle h = FindWindow("#32770", "Revit");
+                // Returns true once the element was clicked, false otherwise.
+                IntPtr h = FindWindow("#32770", "Revit");
 
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 //获取"是"按钮
@@ -1888,6 +1891,7 @@ namespace SybeZa.RevitTool
 
                     InvokePattern invokeClick = pattern as InvokePattern;
                     invokeClick.Invoke();
+                    return true;
                 }
             }
             catch (Exception ex)

@@ -132,7 +132,7 @@ namespace SybeZa.Win32DllImport
         //and is not affected by the mapping mode of the window that calls 
         //the SetCursorPos
         [DllImport("user32.dll", EntryPoint = "SetCursorPos")]
-        private static extern bool SetCursorPos(int X, int Y);
+        public static extern bool SetCursorPos(int X, int Y);
 
         ///<summary>
         ///PostMessage函数将一条消息放入（寄送）到与指定窗口创建的线程相联系的消息队列里，不等待线程处理消息就返回
@@ -207,17 +207,19 @@ namespace SybeZa.Win32DllImport
             const uint WM_KEYUP = 0x0101;
             //键盘按下与弹起对应的键码
             uint code, scanCode, key;
-            // The char value is passed as a virtual-key code, which equals the character for
-            // 'A'–'Z' and '0'–'9'. Map type 0 turns it into a scan code.
+            // The virtual-key code of a letter is its upper case, of a digit the digit itself.
+            // Map type 0 turns it into a scan code.
+            letter = char.ToUpperInvariant(letter);
             code = (uint)MapVirtualKey((uint)letter, 0);
-            // Bits 16–23 of lParam carry the scan code, and bit 0 gives a repeat count of one.
+            // Bits 16–23 of lParam carry the scan code, and bit 0 gives a repeat count of one;
+            // wParam carries the virtual-key code.
             scanCode = code << 16;
-            key = code | scanCode | ((uint)0x00000001);
+            key = scanCode | ((uint)0x00000001);
             //点击模拟
-            PostMessage(handle, WM_KEYDOWN, code, key);
+            PostMessage(handle, WM_KEYDOWN, (uint)letter, key);
             // 0xC0000000 sets bit 30 (key was down) and bit 31 (being released), as WM_KEYUP
             // expects. These are the same high bits as WH_KEYBOARD_LPARAM.KEYUP.
-            PostMessage(handle, WM_KEYUP, code, key | 0xC0000000);
+            PostMessage(handle, WM_KEYUP, (uint)letter, key | 0xC0000000);
         }
 
         /// 模拟键盘命令输入
@@ -271,12 +273,11 @@ namespace SybeZa.Win32DllImport
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void MoveCursorToPoint(int x, int y)
         {
-            // PrimaryScreenWidth and PrimaryScreenHeight are WPF device-independent units, and x
-            // and y are scaled against them. Example: x = 960 on a width of 1920 gives 960 * 65536
-            // / 1920 = 32768. x * 65536 and y * 65536 are int products, so inputs must stay below
-            // 32768.
-            double windowWith = System.Windows.SystemParameters.PrimaryScreenWidth;
-            double windowHeight = System.Windows.SystemParameters.PrimaryScreenHeight;
+            // x and y are pixels, scaled against the primary screen's size in pixels. Example:
+            // x = 960 on a width of 1920 gives 960 * 65536 / 1920 = 32768. x * 65536 and y * 65536
+            // are int products, so inputs must stay below 32768.
+            double windowWith = Screen.PrimaryScreen.Bounds.Width;
+            double windowHeight = Screen.PrimaryScreen.Bounds.Height;
 
             //绝对值 
             int ax = (int)((x * 65536) / windowWith);
