@@ -27,10 +27,10 @@ namespace SybeZa.ProgressTool
             try
             {
                 FromCommunicationRemotingData remotingObject = new FromCommunicationRemotingData();
-                remotingObject.MarshalEvent += MessageMarshal_SendMessageEvent;
+                FromCommunicationRemotingData.SendMessageEvent += MessageMarshal_SendMessageEvent;
                 // Singleton mode: every client call is served by one shared server object while
                 // the registration lasts.
-                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReciver", WellKnownObjectMode.Singleton);
+                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReceiver", WellKnownObjectMode.Singleton);
             }
             catch (Exception ex)
             {
@@ -47,14 +47,14 @@ namespace SybeZa.ProgressTool
         private string MessageMarshal_SendMessageEvent(object sender, string msg)
         {
             // For valid data, the sender's process id is bound and the stop and suspend buttons
-            // are enabled only while HandleRecieveData runs. Any exception, including a
-            // non-numeric sender id, returns "Failed" and skips the reset.
+            // are enabled only while HandleRecieveData runs. Any exception returns "Failed" and
+            // skips the reset.
             try
             {
                 FromCommunicationRemotingDataInfo data = new FromCommunicationRemotingDataInfo(msg);
                 if (data.IsValid)
                 {
-                    _remotingProgressControl.BindProcessId = Convert.ToInt32(data.SenderProcessId);
+                    _remotingProgressControl.BindProcessId = Convert.ToInt32(data.SenderID);
                     _remotingProgressControl.ProgressButtons = ProgressButtons.stop | ProgressButtons.suspend;
                 }
                 string resultStr = _remotingProgressControl.HandleRecieveData(data);
