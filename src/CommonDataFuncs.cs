@@ -19,12 +19,12 @@ namespace SybeZa
         }
 
         /// <summary>
-        /// The client version as major.minor of this library's version, e.g. "1.0".
+        /// The client edition this library is built for: "1.0", whose template workbooks carry no
+        /// edition suffix.
         /// </summary>
         public static string GetClientVersion()
         {
-            Version v = typeof(CommonDataFuncs).Assembly.GetName().Version;
-            return v.Major + "." + v.Minor;
+            return "1.0";
         }
     }
 }
