@@ -65,9 +65,9 @@ namespace SybeZa.Algorithm
                 double curDist = 1;
                 bool bCurOk = false;
                 int nextIndex = i + 1;
-                for (int j = nextIndex; j < closeProfile.Count; j++)
+                for (int j = nextIndex; j <= closeProfile.Count; j++)
                 {
-                    Curve nextCur = closeProfile[j];
+                    Curve nextCur = closeProfile[j % closeProfile.Count];
 
                     XYZ endPoint = curCur.GetEndPoint(1);
                     XYZ startPoint = nextCur.GetEndPoint(0);
@@ -109,8 +109,8 @@ namespace SybeZa.Algorithm
                     }
                 }
 
-                // Nothing matched within tolerance, so the original curve is kept; so is the last
-                // curve, which has no next curve.
+                // Nothing matched within tolerance, so the original curve is kept; the last curve
+                // is matched against the first, which closes the profile.
                 if (bCurOk == false)
                 {
                     result.Add(curCur);

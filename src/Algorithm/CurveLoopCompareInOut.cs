@@ -41,12 +41,12 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static int ComapreCurveLoopInOrOut(CurveLoopHasConvexLoops loopA, CurveLoopHasConvexLoops loopB)
         {
-            // For two convex loops a single vertex is enough to test containment. The result sign
-            // then comes from area, not from which loop held the point.
+            // For two convex loops the centre of one is enough to test containment (a vertex may
+            // lie on the other's edge). The result sign then comes from area.
             if (loopA.IsConvex && loopB.IsConvex == true)
             {
                 //1,如果包含了
-                if (CurveLoopTool.PointIsInLoop(loopA.ConvexPointList[0], loopB.CurveLoop, false))
+                if (CurveLoopTool.PointIsInLoop(loopA.ConvexLoopTupleCenterPointList[0].Item2, loopB.CurveLoop, false))
                 {
                     // 100 means loopA is the parent, -100 means loopB is the parent, and 0 means
                     // neither; GroupCurveLoopHasHole relies on these exact values.
@@ -58,7 +58,7 @@ namespace SybeZa.Algorithm
                         return -100;
                 }
 
-                if (CurveLoopTool.PointIsInLoop(loopB.ConvexPointList[0], loopA.CurveLoop, false))
+                if (CurveLoopTool.PointIsInLoop(loopB.ConvexLoopTupleCenterPointList[0].Item2, loopA.CurveLoop, false))
                 {
                     if (loopA.CurveLoopArea >= loopB.CurveLoopArea)
                     {

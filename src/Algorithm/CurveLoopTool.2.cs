@@ -310,11 +310,8 @@ namespace SybeZa.Algorithm
         {
             try
             {
-                // A point on any edge counts as inside; for an arc, the test is distance to the
-                // center equal to the radius, so any point on the full circle counts.
-                if (true == curveLoop.Any(a =>
-                    ((a is Arc) ? (FuzzyJudgement.DoubleEqual(((a as Arc).Center.DistanceTo(point) -
-                    (a as Arc).Radius), 0.0)) : (FuzzyJudgement.DoubleEqual(a.Distance(point), 0.0)))))
+                // A point on any edge (within the bounds of an arc) counts as inside.
+                if (true == curveLoop.Any(a => FuzzyJudgement.DoubleEqual(a.Distance(point), 0.0)))
                 {
                     // 点落在曲线环上
                     return true;

@@ -91,6 +91,7 @@ namespace SybeZa.Algorithm
                         // overlap counts.
                         if ((tryStartToStart && tryEndToEnd) || (IsCareResverseOverLap && tryStartToEnd && tryEndToStart))
                         {
+                            ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
                             MaxParameter = MinParameter;
                             IsFull = true;
                             return true;
@@ -156,10 +157,9 @@ namespace SybeZa.Algorithm
                     var arcStartPoint = (arc1.GetEndPoint(0) - center0).Normalize();
                     var arcEndPoint = (arc1.GetEndPoint(1) - center0).Normalize();
 
-                    // Both end directions of the other arc must be parallel to this arc's start
-                    // direction within 1e-3, otherwise no overlap is recorded.
-                    if (startPoint.CrossProduct(arcStartPoint).GetLength() > 1e-3 ||
-                        startPoint.CrossProduct(arcEndPoint).GetLength() > 1e-3)
+                    // The other arc must lie on the same circle: same plane and radius within 1e-3.
+                    if (arc0.Normal.CrossProduct(arc1.Normal).GetLength() > 1e-3 ||
+                        Math.Abs(arc0.Radius - arc1.Radius) > 1e-3)
                     {
                         return false;
                     }
@@ -168,8 +168,9 @@ namespace SybeZa.Algorithm
                     var cosA1 = startPoint.DotProduct(arcStartPoint);
                     var cosA2 = startPoint.DotProduct(arcEndPoint);
                     //完全覆盖
-                    if (cosA1 > cosA0 && cosA2 > cosA0)
+                    if (cosA1 >= cosA0 && cosA2 >= cosA0)
                     {
+                        ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
                         this.MaxParameter = this.MinParameter;
                         this.IsFull = true;
                         return true;
@@ -248,8 +249,7 @@ namespace SybeZa.Algorithm
 
             var curveList = new List<Curve>();
 
-            // Curves are returned only when IsFull is set, and then one per recorded region.
-            if (IsFull == true)
+            // One curve per recorded region (a fully covered curve records its whole range).
             {
                 foreach (var tmpParameter in paramterList)
                 {
@@ -309,11 +309,10 @@ namespace SybeZa.Algorithm
 
                         if (MainCurve is Arc)
                         {
-                            // Angles are taken from raw XY coordinates, which are measured from
-                            // the world origin rather than the arc centre.
-                            var startAngle = Math.Atan2(p0.Y, p0.X);
-                            var endAngle = Math.Atan2(p2.Y, p2.X);
+                            // Angles are measured about the arc centre in its own X/Y directions.
                             var arc0 = MainCurve as Arc;
+                            var startAngle = Math.Atan2((p0 - arc0.Center).DotProduct(arc0.YDirection), (p0 - arc0.Center).DotProduct(arc0.XDirection));
+                            var endAngle = Math.Atan2((p2 - arc0.Center).DotProduct(arc0.YDirection), (p2 - arc0.Center).DotProduct(arc0.XDirection));
                             var NotOverCurve0 = Arc.Create(arc0.Center, (arc0.Radius), startAngle, endAngle, arc0.XDirection, arc0.YDirection);
                             curveList.Add(NotOverCurve0);
                         }
@@ -341,37 +340,12 @@ namespace SybeZa.Algorithm
             var curveList = new List<Curve>();
             foreach (var tmpParameter in ParameterRegionList)
             {
-                if (tmpParameter.OverLapCurve == null)
+                // The shared piece, in this curve's direction: the region is the other curve's
+                // projection onto this one, so both bounds are clamped to this curve's end.
                 {
                     var OverCurve0 = MainCurve.Clone();
-                    // Both bounds are clamped to the curve's end parameter so MakeBound stays in
-                    // range.
                     OverCurve0.MakeBound(Math.Min(tmpParameter.MinValue, OverCurve0.GetEndParameter(1)), Math.Min(tmpParameter.MaxValue, OverCurve0.GetEndParameter(1)));
                     curveList.Add(OverCurve0);
-                }
-                else
-                {
-                    {
-                        var p0 = tmpParameter.OverLapCurve.Evaluate(tmpParameter.MinValue, false);
-                        var p2 = tmpParameter.OverLapCurve.Evaluate(tmpParameter.MaxValue, false);
-                        var result0 = tmpParameter.OverLapCurve.Project(p0);
-                        var result1 = tmpParameter.OverLapCurve.Project(p2);
-                        // When both bounds project strictly before the other curve's end
-                        // parameter, the whole other curve is returned; otherwise the main curve
-                        // is clipped.
-                        if (result0.Parameter < tmpParameter.OverLapCurve.GetEndParameter(1) &&
-                            result1.Parameter < tmpParameter.OverLapCurve.GetEndParameter(1))
-                        {
-                            curveList.Add(tmpParameter.OverLapCurve.Clone());
-                        }
-                        else
-                        {
-                            var OverCurve0 = MainCurve.Clone();
-                            OverCurve0.MakeBound(Math.Min(tmpParameter.MinValue, tmpParameter.OverLapCurve.GetEndParameter(1)), Math.Min(tmpParameter.MaxValue, tmpParameter.OverLapCurve.GetEndParameter(1)));
-                            curveList.Add(OverCurve0);
-                        }
-                    }
-
                 }
             }
 

@@ -61,10 +61,22 @@ namespace SybeZa.Algorithm
             }
             else
             {
-                flag = false;
+                // A corner with an arc: the extended curves (a line unbound, an arc on its full
+                // circle) meet at the crossing nearest the current curve's end.
+                Curve curExt = curUnit.m_OffsetedCurve.Clone(), nexExt = nexUnit.m_OffsetedCurve.Clone();
+                curExt.MakeUnbound();
+                nexExt.MakeUnbound();
+                flag = curExt.Intersect(nexExt, out IntersectionResultArray results) == SetComparisonResult.Overlap;
+                XYZ end = curEndPoint;
+                if (flag)
+                    curEndPoint = results.Cast<IntersectionResult>().Select(r => r.XYZPoint).OrderBy(p => p.DistanceTo(end)).First();
             }
             return flag;
         }
+
+        // The curve rebuilt to start at the given corner: a line, or an arc through its own middle.
+        private static Curve StartAt(Curve curve, XYZ start) => curve is Arc
+            ? Arc.Create(start, curve.GetEndPoint(1), curve.Evaluate(0.5, true)) : (Curve)Line.CreateBound(start, curve.GetEndPoint(1));
 
         //从外到内
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -100,11 +112,6 @@ namespace SybeZa.Algorithm
                     else if (curUnit.m_OffsetedCurve is Arc)
                     {
                         var arc = curUnit.m_OffsetedCurve as Arc;
-                        var radius = arc.Radius;
-                        var normal = arc.Normal;
-                        // A normal with non-positive Z is replaced by the document-derived normal,
-                        // so a null doc fails on that path.
-                        normal = normal.Z > 0 ? normal.Normalize() : doc.PlaceNormal().Normalize();
 
                         try
                         {
@@ -112,7 +119,7 @@ namespace SybeZa.Algorithm
                         Arc.Create(
                             curUnit.m_OffsetedCurve.GetEndPoint(0),
                             curEndPt,
-                            arc.Center + normal.Normalize() * radius
+                            arc.Evaluate(0.5, true)
                         )
                     );
                         }
@@ -132,15 +139,15 @@ namespace SybeZa.Algorithm
                         continue; //增加一个新的切线
                     }
 
-                    // The line just added starts where the previous curve ends (their corner), so
-                    // the chain stays closed; the first line starts at its corner with the last curve.
+                    // The curve just added starts where the previous curve ends (their corner), so
+                    // the chain stays closed; the first curve starts at its corner with the last curve.
                     var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(1);
                     //上一个的endpoint相接
                     if (newCurves.Count - 2 >= 0)
                     {
                         var lastCurve = newCurves[newCurves.Count - 2];
                         var lastEndPoint = lastCurve.GetEndPoint(1);
-                        newCurves[newCurves.Count - 1] = Line.CreateBound(lastEndPoint, curStartPoint);
+                        newCurves[newCurves.Count - 1] = StartAt(newCurves[newCurves.Count - 1], lastEndPoint);
                     }
                     else
                     {
@@ -150,7 +157,7 @@ namespace SybeZa.Algorithm
                         XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
                         if (CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint))
                         {
-                            newCurves[0] = Line.CreateBound(lastEndPoint, curStartPoint);
+                            newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                         }
                     }
                 }
@@ -197,9 +204,6 @@ namespace SybeZa.Algorithm
                     else if (curUnit.m_OffsetedCurve is Arc)
                     {
                         var arc = curUnit.m_OffsetedCurve as Arc;
-                        var radius = arc.Radius;
-                        var normal = arc.Normal;
-                        normal = normal.Z > 0 ? normal.Normalize() : doc.PlaceNormal().Normalize();
 
                         try
                         {
@@ -207,7 +211,7 @@ namespace SybeZa.Algorithm
                             Arc.Create(
                                 curUnit.m_OffsetedCurve.GetEndPoint(0),
                                 curEndPt,
-                                arc.Center + normal.Normalize()*radius
+                                arc.Evaluate(0.5, true)
                             )
                         );
                         }
@@ -235,7 +239,7 @@ namespace SybeZa.Algorithm
                     {
                         var lastCurve = newCurves[newCurves.Count - 2];
                         var lastEndPoint = lastCurve.GetEndPoint(1);
-                        newCurves[newCurves.Count - 1] = Line.CreateBound(lastEndPoint, curStartPoint);
+                        newCurves[newCurves.Count - 1] = StartAt(newCurves[newCurves.Count - 1], lastEndPoint);
                     }
                     else
                     {
@@ -245,7 +249,7 @@ namespace SybeZa.Algorithm
                         XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
                         if (CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint))
                         {
-                            newCurves[0] = Line.CreateBound(lastEndPoint, curStartPoint);
+                            newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                         }
                     }
                 }
@@ -369,7 +373,7 @@ namespace SybeZa.Algorithm
 
         #region 浮点数比大小
         /// <summary>
-        /// Returns 0 when |d| &lt; 0.001 and 1 otherwise, so the sign of d is not reported.
+        /// Returns 0 when |d| &lt; 0.001, else 1 or -1 by the sign of d.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int doubleCmp(double d)
@@ -382,7 +386,7 @@ namespace SybeZa.Algorithm
             }
             else
             {
-                result = 1;
+                result = d > 0 ? 1 : -1;
             }
             return result;
         }

@@ -48,6 +48,10 @@ namespace SybeZa.Tests
             Assert.True(result[0].GetEndPoint(1).IsAlmostEqualTo(result[1].GetEndPoint(0)));
             Assert.True(result[1].GetEndPoint(1).IsAlmostEqualTo(result[2].GetEndPoint(0)));
             Assert.True(result[1].Distance(P(15, 5)) < 0.01);
+            // Every joint of a square 0.02 open, the closing one (last to first) included, is met.
+            result = CloseLoopAlgorithm.AdjustCloseProfilesPrecision(new List<Curve> { Line.CreateBound(P(0, 0), P(10, 0)),
+                Line.CreateBound(P(10, 0.02), P(10, 10)), Line.CreateBound(P(9.98, 10), P(0, 10)), Line.CreateBound(P(0, 9.98), P(0, 0.02)) });
+            Assert.All(Enumerable.Range(0, 4), i => Assert.True(result[i].GetEndPoint(1).IsAlmostEqualTo(result[(i + 1) % 4].GetEndPoint(0))));
         }
 
         [Fact]
@@ -93,6 +97,7 @@ namespace SybeZa.Tests
             CurveLoop halfDisc = CurveLoop.Create(new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) });
             Assert.True(CurveLoopTool.PointIsInLoop(P(0, 4.9), halfDisc));
             Assert.False(CurveLoopTool.PointIsInLoop(P(4, 4), halfDisc));
+            Assert.False(CurveLoopTool.PointIsInLoop(P(0, -5), halfDisc));
         }
 
         [Fact]
@@ -106,6 +111,10 @@ namespace SybeZa.Tests
             Assert.Same(outer, picked.OutLoop.CurveLoop);
             Assert.Single(picked.HoleList);
             Assert.True(picked.IsSub(new CurveLoopHasConvexLoops(hole, XYZ.BasisZ)));
+            // Two squares side by side (a vertex of each on the shared edge): two outlines, no hole.
+            groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new[] { Rect(0, 0, 2, 2), Rect(2, 0, 4, 2) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList());
+            Assert.Equal(2, groups.Count);
+            Assert.All(groups, g => Assert.Empty(g.HoleList));
         }
 
         [Fact]

@@ -14,6 +14,8 @@ namespace SybeZa.Tests
         static CurveLoop Poly(params XYZ[] pts) =>
             CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Length])).ToList());
 
+        static void AssertSegment(Curve c, XYZ a, XYZ b) => Assert.True(c.GetEndPoint(0).IsAlmostEqualTo(a) && c.GetEndPoint(1).IsAlmostEqualTo(b), $"{c.GetEndPoint(0)} {c.GetEndPoint(1)}");
+
         [Fact]
         public void C8_CurveLoopOverlapData()
         {
@@ -30,6 +32,23 @@ namespace SybeZa.Tests
             same.TryProcessCurveLoop(Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2)));
             same.UpdateData();
             Assert.True(same.IsFull);
+            Assert.Empty(same.GetNotOverLapCurveList());
+            Assert.Equal(4, same.GetOverLapCurveList().Count);
+            var reversed = new CurveLoopOverlapData(square);
+            reversed.TryProcessCurveLoop(Poly(P(0, 0), P(0, 2), P(2, 2), P(2, 0)));
+            Assert.Empty(reversed.GetNotOverLapCurveList());
+            AssertSegment(data.GetOverLapCurveList().Single(), P(2, 0), P(2, 1));
+
+            // The covered pieces, on this loop's edges and in their direction.
+            var big = new CurveLoopOverlapData(Poly(P(0, 0), P(4, 0), P(4, 4), P(0, 4)));
+            big.TryProcessCurveLoop(Poly(P(-2, 1), P(0, 1), P(0, 3), P(-2, 3)));
+            big.TryProcessCurveLoop(Poly(P(4, -1), P(6, -1), P(6, 5), P(4, 5)));
+            foreach (List<Curve> pieces in new[] { big.GetOverLapCurveListOnAnotherCurve(), big.GetOverLapCurveList() })
+            {
+                Assert.Equal(2, pieces.Count);
+                AssertSegment(pieces[0], P(4, 0), P(4, 4));
+                AssertSegment(pieces[1], P(0, 3), P(0, 1));
+            }
         }
 
         [Fact]
@@ -44,6 +63,15 @@ namespace SybeZa.Tests
             CurveLoop square = Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2));
             Assert.True(CurveLoopOverlapData.IsSameCurveLoop(square, Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2))));
             Assert.False(CurveLoopOverlapData.IsSameCurveLoop(square, Poly(P(0, 0), P(0, 2), P(2, 2), P(2, 0))));
+
+            // Arcs: the same arc covers the whole arc; an uncovered arc comes back whole.
+            System.Func<CurveLoop> quarterDisc = () => CurveLoop.Create(new List<Curve> { Line.CreateBound(P(0, 0), P(1, 0)),
+                Arc.Create(P(1, 0), P(0, 1), P(Math.Sqrt(0.5), Math.Sqrt(0.5))), Line.CreateBound(P(0, 1), P(0, 0)) });
+            var arcData = new CurveOverLapData(quarterDisc().ElementAt(1));
+            Assert.True(arcData.TryProcessCurve(quarterDisc().ElementAt(1)) && arcData.IsFull);
+            Assert.True(CurveLoopOverlapData.IsSameCurveLoop(quarterDisc(), quarterDisc()));
+            var lone = new CurveOverLapData(Arc.Create(P(11, 0), P(10, 1), P(10 + Math.Sqrt(0.5), Math.Sqrt(0.5))));
+            Assert.Equal(Math.PI / 2, lone.GetNotOverLapCurveList().Single().Length, 6);
         }
 
         [Fact]

@@ -60,6 +60,19 @@ namespace SybeZa.Tests
                 Assert.Equal(new[] { P(-1, -1), P(2, -1), P(2, 2), P(-1, 2) }.Select(p => p.ToString()), loop.Select(c => c.GetEndPoint(0).ToString()));
                 Assert.False(CurveLoop.Create(loop.ToList()).IsOpen());
             }
+
+            // A half disc: its line–arc corners are joined, a line at y = -1 and a radius-6 arc.
+            var halfDisc = new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) };
+            result = new CurveLoop();
+            Assert.True(OffsetCurveLoop2.Run(null, XYZ.BasisZ, halfDisc, new List<double> { 1, 1 }, true, ref error, ref result));
+            curves = OffsetCurveLoop2.OffsetWithLength(null, XYZ.BasisZ, halfDisc, new List<double> { 1, 1 }, true);
+            foreach (IEnumerable<Curve> loop in new IEnumerable<Curve>[] { result, curves })
+            {
+                Assert.Equal(-1, loop.First().GetEndPoint(0).Y, 9);
+                Assert.Equal(6, ((Arc)loop.Last()).Radius, 9);
+                Assert.Equal(68.49, CurveLoopTool.CalCulateArea(CurveLoop.Create(loop.ToList())), 2);
+            }
+            Assert.Equal(-1, OffsetCurveLoop2.doubleCmp(-5));
         }
 
         [Fact]
