@@ -34,9 +34,10 @@ namespace SybeZa.Tests
             Assert.True(HWUtils.Tesselate2Lines(square)[0].GetEndPoint(0).IsAlmostEqualTo(P(1, 0)));
             HWUtils.RemoveCollinearLines(square.Cast<Line>().ToList(), out List<Line> lines);
             Assert.Equal(4, lines.Count);
-            // Area in square feet times UnitConvertHelper.convert2mm, signed by the winding.
-            Assert.Equal(UnitConvertHelper.convert2mm, HWUtils.CalcuArea(square), 6);
-            Assert.Equal(-UnitConvertHelper.convert2mm, HWUtils.CalcuArea(Poly(P(0, 0), P(0, 1), P(1, 1), P(1, 0))), 6);
+            // Area in square feet, signed by the winding.
+            Assert.Equal(1, HWUtils.CalcuArea(square), 6);
+            Assert.Equal(-1, HWUtils.CalcuArea(Poly(P(0, 0), P(0, 1), P(1, 1), P(1, 0))), 6);
+            Assert.Equal(4, HWUtils.CalcuArea(Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2))), 6);
             Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
             Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
             Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);
@@ -46,6 +47,34 @@ namespace SybeZa.Tests
             var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square.Cast<Line>().ToList(), doc)));
+            Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square, doc)));
+        }
+
+        [Fact]
+        public void Profiles_StayWhereGivenAndKeepArcs()
+        {
+            // A chain is closed where it was given, not moved by its first point.
+            var rect = Poly(P(2, 1), P(5, 1), P(5, 3), P(2, 3));
+            var loop = HWUtils.MakeStructureMinLoop(rect.Take(3).ToList(), P(2, 3)).Single();
+            Assert.Equal(rect.Select(c => c.GetEndPoint(0).ToString()), loop.Select(c => c.GetEndPoint(0).ToString()));
+            var chain = Poly(P(10, 0), P(20, 0), P(20, 5), P(10, 5)).Take(3).ToList();
+            Assert.True(HWUtils.MakeStructureMinLoop(chain, P(10, 5)).Single()[0].GetEndPoint(0).IsAlmostEqualTo(P(10, 0)));
+
+            // The Fit variant closes lines and arcs alike, arcs kept.
+            Assert.Equal(4, HWUtils.MakeStructureMinLoopFit(rect.Take(3).ToList(), P(2, 3)).Single().Count);
+            var rounded = new List<Curve> { Line.CreateBound(P(0, 0), P(4, 0)), Arc.Create(P(4, 0), P(4, 2), P(5, 1)), Line.CreateBound(P(4, 2), P(0, 2)) };
+            var fit = HWUtils.MakeStructureMinLoopFit(rounded, P(0, 2)).Single();
+            Assert.IsType<Arc>(fit[1]);
+            Assert.True(fit.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 2)) && fit.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
+
+            // Collinear pieces are merged; parallel sides stay apart.
+            HWUtils.RemoveCollinearLines(Poly(P(0, 0), P(2, 0), P(4, 0), P(4, 2), P(0, 2)).Cast<Line>().ToList(), out List<Line> merged);
+            Assert.Equal(4, merged.Count);
+            Assert.Equal(12, merged.Sum(l => l.Length), 9);
+
+            // A profile with one arc (no second arc to build the plane from) is drawn.
+            var halfDisc = new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) };
+            Assert.Equal(2, Draw(doc => HWUtils.DrawModelCurve(halfDisc, doc)));
         }
 
         [Fact]

@@ -97,8 +97,8 @@ namespace SybeZa.Algorithm.Topo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DrawModelCurve(List<Curve> curves, Document doc)
         {
-            // Lines go straight into newLines and every other curve is tessellated into it. Arcs
-            // are also kept in srcArcs, because the plane is built from them.
+            // Lines go straight into newLines and every other curve is tessellated into it; arcs
+            // are also kept in srcArcs.
             List<Arc> srcArcs = new List<Arc>();
             List<TLine> newLines = new List<TLine>();
             foreach (Curve curve in curves)
@@ -115,11 +115,10 @@ namespace SybeZa.Algorithm.Topo
                 Curve2Lines(curve, newLines);
             }
 
-            // The plane is built from the first two arcs, so at least two arcs are required or
-            // srcArcs[1] throws. Tessellate()[3] also needs the first arc to yield at least four
-            // points.
-            XYZ normal = (srcArcs[1].Center - srcArcs[0].Evaluate(0.5, true)).CrossProduct(srcArcs[0].Center - srcArcs[0].Tessellate()[3]).Normalize();
-            XYZ point = srcArcs[0].Center;
+            // The plane is built from the first two lines (chords of arcs included), as for a
+            // list of lines.
+            XYZ normal = (newLines[1].GetEndPoint(1) - newLines[0].GetEndPoint(0)).CrossProduct(newLines[1].GetEndPoint(0) - newLines[0].GetEndPoint(0)).Normalize();
+            XYZ point = newLines[0].GetEndPoint(0);
             Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(normal, point));
             // The original curves are drawn on the plane, not the tessellated lines.
             foreach (Curve curve in curves)
@@ -204,9 +203,9 @@ namespace SybeZa.Algorithm.Topo
                         transform = transForm3.getCoordinateTransForm(line.GetEndPoint(0));
                         area += transform.OfPoint(line.GetEndPoint(0)).X * transform.OfPoint(line.GetEndPoint(1)).Y - transform.OfPoint(line.GetEndPoint(0)).Y * transform.OfPoint(line.GetEndPoint(1)).X;
                     }
-                    // The sum is scaled by convert2mm and then converted from square feet. Its
-                    // sign follows the winding of the loop.
-                    area *= 0.5 * SybeZa.GeometricTool.UnitConvertHelper.convert2mm;
+                    // Half the sum, converted from square feet. Its sign follows the winding of
+                    // the loop.
+                    area *= 0.5;
                     area = UnitConvertHelper.ToPoint(area, DisplayUnitType.DUT_SQUARE_FEET);
                 }
             }
@@ -287,9 +286,10 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Keeps one representative per direction in outLines. Lines in the same or opposite
-        /// direction as a kept line (EqualDir) are gathered with it in lineX and later spliced back
-        /// in its place. lines must not be empty, because the do-while reads lines[0] first.
+        /// Keeps one representative per carrier line in outLines. Lines in the same or opposite
+        /// direction as a kept line (EqualDir) and on its line are gathered with it in lineX and
+        /// later merged into one line over their extreme ends, in its place. lines must not be
+        /// empty, because the do-while reads lines[0] first.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveCollinearLines(List<Line> lines, out List<TLine> outLines)
@@ -318,13 +318,13 @@ namespace SybeZa.Algorithm.Topo
                 }
                 int j = outLines.FindIndex(p =>
                 {
-                    if (p.EqualDir(l) || p.EqualDir(l.CreateReversed() as TLine))
+                    if ((p.EqualDir(l) || p.EqualDir(l.CreateReversed() as TLine)) && p.Direction.CrossProduct(l.GetEndPoint(0) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero))
                     {
                         return true;
                     }
                     return false;
                 });
-                // A parallel line is not added to outLines. It joins the lineX group that already
+                // A collinear line is not added to outLines. It joins the lineX group that already
                 // holds its matching kept line, or it starts a new group with that line.
                 if (j != -1)
                 {
@@ -355,13 +355,15 @@ namespace SybeZa.Algorithm.Topo
                 });
                 int si = outLines.FindIndex(p => lines2.Contains(p));
                 int ei = si;
+                XYZ dir = outLines[si].Direction;
+                List<XYZ> ends = lines2.SelectMany(p => new[] { p.GetEndPoint(0), p.GetEndPoint(1) }).OrderBy(p => p.DotProduct(dir)).ToList();
                 // The range is removed from the top index down so the lower indexes stay valid,
-                // then the group is inserted at si.
+                // then the merged line is inserted at si.
                 for (int k = ei; k >= si; --k)
                 {
                     outLines.RemoveAt(k);
                 }
-                outLines.InsertRange(si, lines2);
+                outLines.Insert(si, TLine.CreateBound(ends.First(), ends.Last()));
             }
         }
 
@@ -400,25 +402,7 @@ namespace SybeZa.Algorithm.Topo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<Curve>> MakeStructureMinLoopFit(List<Curve> curves, XYZ point3)
         {
-            // Accepted only when at least one curve is not a Line. An input made only of lines
-            // throws ApplicationException.
-            bool bFit = false;
-            foreach (Curve curve in curves)
-            {
-                if (curve as Line != null)
-                {
-                    continue;
-                }
-                else
-                {
-                    bFit = true;
-                    break;
-                }
-            }
-            if (!bFit)
-            {
-                throw new ApplicationException();
-            }
+            // Lines and arcs alike: the closed loop keeps the arcs.
             MinProfile profile = new MinProfile(curves, point3, true);
             return profile.WCurveLoops;
         }

@@ -47,41 +47,33 @@ namespace SybeZa.Algorithm.Topo
 
             TTransform transform1 = Transform.CreateTranslation(point1); 
             TTransform transform2 = TTransform.CreateRotation(XYZ.BasisX, SybeZa.GeometricTool.MathCalculation.AngleBetweenZVector(point1, point2, point3));
+            // World to local: into the frame at point1 (basis, then translation, inverted), then
+            // the rotation about X; the loop goes back to the world by the inverse.
+            TTransform toLocal = transform2.Multiply(transform1.Multiply(transform).Inverse);
             if (m_LocalLines.Count == 0)
             {
                 foreach (Curve curve in curves)
                 {
-                    // The order is fixed: first the basis transform, then translation by point1,
-                    // then rotation about the global X axis through the origin. Swapping the steps
-                    // moves the result.
-                    m_LocalLines.Add(curve.CreateTransformed(transform).CreateTransformed(transform1).CreateTransformed(transform2) as TLine);
+                    // A line gives itself, any other curve its chords.
+                    List<TLine> pieces = new List<TLine>();
+                    HWUtils.Curve2Lines(curve, pieces);
+                    pieces.ForEach(l => m_LocalLines.Add(l.CreateTransformed(toLocal) as TLine));
                 }
                 // A closing segment from the last end back to the first start closes the local
                 // outline.
                 m_LocalLines.Add(Line.CreateBound(m_LocalLines.Last().GetEndPoint(1), m_LocalLines[0].GetEndPoint(0)));
-                m_wLineLoops.Add(m_LocalLines);
+                m_wLineLoops.Add(m_LocalLines.Select(l => l.CreateTransformed(toLocal.Inverse) as TLine).ToList());
             }
 
             if (m_wLineLoops.Count > 0)
             {
                 if (bFit)
                 {
+                    // The given curves, arcs kept, closed by the same closing segment.
                     if (m_curveLoops == null)
                     {
                         m_curveLoops = new List<List<Curve>>();
-                        m_curveLoops.Add(curves);
-                    }
-
-                    foreach (List<Line> rs in m_wLineLoops)
-                    {
-                        List<Curve> cs = new List<Curve>();
-                        foreach (Line l in rs)
-                        {
-                            cs.Add(Line.CreateBound(l.GetEndPoint(0), l.GetEndPoint(1)));
-                        }
-                        if (cs.Count > 0)
-                            m_curveLoops.Add(cs);
-
+                        m_curveLoops.Add(curves.Concat(new Curve[] { Line.CreateBound(curves.Last().GetEndPoint(1), curves[0].GetEndPoint(0)) }).ToList());
                     }
 
                 }
