@@ -72,6 +72,12 @@ namespace SybeZa.Tests
             Assert.Equal(4, merged.Count);
             Assert.Equal(12, merged.Sum(l => l.Length), 9);
 
+            // The outline of a rectangle with a diagonal: its 4 edges in order.
+            var withDiagonal = Poly(P(10, 5), P(14, 5), P(14, 7), P(10, 7));
+            withDiagonal.Add(Line.CreateBound(P(10, 5), P(14, 7)));
+            foreach (IEnumerable<Curve> outline in new IEnumerable<Curve>[] { HWUtils.MakeSrcMaxLoop(withDiagonal), HWUtils.MakeSrcMaxLoopFit(withDiagonal) })
+                Assert.Equal(new[] { P(10, 5), P(14, 5), P(14, 7), P(10, 7) }.Select(p => p.ToString()), outline.Select(c => c.GetEndPoint(0).ToString()));
+
             // A profile with one arc (no second arc to build the plane from) is drawn.
             var halfDisc = new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) };
             Assert.Equal(2, Draw(doc => HWUtils.DrawModelCurve(halfDisc, doc)));

@@ -130,10 +130,34 @@ namespace SybeZa.Algorithm.Topo
             }
             if (values.Count > 1)
             {
-                m_wLineLoops.Add(m_wLoop = values);
+                // The outline of the kept lines, back in the world.
+                transform = transForm3.getCoordinateTransForm(curves[0].GetEndPoint(0)).Inverse;
+                m_wLineLoops.Add(m_wLoop = OutLine(values).Select(l => l.CreateTransformed(transform) as TLine).ToList());
             }
             Fit2ArcCurve();
             m_wCurveLoop = m_curveLoops.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Outline of plan lines, counterclockwise: from the lowest point, each step takes the edge
+        /// turning most to the right (ClockWiseMatch), until it is back at the start.
+        /// </summary>
+        private static List<TLine> OutLine(List<TLine> lines)
+        {
+            List<TLine> outLine = new List<TLine>();
+            XYZ start = lines.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).OrderBy(p => p.Y).ThenBy(p => p.X).First(), cur = start;
+            XY back = new XY(0, -1);
+            do
+            {
+                List<ClockWiseMatch> matches = lines.Where(l => l.GetEndPoint(0).IsAlmostEqualTo(cur) || l.GetEndPoint(1).IsAlmostEqualTo(cur)).Select(l => new ClockWiseMatch(
+                    l.GetEndPoint(0).IsAlmostEqualTo(cur) ? new TopoEdge(l.GetEndPoint(0), l.GetEndPoint(1)) : new TopoEdge(l.GetEndPoint(1), l.GetEndPoint(0)))).ToList();
+                matches.ForEach(m => m.Angle = back.CalAngle(m.Dir));
+                TopoEdge next = matches.OrderBy(m => m.Angle).First().TopoEdge;
+                outLine.Add(TLine.CreateBound(next.EdgeKey.start, next.EdgeKey.end));
+                back = new XY(-next.Direction.X, -next.Direction.Y);
+                cur = next.EdgeKey.end;
+            } while (!cur.IsAlmostEqualTo(start) && outLine.Count < 2 * lines.Count);
+            return outLine;
         }
 
         /// <summary>
