@@ -78,6 +78,12 @@ namespace SybeZa.Tests
             foreach (IEnumerable<Curve> outline in new IEnumerable<Curve>[] { HWUtils.MakeSrcMaxLoop(withDiagonal), HWUtils.MakeSrcMaxLoopFit(withDiagonal) })
                 Assert.Equal(new[] { P(10, 5), P(14, 5), P(14, 7), P(10, 7) }.Select(p => p.ToString()), outline.Select(c => c.GetEndPoint(0).ToString()));
 
+            // A rounded outline (arcs in chords) is walked once round.
+            var stadium = new List<Curve> { Line.CreateBound(P(0, 0), P(10, 0)), Arc.Create(P(10, 0), P(10, 10), P(15, 5)), Line.CreateBound(P(10, 10), P(0, 10)), Arc.Create(P(0, 10), P(0, 0), P(-5, 5)) };
+            List<Line> round = HWUtils.MakeSrcMaxLoop(stadium);
+            Assert.True(round.Last().GetEndPoint(1).IsAlmostEqualTo(round[0].GetEndPoint(0)));
+            Assert.Equal(20 + 10 * System.Math.PI, round.Sum(l => l.Length), 1);
+
             // A profile with one arc (no second arc to build the plane from) is drawn.
             var halfDisc = new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) };
             Assert.Equal(2, Draw(doc => HWUtils.DrawModelCurve(halfDisc, doc)));

@@ -151,7 +151,8 @@ namespace SybeZa.Algorithm.Topo
             {
                 List<ClockWiseMatch> matches = lines.Where(l => l.GetEndPoint(0).IsAlmostEqualTo(cur) || l.GetEndPoint(1).IsAlmostEqualTo(cur)).Select(l => new ClockWiseMatch(
                     l.GetEndPoint(0).IsAlmostEqualTo(cur) ? new TopoEdge(l.GetEndPoint(0), l.GetEndPoint(1)) : new TopoEdge(l.GetEndPoint(1), l.GetEndPoint(0)))).ToList();
-                matches.ForEach(m => m.Angle = back.CalAngle(m.Dir));
+                // The way back (angle 0 or NaN by rounding) counts as a full turn.
+                matches.ForEach(m => m.Angle = back.CalAngle(m.Dir) > 1e-9 ? back.CalAngle(m.Dir) : 2 * Math.PI);
                 TopoEdge next = matches.OrderBy(m => m.Angle).First().TopoEdge;
                 outLine.Add(TLine.CreateBound(next.EdgeKey.start, next.EdgeKey.end));
                 back = new XY(-next.Direction.X, -next.Direction.Y);
