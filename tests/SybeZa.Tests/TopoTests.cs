@@ -71,6 +71,8 @@ namespace SybeZa.Tests
             HWUtils.RemoveCollinearLines(Poly(P(0, 0), P(2, 0), P(4, 0), P(4, 2), P(0, 2)).Cast<Line>().ToList(), out List<Line> merged);
             Assert.Equal(4, merged.Count);
             Assert.Equal(12, merged.Sum(l => l.Length), 9);
+            // Collinear sides apart (a U) stay apart: the area is kept.
+            Assert.Equal(7, HWUtils.CalcuArea(Poly(P(0, 0), P(3, 0), P(3, 3), P(2, 3), P(2, 1), P(1, 1), P(1, 3), P(0, 3))), 6);
 
             // The outline of a rectangle with a diagonal: its 4 edges in order.
             var withDiagonal = Poly(P(10, 5), P(14, 5), P(14, 7), P(10, 7));

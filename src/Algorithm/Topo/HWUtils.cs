@@ -286,9 +286,9 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Keeps one representative per carrier line in outLines. Lines in the same or opposite
-        /// direction as a kept line (EqualDir) and on its line are gathered with it in lineX and
-        /// later merged into one line over their extreme ends, in its place. lines must not be
+        /// Keeps one representative per run of collinear pieces in outLines. Lines in the same or
+        /// opposite direction as a kept line (EqualDir) that touch it or its group are gathered with
+        /// it in lineX and later merged into one line over their extreme ends, in its place. lines must not be
         /// empty, because the do-while reads lines[0] first.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -318,7 +318,8 @@ namespace SybeZa.Algorithm.Topo
                 }
                 int j = outLines.FindIndex(p =>
                 {
-                    if ((p.EqualDir(l) || p.EqualDir(l.CreateReversed() as TLine)) && p.Direction.CrossProduct(l.GetEndPoint(0) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero))
+                    if ((p.EqualDir(l) || p.EqualDir(l.CreateReversed() as TLine)) && (lineX.FirstOrDefault(g => g.Contains(p)) ?? new List<TLine> { p })
+                        .Any(q => IsPointOnSegment(l.GetEndPoint(0), q) || IsPointOnSegment(l.GetEndPoint(1), q)))
                     {
                         return true;
                     }
