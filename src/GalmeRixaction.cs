@@ -44,9 +44,10 @@ namespace SybeZa
             }
             catch(Exception ex)
             {
-                // Regenerate after rollback keeps derived model data consistent for later callers.
+                // Regenerate after rollback keeps derived model data consistent for later callers; it needs an
+                // open transaction, which only an outer transaction still gives.
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 // Rethrowing with "throw ex" resets the stack trace to this method.
                 throw ex;
             }
@@ -75,7 +76,7 @@ namespace SybeZa
             catch (Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -114,7 +115,7 @@ namespace SybeZa
                 }
 
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -149,7 +150,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -188,7 +189,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -221,7 +222,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -277,7 +278,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -314,7 +315,7 @@ namespace SybeZa
             {
                 //批量插入时出现异常，数据会全部回滚掉
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -349,7 +350,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -394,7 +395,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }
@@ -428,7 +429,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 //本方法一定返回错误，由外面的流程统一控制数据修改
                 throw ex;
             }
@@ -475,7 +476,7 @@ namespace SybeZa
             catch(Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
 
                 return TransactionStatus.Error;
             }
@@ -506,7 +507,7 @@ namespace SybeZa
             catch (Exception ex)
             {
                 if (trans.GetStatus() == TransactionStatus.Started) trans.RollBack();
-                curDoc.Regenerate();
+                if (curDoc.IsModifiable) curDoc.Regenerate();
                 throw ex;
             }
         }

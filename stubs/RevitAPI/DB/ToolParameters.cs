@@ -8,15 +8,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ParameterType
-    {
-        Invalid = 0,
-        Text = 1,
-        Integer = 2,
-        Length = 5,
-        SectionRef = 101,
-    }
-
     public partial class InternalDefinition : Definition
     {
         internal InternalDefinition(string name, BuiltInParameter id, StorageType storageType) : base(name)
@@ -42,8 +33,6 @@ namespace Autodesk.Revit.DB
         // Ties the value to a property of the element.
         internal Parameter Bind(Func<object> get, Action<object> set) { getter = get; setter = set; IsReadOnly = set == null; return this; }
         internal Parameter Default(object v) { stored = v; return this; }
-
-        public Guid GUID => Guid.Empty;
 
         // Lengths are shown in the document's length unit; other values have no display unit.
         public DisplayUnitType DisplayUnitType
@@ -98,6 +87,5 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<Parameter> GetParameters(string name) => parameters.Where(p => p.Definition.Name == name).ToList();
-        public Parameter get_Parameter(Guid guid) => parameters.FirstOrDefault(p => p.GUID == guid && guid != Guid.Empty);
     }
 }

@@ -197,9 +197,4 @@ namespace Autodesk.Revit.DB
         public OverrideGraphicSettings SetCutForegroundPatternColor(Color color) { CutForegroundPatternColor = color; return this; }
         public OverrideGraphicSettings SetCutForegroundPatternId(ElementId fillPatternId) { CutForegroundPatternId = fillPatternId; return this; }
     }
-
-    public partial class ImportInstance : Element
-    {
-        ImportInstance(Document document) : base(document) { }
-    }
 }

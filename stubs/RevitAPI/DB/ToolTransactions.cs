@@ -52,8 +52,6 @@ namespace Autodesk.Revit.DB
             posted.Clear();
         }
 
-        public void Regenerate() { }
-
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             CheckModifiable();
@@ -95,8 +93,9 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        // Elements that go with the given one when it is deleted (the types of a family).
-        internal bool DependsOn(Element element) => this is FamilySymbol symbol && symbol.Family == element;
+        // Elements that go with the given one when it is deleted: the types of a family, what a host holds.
+        internal bool DependsOn(Element element) => this is FamilySymbol symbol && symbol.Family == element
+            || this is FamilyInstance fi && fi.Host == element || this is Opening op && op.Host == element;
 
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>
             Document.Elements.Where(e => (e.DependsOn(this) || e.OwnedBy(this)) && (filter == null || filter.PassesFilter(e))).Select(e => e.Id).ToList();

@@ -198,10 +198,12 @@ namespace Autodesk.Revit.DB
 
     public partial class FilteredElementCollector
     {
+        // The model elements drawn in the view: instances with geometry that the view hides neither by
+        // themselves nor by their category.
         public FilteredElementCollector(Document document, ElementId viewId)
         {
             if (!(document.GetElement(viewId) is View view) || view.IsTemplate) throw new Exceptions.ArgumentException("viewId is not a view that can show elements.", "viewId");
-            elements = document.Elements.Where(view.Shows).ToList();
+            elements = document.Elements.Where(e => view.Shows(e) && e.get_BoundingBox(null) != null).ToList();
         }
 
         public FilteredElementCollector OfCategoryId(ElementId categoryId) { elements = elements.Where(e => e.Category?.Id == categoryId).ToList(); return this; }
@@ -215,14 +217,6 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element element) => filters.Any(f => f.PassesFilter(element));
     }
 
-    public partial class LogicalAndFilter : ElementFilter
-    {
-        readonly List<ElementFilter> filters;
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) { filters = new List<ElementFilter> { filter1, filter2 }; }
-        public LogicalAndFilter(IList<ElementFilter> filters) { this.filters = filters.ToList(); }
-        public override bool PassesFilter(Element element) => filters.All(f => f.PassesFilter(element));
-    }
-
     public partial class Level
     {
         // The project base point sits at the origin, so elevations from it equal those from the origin.
@@ -234,22 +228,9 @@ namespace Autodesk.Revit.DB
         Grid(Document document) : base(document) { }
     }
 
-    public partial class SpatialElement : Element
-    {
-        protected SpatialElement(Document document) : base(document) { }
-    }
-
     public partial class TextElementType : ElementType
     {
         TextElementType(Document document) : base(document) { }
-    }
-}
-
-namespace Autodesk.Revit.DB.Architecture
-{
-    public partial class Room : SpatialElement
-    {
-        Room(Document document) : base(document) { }
     }
 }
 
