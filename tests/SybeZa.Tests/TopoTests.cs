@@ -80,6 +80,13 @@ namespace SybeZa.Tests
             foreach (IEnumerable<Curve> outline in new IEnumerable<Curve>[] { HWUtils.MakeSrcMaxLoop(withDiagonal), HWUtils.MakeSrcMaxLoopFit(withDiagonal) })
                 Assert.Equal(new[] { P(10, 5), P(14, 5), P(14, 7), P(10, 7) }.Select(p => p.ToString()), outline.Select(c => c.GetEndPoint(0).ToString()));
 
+            // With a third point in the plane or above it, the structure outline is the loop, in order.
+            foreach (XYZ point3 in new[] { P(10, 7), new XYZ(12, 6, 3) })
+            {
+                Assert.Equal(new[] { P(10, 5), P(14, 5), P(14, 7), P(10, 7) }.Select(p => p.ToString()), HWUtils.MakeStructureMaxLoop(withDiagonal.Take(4).ToList(), point3).Single().Select(c => c.GetEndPoint(0).ToString()));
+                Assert.Equal(4, HWUtils.MakeStructureMaxLoopFit(withDiagonal, point3).Single().Count);
+            }
+
             // A rounded outline (arcs in chords) is walked once round.
             var stadium = new List<Curve> { Line.CreateBound(P(0, 0), P(10, 0)), Arc.Create(P(10, 0), P(10, 10), P(15, 5)), Line.CreateBound(P(10, 10), P(0, 10)), Arc.Create(P(0, 10), P(0, 0), P(-5, 5)) };
             List<Line> round = HWUtils.MakeSrcMaxLoop(stadium);

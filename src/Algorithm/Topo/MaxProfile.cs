@@ -170,12 +170,6 @@ namespace SybeZa.Algorithm.Topo
             List<TLine> srcLines = new List<TLine>();
             TransForm3D transForm3 = new TransForm3D(curves[0].GetEndPoint(1) - curves[0].GetEndPoint(0), curves[0].GetEndPoint(0), HWUtils.m_doc);
 
-            // origin is the middle curve's direction crossed with the vector toward point3. Local
-            // lines are classified by EqualDir against this vector mapped into two different
-            // frames.
-            XYZ origin = (curves[curves.Count / 2].GetEndPoint(1) - curves[curves.Count / 2].GetEndPoint(0)).CrossProduct(point3 - curves[curves.Count / 2].GetEndPoint(0));
-            List<List<TLine>> lineX = new List<List<TLine>>();
-
             List<TLine> newLines = new List<TLine>();
             foreach (Curve p in curves)
             {
@@ -221,94 +215,9 @@ namespace SybeZa.Algorithm.Topo
                 }
             }
 
-            // The frame used for the first direction test is taken at the middle local line's
-            // origin.
-            transform = transForm3.getCoordinateTransForm(m_LocalLines[m_LocalLines.Count / 2].Origin);
-            XYZ local = transform.OfPoint(point3);
-
-            // Lines matching the first direction are chained: a line joins the chain whose last
-            // end equals its start, or else starts a new chain. Lines matching neither direction
-            // are dropped.
-            foreach (TLine p in m_LocalLines)
-            {
-                if (p.EqualDir(transform.OfVector(origin)))
-                {
-                    if (m_wLineLoops.FindIndex(s => s.Count > 0 && (s.Last().GetEndPoint(1) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero)) != -1)
-                    {
-                        m_wLineLoops[m_wLineLoops.FindIndex(s => s.Count > 0 && (s.Last().GetEndPoint(1) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero))].Add(p);
-                    }
-                    else
-                    {
-                        m_wLineLoops.Add(new List<TLine>() { p });
-                    }
-                }
-                else if (p.EqualDir(transForm3.getCoordinateTransForm(point3).OfVector(origin)))
-                {
-                    // A second-direction line already in a chain moves that chain's last line and
-                    // itself into a lineX group, and the chain is removed.
-                    int k = m_wLineLoops.FindIndex(s => s.Contains(p));
-                    if (k != -1)
-                    {
-                        if (lineX.FindIndex(s => s.Contains(m_wLineLoops[k].Last())) != -1)
-                        {
-                            lineX[lineX.FindIndex(s => s.Contains(m_wLineLoops[k].Last()))].Add(p);
-                        }
-                        else
-                        {
-                            lineX.Add(new List<TLine>() { m_wLineLoops[k].Last(), p });
-                        }
-                        m_wLineLoops.RemoveAt(k);
-                    }
-                    else
-                    {
-                        int i = m_wLineLoops.FindIndex(s => s.Count > 0 && (s.Last().GetEndPoint(1) - p.GetEndPoint(0)).IsAlmostEqualTo(XYZ.Zero));
-                        if (i != -1)
-                        {
-                            m_wLineLoops[i].Add(p);
-                        }
-                        else
-                        {
-                            m_wLineLoops.Add(new List<TLine>() { p });
-                        }
-                    }
-                }
-            }
-
-            // Each lineX group is extended with the first remaining chain that starts where the
-            // group ends.
-            foreach (List<TLine> lines in lineX)
-            {
-                foreach (List<TLine> lines1 in m_wLineLoops)
-                {
-                    if (lines.Last().GetEndPoint(1).IsAlmostEqualTo(lines1.First().GetEndPoint(0)))
-                    {
-                        lines.AddRange(lines1);
-                        break;
-                    }
-                }
-            }
-
-
-            // The first line of each chain is oriented to end nearer point3, and the last line is
-            // oriented to start nearer it.
-            foreach (List<TLine> p in m_wLineLoops)
-            {
-                if ((point3 - p[0].GetEndPoint(0)).GetLength() < (point3 - p[0].GetEndPoint(1)).GetLength())
-                {
-                    p[0] = TLine.CreateBound(p[0].GetEndPoint(1), p[0].GetEndPoint(0));
-                }
-                int i = p.Count - 1;
-                if ((point3 - p[i].GetEndPoint(1)).GetLength() < (point3 - p[i].GetEndPoint(0)).GetLength())
-                {
-                    p[i] = TLine.CreateBound(p[i].GetEndPoint(1), p[i].GetEndPoint(0));
-                }
-            }
-            // lineX groups are appended after the orientation step, so they keep their own
-            // direction.
-            foreach (List<TLine> p in lineX)
-            {
-                m_wLineLoops.Add(p);
-            }
+            // The outline of the local lines, back in the world, is the loop (the walk of MaxProfile(curves)).
+            transform = transForm3.getCoordinateTransForm(curves[0].GetEndPoint(0)).Inverse;
+            m_wLineLoops.Add(OutLine(m_LocalLines).Select(l => l.CreateTransformed(transform) as TLine).ToList());
             // Loops are ordered by the side of point3 on which the line before the first line not
             // passing through point3 ends. If a loop's first line misses point3, or every line
             // contains it, the index goes negative and the sort throws.
