@@ -12,5 +12,26 @@ namespace SybeZa
         {
             return XYZ.BasisZ;
         }
+
+        /// <summary>
+        /// The family of this name, ignoring case (FamilyTool.getFamily), or null.
+        /// </summary>
+        public static Family GetFamily(this Document doc, string familyName)
+        {
+            return RevitTool.FamilyTool.getFamily(doc, familyName);
+        }
+
+        /// <summary>
+        /// Runs the action in one transaction: committed when it returns, rolled back when it throws.
+        /// </summary>
+        public static void Run(this Document doc, System.Action action)
+        {
+            using (Transaction ts = new Transaction(doc, "Run"))
+            {
+                ts.Start();
+                action();
+                ts.Commit();
+            }
+        }
     }
 }
