@@ -142,13 +142,14 @@ namespace SybeZa.ExtensibleDataUtils
 
             try
             {
-                // This starts its own transaction, so calling it inside an open transaction
-                // throws; unlike the clear methods it does not check IsModifiable.
+                // A transaction is opened only when the document is not already modifiable, as
+                // the clear methods do.
+                bool transactionStatus = elm.Document.IsModifiable;
                 using (Transaction t = new Transaction(elm.Document))
                 {
-                    t.Start("set extensible data");
+                    if (!transactionStatus) t.Start("set extensible data");
                     elm.SetEntity(entity);
-                    t.Commit();
+                    if (!transactionStatus) t.Commit();
                     return true;
                 }
             }

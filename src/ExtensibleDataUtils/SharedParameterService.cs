@@ -187,14 +187,15 @@ namespace SybeZa.ExtensibleDataUtils
         private bool BindToCategoryParam(Definition definition, Category cate ,BuiltInParameterGroup groupType , bool bIstanceParam)
         {
             // Only the first binding in the document is looked at: Insert is used when there are
-            // no bindings yet or when that first key has the same name, otherwise ReInsert.
+            // no bindings yet or when that first key has the same name, otherwise ReInsert; both
+            // with the new binding.
             var itor = _document.ParameterBindings.ForwardIterator();
 
             // Init the binding value.
             Binding targetBinding = null;
             bool bParamCompare = false;
 
-            if (itor.Key == null || itor.Key.Name == definition.Name)
+            bool bFirstKey = itor.Key == null || itor.Key.Name == definition.Name;
             {
                 if (bIstanceParam)
                 {
@@ -203,7 +204,7 @@ namespace SybeZa.ExtensibleDataUtils
                     var instanceBinding = _document.Application.Create.NewInstanceBinding(catesParam);
                     // Bindings are compared by reference, and a freshly created binding never
                     // equals the stored one, so this is true whenever the branch runs.
-                    bParamCompare = itor.Key == null || !EqualityComparer<Binding>.Default.Equals(_document.ParameterBindings.get_Item(definition), instanceBinding);
+                    bParamCompare = bFirstKey && (itor.Key == null || !EqualityComparer<Binding>.Default.Equals(_document.ParameterBindings.get_Item(definition), instanceBinding));
                     targetBinding = instanceBinding;
                 }
                 else
@@ -211,7 +212,7 @@ namespace SybeZa.ExtensibleDataUtils
                     var catesParam = new CategorySet();
                     catesParam.Insert(cate);
                     var typeBinding = _document.Application.Create.NewTypeBinding(catesParam);
-                    bParamCompare = itor.Key == null || !EqualityComparer<Binding>.Default.Equals(_document.ParameterBindings.get_Item(definition), typeBinding);
+                    bParamCompare = bFirstKey && (itor.Key == null || !EqualityComparer<Binding>.Default.Equals(_document.ParameterBindings.get_Item(definition), typeBinding));
                     targetBinding = typeBinding;
                 }
             }

@@ -30,7 +30,7 @@ namespace SybeZa.RevitTool
                 // The family name is compared ignoring case, but the category name must match
                 // exactly, including case.
                 if ((string.Compare(fly.Name, sourceFamilyName, ignoreCase: true) == 0)
-                    && fly.Category.Name.Equals(strCategory))
+                    && ((Family)fly).FamilyCategory.Name.Equals(strCategory))
                 {
                     family = fly as Family;
                     break;
@@ -128,7 +128,7 @@ namespace SybeZa.RevitTool
             // are used to build a class filter before the cheaper family filter runs.
             collector.WhereElementIsNotElementType().WhereElementIsViewIndependent();
             List<Element> ret = new List<Element>();
-            ret.AddRange(collector.OfCategoryId(family.Category.Id).ToElements());
+            ret.AddRange(collector.OfCategoryId(family.FamilyCategory.Id).ToElements());
 
             List<ElementFilter> elementFilters = new List<ElementFilter>();
 
@@ -156,10 +156,10 @@ namespace SybeZa.RevitTool
 
             collector = new FilteredElementCollector(doc);
            
-            // The final result is limited to instances of this family by FamilyInstanceFilter. The
+            // The final result is limited to instances of this family's types. The
             // class filter only narrows the collection first.
             IEnumerable<Element> filterRet = collector.WherePasses(logicalOrFilter).WhereElementIsNotElementType()
-                .WherePasses(new FamilyInstanceFilter(doc, family.Id)).ToElements();
+                .Where(e => family.GetFamilySymbolIds().Contains(e.GetTypeId())).ToList();
 
             return filterRet.ToList().ConvertAll(p => p as FamilyInstance);
         }
@@ -173,8 +173,8 @@ namespace SybeZa.RevitTool
                 {
                     FamilySymbol fs = type as FamilySymbol;
                     // Types whose family placement is Invalid are searched among elements of class
-                    // HostObjAttributes by type id. All other family types are searched by family
-                    // id.
+                    // HostObjAttributes by type id. All other family types are searched by their
+                    // instances' type id.
                     if (fs.Family.FamilyPlacementType.Equals(FamilyPlacementType.Invalid))
                     {
                         HostObjAttributes hostEle = type as HostObjAttributes;
@@ -193,7 +193,7 @@ namespace SybeZa.RevitTool
                         }
                     }
 
-                    return new FilteredElementCollector(curDoc).WherePasses(new FamilyInstanceFilter(curDoc, fs.Family.Id)).WhereElementIsNotElementType().ToList();
+                    return new FilteredElementCollector(curDoc).WherePasses(new FamilyInstanceFilter(curDoc, fs.Id)).WhereElementIsNotElementType().ToList();
                 }
 
                 // Non-family types fall back to a scan of every non-type element in the document,
@@ -640,12 +640,13 @@ namespace SybeZa.RevitTool
         {
             Family family = getFamily(doc, familyName);
 
-            if (family == null)
+            if (family == null || bReload)
             {
                 //加载族
                 Transaction ts = new Transaction(doc);
                 ts.Start("加载族");
-                // This branch runs only when no family with familyName exists yet. The loaded
+                // This branch runs when no family with familyName exists yet, or to load the file
+                // again (bReload, as the reload below asks for). The loaded
                 // family's own name is then trimmed, not set to familyName.
                 doc.LoadFamily(strFilePath, new MyFamilyLoadOptions(), out family);
                 ts.Commit();   
@@ -772,9 +773,9 @@ namespace SybeZa.RevitTool
                 if (isCommonFamilyExists(curDocument, familyName))
                 {
                     family = getFamily(curDocument, familyName);
-                    string famiPath = family.Document.PathName;
+                    string famiPath = curDocument.EditFamily(family).PathName;
 
-                    // A family loaded under this name whose document path has the same file name,
+                    // A family loaded under this name from a file of the same file name,
                     // ignoring case, counts as already loaded, and nothing is reloaded.
                     if (string.Compare(System.IO.Path.GetFileName(famiPath), familyFileName, ignoreCase: true) == 0)
                     {
@@ -877,7 +878,7 @@ namespace SybeZa.RevitTool
                     if (isCommonFamilyExists(curDocument, subItemFamilyName))
                     {
                         family = getFamily(curDocument, subItemFamilyName);
-                        string famiPath = family.Document.PathName;
+                        string famiPath = curDocument.EditFamily(family).PathName;
 
                         if (string.Compare(System.IO.Path.GetFileName(famiPath), familyFileName, ignoreCase: true) != 0)
                         {
@@ -958,7 +959,7 @@ namespace SybeZa.RevitTool
                 if (isCommonFamilyExists(curDocument, familyName))
                 {
                     family = getFamily(curDocument, familyName);
-                    string famiPath = family.Document.PathName;
+                    string famiPath = curDocument.EditFamily(family).PathName;
 
                     // This compares the family document's file name with familyFileName as passed,
                     // not the upgraded path's name. An upgraded temp copy therefore never counts
@@ -1062,6 +1063,7 @@ namespace SybeZa.RevitTool
 
         public static bool LoadSystemFamily(Document curDocument, string pathName, List<string> strNeedFamilyNames, bool bNeedStartTransition=true)
         {
+            Transaction tranCopy = new Transaction(curDocument);
             try
             {
                 Document MyTempDocument = null;
@@ -1140,20 +1142,23 @@ namespace SybeZa.RevitTool
                     // Copying across documents goes through the duplicate-name handler, so
                     // existing types with the same names in the target are handled by that handler
                     // rather than raising an error.
+                    if (bNeedStartTransition) tranCopy.Start("复制类型");
                     ICollection<ElementId> ret = ElementTransformUtils.CopyElements(MyTempDocument, matList, curDocument, null, opt);
                     if (bCanRename)
                     {
-                        // Renaming is done by position. The i-th copied id gets the i-th requested
-                        // name, and this happens only when both counts are equal. With a different
-                        // count, the copies keep the names the copy gave them.
+                        // Each copy gets the requested name whose base name is its own, and this
+                        // happens only when both counts are equal. With a different count, the
+                        // copies keep the names the copy gave them.
                         if (strNeedFamilyNames.Count == ret.Count)
                         {
                             for (int i = 0; i < strNeedFamilyNames.Count; i++)
                             {
-                                curDocument.GetElement(ret.ElementAt(i)).Name = strNeedFamilyNames[i];
+                                Element copy = curDocument.GetElement(ret.ElementAt(i));
+                                copy.Name = strNeedFamilyNames.First(x => GetOriginName(x).Equals(copy.Name));
                             }
                         }
                     }
+                    if (bNeedStartTransition) tranCopy.Commit();
                 }
                 else
                 {
@@ -1163,6 +1168,7 @@ namespace SybeZa.RevitTool
             }
             catch(Exception ex)
             {
+                tranCopy.Dispose();
                 return false;
             }
 
@@ -1171,6 +1177,7 @@ namespace SybeZa.RevitTool
 
         public static bool LoadSystemFamily<T>(Document curDocument, string pathName, bool bNeedStartTransition = true) where T : Element
         {
+            Transaction tranCopy = new Transaction(curDocument);
             try
             {
                 string filename = System.IO.Path.GetFileNameWithoutExtension(pathName);
@@ -1221,7 +1228,9 @@ namespace SybeZa.RevitTool
                     MyIDuplicateTypeNamesHandler dupHandle = new MyIDuplicateTypeNamesHandler();
                     opt.SetDuplicateTypeNamesHandler(dupHandle);
 
+                    if (bNeedStartTransition) tranCopy.Start("复制类型");
                     ICollection<ElementId> ret = ElementTransformUtils.CopyElements(MyTempDocument, matList, curDocument, null, opt);
+                    if (bNeedStartTransition) tranCopy.Commit();
                 }
                 else
                 {
@@ -1231,6 +1240,7 @@ namespace SybeZa.RevitTool
             }
             catch (Exception ex)
             {
+                tranCopy.Dispose();
                 return false;
             }
 
@@ -1239,6 +1249,7 @@ namespace SybeZa.RevitTool
 
         public static bool LoadSystemFamily<T>(Document curDocument, string pathName, string typeName, bool bNeedStartTransition = true) where T : Element
         {
+            Transaction tranCopy = new Transaction(curDocument);
             try
             {
                 string filename = System.IO.Path.GetFileNameWithoutExtension(pathName);
@@ -1273,6 +1284,8 @@ namespace SybeZa.RevitTool
 
                 IList<ElementId> matList = new List<ElementId>();
 
+                Transaction tranTemplate = new Transaction(MyTempDocument);
+                tranTemplate.Start("重命名类型");
                 foreach (T rt in collector1)
                 {
                     if (rt != null)
@@ -1283,6 +1296,7 @@ namespace SybeZa.RevitTool
                         rt.Name = typeName;
                     }
                 }
+                tranTemplate.Commit();
 
                 if (matList.Count > 0)
                 {
@@ -1290,6 +1304,7 @@ namespace SybeZa.RevitTool
                     MyIDuplicateTypeNamesHandler dupHandle = new MyIDuplicateTypeNamesHandler();
                     opt.SetDuplicateTypeNamesHandler(dupHandle);
 
+                    if (bNeedStartTransition) tranCopy.Start("复制类型");
                     ICollection<ElementId> ret = ElementTransformUtils.CopyElements(MyTempDocument, matList, curDocument, null, opt);
 
                     foreach (ElementId id in ret)
@@ -1298,6 +1313,7 @@ namespace SybeZa.RevitTool
                         // typeName.
                         curDocument.GetElement(id).Name = typeName;
                     }
+                    if (bNeedStartTransition) tranCopy.Commit();
                 }
                 else
                 {
@@ -1307,6 +1323,7 @@ namespace SybeZa.RevitTool
             }
             catch (Exception ex)
             {
+                tranCopy.Dispose();
                 return false;
             }
 
@@ -1315,6 +1332,7 @@ namespace SybeZa.RevitTool
 
         public static bool LoadSystemFamilyFromFamilyName<T>(Document curDocument, string familyFileName, string typeName, bool bNeedStartTransition = true, string subDir = "") where T : Element
         {
+            Transaction tranCopy = new Transaction(curDocument);
             try
             {
                 // The path is the common family folder plus subDir plus the file name, with no
@@ -1357,6 +1375,8 @@ namespace SybeZa.RevitTool
 
                 IList<ElementId> matList = new List<ElementId>();
 
+                Transaction tranTemplate = new Transaction(MyTempDocument);
+                tranTemplate.Start("重命名类型");
                 foreach (T rt in collector1)
                 {
                     if (rt != null)
@@ -1365,6 +1385,7 @@ namespace SybeZa.RevitTool
                         rt.Name = typeName;
                     }
                 }
+                tranTemplate.Commit();
 
                 if (matList.Count > 0)
                 {
@@ -1372,12 +1393,14 @@ namespace SybeZa.RevitTool
                     MyIDuplicateTypeNamesHandler dupHandle = new MyIDuplicateTypeNamesHandler();
                     opt.SetDuplicateTypeNamesHandler(dupHandle);
 
+                    if (bNeedStartTransition) tranCopy.Start("复制类型");
                     ICollection<ElementId> ret = ElementTransformUtils.CopyElements(MyTempDocument, matList, curDocument, null, opt);
 
                     foreach (ElementId id in ret)
                     {
                         curDocument.GetElement(id).Name = typeName;
                     }
+                    if (bNeedStartTransition) tranCopy.Commit();
                 }
                 else
                 {
@@ -1387,6 +1410,7 @@ namespace SybeZa.RevitTool
             }
             catch (Exception ex)
             {
+                tranCopy.Dispose();
                 return false;
             }
 
