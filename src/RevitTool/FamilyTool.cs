@@ -416,8 +416,7 @@ namespace SybeZa.RevitTool
 
                 //2、获取族的所有类型并查找是否已经存在所需的构件
                 ISet<ElementId> symbolIds = family.GetFamilySymbolIds();
-                // Only the first type is compared. A match returns it, activated. Any other name
-                // breaks out of the loop, so later types are never checked by name here.
+                // Every type is compared by name. A match returns it, activated.
                 foreach (ElementId symbolId in symbolIds)
                 {
                     FamilySymbol symbol = doc.GetElement(symbolId) as FamilySymbol;
@@ -434,7 +433,6 @@ namespace SybeZa.RevitTool
                         bIsCreate = false;
                         return symbol;
                     }
-                    else break;//否则始终获取到的第一个族类型用作生成构件
                 }
                 // FamilyManager belongs to family documents. This step relies on doc being a
                 // family document, and the new type's name is read back from the created type.

@@ -65,6 +65,9 @@ namespace SybeZa.Tests
             Assert.Null(FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "C"));
             Assert.True(FamilyTool.GetFamilySymbol(doc, "", "E1Beam", "B").IsActive);
             Assert.Equal("A", Tx(doc, () => FamilyTool.GetFamilySymbol(doc, fam, "X")).Name);
+            bool created = true;
+            Assert.Equal("B", Tx(doc, () => FamilyTool.GetFamilySymbol(doc, "E1Beam.rfa", "B", true, out created)).Name);
+            Assert.False(created);
             Assert.True(FamilyTool.isSystemFamilyExists(doc, "E1Beam"));
             Assert.Equal("A", FamilyTool.FindSystemFamily(doc, "E1Beam").Name);
             Assert.Equal(new[] { "A", "B" }, FamilyTool.GetAllFamilyTypes(doc.EditFamily(fam)).Select(t => t.Name));
