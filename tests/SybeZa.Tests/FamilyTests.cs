@@ -31,6 +31,8 @@ namespace SybeZa.Tests
             return path;
         }
 
+        static string GenericModels(Document doc) => Category.GetCategory(doc, BuiltInCategory.OST_GenericModel).Name;
+
         static T Tx<T>(Document doc, Func<T> change)
         {
             using (var t = new Transaction(doc, "test"))
@@ -55,7 +57,7 @@ namespace SybeZa.Tests
         {
             var doc = new Document();
             Family fam = Load(doc, Rfa(Tmp, "E1Beam", "A", "B"));
-            Assert.Same(fam, FamilyTool.FindFamily(doc, "Generic Models", "e1beam"));
+            Assert.Same(fam, FamilyTool.FindFamily(doc, fam.FamilyCategory.Name, "e1beam"));
             Assert.Same(fam, FamilyTool.getFamily(doc, "E1BEAM"));
             Assert.True(FamilyTool.isCommonFamilyExists(doc, "E1Beam"));
             Assert.False(FamilyTool.isCommonFamilyExists(doc, "e1beam"));
@@ -116,11 +118,11 @@ namespace SybeZa.Tests
 
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Tpl", "T1", "T2");
             Rfa(FilePathTool.GetProjectCommonFilePath(), "E3Tpl", "T1", "T2");
-            FamilySymbol t1 = FamilyTool.LoadTemplateFamilyAndActivate(doc, "generic models", "E3Tpl");
+            FamilySymbol t1 = FamilyTool.LoadTemplateFamilyAndActivate(doc, GenericModels(doc).ToLower(), "E3Tpl");
             Assert.True(t1.Name == "T1" && t1.IsActive);
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Tpl2", "U");
             Rfa(FilePathTool.GetProjectCommonFilePath(), "E3Tpl2", "U");
-            Assert.True(FamilyTool.LoadTemplateFamily(doc, "Generic Models", "E3Tpl2"));
+            Assert.True(FamilyTool.LoadTemplateFamily(doc, GenericModels(doc), "E3Tpl2"));
 
             Assert.True(FamilyTool.LoadFamilyFromFamilyName(doc, Rfa(Tmp, "E3Slab", "S"), true, true, out string name));
             Assert.Equal("E3Slab", name);

@@ -1,6 +1,6 @@
 // Stand-in for the host's (Revit 2021) document basics that the family, shared-parameter and storage tools
-// call and other areas of the stand-in may hold as well: transactions opened by name, deleting an element
-// with what depends on it, the document's categories, collector filters by category, class and family type.
+// call and other areas of the stand-in may hold as well: transactions opened by name, categories by id,
+// material classes, view family types, and the OR and family-type filters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,64 +8,10 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ParameterType
-    {
-        Invalid = 0,
-        Text = 1,
-        Integer = 2,
-        Length = 5,
-        SectionRef = 101,
-    }
-
     public partial class Transaction
     {
         public Transaction(Document document) : this(document, "") { }
         public TransactionStatus Start(string name) => Start();
-    }
-
-    public partial class Document
-    {
-        Settings settings;
-        public Settings Settings => settings ?? (settings = new Settings());
-
-        public void Regenerate() { }
-
-        // Deleting a family deletes its types; deleting a type deletes its instances.
-        public ICollection<ElementId> Delete(ElementId elementId)
-        {
-            CheckModifiable();
-            Element element = GetElement(elementId) ?? throw new Exceptions.ArgumentException("The element does not exist in the document.", "elementId");
-            var deleted = new List<ElementId>();
-            foreach (Element e in elements.Values.Where(e => e is FamilySymbol s && s.Family == element || e.GetTypeId() == elementId).ToList())
-                deleted.AddRange(Delete(e.Id));
-            elements.Remove(elementId);
-            deleted.Add(elementId);
-            return deleted;
-        }
-    }
-
-    public partial class Settings
-    {
-        internal Settings() { }
-        public Categories Categories { get; } = new Categories();
-    }
-
-    public partial class Categories
-    {
-        static readonly Dictionary<BuiltInCategory, string> Names = new Dictionary<BuiltInCategory, string>
-        {
-            { BuiltInCategory.OST_Walls, "Walls" }, { BuiltInCategory.OST_Levels, "Levels" }, { BuiltInCategory.OST_GenericModel, "Generic Models" },
-        };
-
-        readonly Dictionary<BuiltInCategory, Category> made = new Dictionary<BuiltInCategory, Category>();
-
-        public Category get_Item(BuiltInCategory categoryId)
-        {
-            if (categoryId == BuiltInCategory.INVALID) return null;
-            if (!made.TryGetValue(categoryId, out Category c))
-                made[categoryId] = c = new Category(categoryId, Names.TryGetValue(categoryId, out string n) ? n : categoryId.ToString().Substring(4));
-            return c;
-        }
     }
 
     public partial class Category
@@ -112,12 +58,4 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element element) => element is FamilyInstance fi && fi.Symbol.Id == symbolId;
     }
 
-    public partial class FilteredElementCollector
-    {
-        // A view's collector holds the elements drawn in views: no types.
-        public FilteredElementCollector(Document document, ElementId viewId) : this(document) { WhereElementIsNotElementType(); }
-
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) { elements = elements.Where(e => e.Category?.Id == categoryId).ToList(); return this; }
-        public FilteredElementCollector WhereElementIsViewIndependent() => this;
-    }
 }

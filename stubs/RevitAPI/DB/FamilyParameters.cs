@@ -11,14 +11,6 @@ using System.Runtime.CompilerServices;
 
 namespace Autodesk.Revit.DB
 {
-    public enum BuiltInParameterGroup
-    {
-        INVALID = -1,
-        PG_DATA = -5000100,
-        PG_IDENTITY_DATA = -5000002,
-        PG_IFC = -5000500,
-    }
-
     public partial class CategorySet : IEnumerable
     {
         readonly List<Category> categories = new List<Category>();

@@ -222,14 +222,16 @@ namespace Autodesk.Revit.DB
     {
         public void Regenerate() => CheckModifiable();
 
-        // Deletes the element and what it hosts.
+        // Deletes the element and what it hosts; a family with its types, a type with its instances.
         public ICollection<ElementId> Delete(ElementId elementId)
         {
             CheckModifiable();
             Element e = GetElement(elementId) ?? throw new RvtArg("The element does not exist in the document.", "elementId");
             var ids = new List<ElementId> { elementId };
-            ids.AddRange(elements.Values.Where(x => x is FamilyInstance fi && fi.Host == e || x is Opening op && op.Host == e).Select(x => x.Id).ToList());
-            foreach (var id in ids) elements.Remove(id);
+            elements.Remove(elementId);
+            foreach (Element x in elements.Values.Where(x => x is FamilyInstance fi && fi.Host == e || x is Opening op && op.Host == e
+                || x is FamilySymbol s && s.Family == e || x.GetTypeId() == elementId).ToList())
+                if (elements.ContainsKey(x.Id)) ids.AddRange(Delete(x.Id));
             return ids;
         }
     }

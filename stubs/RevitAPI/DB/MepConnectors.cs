@@ -29,11 +29,15 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         PG_GEOMETRY = -5000105,
+        PG_DATA = -5000100,
+        PG_IDENTITY_DATA = -5000002,
+        PG_IFC = -5000500,
     }
 
     public enum ParameterType
     {
         Invalid = 0,
+        Text = 1,
         Length = 2,
     }
 
