@@ -26,7 +26,6 @@ namespace Autodesk.Revit.DB
         int mark;
 
         public Transaction(Document document, string name) { this.document = document; Name = name; }
-        public Transaction(Document document) : this(document, "") { }
         public string Name { get; }
         public TransactionStatus GetStatus() => status;
         public bool HasStarted() => status == TransactionStatus.Started;
@@ -42,8 +41,6 @@ namespace Autodesk.Revit.DB
             mark = document.OpenJournal();
             return status = TransactionStatus.Started;
         }
-
-        public TransactionStatus Start(string name) => Start();
 
         public TransactionStatus Commit()
         {

@@ -29,13 +29,16 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         PG_GEOMETRY = -5000105,
+        PG_DATA = -5000100,
+        PG_IDENTITY_DATA = -5000002,
+        PG_IFC = -5000500,
     }
 
     public enum ParameterType
     {
         Invalid = 0,
-        Length = 2,
         Text = 1,
+        Length = 2,
         Integer = 3,
         SectionRef = 101,
     }

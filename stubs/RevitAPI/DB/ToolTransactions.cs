@@ -93,8 +93,9 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        // Elements that go with the given one when it is deleted: the types of a family, what a host holds.
-        internal bool DependsOn(Element element) => this is FamilySymbol symbol && symbol.Family == element
+        // Elements that go with the given one when it is deleted: the types of a family, the elements of a
+        // type, what a host holds.
+        internal bool DependsOn(Element element) => this is FamilySymbol symbol && symbol.Family == element || GetTypeId() == element.Id
             || this is FamilyInstance fi && fi.Host == element || this is Opening op && op.Host == element;
 
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>

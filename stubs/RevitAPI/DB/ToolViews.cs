@@ -59,8 +59,6 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public bool IsFamilyDocument => false;
-
         internal static T NewView<T>(T view, ViewType type, ElementId viewFamilyTypeId, ViewFamily family) where T : View
         {
             if (!(view.Document.GetElement(viewFamilyTypeId) is ViewFamilyType vft) || vft.ViewFamily != family)
@@ -207,14 +205,6 @@ namespace Autodesk.Revit.DB
         }
 
         public FilteredElementCollector OfCategoryId(ElementId categoryId) { elements = elements.Where(e => e.Category?.Id == categoryId).ToList(); return this; }
-    }
-
-    public partial class LogicalOrFilter : ElementFilter
-    {
-        readonly List<ElementFilter> filters;
-        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) { filters = new List<ElementFilter> { filter1, filter2 }; }
-        public LogicalOrFilter(IList<ElementFilter> filters) { this.filters = filters.ToList(); }
-        public override bool PassesFilter(Element element) => filters.Any(f => f.PassesFilter(element));
     }
 
     public partial class Level
