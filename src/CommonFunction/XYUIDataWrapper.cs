@@ -1041,7 +1041,8 @@ namespace SybeZa.CommonFunction
             xml_listbox.SetAttribute(nameof(xYTextBox.Enable), xYTextBox.Enable.ToString());
             xml_listbox.SetAttribute(nameof(xYTextBox.Content), xYTextBox.Content.ToString());
             xml_listbox.SetAttribute(nameof(xYTextBox.RecomputeDirty), xYTextBox.RecomputeDirty.ToString());
-            foreach (ActionData aciontData in xYTextBox.Items[0].ActionData)
+            foreach (XYListItem item in xYTextBox.Items)
+            foreach (ActionData aciontData in item.ActionData)
             {
                 WriteTriger(aciontData, xml_listbox, doc);
             }

@@ -82,8 +82,7 @@ namespace SybeZa.ExtensibleDataUtils
             }
 
             // 写入前记录旧值, 用户修改扩展数据后覆盖.
-            ReadField(elm, fieldName, out T oldValue, displayUnitType);
-            if (EqualityComparer<T>.Default.Equals(oldValue, value))
+            if (ReadField(elm, fieldName, out T oldValue, displayUnitType) && EqualityComparer<T>.Default.Equals(oldValue, value))
             {
                 return false;
             }

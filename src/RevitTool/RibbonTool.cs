@@ -852,7 +852,7 @@ namespace SybeZa.RevitTool
             foreach (Autodesk.Windows.RibbonPanel panel in ribbonTab.Panels)
             {
                 // A match on either Name or SourcePanelId counts.
-                if (panel.Name.CompareTo(panelName) == 0 || panel.SourcePanelId.CompareTo(panelName) == 0)
+                if (string.Compare(panel.Name, panelName) == 0 || string.Compare(panel.SourcePanelId, panelName) == 0)
                 {
                     return true;
                 }
@@ -867,7 +867,7 @@ namespace SybeZa.RevitTool
             foreach (Autodesk.Windows.RibbonPanel panel in ribbonTab.Panels)
             {
                 // Only SourcePanelId is compared, not Name.
-                if (panel.SourcePanelId.CompareTo(panelName) == 0)
+                if (string.Compare(panel.SourcePanelId, panelName) == 0)
                 {
                     return panel;
                 }

@@ -238,6 +238,10 @@ namespace SybeZa.Tests
             Assert.True(data.ReadField(level, "Label", out string label) && label == "L1");
             Assert.Equal(UpdataState.Succeed, storage.UpdateData(level));
             Assert.Equal(UpdataState.Latest, storage.UpdateData(level));
+            // A first value equal to the type's default is stored too.
+            Level other = Tx(doc, () => Level.Create(doc, 3));
+            Assert.True(data.WriteField(other, "Version", 0));
+            Assert.True(data.HasExtensibleData(other));
 
             Assert.True(data.ClearExtensibleData(level));
             Assert.False(data.HasExtensibleData(level));

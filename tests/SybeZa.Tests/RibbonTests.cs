@@ -79,6 +79,9 @@ namespace SybeZa.Tests
             Assert.Same(second, tab.Panels[1]);
             Assert.Equal("Refresh", RibbonTool.GetRibbonButtonInTab(tab, "视图", "刷新").Id);
 
+            Assert.False(RibbonTool.IsPanelInTab(tab, "Z"));
+            Assert.Null(RibbonTool.GetPanelInTabByName(tab, "Z"));
+
             RibbonTool.RemovePanelInTab(tab, "X");
             Assert.Same(second, Assert.Single(tab.Panels));
         }
@@ -99,6 +102,9 @@ namespace SybeZa.Tests
             RibbonTool.ActiveBuildMasterTab("A");
             Assert.True(build.IsActive);
             Assert.Same(build, RibbonTool.GetCurrentActiveTab());
+            RibbonTool.ActiveTabByAutomationName("地形赋值");
+            Assert.Same(terrain, RibbonTool.GetCurrentActiveTab());
+            RibbonTool.ActiveBuildMasterTab("A");
 
             RibbonTool.SetOtherTabEnable(false);
             Assert.False(build.IsActive);
@@ -164,6 +170,7 @@ namespace SybeZa.Tests
     <XYTextBox ID='tb' Name='长度' Enable='False' Content='100' RecomputeDirty='False'>
       <ActionData actionType='EN' data='lb' reCompute='reCompute' />
     </XYTextBox>
+    <XYTextBox ID='w' Name='宽度' Enable='True' Content='50' RecomputeDirty='False' />
   </XYGroupBox>
 </UIData>";
 
@@ -189,6 +196,7 @@ namespace SybeZa.Tests
             Assert.Equal(ActionType.EN, trigger.actionType);
             Assert.True(trigger.reCompute);
             Assert.False(saved.GetXYControlByID("tb").Enable);
+            Assert.Equal("50", ((XYTextBox)saved.GetXYControlByID("w")).Content);
             Directory.Delete(dir, true);
         }
 

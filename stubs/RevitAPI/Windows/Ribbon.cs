@@ -25,7 +25,9 @@ namespace Autodesk.Windows
         public string Title { get; set; }
         public string AutomationName { get; set; }
         public bool IsVisible { get; set; } = true;
-        public bool IsActive { get; set; }
+        private bool _isActive;
+        // The ribbon shows one tab at a time: activating a tab deactivates the others.
+        public bool IsActive { get => _isActive; set { if (value) ComponentManager.Ribbon.Tabs.ForEach(t => t._isActive = false); _isActive = value; } }
         public bool IsEnabled { get; set; } = true;
         public List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
         public void RemovePanel(int index) => Panels.RemoveAt(index);
