@@ -211,7 +211,8 @@ namespace SybeZa
 
         /// <summary>
         /// Returns the input unchanged when it already passes the check (minArea 1E-08). Otherwise
-        /// it rebuilds the loop from the longer curves, or returns null if that fails.
+        /// it rebuilds the loop from the longer curves, each end moved onto the next start, or
+        /// returns null if that fails.
         /// </summary>
         public static CurveLoop FitCurveLoopByMinDistance(CurveLoop inputLoop, double minDistance)
         {
@@ -255,7 +256,7 @@ namespace SybeZa
                 {
                     // Any exception is logged and becomes null, which callers read as a dropped
                     // loop.
-                    return CurveLoop.Create(outList);
+                    return CurveLoop.Create(MakeCurveListContinue(outList));
                 }
                 catch (Exception ex)
                 {

@@ -190,7 +190,7 @@ namespace SybeZa.Algorithm
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
             double buildLength = gapLength;
-            int builds = (int)((endValue - staValue) / buildLength);
+            int builds = (int)((endValue - staValue) / buildLength - MathTool.Epsilon);
 
             bool needContinue = true;
             while (needContinue)
@@ -201,7 +201,7 @@ namespace SybeZa.Algorithm
 
                 // Points are added inside one part only when the part is longer than the spacing.
                 // For a part of 1250, addCount is 1 and no point is added.
-                var addCount = (int)(buildGap / buildLength) + 1;
+                var addCount = (int)(buildGap / buildLength - MathTool.Epsilon) + 1;
 
                 var denocity = buildGap / addCount;
                 for (int index = 1; index < addCount; index++)

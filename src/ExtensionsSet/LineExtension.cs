@@ -79,9 +79,10 @@ namespace SybeZa.ExtensionsSet
                 return default;
             }
 
-            // Otherwise, e.g. parallel lines, the distance is measured from this line's origin to
-            // the other extended line.
-            return targetTempLine.Project(line.Origin).Distance;
+            // Otherwise parallel lines are measured from this line's origin to the other extended
+            // line, and skew lines along their common normal.
+            XYZ normal = line.Direction.CrossProduct(otherLine.Direction);
+            return normal.IsZeroLength() ? targetTempLine.Project(line.Origin).Distance : Math.Abs((otherLine.Origin - line.Origin).DotProduct(normal.Normalize()));
         }
 
 
@@ -258,8 +259,10 @@ namespace SybeZa.ExtensionsSet
             // matter.
             Outline outline = new Outline(
                                           LeftLine.Evaluate(startParamArr[0], true),
-                                          RightLine.Evaluate(startParamArr[0], true)
+                                          LeftLine.Evaluate(startParamArr[0], true)
                                           );
+
+            outline.AddPoint(RightLine.Evaluate(startParamArr[0], true));
 
             outline.AddPoint(LeftLine.Evaluate(endParamArr[1], true));
 

@@ -236,7 +236,7 @@ namespace SybeZa.RevitTool
         public static Plane CreatePlane(XYZ origin, XYZ dir)
         {
             Plane plane;
-            if (XYZExtend.IsVertical(dir, XYZExtend.ViewDirection()))
+            if (XYZExtend.IsVertical(dir.Normalize(), XYZExtend.ViewDirection()))
             {
                 plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, origin);
             }

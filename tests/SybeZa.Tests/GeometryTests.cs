@@ -107,10 +107,13 @@ namespace SybeZa.Tests
             Assert.Equal(1, xAxis.GetOffsetLine(XYZ.BasisY).GetEndPoint(0).Y, 9);
             Assert.Equal(3, xAxis.Distance(Line.CreateBound(P(-1, 3), P(1, 3))), 9);
             Assert.Equal(0, xAxis.Distance(Line.CreateBound(P(0, -1), P(0, 1))), 9);
+            Assert.Equal(2, xAxis.Distance(Line.CreateBound(P(5, -3, 2), P(5, 3, 2))), 9);
             Assert.True(P(0, 0, 2).IsAlmostEqualTo(Line.CreateBound(XYZ.Zero, P(0, 0, 10)).Project(P(3, 4, 2), 1e-6)));
             Assert.True(P(3, 0).IsAlmostEqualTo(xAxis.Project(P(3, 4, 2), 1e-6)));
             Outline box = xAxis.CreateOutline(2, 4);
             Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(2, 2, 4)));
+            box = Line.CreateBound(P(0, 0, 1), P(10, 10, 1)).CreateOutline(2, 4);
+            Assert.True(box.MinimumPoint.IsAlmostEqualTo(P(-Math.Sqrt(0.5), -Math.Sqrt(0.5), -1)) && box.MaximumPoint.IsAlmostEqualTo(P(10 + Math.Sqrt(0.5), 10 + Math.Sqrt(0.5), 3)));
             box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(2, 4);
             Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(4, 2, 10)));
             Arc arc = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
@@ -153,6 +156,8 @@ namespace SybeZa.Tests
             List<Curve> joined = Loop_LoopsData.MakeCurveListContinue(gap);
             Assert.Equal(4, joined.Count);
             Assert.False(CurveLoop.Create(joined).IsOpen());
+            var sliverLoop = CurveLoop.Create(Poly(P(0, 0), P(5, 0), P(5, 0.006), P(5, 5), P(0, 5)));
+            Assert.Equal(4, Loop_LoopsData.FitCurveLoopByMinDistance(sliverLoop, 0.01).Count());
         }
 
         [Fact]
@@ -191,6 +196,7 @@ namespace SybeZa.Tests
             Assert.True(UtilityTool.Project(P(3, 4), Line.CreateUnbound(XYZ.Zero, XYZ.BasisX), ref foot));
             Assert.True(P(3, 0).IsAlmostEqualTo(foot));
             Assert.True(XYZ.BasisZ.IsAlmostEqualTo(UtilityTool.CreatePlane(XYZ.Zero, XYZ.BasisX).Normal));
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(UtilityTool.CreatePlane(XYZ.Zero, P(0, 3)).Normal));
         }
 
         [Fact]

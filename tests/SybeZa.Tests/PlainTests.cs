@@ -254,6 +254,7 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { 0.0, 300, 600, 900 }, Place(calc, PlaceStyleEnum.FixDistanceAlignStaSide));
             Assert.Equal(new[] { 0.0, 250, 500, 750, 1000 }, Place(calc, PlaceStyleEnum.MaxDistanceAverage));
             Assert.Equal(new[] { 0.0, 200 }, Place(new PlaceValueCalculator(0, 200, 300), PlaceStyleEnum.MaxDistanceAverage));
+            Assert.Equal(new[] { 500.0, 1000, 1500, 2000 }, Place(new PlaceValueCalculator(500, 2000, 500), PlaceStyleEnum.MaxDistanceAverage));
             Assert.Empty(calc.CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignTwoSide));
         }
     }
