@@ -234,6 +234,9 @@ namespace SybeZa.GeometricTool
                 // rounding still overlap.
                 if (!MathTool.isEqualWithPrecision(arc1.Radius, arc2.Radius))
                     return null;
+                // An arc running the other way round the circle is turned to arc1's sense first.
+                if (arc1.Normal.DotProduct(arc2.Normal) < 0)
+                    arc2 = (Arc)arc2.CreateReversed();
                 var pts = new List<Tuple<XYZ, double>>();
                 var _5mm = MathTool.mmToRevit(5.0);
 
@@ -539,15 +542,15 @@ return new List<Arc> { arc1, subArc };
                         // judged by the sign of the cross product along the normal. If no
                         // tessellated point qualifies, the [0] index throws and the catch returns
                         // null.
-                        return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) > 0).ToList()[0]);
+                        return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => p.DistanceTo(spt) > MathTool.Epsilon && p.DistanceTo(ept) > MathTool.Epsilon && (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) > 0).ToList()[0]);
                     }
 
                 }
 
 
-                // A negative side selects tessellated points on the arc between spt and ept in the
-                // normal's rotation sense.
-                return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) < 0).ToList()[0]);
+                // A negative side selects tessellated points on the arc strictly between spt and ept
+                // in the normal's rotation sense.
+                return Arc.Create(spt, ept, sourArc.Tessellate().Where(p => p.DistanceTo(spt) > MathTool.Epsilon && p.DistanceTo(ept) > MathTool.Epsilon && (p - spt).Normalize().CrossProduct((p - ept).Normalize()).DotProduct(sourArc.Normal) < 0).ToList()[0]);
             }
             catch (Exception ex)
             {

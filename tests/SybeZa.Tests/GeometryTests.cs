@@ -69,6 +69,8 @@ namespace SybeZa.Tests
             Arc shared = CurveExtend.GetOverlopArc(Arc.Create(Deg(0, 10), Deg(90, 10), Deg(45, 10)), other).Single();
             Assert.True(Deg(45, 10).IsAlmostEqualTo(shared.GetEndPoint(0)) && Deg(90, 10).IsAlmostEqualTo(shared.GetEndPoint(1)));
             Assert.Equal(10, shared.Radius, 9);
+            Arc backwards = Arc.Create(Deg(143, 3), Deg(0, 3), Deg(70, 3));
+            Assert.Equal(6, CurveExtend.GetOverlopArc(Arc.Create(XYZ.Zero, 3, 0, 2, XYZ.BasisX, XYZ.BasisY), backwards).Single().Length, 6);
             Arc arc270 = Arc.Create(XYZ.Zero, 1, 0, 1.5 * Math.PI, XYZ.BasisX, XYZ.BasisY);
             Assert.Equal(new[] { 250.0, 20 }, CurveExtend.SplitCurveByListPts(arc270, new List<XYZ> { Deg(250) }).Select(c => Math.Round(c.Length * 180 / Math.PI, 6)));
         }
