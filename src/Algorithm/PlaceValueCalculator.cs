@@ -87,7 +87,7 @@ namespace SybeZa.Algorithm
         {
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
-            int builds = (int)((endValue - staValue) / gapLength);
+            int builds = (int)((endValue - staValue) / gapLength + MathTool.Epsilon);
 
             bool needContinue = true;
             while (needContinue)
@@ -131,7 +131,7 @@ namespace SybeZa.Algorithm
         {
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
-            int builds = (int)((endValue - staValue) / gapLength);
+            int builds = (int)((endValue - staValue) / gapLength + MathTool.Epsilon);
 
             bool needContinue = true;
             while (needContinue)
@@ -243,7 +243,7 @@ namespace SybeZa.Algorithm
         {
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
-            int builds = (int)((endValue - staValue) / gapLength);
+            int builds = (int)((endValue - staValue) / gapLength + MathTool.Epsilon);
 
             bool needContinue = true;
             while (needContinue)
@@ -283,7 +283,7 @@ namespace SybeZa.Algorithm
         {
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
-            int builds = (int)((endValue - staValue) / gapLength);
+            int builds = (int)((endValue - staValue) / gapLength + MathTool.Epsilon);
 
             bool needContinue = true;
             while (needContinue)
@@ -331,7 +331,7 @@ namespace SybeZa.Algorithm
         {
             List<double> returnValue = new List<double>();
             // 计算间距数量，以单位时计算， staValue - endValue = 间距长度
-            int builds = (int)((endValue - staValue) / gapLength);
+            int builds = (int)((endValue - staValue) / gapLength + MathTool.Epsilon);
 
             bool needContinue = true;
             while (needContinue)
@@ -339,7 +339,8 @@ namespace SybeZa.Algorithm
                 var lastGap = (endValue - staValue) - gapLength * builds;
 
                 // Compares the leftover with one gap. Either way both end points go half the
-                // leftover in from the start, builds gaps apart, also when the leftover is 0.
+                // leftover in from the start, builds gaps apart, also when the leftover is 0; a
+                // span shorter than one gap gets its one point in the middle.
                 var needCut = lastGap - gapLength;
                 if (needCut >= -MathTool.Epsilon && builds > 0)
                 {
@@ -349,7 +350,7 @@ namespace SybeZa.Algorithm
                 else
                 {
                     returnValue.Add(staValue + lastGap / 2);
-                    returnValue.Add(staValue + lastGap / 2 + gapLength * builds);
+                    if (builds > 0) returnValue.Add(staValue + lastGap / 2 + gapLength * builds);
                 }
 
                 // Starts at 1 because the first point already comes from the branches above. Each
@@ -360,7 +361,7 @@ namespace SybeZa.Algorithm
                     returnValue.Add(value);
                 }
 
-                if (returnValue.Last() - staValue < endValue - returnValue.Last() &&
+                if (returnValue.Last() - staValue < endValue - returnValue.Last() - MathTool.Epsilon &&
                     builds > 0)
                 {
                     builds--;

@@ -248,6 +248,9 @@ namespace SybeZa.Tests
             List<double> Place(PlaceValueCalculator c, PlaceStyleEnum style) => c.CalculatingByPlaceStyle(style).OrderBy(v => v).Select(v => Math.Round(v, 6)).ToList();
             Assert.Equal(new[] { 50.0, 350, 650, 950 }, Place(calc, PlaceStyleEnum.FixDistanceAlignCenterSide));
             Assert.Equal(new[] { 0.0, 300, 600, 900, 1200 }, Place(new PlaceValueCalculator(0, 1200, 300), PlaceStyleEnum.FixDistanceAlignCenterSide));
+            Assert.Equal(new[] { 50.0 }, Place(new PlaceValueCalculator(0, 100, 300), PlaceStyleEnum.FixDistanceAlignCenterSide));
+            Assert.Equal(7, new PlaceValueCalculator(0, 600 / 304.8, 100 / 304.8).CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignEndSide).Count);
+            Assert.Equal(3, new PlaceValueCalculator(1234.5 / 304.8, 2034.5 / 304.8, 400 / 304.8).CalculatingByPlaceStyle(PlaceStyleEnum.FixDistanceAlignCenterSide).Count);
             Assert.Equal(new[] { 0.0, 300, 600, 950 }, Place(calc, PlaceStyleEnum.FixDistanceAlignStaSide_AverageInLast));
             Assert.Equal(new[] { 50.0, 400, 700, 1000 }, Place(calc, PlaceStyleEnum.FixDistanceAlignEndSide_AverageInFirst));
             Assert.Equal(new[] { 100.0, 400, 700, 1000 }, Place(calc, PlaceStyleEnum.FixDistanceAlignEndSide));
