@@ -147,8 +147,10 @@ namespace SybeZa.GeometricTool
                 }
 
                 // A run that the loop's start cuts in two: the last group joins the first.
-                if (listCurveList.Count > 1 && listCurveList[0][0] is Line lineFirst && listCurveList.Last()[0] is Line lineLast
-                    && (lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction) || lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction.Negate())))
+                if (listCurveList.Count > 1 && (listCurveList[0][0] is Line lineFirst && listCurveList.Last()[0] is Line lineLast
+                    && (lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction) || lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction.Negate()))
+                    || listCurveList[0][0] is Arc arcFirst && listCurveList.Last()[0] is Arc arcLast && arcFirst.Center.IsAlmostEqualTo(arcLast.Center)
+                    && arcFirst.Normal.IsAlmostEqualTo(arcLast.Normal) && Math.Abs(arcFirst.Radius - arcLast.Radius) < 1e-6))
                 {
                     listCurveList[0].InsertRange(0, listCurveList.Last());
                     listCurveList.RemoveAt(listCurveList.Count - 1);

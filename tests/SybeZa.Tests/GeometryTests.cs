@@ -84,6 +84,8 @@ namespace SybeZa.Tests
             CurveLoop loop = CurveLoop.Create(curves);
             Assert.Equal(4, loop.MergeCollinear().Count());
             Assert.Equal(6, CurveLoop.Create(Poly(P(2, 0), P(4, 0), P(4, 2), P(2, 2), P(2, 4), P(0, 4), P(0, 0))).MergeCollinear().Count());
+            var halfDisc = CurveLoop.Create(new List<Curve> { Arc.Create(Deg(45, 2), Deg(180, 2), Deg(90, 2)), Line.CreateBound(P(-2, 0), P(2, 0)), Arc.Create(P(2, 0), Deg(45, 2), Deg(20, 2)) });
+            Assert.Equal(2, halfDisc.MergeCollinear().Count());
             Assert.True(P(5, 1).IsAlmostEqualTo(CurveLoop.Create(Poly(P(0, 0), P(5, 0), P(10, 0), P(10, 2), P(0, 2))).GetMidPt()));
             loop.GetXLenAndYWidth(out double x, out double y);
             Assert.Equal((3.0, 5.0), (x, y));
