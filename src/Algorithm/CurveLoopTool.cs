@@ -167,8 +167,8 @@ namespace SybeZa.Algorithm
                     var cosA0 = startPoint.DotProduct(endPoint);
                     var cosA1 = startPoint.DotProduct(arcStartPoint);
                     var cosA2 = startPoint.DotProduct(arcEndPoint);
-                    //完全覆盖
-                    if (cosA1 >= cosA0 && cosA2 >= cosA0)
+                    //完全覆盖 (this arc's ends and middle all lie on the other arc)
+                    if (new[] { arc0.GetEndPoint(0), arc0.Evaluate(0.5, true), arc0.GetEndPoint(1) }.All(p => arc1.Distance(p) < 1e-4))
                     {
                         ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
                         this.MaxParameter = this.MinParameter;
@@ -176,24 +176,20 @@ namespace SybeZa.Algorithm
                         return true;
                     }
                     {
-                        // Overlap bounds are computed as angles in radians from the arc start and
-                        // stored as parameters.
-                        var resultSB = Math.Acos(cosA1);
-                        var resultEA = Math.Acos(cosA2);
+                        // The shared stretch runs between the ends of either arc that lie on both
+                        // arcs, taken as this arc's parameters.
+                        var shared = new[] { arc1.GetEndPoint(0), arc1.GetEndPoint(1), arc0.GetEndPoint(0), arc0.GetEndPoint(1) }
+                            .Where(p => arc0.Distance(p) < 1e-4 && arc1.Distance(p) < 1e-4).Select(p => arc0.Project(p).Parameter).ToList();
                         if (IsCareResverseOverLap == false &&
                             arc0.Normal.DotProduct(arc1.Normal).IsEqual_double(1) == false)
                         {
                             return false;
                         }
-                        var resultSA = Math.Acos(cosA0);
-                        if (resultSB > resultEA)
+                        if (shared.Count < 2 || shared.Max() - shared.Min() < 1e-6)
                         {
-                            ParameterRegionList.Add(new ParameterRegion(0, resultSB, otherCurve));
+                            return false;
                         }
-                        else
-                        {
-                            ParameterRegionList.Add(new ParameterRegion(resultSA, resultEA, otherCurve));
-                        }
+                        ParameterRegionList.Add(new ParameterRegion(shared.Min(), shared.Max(), otherCurve));
                         return true;
                     }
 

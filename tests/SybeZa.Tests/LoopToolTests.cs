@@ -72,6 +72,11 @@ namespace SybeZa.Tests
             Assert.True(CurveLoopOverlapData.IsSameCurveLoop(quarterDisc(), quarterDisc()));
             var lone = new CurveOverLapData(Arc.Create(P(11, 0), P(10, 1), P(10 + Math.Sqrt(0.5), Math.Sqrt(0.5))));
             Assert.Equal(Math.PI / 2, lone.GetNotOverLapCurveList().Single().Length, 6);
+            // A piece of an arc covers only that piece: 45°–69° of a 0°–90° arc, then 60°–120°.
+            var quarter = new CurveOverLapData(quarterDisc().ElementAt(1));
+            Assert.True(quarter.TryProcessCurve(Arc.Create(P(Math.Sqrt(0.5), Math.Sqrt(0.5)), P(Math.Cos(1.2), Math.Sin(1.2)), P(Math.Cos(1), Math.Sin(1)))) && !quarter.IsFull);
+            Assert.True(quarter.TryProcessCurve(Arc.Create(P(0.5, Math.Sqrt(0.75)), P(-0.5, Math.Sqrt(0.75)), P(0, 1))));
+            Assert.Equal(Math.PI / 4, quarter.GetNotOverLapCurveList().Single().Length, 6);
         }
 
         [Fact]

@@ -80,6 +80,10 @@ namespace SybeZa.Tests
             foreach (IEnumerable<Curve> outline in new IEnumerable<Curve>[] { HWUtils.MakeSrcMaxLoop(withDiagonal), HWUtils.MakeSrcMaxLoopFit(withDiagonal) })
                 Assert.Equal(new[] { P(10, 5), P(14, 5), P(14, 7), P(10, 7) }.Select(p => p.ToString()), outline.Select(c => c.GetEndPoint(0).ToString()));
 
+            // An L drawn as two rectangles sharing a stretch: its outline, 6 edges.
+            var twoRects = Poly(P(0, 0), P(10, 0), P(10, 5), P(0, 5)).Concat(Poly(P(0, 5), P(5, 5), P(5, 10), P(0, 10))).ToList();
+            Assert.Equal(new[] { P(0, 0), P(10, 0), P(10, 5), P(5, 5), P(5, 10), P(0, 10) }.Select(p => p.ToString()), HWUtils.MakeSrcMaxLoop(twoRects).Select(c => c.GetEndPoint(0).ToString()));
+
             // With a third point in the plane or above it, the structure outline is the loop, in order.
             foreach (XYZ point3 in new[] { P(10, 7), new XYZ(12, 6, 3) })
             {

@@ -145,6 +145,18 @@ namespace SybeZa.Algorithm.Topo
         private static List<TLine> OutLine(List<TLine> lines)
         {
             List<TLine> outLine = new List<TLine>();
+            // Each line is cut where another line ends on it (a junction that merged collinear
+            // pieces hide), so the walk can turn there.
+            List<XYZ> ends = lines.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).ToList();
+            lines = lines.SelectMany(l =>
+            {
+                List<XYZ> cuts = new List<XYZ>();
+                foreach (XYZ p in ends.Where(p => l.Distance(p) < 1e-6).OrderBy(p => (p - l.GetEndPoint(0)).GetLength()))
+                {
+                    if (cuts.Count == 0 || !cuts.Last().IsAlmostEqualTo(p)) cuts.Add(p);
+                }
+                return cuts.Skip(1).Select((p, i) => TLine.CreateBound(cuts[i], p));
+            }).ToList();
             XYZ start = lines.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).OrderBy(p => p.Y).ThenBy(p => p.X).First(), cur = start;
             XY back = new XY(0, -1);
             do
@@ -154,7 +166,11 @@ namespace SybeZa.Algorithm.Topo
                 // The way back (angle 0 or NaN by rounding) counts as a full turn.
                 matches.ForEach(m => m.Angle = back.CalAngle(m.Dir) > 1e-9 ? back.CalAngle(m.Dir) : 2 * Math.PI);
                 TopoEdge next = matches.OrderBy(m => m.Angle).First().TopoEdge;
-                outLine.Add(TLine.CreateBound(next.EdgeKey.start, next.EdgeKey.end));
+                // A piece that goes straight on lengthens the edge before it.
+                bool straightOn = outLine.Count > 0 && outLine.Last().Direction.IsAlmostEqualTo((next.EdgeKey.end - next.EdgeKey.start).Normalize());
+                XYZ from = straightOn ? outLine.Last().GetEndPoint(0) : next.EdgeKey.start;
+                if (straightOn) outLine.RemoveAt(outLine.Count - 1);
+                outLine.Add(TLine.CreateBound(from, next.EdgeKey.end));
                 back = new XY(-next.Direction.X, -next.Direction.Y);
                 cur = next.EdgeKey.end;
             } while (!cur.IsAlmostEqualTo(start) && outLine.Count < 2 * lines.Count);
