@@ -87,9 +87,10 @@ namespace SybeZa.Algorithm
             // A closed curve drops its repeated last point and the lambda below closes back to the
             // first point; an open curve keeps its points and is not closed.
             var isClosed = complexCurve.GetEndPoint(0).IsAlmostEqualTo(complexCurve.GetEndPoint(1));
-            var result = complexCurve.Tessellate()
-                .Take(complexCurve.Tessellate().Count - (isClosed ? 1 : 0))
-                .Where(a => !a.IsZeroLength()).ToList();
+            var points = complexCurve.Tessellate();
+            var result = points
+                .Take(points.Count - (isClosed ? 1 : 0))
+                .Where((a, i) => i == 0 || !a.IsAlmostEqualTo(points[i - 1])).ToList();
 
             // 相邻的点
             var lines = result.Take(isClosed ? result.Count : result.Count - 1).Select((a, i) =>

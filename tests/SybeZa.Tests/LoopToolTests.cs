@@ -85,6 +85,8 @@ namespace SybeZa.Tests
             Arc half = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
             List<Line> lines = CurveLoopTool.ConvertComplexCurveToLines(half);
             Assert.True(lines.First().GetEndPoint(0).IsAlmostEqualTo(P(1, 0)) && lines.Last().GetEndPoint(1).IsAlmostEqualTo(P(-1, 0)));
+            // A curve from the world origin keeps its start there.
+            Assert.True(CurveLoopTool.ConvertComplexCurveToLines(Arc.Create(P(0, 0), P(2, 0), P(1, -1))).First().GetEndPoint(0).IsZeroLength());
             Assert.IsType<Arc>(CurveLoopTool.ConvertComplexCurveLoopToSimple(CurveLoop.Create(new List<Curve> { half, Line.CreateBound(P(-1, 0), P(1, 0)) })).First());
 
             var lShape = new List<XYZ> { P(0, 0), P(2, 0), P(2, 1), P(1, 1), P(1, 2), P(0, 2) };
