@@ -72,6 +72,11 @@ namespace SybeZa.Tests
             Assert.True(CurveLoopOverlapData.IsSameCurveLoop(quarterDisc(), quarterDisc()));
             var lone = new CurveOverLapData(Arc.Create(P(11, 0), P(10, 1), P(10 + Math.Sqrt(0.5), Math.Sqrt(0.5))));
             Assert.Equal(Math.PI / 2, lone.GetNotOverLapCurveList().Single().Length, 6);
+            // A piece of an arc covers only that piece: 45°–69° of a 0°–90° arc, then 60°–120°.
+            var quarter = new CurveOverLapData(quarterDisc().ElementAt(1));
+            Assert.True(quarter.TryProcessCurve(Arc.Create(P(Math.Sqrt(0.5), Math.Sqrt(0.5)), P(Math.Cos(1.2), Math.Sin(1.2)), P(Math.Cos(1), Math.Sin(1)))) && !quarter.IsFull);
+            Assert.True(quarter.TryProcessCurve(Arc.Create(P(0.5, Math.Sqrt(0.75)), P(-0.5, Math.Sqrt(0.75)), P(0, 1))));
+            Assert.Equal(Math.PI / 4, quarter.GetNotOverLapCurveList().Single().Length, 6);
         }
 
         [Fact]
@@ -80,6 +85,8 @@ namespace SybeZa.Tests
             Arc half = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
             List<Line> lines = CurveLoopTool.ConvertComplexCurveToLines(half);
             Assert.True(lines.First().GetEndPoint(0).IsAlmostEqualTo(P(1, 0)) && lines.Last().GetEndPoint(1).IsAlmostEqualTo(P(-1, 0)));
+            // A curve from the world origin keeps its start there.
+            Assert.True(CurveLoopTool.ConvertComplexCurveToLines(Arc.Create(P(0, 0), P(2, 0), P(1, -1))).First().GetEndPoint(0).IsZeroLength());
             Assert.IsType<Arc>(CurveLoopTool.ConvertComplexCurveLoopToSimple(CurveLoop.Create(new List<Curve> { half, Line.CreateBound(P(-1, 0), P(1, 0)) })).First());
 
             var lShape = new List<XYZ> { P(0, 0), P(2, 0), P(2, 1), P(1, 1), P(1, 2), P(0, 2) };
