@@ -96,7 +96,7 @@ namespace SybeZa.Tests
             Level l0 = Run(doc, () => Level.Create(doc, 0));
             Level l1 = Run(doc, () => Level.Create(doc, 10));
             Wall wall = NewWall(doc, l0, P(0, 0), P(10, 0));
-            NewWall(doc, l0, P(10, 0), P(10, 6));
+            Wall east = NewWall(doc, l0, P(10, 0), P(10, 6));
             NewWall(doc, l0, P(10, 6), P(0, 6));
             NewWall(doc, l0, P(0, 6), P(0, 0));
             Guid up = new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"), down = new Guid("B8596E71-7F5C-4919-8151-5AA128B24622");
@@ -133,6 +133,9 @@ namespace SybeZa.Tests
             Curve wallLine = ((LocationCurve)wall.Location).Curve;
             Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(wallLine, door), 9);
             Assert.True(ElementGeometryTool.GetWindowDoor2Pt(wallLine, door, out XYZ left, out XYZ right) && Math.Abs(right.X - left.X - 3) < 1e-9);
+            // A door on a wall along Y turns with the wall.
+            FamilyInstance side = Run(doc, () => doc.Create.NewFamilyInstance(P(10, 3, 0), doorType, east, StructuralType.NonStructural));
+            Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(((LocationCurve)east.Location).Curve, side), 9);
             Assert.Equal(2, ElementGeometryTool.GetRectOpeningWidth(opening), 9);
             Assert.Equal(4, ElementGeometryTool.GetRectOpeningHeight(opening), 9);
 

@@ -234,6 +234,12 @@ namespace Autodesk.Revit.Creation
         {
             FamilyInstance instance = NewFamilyInstance(location, symbol, structuralType);
             instance.Host = host;
+            // An instance hosted by a wall turns with the wall's line at its point.
+            if (host?.Location is LocationCurve lc)
+            {
+                XYZ d = lc.Curve.ComputeDerivatives(lc.Curve.Project(location).Parameter, false).BasisX;
+                ((LocationPoint)instance.Location).Rotation = Math.Atan2(d.Y, d.X);
+            }
             instance.LevelId = host?.LevelId ?? ElementId.InvalidElementId;
             return instance;
         }
