@@ -64,6 +64,10 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { w1.Id, w2.Id }, found.Select(i => i._element.Id).OrderBy(i => i.IntegerValue));
             Assert.True(found.All(i => i.CategoryName == "Walls" && i.LinkElementId.IntegerValue == -1 && i.ElementTransform.IsIdentity));
 
+            // A box across the middle of w1, holding no corner of it, finds it too.
+            var across = new BoundingBoxXYZ { Min = P(4, -1, 1), Max = P(6, 1, 4) };
+            Assert.Equal(w1.Id, ElementGeometryTool.GetElementInfoListByBoundingBox_InCurDocument(doc, across, walls).Single()._element.Id);
+
             var view = new View(doc);
             Run(doc, () => { view.HideElements(new[] { w2.Id }); return view; });
             var visible = ElementGeometryTool.GetVisiableElementInfoList_InView(doc, view, walls);

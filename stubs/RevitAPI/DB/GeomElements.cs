@@ -21,6 +21,9 @@ namespace Autodesk.Revit.DB
             {
                 if (Edges(s).Any(seg => Clips(planes, seg.Item1, seg.Item2))) return true;
                 if (Edges(solid).Any(seg => Inside(s, seg.Item1))) return true;
+                // The box's edges may also pass through a planar solid with no corner of either inside the other.
+                var sPlanes = s.Faces.Cast<Face>().OfType<PlanarFace>().ToList();
+                if (sPlanes.Count == s.Faces.Size && Edges(solid).Any(seg => Clips(sPlanes, seg.Item1, seg.Item2))) return true;
             }
             return false;
         }
