@@ -1164,10 +1164,10 @@ namespace SybeZa.Algorithm
                             continue;
                         }
 
-                        // Both box corners are mapped into view coordinates through the inverse
-                        // view transform before the extremes are updated.
-                        var item2 = transform.Inverse.OfPoint(bb.Min);
-
+                        // All eight box corners are mapped into view coordinates through the
+                        // inverse view transform before the extremes are updated.
+                        foreach (var item2 in GetBoundingBoxConnerPointList(bb).Select(transform.Inverse.OfPoint))
+                        {
                         minX = Math.Min(minX, item2.X);
                         minY = Math.Min(minY, item2.Y);
                         minZ = Math.Min(minZ, item2.Z);
@@ -1175,6 +1175,7 @@ namespace SybeZa.Algorithm
                         maxX = Math.Max(maxX, item2.X);
                         maxY = Math.Max(maxY, item2.Y);
                         maxZ = Math.Max(maxZ, item2.Z);
+                        }
 
                         var item3 = transform.Inverse.OfPoint(bb.Max);
 

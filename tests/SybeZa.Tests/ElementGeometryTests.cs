@@ -149,6 +149,9 @@ namespace SybeZa.Tests
             Assert.Equal(3.5, doorSolid.Faces.Cast<Face>().Min(f => ElementGeometryTool.GetFaceBoundingBox(f, 0).Min.X), 9);
             Assert.Equal(-0.4, ElementGeometryTool.GetMaxBoundingBox(doc, new List<ElementId> { door.Id, wall.Id }).Min.Y, 9);
             Assert.Equal(-30, ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, new View(doc)).Min.X, 9);
+            // A view at 45° spans every corner of the wall's box.
+            BoundingBoxXYZ seen = ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, new View(doc) { ViewDirection = P(1, 1, 0) });
+            Assert.Equal((10 + wall.Width) / Math.Sqrt(2) + 60, seen.Max.X - seen.Min.X, 9);
 
             // Room between the four walls: on their centre lines, 10 x 6 and 10 high.
             Room room = Run(doc, () => doc.Create.NewRoom(l0, new UV(5, 3)));
