@@ -146,10 +146,11 @@ namespace SybeZa.Algorithm
             // work at all.
             if (!MathTool.isEqualWithPrecision(Range, double.MaxValue))
             {
-                XYZ l = boundingBox.Min;
-                // Only the box's Min corner is measured, so a large box whose Min lies far away is
-                // dropped even if part of it is near the face. For example, with Min at (3,4,0)
-                // and the origin at (0,0,0) the distance is 5.
+                // The box's point nearest the face origin is measured, so a box holding the origin
+                // is at distance 0. For example, a box from (3,4,0) up, with the origin at (0,0,0),
+                // is at distance 5.
+                XYZ o = HostFace.Origin, n = boundingBox.Min, x = boundingBox.Max;
+                XYZ l = new XYZ(Math.Min(Math.Max(o.X, n.X), x.X), Math.Min(Math.Max(o.Y, n.Y), x.Y), Math.Min(Math.Max(o.Z, n.Z), x.Z));
                 if (Math.Sqrt((l.X - HostFace.Origin.X) * (l.X - HostFace.Origin.X) + (l.Y - HostFace.Origin.Y) * (l.Y - HostFace.Origin.Y) + (l.Z - HostFace.Origin.Z) * (l.Z - HostFace.Origin.Z)) > Range)
                 {
                     return;

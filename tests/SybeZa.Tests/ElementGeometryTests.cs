@@ -218,6 +218,8 @@ namespace SybeZa.Tests
             var infos = SearchNeighborFacesOnSamePlane.Run(doc, view, a, top, double.MaxValue, null);
             Assert.Equal(new[] { a.Id, b.Id }, infos.Select(i => i.Item1.Id).OrderBy(i => i.IntegerValue));
             Assert.True(infos.All(i => i.Item2.Single().FaceNormal.Z > 0.5));
+            // A range measures to the nearest point of each box: the picked slab is at distance 0.
+            Assert.Equal(infos.Count, SearchNeighborFacesOnSamePlane.Run(doc, view, a, top, 0.1, null).Count);
 
             var curves = new List<Curve>();
             var elements = new List<Element>();
