@@ -64,6 +64,10 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { w1.Id, w2.Id }, found.Select(i => i._element.Id).OrderBy(i => i.IntegerValue));
             Assert.True(found.All(i => i.CategoryName == "Walls" && i.LinkElementId.IntegerValue == -1 && i.ElementTransform.IsIdentity));
 
+            // A box across the middle of w1, holding no corner of it, finds it too.
+            var across = new BoundingBoxXYZ { Min = P(4, -1, 1), Max = P(6, 1, 4) };
+            Assert.Equal(w1.Id, ElementGeometryTool.GetElementInfoListByBoundingBox_InCurDocument(doc, across, walls).Single()._element.Id);
+
             var view = new View(doc);
             Run(doc, () => { view.HideElements(new[] { w2.Id }); return view; });
             var visible = ElementGeometryTool.GetVisiableElementInfoList_InView(doc, view, walls);
@@ -96,7 +100,7 @@ namespace SybeZa.Tests
             Level l0 = Run(doc, () => Level.Create(doc, 0));
             Level l1 = Run(doc, () => Level.Create(doc, 10));
             Wall wall = NewWall(doc, l0, P(0, 0), P(10, 0));
-            NewWall(doc, l0, P(10, 0), P(10, 6));
+            Wall east = NewWall(doc, l0, P(10, 0), P(10, 6));
             NewWall(doc, l0, P(10, 6), P(0, 6));
             NewWall(doc, l0, P(0, 6), P(0, 0));
             Guid up = new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"), down = new Guid("B8596E71-7F5C-4919-8151-5AA128B24622");
@@ -133,6 +137,9 @@ namespace SybeZa.Tests
             Curve wallLine = ((LocationCurve)wall.Location).Curve;
             Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(wallLine, door), 9);
             Assert.True(ElementGeometryTool.GetWindowDoor2Pt(wallLine, door, out XYZ left, out XYZ right) && Math.Abs(right.X - left.X - 3) < 1e-9);
+            // A door on a wall along Y turns with the wall.
+            FamilyInstance side = Run(doc, () => doc.Create.NewFamilyInstance(P(10, 3, 0), doorType, east, StructuralType.NonStructural));
+            Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(((LocationCurve)east.Location).Curve, side), 9);
             Assert.Equal(2, ElementGeometryTool.GetRectOpeningWidth(opening), 9);
             Assert.Equal(4, ElementGeometryTool.GetRectOpeningHeight(opening), 9);
 
@@ -142,6 +149,9 @@ namespace SybeZa.Tests
             Assert.Equal(3.5, doorSolid.Faces.Cast<Face>().Min(f => ElementGeometryTool.GetFaceBoundingBox(f, 0).Min.X), 9);
             Assert.Equal(-0.4, ElementGeometryTool.GetMaxBoundingBox(doc, new List<ElementId> { door.Id, wall.Id }).Min.Y, 9);
             Assert.Equal(-30, ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, new View(doc)).Min.X, 9);
+            // A view at 45° spans every corner of the wall's box.
+            BoundingBoxXYZ seen = ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, new View(doc) { ViewDirection = P(1, 1, 0) });
+            Assert.Equal((10 + wall.Width) / Math.Sqrt(2) + 60, seen.Max.X - seen.Min.X, 9);
 
             // Room between the four walls: on their centre lines, 10 x 6 and 10 high.
             Room room = Run(doc, () => doc.Create.NewRoom(l0, new UV(5, 3)));
@@ -208,6 +218,8 @@ namespace SybeZa.Tests
             var infos = SearchNeighborFacesOnSamePlane.Run(doc, view, a, top, double.MaxValue, null);
             Assert.Equal(new[] { a.Id, b.Id }, infos.Select(i => i.Item1.Id).OrderBy(i => i.IntegerValue));
             Assert.True(infos.All(i => i.Item2.Single().FaceNormal.Z > 0.5));
+            // A range measures to the nearest point of each box: the picked slab is at distance 0.
+            Assert.Equal(infos.Count, SearchNeighborFacesOnSamePlane.Run(doc, view, a, top, 0.1, null).Count);
 
             var curves = new List<Curve>();
             var elements = new List<Element>();
