@@ -69,6 +69,8 @@ namespace SybeZa.Tests
             Arc shared = CurveExtend.GetOverlopArc(Arc.Create(Deg(0, 10), Deg(90, 10), Deg(45, 10)), other).Single();
             Assert.True(Deg(45, 10).IsAlmostEqualTo(shared.GetEndPoint(0)) && Deg(90, 10).IsAlmostEqualTo(shared.GetEndPoint(1)));
             Assert.Equal(10, shared.Radius, 9);
+            Arc backwards = Arc.Create(Deg(143, 3), Deg(0, 3), Deg(70, 3));
+            Assert.Equal(6, CurveExtend.GetOverlopArc(Arc.Create(XYZ.Zero, 3, 0, 2, XYZ.BasisX, XYZ.BasisY), backwards).Single().Length, 6);
             Arc arc270 = Arc.Create(XYZ.Zero, 1, 0, 1.5 * Math.PI, XYZ.BasisX, XYZ.BasisY);
             Assert.Equal(new[] { 250.0, 20 }, CurveExtend.SplitCurveByListPts(arc270, new List<XYZ> { Deg(250) }).Select(c => Math.Round(c.Length * 180 / Math.PI, 6)));
         }
@@ -82,6 +84,8 @@ namespace SybeZa.Tests
             CurveLoop loop = CurveLoop.Create(curves);
             Assert.Equal(4, loop.MergeCollinear().Count());
             Assert.Equal(6, CurveLoop.Create(Poly(P(2, 0), P(4, 0), P(4, 2), P(2, 2), P(2, 4), P(0, 4), P(0, 0))).MergeCollinear().Count());
+            var halfDisc = CurveLoop.Create(new List<Curve> { Arc.Create(Deg(45, 2), Deg(180, 2), Deg(90, 2)), Line.CreateBound(P(-2, 0), P(2, 0)), Arc.Create(P(2, 0), Deg(45, 2), Deg(20, 2)) });
+            Assert.Equal(2, halfDisc.MergeCollinear().Count());
             Assert.True(P(5, 1).IsAlmostEqualTo(CurveLoop.Create(Poly(P(0, 0), P(5, 0), P(10, 0), P(10, 2), P(0, 2))).GetMidPt()));
             loop.GetXLenAndYWidth(out double x, out double y);
             Assert.Equal((3.0, 5.0), (x, y));
@@ -107,10 +111,13 @@ namespace SybeZa.Tests
             Assert.Equal(1, xAxis.GetOffsetLine(XYZ.BasisY).GetEndPoint(0).Y, 9);
             Assert.Equal(3, xAxis.Distance(Line.CreateBound(P(-1, 3), P(1, 3))), 9);
             Assert.Equal(0, xAxis.Distance(Line.CreateBound(P(0, -1), P(0, 1))), 9);
+            Assert.Equal(2, xAxis.Distance(Line.CreateBound(P(5, -3, 2), P(5, 3, 2))), 9);
             Assert.True(P(0, 0, 2).IsAlmostEqualTo(Line.CreateBound(XYZ.Zero, P(0, 0, 10)).Project(P(3, 4, 2), 1e-6)));
             Assert.True(P(3, 0).IsAlmostEqualTo(xAxis.Project(P(3, 4, 2), 1e-6)));
             Outline box = xAxis.CreateOutline(2, 4);
             Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(2, 2, 4)));
+            box = Line.CreateBound(P(0, 0, 1), P(10, 10, 1)).CreateOutline(2, 4);
+            Assert.True(box.MinimumPoint.IsAlmostEqualTo(P(-Math.Sqrt(0.5), -Math.Sqrt(0.5), -1)) && box.MaximumPoint.IsAlmostEqualTo(P(10 + Math.Sqrt(0.5), 10 + Math.Sqrt(0.5), 3)));
             box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(2, 4);
             Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(4, 2, 10)));
             Arc arc = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
@@ -153,6 +160,8 @@ namespace SybeZa.Tests
             List<Curve> joined = Loop_LoopsData.MakeCurveListContinue(gap);
             Assert.Equal(4, joined.Count);
             Assert.False(CurveLoop.Create(joined).IsOpen());
+            var sliverLoop = CurveLoop.Create(Poly(P(0, 0), P(5, 0), P(5, 0.006), P(5, 5), P(0, 5)));
+            Assert.Equal(4, Loop_LoopsData.FitCurveLoopByMinDistance(sliverLoop, 0.01).Count());
         }
 
         [Fact]
@@ -191,6 +200,7 @@ namespace SybeZa.Tests
             Assert.True(UtilityTool.Project(P(3, 4), Line.CreateUnbound(XYZ.Zero, XYZ.BasisX), ref foot));
             Assert.True(P(3, 0).IsAlmostEqualTo(foot));
             Assert.True(XYZ.BasisZ.IsAlmostEqualTo(UtilityTool.CreatePlane(XYZ.Zero, XYZ.BasisX).Normal));
+            Assert.True(XYZ.BasisZ.IsAlmostEqualTo(UtilityTool.CreatePlane(XYZ.Zero, P(0, 3)).Normal));
         }
 
         [Fact]
