@@ -243,6 +243,8 @@ namespace SybeZa.MEPTool
             }
             
 
+            // A fitting met at two nodes (a start pipe's end and the next pipe's entry) is listed once.
+            connectFits = connectFits.Distinct().ToList();
             var retList = new List<Element>();
             // After reversing, the start pipe comes first and the end pipe last; any side pipes
             // added while scanning appear beside the node they were found at.
@@ -272,9 +274,11 @@ namespace SybeZa.MEPTool
             //将当前元素筛入
             allFind.Add(currEle.Id);
 
-            //与当前管道直接相连的管道, and those joined to it through a fitting
+            //与当前管道直接相连的管道, and those joined to it through a fitting; past the start, not back
+            // through the connector the pipe was entered by (a tee's other leg is not on the way on)
+            Connector entry = node.parentNode == null ? null : node.connector;
             List<MEPCurve> linkedCurves = currEle.GetMepConnectors().OfType<Connector>()
-                .Where(cn => cn.Domain == Domain.DomainPiping)
+                .Where(cn => cn.Domain == Domain.DomainPiping && cn != entry)
                 .SelectMany(cn => cn.AllRefs.OfType<Connector>())
                 .Where(c => c.Owner != null)
                 .SelectMany(c => c.Owner is FamilyInstance fit && fit.MEPModel?.ConnectorManager != null

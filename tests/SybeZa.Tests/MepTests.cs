@@ -210,13 +210,16 @@ namespace SybeZa.Tests
         {
             var net = new Net();
             net.Rule(net.Type, RoutingPreferenceRuleGroupType.Elbows, net.Fitting("G6 Elbow", PartType.Elbow, 2));
+            net.Rule(net.Type, RoutingPreferenceRuleGroupType.Junctions, net.Fitting("G6 Tee", PartType.Tee, 3));
             Pipe a = net.Pipe(P(0, 0), P(10, 0)), b = net.Pipe(P(10, 0), P(20, 0)), c = net.Pipe(P(20, 0), P(30, 0)), side = net.Pipe(P(0, 0), P(0, -10));
+            Pipe run = net.Pipe(P(30, 0), P(40, 0)), tap = net.Pipe(P(30, 0), P(30, 5));
             FamilyInstance elbow = null;
             net.Run(() =>
             {
                 C(a, 1).ConnectTo(C(b, 0));
                 C(b, 1).ConnectTo(C(c, 0));
                 elbow = net.Doc.Create.NewElbowFitting(C(a, 0), C(side, 0));
+                net.Doc.Create.NewTeeFitting(C(c, 1), C(run, 0), C(tap, 0));
             });
 
             Assert.Equal(new[] { a.Id, b.Id, c.Id }, SearchRoute.CreateRoute(a, c).Select(e => e.Id));
@@ -225,7 +228,9 @@ namespace SybeZa.Tests
             Assert.Same(elbow, fits.Single());
             // The route goes on through the elbow to the side pipe.
             Assert.Equal(new[] { a.Id, side.Id }, SearchRoute.CreateRoute(a, side, out fits, out found).Select(e => e.Id));
-            Assert.True(found);
+            Assert.Equal((true, elbow), (found, fits.Single()));
+            // Through a tee to its branch, not by way of the tee's other leg.
+            Assert.Equal(new[] { a.Id, b.Id, c.Id, tap.Id }, SearchRoute.CreateRoute(a, tap).Select(e => e.Id));
         }
 
         [Fact]
