@@ -216,6 +216,15 @@ namespace SybeZa
         {
             try
             {
+                // The poller is stopped before the sockets are disposed (it would throw on its own
+                // thread on a disposed socket); the receive thread in lp() ends once Run returns.
+                _netMQPoller.Stop();
+            }
+            catch
+            {
+            }
+            try
+            {
                 _RequestSocket.Disconnect(ConstantField.tcpip + ":" + RequestPort);
             }
             catch
@@ -238,15 +247,6 @@ namespace SybeZa
             try
             {
                 _ResponseSocket.Dispose();
-            }
-            catch
-            {
-            }
-            try
-            {
-                // The poller is stopped after the sockets are disposed; the receive thread in lp()
-                // ends once Run returns.
-                _netMQPoller.Stop();
             }
             catch
             {

@@ -27,15 +27,17 @@ namespace DxfProgress
 
                 bool finished = false; // full progress seen: the next requests are answered "#XCZC"
                 bool closing = false; // "#XCZC" sent: the bar ends once the host stops asking
+                int silent = 0; // idle waits in a row: the host asks each cycle, so a long silence means it let the bar go
                 while (true)
                 {
                     string message;
                     if (!requests.TryReceiveFrameString(idle, out message))
                     {
-                        if (closing || !IsAlive(hostPid))
+                        if (closing || !IsAlive(hostPid) || ++silent * idle.TotalMilliseconds >= ProcessTool.PROGRESS_TIMEOUT / 2)
                             break;
                         continue;
                     }
+                    silent = 0;
 
                     ToCommunicationRemotingDataInfo data;
                     try
@@ -52,7 +54,10 @@ namespace DxfProgress
                     requests.SendFrame(closing ? "#XCZC" : "#CZCS");
                     finished = finished || (data.TotalSum > 0 && data.CommitSum >= data.TotalSum);
 
-                    // Reports the counts it shows, and that it is closing, to the host.
+                    // Once it shows full progress, reports the counts and that it is closing to the host; it
+                    // reports nothing before, since a report overwrites the host's (newer) counts.
+                    if (!finished)
+                        continue;
                     var report = new FromCommunicationRemotingDataInfo
                     {
                         SenderID = hostPid,

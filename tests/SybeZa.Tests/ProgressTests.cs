@@ -12,7 +12,7 @@ namespace SybeZa.Tests
     public class ProgressTests
     {
         // Runs a bar's whole life (start, work, end) bounded by a timeout; returns the bar's process.
-        private static Process RunBar(RemotingProgressControl control, Action work)
+        private static Process RunBar(RemotingProgressControl control, Action work, Action end = null)
         {
             Process bar = null;
             Task run = Task.Run(() =>
@@ -20,7 +20,7 @@ namespace SybeZa.Tests
                 control.StartProgressBar(ProgressType.Long, ProgressButtons.None);
                 bar = ProcessTool.process;
                 work();
-                control.EndProgressBar();
+                (end ?? control.EndProgressBar)();
             });
             try
             {
@@ -44,12 +44,24 @@ namespace SybeZa.Tests
         [Fact]
         public void H1_ProgressBarInAnotherProcess()
         {
-            var control = new RemotingProgressControl { CommitSum = 4, TotalSum = 10 };
+            var control = new RemotingProgressControl { CommitSum = 4, TotalSum = 30 };
             control.MessageFormat = () => control.CommitSum + "/" + control.TotalSum;
-            Process bar = RunBar(control, () => Thread.Sleep(5 * ProcessTool.PROGRESS_CYCLE_UPDATE));
+            int counted = 0;
+            Process bar = RunBar(control, () =>
+            {
+                // Counting on while the bar shows it: no report of the bar sets the count back.
+                for (int i = 0; i < 20; i++)
+                {
+                    Thread.Sleep(ProcessTool.PROGRESS_CYCLE_UPDATE / 4);
+                    control.CommitSum++;
+                }
+                Thread.Sleep(2 * ProcessTool.PROGRESS_CYCLE_UPDATE);
+                counted = control.CommitSum;
+            });
             Assert.True(bar.HasExited);
+            Assert.Equal(24, counted);
             // EndProgressBar sends the full count; the bar's own report of it comes back.
-            Assert.Equal(10, control.CommitSum);
+            Assert.Equal(30, control.CommitSum);
         }
 
         [Fact]
@@ -83,6 +95,20 @@ namespace SybeZa.Tests
                 sender.Dispose();
                 receiver.Dispose();
             }
+        }
+
+        [Fact]
+        public void DisposeWithoutEndLetsTheBarGo()
+        {
+            // Dispose waits up to PROGRESS_TIMEOUT for the bar, which ends once the host stops asking.
+            var control = new RemotingProgressControl { CommitSum = 1, TotalSum = 10 };
+            bool exited = false;
+            RunBar(control, () => Thread.Sleep(3 * ProcessTool.PROGRESS_CYCLE_UPDATE), () =>
+            {
+                control.Dispose();
+                exited = ProcessTool.process.HasExited;
+            });
+            Assert.True(exited, "the bar outlived Dispose");
         }
 
         [Fact]
