@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
@@ -19,18 +18,6 @@ namespace SybeZa.Tests
 {
     public class RibbonTests
     {
-        // Mono's WinForms opens a display connection, closes it and opens another. When that
-        // closes the display's only client, Xvfb resets, and the second open can fail while it
-        // does ("Could not open display" in F6 and F9 now and then). A connection held for the
-        // whole run keeps the server from resetting.
-        [DllImport("libX11.so.6")]
-        static extern IntPtr XOpenDisplay(IntPtr name);
-        static readonly IntPtr HeldDisplay;
-        static RibbonTests()
-        {
-            if (Environment.OSVersion.Platform == PlatformID.Unix) HeldDisplay = XOpenDisplay(IntPtr.Zero);
-        }
-
         class Handler : IExternalEventHandler
         {
             public void Execute(UIApplication app) { }
