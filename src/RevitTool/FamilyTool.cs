@@ -434,6 +434,11 @@ namespace SybeZa.RevitTool
                         return symbol;
                     }
                 }
+                // Without bNeedCreate a missing type gives null and nothing is created.
+                if (!bNeedCreate)
+                {
+                    return null;
+                }
                 // FamilyManager belongs to family documents. This step relies on doc being a
                 // family document, and the new type's name is read back from the created type.
                 FamilyManager fm = doc.FamilyManager;

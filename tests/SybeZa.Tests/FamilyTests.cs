@@ -70,10 +70,13 @@ namespace SybeZa.Tests
             bool created = true;
             Assert.Equal("B", Tx(doc, () => FamilyTool.GetFamilySymbol(doc, "E1Beam.rfa", "B", true, out created)).Name);
             Assert.False(created);
+            Assert.Null(FamilyTool.GetFamilySymbol(doc, "E1Beam", "C", false, out created));
+            Assert.False(created || doc.IsModifiable);
             Assert.True(FamilyTool.isSystemFamilyExists(doc, "E1Beam"));
             Assert.Equal("A", FamilyTool.FindSystemFamily(doc, "E1Beam").Name);
             Assert.Equal(new[] { "A", "B" }, FamilyTool.GetAllFamilyTypes(doc.EditFamily(fam)).Select(t => t.Name));
             Assert.Empty(FamilyTool.GetAllFamilyTypes(doc));
+            Assert.Equal(ViewFamily.FloorPlan, FamilyTool.LoadViewFamilyTypeOfSystemFamily(doc, "Floor Plan").ViewFamily);
 
             var concrete = (Material)doc.GetElement(Tx(doc, () => Material.Create(doc, "Concrete - Cast")));
             concrete.MaterialClass = "Concrete";
@@ -95,8 +98,9 @@ namespace SybeZa.Tests
 
             Assert.Equal(placed, FamilyTool.GetAllInstance(doc, fam).OrderBy(i => i.Id));
             Assert.Equal(placed.Take(2), FamilyTool.GetAllInstance(a, doc).OrderBy(i => i.Id));
-            // By name: an instance's name is its type's.
-            Assert.Equal(3, FamilyTool.GetAllInstance(doc, "A").Count);
+            // By the family's name, not the type's.
+            Assert.Equal(placed, FamilyTool.GetAllInstance(doc, "E2Door").OrderBy(i => i.Id));
+            Assert.Empty(FamilyTool.GetAllInstance(doc, "A"));
         }
 
         [Fact]
@@ -112,9 +116,12 @@ namespace SybeZa.Tests
 
             string col = Rfa(Tmp, "P_E3Col", "C1", "C2");
             Assert.Equal(col, FamilyTool.UpgradeFileIfNeed(doc.Application, col));
+            FamilySymbol c1 = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C1", col);
+            Assert.Equal("E3Col", c1.Family.Name);
+            // Again: the renamed family is reused, its inactive type activated.
             FamilySymbol c2 = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col);
-            Assert.Equal("E3Col", c2.Family.Name);
-            Assert.True(c2.IsActive);
+            Assert.True(c2.IsActive && c2.Family == c1.Family);
+            Assert.Same(c2, FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col));
 
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Tpl", "T1", "T2");
             Rfa(FilePathTool.GetProjectCommonFilePath(), "E3Tpl", "T1", "T2");
@@ -126,6 +133,13 @@ namespace SybeZa.Tests
 
             Assert.True(FamilyTool.LoadFamilyFromFamilyName(doc, Rfa(Tmp, "E3Slab", "S"), true, true, out string name));
             Assert.Equal("E3Slab", name);
+            // A type the file lacks gives the first type.
+            Rfa(FilePathTool.GetTempProjectPath(), "E3Slab", "S");
+            Assert.True(FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Slab", "T", Path.Combine(Tmp, "E3Slab.rfa")).IsActive);
+            // Inside the caller's transaction, over the loaded families.
+            Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, "E3Beam.rfa", false)));
+            Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName<FamilySymbol>(doc, "E3Post.rfa", false)));
+            Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Path.Combine(Tmp, "E3Slab.rfa"), false, false, out name)));
         }
 
         [Fact]
@@ -180,10 +194,15 @@ namespace SybeZa.Tests
             // The service keeps its file in the folder shipped next to the assembly.
 #pragma warning disable CS0618
             var service = new SharedParameterService(doc, "商船造价参数.txt");
-            service.AddSharedParamToCategory("HW", new[] { "Q1" }, BuiltInCategory.OST_Levels, false);
-            Definition q1 = doc.Application.OpenSharedParameterFile().Groups.get_Item("HW").Definitions.get_Item("Q1");
-            Assert.True(((TypeBinding)doc.ParameterBindings.get_Item(q1)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Levels)));
-            service.RemoveShareParam(new[] { "Q1" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels));
+            service.AddSharedParamToCategory("HW", new[] { "Q1", "Q2" }, BuiltInCategory.OST_Levels, false);
+            service.AddSharedParamToCategory("HW", new[] { "Q1", "Q2" }, BuiltInCategory.OST_Floors, false);
+            Definitions hw = doc.Application.OpenSharedParameterFile().Groups.get_Item("HW").Definitions;
+            Definition q1 = hw.get_Item("Q1");
+            foreach (Definition q in new[] { q1, hw.get_Item("Q2") })
+                Assert.True(((TypeBinding)doc.ParameterBindings.get_Item(q)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Levels))
+                    && ((TypeBinding)doc.ParameterBindings.get_Item(q)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Floors)));
+            service.RemoveShareParam(new[] { "Q1", "Q2" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels));
+            service.RemoveShareParam(new[] { "Q1", "Q2" }, Category.GetCategory(doc, BuiltInCategory.OST_Floors));
 #pragma warning restore CS0618
             Assert.Null(doc.ParameterBindings.get_Item(q1));
             Assert.Equal(2, doc.ParameterBindings.Size);

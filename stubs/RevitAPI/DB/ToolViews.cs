@@ -42,11 +42,11 @@ namespace Autodesk.Revit.DB
 
         partial void AddDefaults()
         {
-            new ViewFamilyType(this, ViewFamily.FloorPlan, "Floor Plan");
-            new ViewFamilyType(this, ViewFamily.CeilingPlan, "Ceiling Plan");
-            new ViewFamilyType(this, ViewFamily.ThreeDimensional, "3D View");
-            new ViewFamilyType(this, ViewFamily.Section, "Building Section");
-            new ViewFamilyType(this, ViewFamily.Elevation, "Building Elevation");
+            new ViewFamilyType(this, ViewFamily.FloorPlan, "Floor Plan") { FamilyName = "Floor Plan" };
+            new ViewFamilyType(this, ViewFamily.CeilingPlan, "Ceiling Plan") { FamilyName = "Ceiling Plan" };
+            new ViewFamilyType(this, ViewFamily.ThreeDimensional, "3D View") { FamilyName = "3D View" };
+            new ViewFamilyType(this, ViewFamily.Section, "Building Section") { FamilyName = "Section" };
+            new ViewFamilyType(this, ViewFamily.Elevation, "Building Elevation") { FamilyName = "Elevation" };
         }
 
         public View ActiveView
