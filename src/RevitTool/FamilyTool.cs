@@ -113,10 +113,10 @@ namespace SybeZa.RevitTool
         /// <returns></returns>
         public static List<FamilyInstance> GetAllInstance(Document doc, string strFamilyName)
         {
-            // This compares the instance's Name, which for family instances is the type name, with
-            // strFamilyName using an exact comparison.
+            // This compares the name of the instance's family with strFamilyName using an exact
+            // comparison.
             IEnumerable<Element> allEles = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).
-                Where(element => element.Name.Equals(strFamilyName));
+                Where(element => ((FamilyInstance)element).Symbol.Family.Name.Equals(strFamilyName));
 
             return allEles.ToList().ConvertAll(p => p as FamilyInstance);
         }
