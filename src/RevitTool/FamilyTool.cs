@@ -701,8 +701,9 @@ namespace SybeZa.RevitTool
                 string curFileFamilyName = System.IO.Path.GetFileNameWithoutExtension(strFilePath);
 
                 // The already-loaded family is reused only when its name equals the file name
-                // without extension. In every other case the method returns null.
-                if (curFileFamilyName.Equals(family.Name))
+                // without extension, trimmed after the first underscore as the load renames it. In
+                // every other case the method returns null.
+                if (curFileFamilyName.Substring(curFileFamilyName.IndexOf("_") + 1).Equals(family.Name))
                 {
                     ISet<ElementId> familySymbols = family.GetFamilySymbolIds();
                     List<FamilySymbol> reSym = null;
