@@ -730,8 +730,11 @@ namespace SybeZa.RevitTool
                         FamilySymbol symbol = reSym.First();
                         if (!symbol.IsActive)
                         {
+                            Transaction ts = new Transaction(doc);
+                            ts.Start("激活族");
                             symbol.Activate();
                             doc.Regenerate();
+                            ts.Commit();
                         }
                         return symbol;
                     }
