@@ -753,8 +753,9 @@ namespace SybeZa.RevitTool
                         }
 
                         // The type is looked up again through GetFamilySymbol, which falls back to
-                        // the first type, activated, when symbolName is not found.
-                        return GetFamilySymbol(doc, tempSymbol.Family, symbolName);
+                        // the first type, activated, when symbolName is not found (in the family
+                        // reloaded over the loaded one when the file lacks it).
+                        return GetFamilySymbol(doc, tempSymbol?.Family ?? family, symbolName);
                     }
                 }
             }
