@@ -778,7 +778,9 @@ namespace SybeZa.RevitTool
                 Autodesk.Revit.DB.Family family = null;
                 bool bFind = false;
 
-                if (isCommonFamilyExists(curDocument, familyName))
+                // An existing family is checked only outside a transaction, where EditFamily can run;
+                // inside the caller's one the file is loaded over it through MyFamilyLoadOptions.
+                if (!curDocument.IsModifiable && isCommonFamilyExists(curDocument, familyName))
                 {
                     family = getFamily(curDocument, familyName);
                     string famiPath = curDocument.EditFamily(family).PathName;
@@ -883,7 +885,9 @@ namespace SybeZa.RevitTool
 
                 foreach (string subItemFamilyName in strNeedFamilyNames)
                 {
-                    if (isCommonFamilyExists(curDocument, subItemFamilyName))
+                    // An existing family is checked only outside a transaction, where EditFamily can run;
+                    // inside the caller's one the file is loaded over it through MyFamilyLoadOptions.
+                    if (!curDocument.IsModifiable && isCommonFamilyExists(curDocument, subItemFamilyName))
                     {
                         family = getFamily(curDocument, subItemFamilyName);
                         string famiPath = curDocument.EditFamily(family).PathName;
@@ -964,7 +968,9 @@ namespace SybeZa.RevitTool
 
                 // 判断族是否被载入
 
-                if (isCommonFamilyExists(curDocument, familyName))
+                // An existing family is checked only outside a transaction, where EditFamily can run;
+                // inside the caller's one the file is loaded over it through MyFamilyLoadOptions.
+                if (!curDocument.IsModifiable && isCommonFamilyExists(curDocument, familyName))
                 {
                     family = getFamily(curDocument, familyName);
                     string famiPath = curDocument.EditFamily(family).PathName;
