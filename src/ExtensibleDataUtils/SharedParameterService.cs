@@ -186,40 +186,35 @@ namespace SybeZa.ExtensibleDataUtils
         /// <param name="bIstanceParam"></param>
         private bool BindToCategoryParam(Definition definition, Category cate ,BuiltInParameterGroup groupType , bool bIstanceParam)
         {
-            // Only the first binding in the document is looked at: Insert is used when there are
-            // no bindings yet or when that first key has the same name, otherwise ReInsert; both
-            // with the new binding.
-            var itor = _document.ParameterBindings.ForwardIterator();
+            // A definition already bound keeps its categories and gets this one as well: Insert
+            // is used when it is not bound yet, otherwise ReInsert with the widened set.
+            var oldBinding = _document.ParameterBindings.get_Item(definition) as ElementBinding;
 
             // Init the binding value.
             Binding targetBinding = null;
-            bool bParamCompare = false;
 
-            bool bFirstKey = itor.Key == null || itor.Key.Name == definition.Name;
+            var catesParam = new CategorySet();
+            if (oldBinding != null)
+            {
+                foreach (Category oldCate in oldBinding.Categories)
+                    catesParam.Insert(oldCate);
+            }
+            catesParam.Insert(cate);
             {
                 if (bIstanceParam)
                 {
-                    var catesParam = new CategorySet();
-                    catesParam.Insert(cate);
                     var instanceBinding = _document.Application.Create.NewInstanceBinding(catesParam);
-                    // Bindings are compared by reference, and a freshly created binding never
-                    // equals the stored one, so this is true whenever the branch runs.
-                    bParamCompare = bFirstKey && (itor.Key == null || !EqualityComparer<Binding>.Default.Equals(_document.ParameterBindings.get_Item(definition), instanceBinding));
                     targetBinding = instanceBinding;
                 }
                 else
                 {
-                    var catesParam = new CategorySet();
-                    catesParam.Insert(cate);
                     var typeBinding = _document.Application.Create.NewTypeBinding(catesParam);
-                    bParamCompare = bFirstKey && (itor.Key == null || !EqualityComparer<Binding>.Default.Equals(_document.ParameterBindings.get_Item(definition), typeBinding));
                     targetBinding = typeBinding;
                 }
             }
 
-            // Insert returns false when the definition is already bound; ReInsert replaces the
-            // existing binding. Every path except Insert reports true.
-            if (bParamCompare)
+            // ReInsert replaces the existing binding. Every path except Insert reports true.
+            if (oldBinding == null)
                 return _document.ParameterBindings.Insert(definition, targetBinding, groupType);
             else if (_document.ParameterBindings.ReInsert(definition, targetBinding, groupType))
                 return true;
