@@ -167,6 +167,8 @@ namespace SybeZa.Tests
             Assert.Equal(l[2].Id, l[0].GetParameterByNameAsElementId("Story Above"));
             Assert.Equal(12.0, l[0].GetParameterByNameAsDouble("Elevation"));
             Assert.Equal(new ElementId(BuiltInCategory.OST_Levels), l[1].Get_ParameterAsElementId(BuiltInParameter.ELEM_CATEGORY_PARAM));
+            // Only shared parameters are looked up by GUID; the others' empty GUID matches nothing.
+            Assert.Null(l[1].GetElementParamterValue(Guid.Empty));
 
             Assert.True(l[1].GetElementParamterValue(BuiltInParameter.LEVEL_ELEV, out RevitTool.ParameterData d));
             Assert.Equal(EParamType.eDouble_R, d.storageType);

@@ -278,7 +278,7 @@ namespace Autodesk.Revit.DB
             return p;
         }
 
-        public Parameter get_Parameter(Guid guid) => parameters.FirstOrDefault(p => p.GUID == guid);
+        public Parameter get_Parameter(Guid guid) => parameters.FirstOrDefault(p => p.IsShared && p.GUID == guid);
     }
 
     public partial class Profile
