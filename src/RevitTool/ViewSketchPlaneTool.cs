@@ -65,9 +65,9 @@ namespace SybeZa.RevitTool
 				if (!((sketchPlane == null) ? true : !sketchPlane.IsValidObject))
 				{
 					SketchPlaneState item = new SketchPlaneState(view, view.SketchPlane, view.GetIsElementHidden(sketchPlane.Id));
-					ViewSketchPlaneTool._sketchPlaneStateList.Add(item);
 					view.SketchPlane = null;
 					view.SetCategoryHidden(BuiltInCategory.OST_SketchPlanes, true);
+					ViewSketchPlaneTool._sketchPlaneStateList.Add(item);
 				}
 				else
 				{
@@ -78,8 +78,8 @@ namespace SybeZa.RevitTool
 						if (!((sketchPlane2 == null) ? true : !sketchPlane2.IsValidObject))
 						{
 							SketchPlaneState item2 = new SketchPlaneState(view, sketchPlane2, view.GetIsElementHidden(sketchPlane2.Id));
-							ViewSketchPlaneTool._sketchPlaneStateList.Add(item2);
 							view.SetCategoryHidden(BuiltInCategory.OST_SketchPlanes, true);
+							ViewSketchPlaneTool._sketchPlaneStateList.Add(item2);
 						}
 					}
 				}

@@ -284,6 +284,13 @@ namespace SybeZa.Tests
             Assert.Equal(sp, plan.SketchPlane);
             Assert.False(plan.GetCategoryHidden(new ElementId(BuiltInCategory.OST_SketchPlanes)));
             Assert.Empty(ViewSketchPlaneTool.sketchPlaneStateList);
+            // Pushed outside a transaction the view cannot change, so nothing is recorded and PopAll leaves
+            // the hidden sketch-plane category hidden.
+            Tx(doc, () => { plan.SetCategoryHidden(BuiltInCategory.OST_SketchPlanes, true); return 0; });
+            ViewSketchPlaneTool.PushViewState(plan);
+            Assert.Empty(ViewSketchPlaneTool.sketchPlaneStateList);
+            Tx(doc, () => { ViewSketchPlaneTool.PopAll(); return 0; });
+            Assert.True(plan.GetCategoryHidden(new ElementId(BuiltInCategory.OST_SketchPlanes)));
 
             var ogs = OverrideGraphicSettingsTool.SetSurfaceForegroundPatternColor(new OverrideGraphicSettings(), new Color(1, 2, 3));
             OverrideGraphicSettingsTool.SetSurfaceForegroundPatternId(ogs, sp.Id);
