@@ -75,6 +75,12 @@ namespace SybeZa.Tests
 
             var near = ElementGeometryTool.GetRelativeElements_ByBB<Wall>(doc, w1, null, 0, 6, 0, new List<BuiltInCategory> { BuiltInCategory.OST_Walls });
             Assert.Equal(w2.Id, near.Single().Id);
+
+            // A box standing on a 40 ft wall that runs straight through its search box, no wall vertex in it.
+            Wall under = NewWall(doc, level, P(0, 20), P(40, 20));
+            DirectShape column = Run(doc, () => DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel)));
+            Run(doc, () => { column.SetShape(new GeometryObject[] { Box(P(19, 19, 10), P(21, 21, 12)) }); return column; });
+            Assert.Equal(under.Id, ElementGeometryTool.GetRelativeElements_ByBB<Wall>(doc, column).Single().Id);
         }
 
         [Fact]
