@@ -436,6 +436,8 @@ namespace SybeZa.CommonFunction
                 string groupName = xml_group.GetAttribute(nameof(XYGroupBox.Name));
                 string groupID = xml_group.GetAttribute(nameof(XYGroupBox.ID));
                 XYGroupBox xyGroupBox = new XYGroupBox() { ID = groupID, Name = groupName };
+                // Added before its controls are read, so their triggers find earlier controls of it.
+                _groupBoxes.Add(xyGroupBox);
                 foreach (XmlElement control in xml_group.ChildNodes)
                 {
                     string id = control.GetAttribute(nameof(XYControl.ID));
@@ -462,7 +464,6 @@ namespace SybeZa.CommonFunction
                             break;
                     }
                 }
-                _groupBoxes.Add(xyGroupBox);
             }
         }
         private void UpdateRadioButton(XYRadioButton xYRadioButton, bool content)

@@ -1685,13 +1685,12 @@ namespace SybeZa.RevitTool
                                             {
                                                 RibbonButton ribbonButton = (RibbonButton)rowPanelItem;
 
-                                                // The matching button is disabled for both values of
-                                                // bIsEnabled. Only buttons inside row panels are
-                                                // compared; a button placed directly in the panel is
-                                                // not matched.
+                                                // The matching button follows bIsEnabled. Only buttons
+                                                // inside row panels are compared; a button placed
+                                                // directly in the panel is not matched.
                                                 if (!String.IsNullOrEmpty(curRibbonButtonId) && curRibbonButtonId.CompareTo(ribbonButton.Name) == 0)
                                                 {
-                                                    ribbonButton.IsEnabled = false;
+                                                    ribbonButton.IsEnabled = bIsEnabled;
                                                 }
                                             }
                                         }

@@ -118,6 +118,9 @@ namespace SybeZa.Tests
             Assert.False(build.IsActive);
             Assert.True(terrain.IsActive);
             Assert.False(button.IsEnabled);
+            // Enabling the other tabs again enables the button again.
+            RibbonTool.SetOtherRibbonButtonEnable("P", "Edit", true);
+            Assert.True(button.IsEnabled);
         }
 
         [Fact]
@@ -159,18 +162,23 @@ namespace SybeZa.Tests
 
         const string UiXml = @"<UIData>
   <XYGroupBox ID='g1' Name='类型'>
-    <XYListBox ID='lb' Name='类型' Enable='True' Content=''>
+    <XYListBox ID='lb' Name='类型' Enable='True' Content='m'>
       <XYListItems ID='li' Name='A' EditName='' Width='100'>
         <XYListItem ID='a' Name='A' RecomputeDirty='False' ableEdit='True' ableDelete='False' IsItem='True' IsDefault='True' />
       </XYListItems>
     </XYListBox>
-    <XYCheckBox ID='cb' Name='显示' Enable='True' Content='True'><Items /></XYCheckBox>
+    <XYCheckBox ID='cb' Name='显示' Enable='True' Content='True'><Items><ActionData actionType='DN' data='lb' reCompute='' /></Items></XYCheckBox>
   </XYGroupBox>
   <XYGroupBox ID='g2' Name='尺寸'>
     <XYTextBox ID='tb' Name='长度' Enable='False' Content='100' RecomputeDirty='False'>
       <ActionData actionType='EN' data='lb' reCompute='reCompute' />
     </XYTextBox>
     <XYTextBox ID='w' Name='宽度' Enable='True' Content='50' RecomputeDirty='False' />
+    <XYRadioButtonGroup ID='rg' Name='方向' Enable='True' Content=''>
+      <XYRadioButton ID='r1' Name='横' Height='20' Width='40' Alignment='Left'><Items IsChecked='False'><ActionData actionType='EN' data='w' reCompute='' /></Items></XYRadioButton>
+      <XYRadioButton ID='r2' Name='竖' Height='20' Width='40' Alignment='Left'><Items IsChecked='True'><ActionData actionType='DN' data='w' reCompute='' /></Items></XYRadioButton>
+    </XYRadioButtonGroup>
+    <XYImage ID='img' Name='图' Enable='True' Content='a.png'><Item ID='i1' Name='上' Width='10' Height='20' IsDefault='True' /></XYImage>
   </XYGroupBox>
 </UIData>";
 
@@ -197,6 +205,17 @@ namespace SybeZa.Tests
             Assert.True(trigger.reCompute);
             Assert.False(saved.GetXYControlByID("tb").Enable);
             Assert.Equal("50", ((XYTextBox)saved.GetXYControlByID("w")).Content);
+            Assert.Equal("m", list.Content);
+            var check = Assert.IsType<XYCheckBox>(saved.GetXYControlByID("cb"));
+            Assert.Equal(new[] { "显示", "True", "True" }, new[] { check.Name, check.Enable.ToString(), check.Content });
+            Assert.Equal(ActionType.DN, check.Items[0].ActionData[0].actionType);
+            Assert.Same(list, check.Items[0].ActionData[0].data);
+            var radios = ((XYRadioButtonGroup)saved.GetXYControlByID("rg")).Controls.Cast<XYRadioButton>().ToList();
+            Assert.Equal(new[] { false, true }, radios.Select(r => r.IsChecked));
+            Assert.All(radios, r => Assert.Same(saved.GetXYControlByID("w"), r.Items[0].ActionData[0].data));
+            var image = (XYImage)saved.GetXYControlByID("img");
+            Assert.Equal("a.png", image.Content);
+            Assert.Equal("上", image.Items[0].Name);
             Directory.Delete(dir, true);
         }
 
@@ -220,6 +239,8 @@ namespace SybeZa.Tests
             // The check box's state is a bool, ready for the page; an EN trigger aimed at a plain
             // control does not stop the search for later ids.
             Assert.True(ui.GetXYControlByID("cb").DefaultContent is bool isChecked && isChecked);
+            // A trigger finds an earlier control of its own group.
+            Assert.Same(ui.GetXYControlByID("lb"), ui.GetXYControlByID("cb").Items[0].ActionData[0].data);
             Assert.Null(ui.GetXYControlByID("missing"));
         }
 
