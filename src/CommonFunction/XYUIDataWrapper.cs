@@ -861,11 +861,9 @@ namespace SybeZa.CommonFunction
             xml_radioButton.SetAttribute(nameof(xYRadioButton.Width), xYRadioButton.Width.ToString());
             xml_radioButton.SetAttribute(nameof(xYRadioButton.Alignment), xYRadioButton.Alignment);
             xml_group.AppendChild(xml_radioButton);
-            XmlElement xml_item = doc.CreateElement(nameof(XYListItem));
-            // The attribute named reCompute holds the item's RecomputeDirty, and the element is
-            // XYListItem, not "Items", so ReadRadioButtonGroup does not read it back the same way.
-            xml_item.SetAttribute(nameof(ActionData.reCompute), xYRadioButton.Items[0].RecomputeDirty.ToString());
-            xml_item.SetAttribute("IsDefault", xYRadioButton.Items[0].IsDefault.ToString());
+            // ReadRadioButtonGroup reads IsChecked and the triggers from a first child named Items.
+            XmlElement xml_item = doc.CreateElement("Items");
+            xml_item.SetAttribute(nameof(xYRadioButton.IsChecked), xYRadioButton.IsChecked.ToString());
             xml_radioButton.AppendChild(xml_item);
             foreach (ActionData actionData in xYRadioButton.Items[0].ActionData)
             {
@@ -874,19 +872,19 @@ namespace SybeZa.CommonFunction
         }
         private void WriteCheckBox(XYCheckBox xYCheckBox, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_item = doc.CreateElement(nameof(XYListItem));
-            xml_item.SetAttribute(nameof(ActionData.reCompute), xYCheckBox.Items[0].RecomputeDirty.ToString());
-            xml_item.SetAttribute("IsDefault", xYCheckBox.Items[0].IsDefault.ToString());
+            XmlElement xml_checkBox = doc.CreateElement(nameof(XYCheckBox));
+            xml_checkBox.SetAttribute(nameof(xYCheckBox.ID), xYCheckBox.ID);
+            xml_checkBox.SetAttribute(nameof(xYCheckBox.Name), xYCheckBox.Name);
+            xml_checkBox.SetAttribute(nameof(xYCheckBox.Enable), xYCheckBox.Enable.ToString());
+            xml_checkBox.SetAttribute(nameof(xYCheckBox.Content), xYCheckBox.Content);
+            // ReadCheckBox needs a first child named Items holding the triggers, even when empty.
+            XmlElement xml_item = doc.CreateElement("Items");
             foreach (ActionData actionData in xYCheckBox.Items[0].ActionData)
             {
                 WriteTriger(actionData, xml_item, doc);
             }
-
-            // A check box with no triggers writes nothing, and its own ID, Enable and Content are
-            // never written.
-            if (xml_item.HasChildNodes)
-                xml_group.AppendChild(xml_item);
-            return;
+            xml_checkBox.AppendChild(xml_item);
+            xml_group.AppendChild(xml_checkBox);
         }
 
         private void WriteRadioButtonGroup(XYRadioButtonGroup xYRadioButtonGroup, XmlElement xml_group, XmlDocument doc)
@@ -907,6 +905,7 @@ namespace SybeZa.CommonFunction
             xml_listbox.SetAttribute(nameof(xYListBox.ID), xYListBox.ID);
             xml_listbox.SetAttribute(nameof(xYListBox.Name), xYListBox.Name);
             xml_listbox.SetAttribute(nameof(xYListBox.Enable), xYListBox.Enable.ToString());
+            xml_listbox.SetAttribute(nameof(xYListBox.Content), xYListBox.Content);
             WriteListItems(xYListBox.Items, xml_listbox, doc);
             xml_group.AppendChild(xml_listbox);
 
@@ -1016,13 +1015,14 @@ namespace SybeZa.CommonFunction
             xml_listbox.SetAttribute(nameof(xYImage.ID), xYImage.ID);
             xml_listbox.SetAttribute(nameof(xYImage.Name), xYImage.Name);
             xml_listbox.SetAttribute(nameof(xYImage.Enable), xYImage.Enable.ToString());
+            xml_listbox.SetAttribute(nameof(xYImage.Content), xYImage.Content);
             xml_listbox.SetAttribute(nameof(xYImage.DefaultContent), xYImage.DefaultContent.ToString());
             foreach (XYListItem items in xYImage.Items)
             {
-                // Items are written as XYImageItems without Name, while ReadImage needs Name,
-                // Width, Height and IsDefault on each child.
+                // Each item carries the Name, ID, Width, Height and IsDefault that ReadImage reads.
                 XmlElement xmlElement = doc.CreateElement(nameof(XYImage) + "Items");
                 xmlElement.SetAttribute(nameof(items.ID), items.ID);
+                xmlElement.SetAttribute(nameof(items.Name), items.Name);
                 xmlElement.SetAttribute(nameof(items.Width), ((XYListItem)items).Width.ToString());
                 xmlElement.SetAttribute(nameof(items.Height), ((XYListItem)items).Height.ToString());
                 xmlElement.SetAttribute("IsDefault", ((XYListItem)items).IsDefault.ToString());
