@@ -43,6 +43,10 @@ namespace SybeZa.RevitTool
             if (_btn == null) return false;
             try
             {
+                // As SetRibbonButtonImage: both images from Config.DllPath; a missing file throws.
+                _btn.Image       = NewBitmapImage(Config.DllPath, imageName);
+                _btn.LargeImage  = NewBitmapImage(Config.DllPath, imageName);
+                _btn.IsSyncImage = true;
                 return true;
             }
             catch (Exception ex)
