@@ -644,8 +644,8 @@ namespace SybeZa.RevitTool
 
             foreach (RibbonItem x in ribbonList)
             {
-                // Anything that is not a push button is handled as a combo box, which is the only
-                // other kind CreateRibbonItem produces.
+                // Anything that is not a push button is handled as a combo box; a group entry's
+                // pulldown is none, so it fails here and the catch shows its message.
                 PushButton p = x as PushButton;
                 if (p == null)
                 {
@@ -726,10 +726,15 @@ namespace SybeZa.RevitTool
             HWCommandInfo info = items[v];
 
             // Only the exact, case-sensitive Type "Push" makes a push button. Any other value,
-            // null included, makes a combo box. A v past the end of the list throws.
+            // null included, makes a pulldown named after the Group when the entry has CommandInfos,
+            // else a combo box. A v past the end of the list throws.
             if (info.Type == "Push")
             {
                 return NewPushButtonData(info.Name, info.Text, info.AssemblyPath, info.ClassName, info.Image);
+            }
+            if (info.CommandInfos != null)
+            {
+                return new PulldownButtonData(info.Group, info.Group);
             }
 
             ComboBoxData comboBoxData = new ComboBoxData(info.Name);

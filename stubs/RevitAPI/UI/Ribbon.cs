@@ -40,6 +40,11 @@ namespace Autodesk.Revit.UI
         public SplitButtonData(string name, string text) { Name = name; Text = text; }
     }
 
+    public partial class PulldownButtonData : RibbonItemData
+    {
+        public PulldownButtonData(string name, string text) { Name = name; Text = text; }
+    }
+
     public partial class ComboBoxData : RibbonItemData
     {
         public ComboBoxData(string name) { Name = name; }
@@ -79,6 +84,7 @@ namespace Autodesk.Revit.UI
                 case ToggleButtonData t: item = new ToggleButton { AssemblyName = t.AssemblyName, ClassName = t.ClassName }; break;
                 case PushButtonData p: item = new PushButton { AssemblyName = p.AssemblyName, ClassName = p.ClassName }; break;
                 case SplitButtonData _: item = new SplitButton(); break;
+                case PulldownButtonData _: item = new PulldownButton(); break;
                 case ComboBoxData _: item = new ComboBox(); break;
                 case RadioButtonGroupData _: item = new RadioButtonGroup(); break;
                 default: item = new RibbonItem(); break;
