@@ -167,6 +167,8 @@ namespace SybeZa.Tests
             Assert.Equal(l[2].Id, l[0].GetParameterByNameAsElementId("Story Above"));
             Assert.Equal(12.0, l[0].GetParameterByNameAsDouble("Elevation"));
             Assert.Equal(new ElementId(BuiltInCategory.OST_Levels), l[1].Get_ParameterAsElementId(BuiltInParameter.ELEM_CATEGORY_PARAM));
+            // Only shared parameters are looked up by GUID; the others' empty GUID matches nothing.
+            Assert.Null(l[1].GetElementParamterValue(Guid.Empty));
 
             Assert.True(l[1].GetElementParamterValue(BuiltInParameter.LEVEL_ELEV, out RevitTool.ParameterData d));
             Assert.Equal(EParamType.eDouble_R, d.storageType);
@@ -282,6 +284,13 @@ namespace SybeZa.Tests
             Assert.Equal(sp, plan.SketchPlane);
             Assert.False(plan.GetCategoryHidden(new ElementId(BuiltInCategory.OST_SketchPlanes)));
             Assert.Empty(ViewSketchPlaneTool.sketchPlaneStateList);
+            // Pushed outside a transaction the view cannot change, so nothing is recorded and PopAll leaves
+            // the hidden sketch-plane category hidden.
+            Tx(doc, () => { plan.SetCategoryHidden(BuiltInCategory.OST_SketchPlanes, true); return 0; });
+            ViewSketchPlaneTool.PushViewState(plan);
+            Assert.Empty(ViewSketchPlaneTool.sketchPlaneStateList);
+            Tx(doc, () => { ViewSketchPlaneTool.PopAll(); return 0; });
+            Assert.True(plan.GetCategoryHidden(new ElementId(BuiltInCategory.OST_SketchPlanes)));
 
             var ogs = OverrideGraphicSettingsTool.SetSurfaceForegroundPatternColor(new OverrideGraphicSettings(), new Color(1, 2, 3));
             OverrideGraphicSettingsTool.SetSurfaceForegroundPatternId(ogs, sp.Id);
