@@ -95,9 +95,10 @@ namespace SybeZa.Algorithm
                 var nexUnit = curveUnits[(i + 1) % curveUnits.Count]; //因为单一平面环，最后一个肯定和第一个相接
 
                 XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
-                var isOverlap = CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
+                // Where the next curve is not met (a collinear neighbour), curEndPt stays this curve's
+                // own end; the curve still starts at the previous curve's end below.
+                CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
 
-                if (isOverlap)
                 {
                     //和下一个的startpoint相等
                     if (curUnit.m_OffsetedCurve is Line)
@@ -161,10 +162,6 @@ namespace SybeZa.Algorithm
                         }
                     }
                 }
-                else
-                {
-                    newCurves.Add(curUnit.m_OffsetedCurve); //增加一个新的切线
-                }
             }
 
             return newCurves;
@@ -189,9 +186,10 @@ namespace SybeZa.Algorithm
                 var nexUnit = curveUnits[(i + 1) % curveUnits.Count]; //因为单一平面环，最后一个肯定和第一个相接
 
                 XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
-                var isOverlap = CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
+                // Where the next curve is not met (a collinear neighbour), curEndPt stays this curve's
+                // own end; the curve still starts at the previous curve's end below.
+                CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
 
-                if (isOverlap)
                 {
                     //和下一个的startpoint相等
                     if (curUnit.m_OffsetedCurve is Line)
@@ -252,10 +250,6 @@ namespace SybeZa.Algorithm
                             newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                         }
                     }
-                }
-                else
-                {
-                    newCurves.Add(curUnit.m_OffsetedCurve); //增加一个新的切线
                 }
             }
 

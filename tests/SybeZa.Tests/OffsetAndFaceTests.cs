@@ -73,6 +73,12 @@ namespace SybeZa.Tests
                 Assert.Equal(68.49, CurveLoopTool.CalCulateArea(CurveLoop.Create(loop.ToList())), 2);
             }
             Assert.Equal(-1, OffsetCurveLoop2.doubleCmp(-5));
+
+            // A side drawn in two pieces (the loop's first and last curves): the offset stays closed, 4×4.
+            var split = Polygon(P(1, 0), P(2, 0), P(2, 2), P(0, 2), P(0, 0));
+            result = new CurveLoop();
+            Assert.True(OffsetCurveLoop2.Run(null, XYZ.BasisZ, split, Enumerable.Repeat(1.0, 5).ToList(), true, ref error, ref result) && !result.IsOpen());
+            Assert.Equal(16, CurveLoopTool.CalCulateArea(CurveLoop.Create(OffsetCurveLoop2.OffsetWithLength(null, XYZ.BasisZ, split, Enumerable.Repeat(1.0, 5).ToList(), true))), 9);
         }
 
         [Fact]
