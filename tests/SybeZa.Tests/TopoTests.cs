@@ -48,6 +48,8 @@ namespace SybeZa.Tests
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square.Cast<Line>().ToList(), doc)));
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square, doc)));
+            // A profile whose first side is drawn in two pieces is drawn whole.
+            Assert.Equal(5, Draw(doc => HWUtils.DrawModelCurve(Poly(P(0, 0), P(1, 0), P(2, 0), P(2, 2), P(0, 2)), doc)));
         }
 
         [Fact]

@@ -26,9 +26,9 @@ namespace SybeZa.Algorithm.Topo
         [MethodImpl(MethodImplOptions.NoInlining)]
         static public void DrawModelCurve(List<TLine> lines, Document doc)
         {
-            // The plane normal comes from the endpoints of the first two lines, so the list needs
-            // at least two lines, or lines[1] throws.
-            TXYZ dirZ = (lines[1].GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(lines[1].GetEndPoint(0) - lines[0].GetEndPoint(0)).Normalize();
+            // The plane normal comes from the first line's start and the first later line not in
+            // line with it.
+            TXYZ dirZ = lines.Skip(1).Select(l => (l.GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - lines[0].GetEndPoint(0))).First(n => !n.IsZeroLength()).Normalize();
 
             lines.RemoveAll(l =>
             {
@@ -115,9 +115,9 @@ namespace SybeZa.Algorithm.Topo
                 Curve2Lines(curve, newLines);
             }
 
-            // The plane is built from the first two lines (chords of arcs included), as for a
-            // list of lines.
-            XYZ normal = (newLines[1].GetEndPoint(1) - newLines[0].GetEndPoint(0)).CrossProduct(newLines[1].GetEndPoint(0) - newLines[0].GetEndPoint(0)).Normalize();
+            // The plane is built from the first line's start and the first later line (chords of
+            // arcs included) not in line with it.
+            XYZ normal = newLines.Skip(1).Select(l => (l.GetEndPoint(1) - newLines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - newLines[0].GetEndPoint(0))).First(n => !n.IsZeroLength()).Normalize();
             XYZ point = newLines[0].GetEndPoint(0);
             Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(normal, point));
             // The original curves are drawn on the plane, not the tessellated lines.
