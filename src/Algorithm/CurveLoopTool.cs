@@ -266,7 +266,7 @@ namespace SybeZa.Algorithm
             var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
             var curveList = new List<Curve>();
 
-            var isInitMin = 0.0;
+            var isInitMin = MainCurve.GetEndParameter(0);
             var isInitMax = 0 + MainCurve.GetEndParameter(1);
             // Zero-width sentinels at both ends let the loop find uncovered pieces at the start
             // and the end of the curve.

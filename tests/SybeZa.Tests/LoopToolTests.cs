@@ -72,6 +72,7 @@ namespace SybeZa.Tests
             Assert.True(CurveLoopOverlapData.IsSameCurveLoop(quarterDisc(), quarterDisc()));
             var lone = new CurveOverLapData(Arc.Create(P(11, 0), P(10, 1), P(10 + Math.Sqrt(0.5), Math.Sqrt(0.5))));
             Assert.Equal(Math.PI / 2, lone.GetNotOverLapCurveList().Single().Length, 6);
+            Assert.Equal(2, new CurveOverLapData(Arc.Create(P(0, 0), 2, 1, 2, XYZ.BasisX, XYZ.BasisY)).GetNotOverLapCurveList().Single().Length, 6);
             // A piece of an arc covers only that piece: 45°–69° of a 0°–90° arc, then 60°–120°.
             var quarter = new CurveOverLapData(quarterDisc().ElementAt(1));
             Assert.True(quarter.TryProcessCurve(Arc.Create(P(Math.Sqrt(0.5), Math.Sqrt(0.5)), P(Math.Cos(1.2), Math.Sin(1.2)), P(Math.Cos(1), Math.Sin(1)))) && !quarter.IsFull);
