@@ -167,6 +167,12 @@ namespace SybeZa.Algorithm
                     var cosA0 = startPoint.DotProduct(endPoint);
                     var cosA1 = startPoint.DotProduct(arcStartPoint);
                     var cosA2 = startPoint.DotProduct(arcEndPoint);
+                    // An arc running the other way counts only when reverse overlap counts.
+                    if (IsCareResverseOverLap == false &&
+                        arc0.Normal.DotProduct(arc1.Normal).IsEqual_double(1) == false)
+                    {
+                        return false;
+                    }
                     //完全覆盖 (this arc's ends and middle all lie on the other arc)
                     if (new[] { arc0.GetEndPoint(0), arc0.Evaluate(0.5, true), arc0.GetEndPoint(1) }.All(p => arc1.Distance(p) < 1e-4))
                     {
@@ -180,11 +186,6 @@ namespace SybeZa.Algorithm
                         // arcs, taken as this arc's parameters.
                         var shared = new[] { arc1.GetEndPoint(0), arc1.GetEndPoint(1), arc0.GetEndPoint(0), arc0.GetEndPoint(1) }
                             .Where(p => arc0.Distance(p) < 1e-4 && arc1.Distance(p) < 1e-4).Select(p => arc0.Project(p).Parameter).ToList();
-                        if (IsCareResverseOverLap == false &&
-                            arc0.Normal.DotProduct(arc1.Normal).IsEqual_double(1) == false)
-                        {
-                            return false;
-                        }
                         if (shared.Count < 2 || shared.Max() - shared.Min() < 1e-6)
                         {
                             return false;

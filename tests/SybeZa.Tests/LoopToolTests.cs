@@ -70,6 +70,8 @@ namespace SybeZa.Tests
             var arcData = new CurveOverLapData(quarterDisc().ElementAt(1));
             Assert.True(arcData.TryProcessCurve(quarterDisc().ElementAt(1)) && arcData.IsFull);
             Assert.True(CurveLoopOverlapData.IsSameCurveLoop(quarterDisc(), quarterDisc()));
+            Arc upper = Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), lower = Arc.Create(P(-1, 0), P(1, 0), P(0, -1));
+            Assert.False(CurveLoopOverlapData.IsSameCurveLoop(CurveLoop.Create(new List<Curve> { upper, lower }), CurveLoop.Create(new List<Curve> { lower.CreateReversed(), upper.CreateReversed() })));
             var lone = new CurveOverLapData(Arc.Create(P(11, 0), P(10, 1), P(10 + Math.Sqrt(0.5), Math.Sqrt(0.5))));
             Assert.Equal(Math.PI / 2, lone.GetNotOverLapCurveList().Single().Length, 6);
             Assert.Equal(2, new CurveOverLapData(Arc.Create(P(0, 0), 2, 1, 2, XYZ.BasisX, XYZ.BasisY)).GetNotOverLapCurveList().Single().Length, 6);
