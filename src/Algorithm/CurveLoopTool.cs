@@ -238,6 +238,8 @@ namespace SybeZa.Algorithm
             }
 
             this.Length = maxValue - minValue;
+            // Full also when the recorded regions together leave nothing of the curve uncovered.
+            IsFull = IsFull || GetNotOverLapCurveList().Count == 0;
         }
 
         public List<Curve> GetOverLapCurveList()

@@ -38,6 +38,13 @@ namespace SybeZa.Tests
             reversed.TryProcessCurveLoop(Poly(P(0, 0), P(0, 2), P(2, 2), P(2, 0)));
             Assert.Empty(reversed.GetNotOverLapCurveList());
             AssertSegment(data.GetOverLapCurveList().Single(), P(2, 0), P(2, 1));
+            // Every edge covered by a longer edge of a neighbour: the loop is full.
+            var middle = new CurveLoopOverlapData(square);
+            foreach (CurveLoop n in new[] { Poly(P(2, -1), P(4, -1), P(4, 3), P(2, 3)), Poly(P(-2, -1), P(0, -1), P(0, 3), P(-2, 3)), Poly(P(-1, 2), P(3, 2), P(3, 4), P(-1, 4)), Poly(P(-1, -2), P(3, -2), P(3, 0), P(-1, 0)) })
+                middle.TryProcessCurveLoop(n);
+            middle.ReCalculateOverlapLength();
+            middle.UpdateData();
+            Assert.True(middle.IsFull && middle.GetNotOverLapCurveList().Count == 0);
 
             // The covered pieces, on this loop's edges and in their direction.
             var big = new CurveLoopOverlapData(Poly(P(0, 0), P(4, 0), P(4, 4), P(0, 4)));
