@@ -46,6 +46,7 @@ namespace SybeZa.Tests
             Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 1)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
             var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
+            Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { hole, Edges(square) }).Single());
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square.Cast<Line>().ToList(), doc)));
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square, doc)));
             // A profile whose first side is drawn in two pieces is drawn whole.

@@ -369,8 +369,8 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Each loop is taken with the loops it contains, and the inner loops of that group are
-        /// returned (RootInnerLoop).
+        /// Each loop is taken first, with the loops it contains after it, and the inner loops of
+        /// that group are returned (RootInnerLoop).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<TopoEdge>> GetMaxLoopInnerEdges(List<List<TopoEdge>> loops)
@@ -379,7 +379,7 @@ namespace SybeZa.Algorithm.Topo
             List<List<TopoEdge>> outLoops = new List<List<TopoEdge>>();
             foreach (List<TopoEdge> edges in loops)
             {
-                entity = new LoopEntity(loops.FindAll(s => s == edges || TopoCommon.OutLoopContainsInnerLoop(edges, s)));
+                entity = new LoopEntity(new List<List<TopoEdge>> { edges }.Concat(loops.FindAll(s => s != edges && TopoCommon.OutLoopContainsInnerLoop(edges, s))).ToList());
                 entity.CalculateEntityBlock();
                 if (entity.RootInnerLoop != null)
                 {
