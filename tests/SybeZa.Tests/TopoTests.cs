@@ -41,6 +41,8 @@ namespace SybeZa.Tests
             Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
             Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
             Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);
+            // Two rectangles crossing as a plus: the outline of both, 12 edges.
+            Assert.Equal(12, HWUtils.MakeSrcMaxLoop(Poly(P(0, 2), P(6, 2), P(6, 4), P(0, 4)).Concat(Poly(P(2, 0), P(4, 0), P(4, 6), P(2, 6))).ToList()).Count);
             // An open chain is closed by MinProfile in the frame of its first line and point3.
             var loop = HWUtils.MakeStructureMinLoop(square.Take(3).ToList(), P(0, 1)).Single();
             Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 1)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));

@@ -146,8 +146,9 @@ namespace SybeZa.Algorithm.Topo
         {
             List<TLine> outLine = new List<TLine>();
             // Each line is cut where another line ends on it (a junction that merged collinear
-            // pieces hide), so the walk can turn there.
-            List<XYZ> ends = lines.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).ToList();
+            // pieces hide) or crosses it, so the walk can turn there.
+            List<XYZ> ends = lines.SelectMany(l => new[] { l.GetEndPoint(0), l.GetEndPoint(1) }).Concat(lines.SelectMany(a => lines.Select(b =>
+                a.Intersect(b, out IntersectionResultArray r) == SetComparisonResult.Overlap ? r.get_Item(0).XYZPoint : null)).Where(p => p != null)).ToList();
             lines = lines.SelectMany(l =>
             {
                 List<XYZ> cuts = new List<XYZ>();
