@@ -80,9 +80,10 @@ namespace HWDxf
             Curve curve = dg.AsCurve();
 
             IList<XYZ> xyzs = curve.Tessellate();
-            // An open curve with n tessellated points gives n-1 segments; a cyclic one also gets a
-            // closing segment from the last point back to the first, giving n.
-            if (!curve.IsCyclic)
+            // A bound curve with n tessellated points gives n-1 segments (a bound arc is cyclic too,
+            // so IsCyclic would close it with a chord); a closed unbound one also gets a closing
+            // segment from the last point back to the first, giving n.
+            if (curve.IsBound)
             {
                 for (int i = 0; i < xyzs.Count - 1; i++)
                 {
@@ -123,7 +124,7 @@ namespace HWDxf
                 Curve curve = item.AsCurve();
 
                 IList<XYZ> xyzs = curve.Tessellate();
-                if (!curve.IsCyclic)
+                if (curve.IsBound)
                 {
                     for (int i = 0; i < xyzs.Count - 1; i++)
                     {
@@ -183,7 +184,7 @@ namespace HWDxf
                     Curve curve = item.AsCurve();
 
                     IList<XYZ> xyzs = curve.Tessellate();
-                    if (!curve.IsCyclic)
+                    if (curve.IsBound)
                     {
                         for (int i = 0; i < xyzs.Count - 1; i++)
                         {
@@ -255,7 +256,7 @@ namespace HWDxf
             else
             {
                 IList<XYZ> xyzs = cv.Tessellate();
-                if (!cv.IsCyclic)
+                if (cv.IsBound)
                 {
                     for (int i = 0; i < xyzs.Count - 1; i++)
                     {
@@ -562,7 +563,7 @@ namespace HWDxf
                         Curve curve = item.AsCurve();
 
                         IList<XYZ> xyzs = curve.Tessellate();
-                        if (!curve.IsCyclic)
+                        if (curve.IsBound)
                         {
                             for (int i = 0; i < xyzs.Count - 1; i++)
                             {

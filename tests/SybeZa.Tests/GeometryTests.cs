@@ -234,6 +234,8 @@ namespace SybeZa.Tests
             int arc = Array.IndexOf(lines, "ARC");
             Assert.Equal("304.8", lines[Array.IndexOf(lines, "40", arc) + 1]);
             Assert.Contains("TEXT", lines);
+            var cylinder = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Curve> { Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), Arc.Create(P(-1, 0), P(1, 0), P(0, -1)) }) }, XYZ.BasisZ, 1);
+            Assert.DoesNotContain(dxfTool.ExcactGeometryFromSolid(cylinder), l => l.Length > 1.5);
         }
     }
 }
