@@ -139,6 +139,7 @@ namespace SybeZa.Tests
             CurveLoop rebuilt = stored.GetCurveLoop(XYZ.Zero, Transform.Identity);
             Assert.True(P(2, 0).IsAlmostEqualTo(rebuilt.First().GetEndPoint(1)));
             Assert.IsType<Arc>(rebuilt.Last());
+            Assert.Equal(ECurve.eArc, stored.curves.Last().eCurve);
             Assert.Equal(new GalmeRixform(Transform.CreateTranslation(P(5, 0))), new GalmeRixform(Transform.Identity));
         }
 

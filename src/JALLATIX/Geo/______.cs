@@ -125,13 +125,13 @@ namespace JALLATIX.Geo
         /// </summary>
         /// <param name="spt"></param>
         /// <param name="ept"></param>
-        public HWArc(XYZ spt, XYZ ept, XYZ midPt)
+        public HWArc(XYZ spt, XYZ ept, XYZ midPt) : base(ECurve.eArc)
         {
             this.spt = new HWXYZ(spt);
             this.ept = new HWXYZ(ept);
             this.midPt = new HWXYZ(midPt);
         }
-        public HWArc(HWXYZ spt, HWXYZ ept, HWXYZ midPt)
+        public HWArc(HWXYZ spt, HWXYZ ept, HWXYZ midPt) : base(ECurve.eArc)
         {
             this.spt = new HWXYZ(spt);
             this.ept = new HWXYZ(ept);
