@@ -61,6 +61,7 @@ namespace HWDxf
             double y = ToMM(point.Y);
             double z = ToMM(point.Z);
             netDxf.Entities.Text my_text = new netDxf.Entities.Text(text, new Vector2(x, y), height);
+            my_text.Color = default_color;
             _doc.Entities.Add(my_text);
         }
         /// <summary>

@@ -234,7 +234,7 @@ namespace SybeZa.Tests
             Assert.Equal("304.8", lines[Array.IndexOf(lines, "10", vertex) + 1]);
             int arc = Array.IndexOf(lines, "ARC");
             Assert.Equal("304.8", lines[Array.IndexOf(lines, "40", arc) + 1]);
-            Assert.Contains("TEXT", lines);
+            Assert.Equal(new[] { "62", "1" }, lines.Skip(Array.IndexOf(lines, "TEXT") + 3).Take(2));
             var cylinder = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Curve> { Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), Arc.Create(P(-1, 0), P(1, 0), P(0, -1)) }) }, XYZ.BasisZ, 1);
             Assert.DoesNotContain(dxfTool.ExcactGeometryFromSolid(cylinder), l => l.Length > 1.5);
         }
