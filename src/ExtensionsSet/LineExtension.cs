@@ -132,17 +132,17 @@ namespace SybeZa.ExtensionsSet
             Line l1 = Line.CreateBound(src.GetEndPoint(0),
                           src.GetEndPoint(1));
 
-            // The start of des is dropped onto src, and ls runs from that foot back to the start
-            // of des.
-            XYZ pt = des.GetEndPoint(0).Project(src).XYZPoint;
-            Line ls = Line.CreateBound(pt, des.GetEndPoint(0));
-
             Line l2 = Line.CreateBound(des.GetEndPoint(0),
                           des.GetEndPoint(1));
             // Only parallel, non-colinear pairs give a projection result; every other pair returns
             // XYZ.Zero as the no-result value.
             if (!l1.IsParallel(l2, tol.tol_vec)) { return XYZ.Zero; }
             if (l1.IsColinearTo(l2, tol.tol_vec)) { return XYZ.Zero; }
+
+            // The start of des is dropped onto src, and ls runs from that foot back to the start
+            // of des.
+            XYZ pt = des.GetEndPoint(0).Project(src).XYZPoint;
+            Line ls = Line.CreateBound(pt, des.GetEndPoint(0));
             // This branch covers a foot off the segment beyond tolerance, or a foot landing
             // exactly on the start parameter.
             if (l1.Project(pt).Distance > tol.tol_pnt || l1.Project(pt).Parameter == 0.0)

@@ -108,6 +108,7 @@ namespace SybeZa.Tests
             Assert.True(P(0, 0).IsAlmostEqualTo(xAxis.IntersectWith(Line.CreateBound(P(0, -1), P(0, 1)))));
             Assert.False(xAxis.IsColinearTo(Line.CreateBound(P(-1, 1), P(1, 1)), 1e-6));
             Assert.True(xAxis.IsOn(P(0.5, 0), 1e-9));
+            Assert.True(XYZ.Zero.IsAlmostEqualTo(xAxis.ProjectIntersect(Line.CreateBound(P(0.2, 0), P(0.6, 0)), new ExtensionTol())));
             Assert.Equal(1, xAxis.GetOffsetLine(XYZ.BasisY).GetEndPoint(0).Y, 9);
             Assert.Equal(3, xAxis.Distance(Line.CreateBound(P(-1, 3), P(1, 3))), 9);
             Assert.Equal(0, xAxis.Distance(Line.CreateBound(P(0, -1), P(0, 1))), 9);
