@@ -231,10 +231,6 @@ namespace SybeZa.ExtensionsSet
                 LeftLine = line.GetOffsetLine(transD + transH);
 
                 RightLine = line.GetOffsetLine((transD + transH).Negate());
-
-                startLine = line.GetOffsetLine(line.Direction.Multiply(-height / 2));
-
-                endLine = line.GetOffsetLine(line.Direction.Multiply(height / 2));
             }
             else
             {

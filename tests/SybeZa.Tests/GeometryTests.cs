@@ -121,6 +121,8 @@ namespace SybeZa.Tests
             Assert.True(box.MinimumPoint.IsAlmostEqualTo(P(-Math.Sqrt(0.5), -Math.Sqrt(0.5), -1)) && box.MaximumPoint.IsAlmostEqualTo(P(10 + Math.Sqrt(0.5), 10 + Math.Sqrt(0.5), 3)));
             box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(2, 4);
             Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(4, 2, 10)));
+            box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(1, 2);
+            Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(2, 1, 10)));
             Arc arc = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
             Assert.True(P(0, 1).IsAlmostEqualTo(arc.MidPoint()));
             Line moved = Transform.CreateTranslation(P(0, 0, 2)).OfLine(xAxis);
