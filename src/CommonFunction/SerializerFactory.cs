@@ -13,12 +13,11 @@ namespace SybeZa.CommonFunction
     {
         public T Load(String strFileName)
         {
-            // The stream is not closed if deserialising throws.
-            Stream myFileStream = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
-            XmlSerializer mySerializer = new XmlSerializer(typeof(T));
-            T returnValue = (T)mySerializer.Deserialize(myFileStream);
-            myFileStream.Close();
-            return returnValue;
+            using (Stream myFileStream = new FileStream(strFileName, FileMode.Open, FileAccess.Read))
+            {
+                XmlSerializer mySerializer = new XmlSerializer(typeof(T));
+                return (T)mySerializer.Deserialize(myFileStream);
+            }
         }
 
         /// <summary>

@@ -59,6 +59,10 @@ namespace SybeZa.Tests
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             factory.Save(new Poco { Name = "b", Count = 4 }, path);
             Assert.Equal("b", factory.Load(path).Name);
+            File.WriteAllText(path, "<Poco><Count>x</Count></Poco>");
+            Assert.Throws<InvalidOperationException>(() => factory.Load(path));
+            factory.Save(new Poco { Name = "c" }, path);
+            Assert.Equal("c", factory.Load(path).Name);
         }
 
         [Fact]
