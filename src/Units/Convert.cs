@@ -333,10 +333,11 @@ namespace SybeZa.Units
         {
             var unit = ImportInstanceUnits.GetImportDisplayUnits(null);
             // Under ft_in the text before a foot mark (') is feet and the rest inches, so 5'6"
-            // gives 5.5. Other marks are stripped before parsing.
+            // and the host's 5' - 6" give 5.5. Other marks are stripped before parsing.
             int mark = unit == ImportUnit.ft_in ? strValue.IndexOf('\'') : -1;
             double feet = mark >= 0 ? strValue.Substring(0, mark).UTD() : 0.0;
-            double dbuff = (feet + strValue.Substring(mark + 1).Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
+            string rest = mark >= 0 ? strValue.Substring(mark + 1).TrimStart(' ', '-') : strValue;
+            double dbuff = (feet + rest.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
             return dbuff;
         }
 

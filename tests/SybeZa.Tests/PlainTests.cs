@@ -201,6 +201,8 @@ namespace SybeZa.Tests
             Assert.Equal(1 / 304.8, 12.UI(), 12);
             Assert.Equal(4.5, "54\"".setCLF(), 9);
             Assert.Equal(5.5, "5'6\"".setCLF(), 9);
+            Assert.Equal(5.5, "5' - 6\"".setCLF(), 9);
+            Assert.Equal(5.5, "5'-6\"".setCLF(), 9);
             Assert.Equal(new List<double> { 2, 3 }, new List<double> { 2, 3 }.AsUnit());
             ImportInstanceUnits.Instance.SetCurrentImportUnit(SybeZa.ImportUnit.ImportUnit.Auto);
             Assert.Equal(SybeZa.ImportUnit.ImportUnit.ft_in, ImportInstanceUnits.Instance.GetCurrentImportUnit());
