@@ -38,13 +38,18 @@ namespace SybeZa.XMLTool
             get
             {
                 // When the file is missing, the last loaded or assigned value is returned, or
-                // default(T) if there has been none. Load and save errors are not caught here.
+                // new T() (the defaults) if there has been none. Load and save errors are not
+                // caught here.
                 if (System.IO.File.Exists(ConfigPath))
                 {
                     SerializerFactory<T> loadObject = new SerializerFactory<T>(default(T));
                     _instance = loadObject.LoadFromXML(ConfigPath);
                     SerializerFactory<T> serializeObject = new SerializerFactory<T>(_instance);
                     serializeObject.SaveToXml(ConfigPath);
+                }
+                else if (_instance == null)
+                {
+                    _instance = new T();
                 }
                 return _instance;
             }

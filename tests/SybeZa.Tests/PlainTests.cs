@@ -92,6 +92,8 @@ namespace SybeZa.Tests
             Assert.Equal(7, TestSettings.LoadFrom(other + ".missing", out error).Value);
             Assert.NotEqual("", error);
 
+            if (File.Exists(TestSettingsLive.ConfigPath)) File.Delete(TestSettingsLive.ConfigPath);
+            Assert.Equal(0, TestSettingsLive.Instance.Value);
             var live = new SybeZa.CommonFunction.SerializerFactory<TestSettingsLive>();
             live.Save(new TestSettingsLive { Value = 11 }, TestSettingsLive.ConfigPath);
             Assert.Equal(11, TestSettingsLive.Instance.Value);
