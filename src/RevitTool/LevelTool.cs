@@ -320,7 +320,7 @@ namespace SybeZa.RevitTool
                 }
                 index++;
             }
-            downLevels.Add(LevelList[LevelList.Count - 1]);
+            downLevels.AddRange(LevelList);
         }
         /// <summary>
         /// 获取指定标高范围内的所有元素包围盒。

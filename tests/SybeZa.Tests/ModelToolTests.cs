@@ -203,6 +203,9 @@ namespace SybeZa.Tests
             LevelTool.GetUpDownLevels(doc, 12, out List<Level> downs, out List<Level> ups);
             Assert.Equal(new[] { l[2] }, ups);
             Assert.Equal(3, downs.Count);
+            // Above the top storey every storey is below.
+            LevelTool.GetUpDownLevels(doc, 25, out downs, out ups);
+            Assert.Equal((4, 0), (downs.Count, ups.Count));
             Assert.Equal(4000 / 304.8, LevelTool.GetCurLevelHeight(doc, l[2]), 9);
 
             var plan = Tx(doc, () => ViewPlan.Create(doc, TypeOf(doc, ViewFamily.FloorPlan), l[1].Id));
