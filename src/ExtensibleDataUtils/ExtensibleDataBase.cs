@@ -81,8 +81,11 @@ namespace SybeZa.ExtensibleDataUtils
                 displayUnitType = UnitTypeId.Meters;
             }
 
-            // 写入前记录旧值, 用户修改扩展数据后覆盖.
-            if (ReadField(elm, fieldName, out T oldValue, displayUnitType) && EqualityComparer<T>.Default.Equals(oldValue, value))
+            // 写入前记录旧值, 用户修改扩展数据后覆盖. A double is compared as stored, in internal units:
+            // read back through the display unit, 0.1 m comes back with another last digit.
+            bool asStored = typeof(T) == typeof(double);
+            if (ReadField(elm, fieldName, out T oldValue, asStored ? UnitTypeId.Feet : displayUnitType)
+                && EqualityComparer<T>.Default.Equals(oldValue, asStored ? (T)(object)UnitUtils.ConvertToInternalUnits((double)(object)value, displayUnitType) : value))
             {
                 return false;
             }

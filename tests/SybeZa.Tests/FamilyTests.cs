@@ -252,6 +252,8 @@ namespace SybeZa.Tests
             Assert.True(data.ReadField(level, "Length", out double mm, UnitTypeId.Millimeters));
             Assert.Equal(1000, mm, 6);
             Assert.False(data.WriteField(level, "Length", 1.0));
+            Assert.True(data.WriteField(level, "Length", 0.1));
+            Assert.False(data.WriteField(level, "Length", 0.1));
             // Inside the caller's transaction, e.g. on an element just made.
             Assert.True(Tx(doc, () => data.WriteField(level, "Label", "L1")));
             Assert.True(data.ReadField(level, "Label", out string label) && label == "L1");
