@@ -153,10 +153,10 @@ namespace SybeZa.Tests
             Assert.Equal(240 / 304.8, types.Single(t => t.Name == "外墙 240_2").GetCompoundStructure().GetWidth(), 9);
             Assert.False(doc.IsModifiable);
 
-            Assert.True(FamilyTool.LoadSystemFamily<HostObjAttributes>(doc, Template(Tmp, "E4One", "基本墙|常规|Structure 200"), "常规 - 200mm"));
-            Template(FilePathTool.GetCommonFamilyPath(), "E4One", "基本墙|常规|Structure 250");
-            Assert.True(FamilyTool.LoadSystemFamilyFromFamilyName<HostObjAttributes>(doc, "E4One.rte", "常规 - 250mm"));
-            Assert.Equal(250 / 304.8, ((HostObjAttributes)new FilteredElementCollector(doc).OfClass(typeof(HostObjAttributes)).Single(t => t.Name == "常规 - 250mm")).GetCompoundStructure().GetWidth(), 9);
+            Assert.True(FamilyTool.LoadSystemFamily<WallType>(doc, Template(Tmp, "E4One", "基本墙|常规|Structure 200|Wall"), "常规 - 200mm"));
+            Template(FilePathTool.GetCommonFamilyPath(), "E4One", "基本墙|常规|Structure 250|Wall");
+            Assert.True(FamilyTool.LoadSystemFamilyFromFamilyName<WallType>(doc, "E4One.rte", "常规 - 250mm"));
+            Assert.Equal(250 / 304.8, ((WallType)new FilteredElementCollector(doc).OfClass(typeof(WallType)).Single(t => t.Name == "常规 - 250mm")).Width, 9);
         }
 
         [Fact]

@@ -19,15 +19,19 @@ namespace Autodesk.Revit.DB
         Stacked = 2,
     }
 
-    public partial class WallType : ElementType
+    // A wall type is a system type with layers; its width is theirs.
+    public partial class WallType : HostObjAttributes
     {
-        WallType(Document document) : base(document) { }
+        internal WallType(Document document, string familyName, string name, CompoundStructure structure) : base(document, familyName, name, structure) { }
         public WallKind Kind { get; } = WallKind.Basic;
-        public double Width { get; set; }
+        public double Width => GetCompoundStructure().GetWidth();
 
         // The document's first wall type; a new project's basic 200 mm type when there is none yet.
         internal static WallType Default(Document document) =>
-            document.Elements.OfType<WallType>().FirstOrDefault() ?? new WallType(document) { Name = "常规 - 200mm", Width = 200 / 304.8 };
+            document.Elements.OfType<WallType>().FirstOrDefault() ?? new WallType(document, "基本墙", "常规 - 200mm", CompoundStructure.CreateSimpleCompoundStructure(
+                new List<CompoundStructureLayer> { new CompoundStructureLayer(200 / 304.8, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }));
+
+        internal override Element CopyTo(Document document) => new WallType(document, FamilyName, Name, GetCompoundStructure());
     }
 
     public partial class Wall
