@@ -44,7 +44,7 @@ namespace SybeZa.CommonFunction
             {
                 Uniformat_CodeData res = new Uniformat_CodeData();
 
-                // This reads the built-in UNIFORMAT_CODE parameter, not the parameter named by
+                // This reads the built-in UNIFORMAT_CODE parameter, the one named by
                 // DataValue.Uniformat_Code_Name that the setters write.
                 object strCode = Revit.ElementParameterUtils.GetBuiltInParameter(ele, new List<BuiltInParameter>() { BuiltInParameter.UNIFORMAT_CODE }, out BuiltInParameter outParam);
                 if(strCode==null)  return null;

@@ -142,8 +142,7 @@ namespace SybeZa.RevitTool
             return true;
         }
         /// <summary>
-        /// Same test as above, but with no message box. The 3D lock is read from the active view
-        /// rather than from the view parameter.
+        /// Same test as above, but with no message box; a locked 3D view passes.
         /// </summary>
         public static bool IsPlanView(Document _doc, Autodesk.Revit.DB.View view, bool bIsSectionOrElevation = false, bool bPrompt = true)
         {
