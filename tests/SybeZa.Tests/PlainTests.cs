@@ -59,6 +59,10 @@ namespace SybeZa.Tests
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             factory.Save(new Poco { Name = "b", Count = 4 }, path);
             Assert.Equal("b", factory.Load(path).Name);
+            File.WriteAllText(path, "<Poco><Count>x</Count></Poco>");
+            Assert.Throws<InvalidOperationException>(() => factory.Load(path));
+            factory.Save(new Poco { Name = "c" }, path);
+            Assert.Equal("c", factory.Load(path).Name);
         }
 
         [Fact]
@@ -88,6 +92,8 @@ namespace SybeZa.Tests
             Assert.Equal(7, TestSettings.LoadFrom(other + ".missing", out error).Value);
             Assert.NotEqual("", error);
 
+            if (File.Exists(TestSettingsLive.ConfigPath)) File.Delete(TestSettingsLive.ConfigPath);
+            Assert.Equal(0, TestSettingsLive.Instance.Value);
             var live = new SybeZa.CommonFunction.SerializerFactory<TestSettingsLive>();
             live.Save(new TestSettingsLive { Value = 11 }, TestSettingsLive.ConfigPath);
             Assert.Equal(11, TestSettingsLive.Instance.Value);
@@ -197,6 +203,8 @@ namespace SybeZa.Tests
             Assert.Equal(1 / 304.8, 12.UI(), 12);
             Assert.Equal(4.5, "54\"".setCLF(), 9);
             Assert.Equal(5.5, "5'6\"".setCLF(), 9);
+            Assert.Equal(5.5, "5' - 6\"".setCLF(), 9);
+            Assert.Equal(5.5, "5'-6\"".setCLF(), 9);
             Assert.Equal(new List<double> { 2, 3 }, new List<double> { 2, 3 }.AsUnit());
             ImportInstanceUnits.Instance.SetCurrentImportUnit(SybeZa.ImportUnit.ImportUnit.Auto);
             Assert.Equal(SybeZa.ImportUnit.ImportUnit.ft_in, ImportInstanceUnits.Instance.GetCurrentImportUnit());
