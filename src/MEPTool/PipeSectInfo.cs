@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using HWCommonTool;
 
 namespace SybeZa.MEPTool
@@ -70,8 +71,11 @@ namespace SybeZa.MEPTool
             var minPoint = new XYZ(sminx, sminy, CommonTools.ComputeMin(pipeLine.GetEndPoint(0).Z, pipeLine.GetEndPoint(1).Z));
             var maxpoint = new XYZ(smaxx, smaxy, CommonTools.ComputeMax(pipeLine.GetEndPoint(0).Z, pipeLine.GetEndPoint(1).Z));
             PipeSectInfo pipeSectInfo = new PipeSectInfo(pipe);
-            minPoint = workPlaneTrans.Inverse.OfPoint(minPoint);
-            maxpoint = workPlaneTrans.Inverse.OfPoint(maxpoint);
+            // All eight corners of the box, moved into the plane, give its extent there.
+            List<XYZ> corners = new[] { minPoint.X, maxpoint.X }.SelectMany(x => new[] { minPoint.Y, maxpoint.Y }.SelectMany(y => new[] { minPoint.Z, maxpoint.Z }
+                .Select(z => workPlaneTrans.Inverse.OfPoint(new XYZ(x, y, z))))).ToList();
+            minPoint = new XYZ(corners.Min(p => p.X), corners.Min(p => p.Y), 0);
+            maxpoint = new XYZ(corners.Max(p => p.X), corners.Max(p => p.Y), 0);
             selectPt = workPlaneTrans.Inverse.OfPoint(selectPt);
 
             XYZ pipeLineStart = workPlaneTrans.Inverse.OfPoint(pipeLine.GetEndPoint(0));

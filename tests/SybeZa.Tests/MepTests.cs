@@ -106,6 +106,11 @@ namespace SybeZa.Tests
             wp.BasisZ = -XYZ.BasisY;
             PipeSectInfo info = PipeSectInfo.GetPipeSectInfoInWorkPlaneCoord(slope, P(5, 0, 1), wp);
             Assert.Equal(new[] { 0.0, 0, 10, 2 }, new[] { info.MinX, info.MinY, info.MaxX, info.MaxY }.Select(v => Math.Round(v, 9)));
+            // A section along a pipe that runs toward -Y: the whole pipe lies in the box moved into the plane.
+            wp.BasisX = P(2, -1).Normalize();
+            wp.BasisZ = wp.BasisX.CrossProduct(XYZ.BasisZ);
+            info = PipeSectInfo.GetPipeSectInfoInWorkPlaneCoord(net.Pipe(P(0, 10, 0), P(20, 0, 2)), P(10, 5, 1), wp);
+            Assert.Equal(new[] { -Math.Sqrt(20), 0, Math.Sqrt(320), 2 }.Select(v => Math.Round(v, 9)), new[] { info.MinX, info.MinY, info.MaxX, info.MaxY }.Select(v => Math.Round(v, 9)));
         }
 
         [Fact]
