@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Permissions;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -28,9 +29,10 @@ namespace SybeZa.ProgressTool
             {
                 FromCommunicationRemotingData remotingObject = new FromCommunicationRemotingData();
                 FromCommunicationRemotingData.SendMessageEvent += MessageMarshal_SendMessageEvent;
-                // Singleton mode: every client call is served by one shared server object while
-                // the registration lasts.
-                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReceiver", WellKnownObjectMode.Singleton);
+                // Singleton mode: every client call is served by one shared server object. The
+                // registration lasts as long as the process, so a later receiver reuses it.
+                if (!RemotingConfiguration.GetRegisteredWellKnownServiceTypes().Any(e => e.ObjectUri == "ServerForProgressMessageReceiver"))
+                    RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReceiver", WellKnownObjectMode.Singleton);
             }
             catch (Exception ex)
             {
