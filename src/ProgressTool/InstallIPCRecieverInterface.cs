@@ -76,7 +76,8 @@ namespace SybeZa.ProgressTool
 
         public void Dispose()
         {
-            // Unregisters only the channel passed to the constructor.
+            // Stops handing messages to this receiver's control and unregisters its channel.
+            FromCommunicationRemotingData.SendMessageEvent -= MessageMarshal_SendMessageEvent;
             if (_serverChannel != null)
             {
                 ChannelServices.UnregisterChannel(_serverChannel);

@@ -68,10 +68,13 @@ namespace SybeZa.Tests
         public void H2_ProgressMessagesOverIpc()
         {
             int pid = Process.GetCurrentProcess().Id;
-            // A second receiver in the same process, once the first is disposed, works as the first did.
+            // A second receiver in the same process, once the first is disposed, works as the first did;
+            // the disposed one hands its control nothing more.
+            RemotingProgressControl first = null;
             for (int round = 1; round <= 2; round++)
             {
                 var control = new RemotingProgressControl();
+                first = first ?? control;
                 var serverChannel = new IpcServerChannel("progress receiver", pid.ToString());
                 var clientChannel = new IpcChannel();
                 ChannelServices.RegisterChannel(serverChannel, false);
@@ -102,6 +105,7 @@ namespace SybeZa.Tests
                     receiver.Dispose();
                 }
             }
+            Assert.Equal(3, first.CommitSum);
         }
 
         [Fact]
