@@ -61,6 +61,7 @@ namespace HWDxf
             double y = ToMM(point.Y);
             double z = ToMM(point.Z);
             netDxf.Entities.Text my_text = new netDxf.Entities.Text(text, new Vector2(x, y), height);
+            my_text.Color = default_color;
             _doc.Entities.Add(my_text);
         }
         /// <summary>
@@ -80,9 +81,10 @@ namespace HWDxf
             Curve curve = dg.AsCurve();
 
             IList<XYZ> xyzs = curve.Tessellate();
-            // An open curve with n tessellated points gives n-1 segments; a cyclic one also gets a
-            // closing segment from the last point back to the first, giving n.
-            if (!curve.IsCyclic)
+            // A bound curve with n tessellated points gives n-1 segments (a bound arc is cyclic too,
+            // so IsCyclic would close it with a chord); a closed unbound one also gets a closing
+            // segment from the last point back to the first, giving n.
+            if (curve.IsBound)
             {
                 for (int i = 0; i < xyzs.Count - 1; i++)
                 {
@@ -123,7 +125,7 @@ namespace HWDxf
                 Curve curve = item.AsCurve();
 
                 IList<XYZ> xyzs = curve.Tessellate();
-                if (!curve.IsCyclic)
+                if (curve.IsBound)
                 {
                     for (int i = 0; i < xyzs.Count - 1; i++)
                     {
@@ -183,7 +185,7 @@ namespace HWDxf
                     Curve curve = item.AsCurve();
 
                     IList<XYZ> xyzs = curve.Tessellate();
-                    if (!curve.IsCyclic)
+                    if (curve.IsBound)
                     {
                         for (int i = 0; i < xyzs.Count - 1; i++)
                         {
@@ -255,7 +257,7 @@ namespace HWDxf
             else
             {
                 IList<XYZ> xyzs = cv.Tessellate();
-                if (!cv.IsCyclic)
+                if (cv.IsBound)
                 {
                     for (int i = 0; i < xyzs.Count - 1; i++)
                     {
@@ -562,7 +564,7 @@ namespace HWDxf
                         Curve curve = item.AsCurve();
 
                         IList<XYZ> xyzs = curve.Tessellate();
-                        if (!curve.IsCyclic)
+                        if (curve.IsBound)
                         {
                             for (int i = 0; i < xyzs.Count - 1; i++)
                             {
