@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Permissions;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -28,9 +29,10 @@ namespace SybeZa.ProgressTool
             {
                 FromCommunicationRemotingData remotingObject = new FromCommunicationRemotingData();
                 FromCommunicationRemotingData.SendMessageEvent += MessageMarshal_SendMessageEvent;
-                // Singleton mode: every client call is served by one shared server object while
-                // the registration lasts.
-                RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReceiver", WellKnownObjectMode.Singleton);
+                // Singleton mode: every client call is served by one shared server object. The
+                // registration lasts as long as the process, so a later receiver reuses it.
+                if (!RemotingConfiguration.GetRegisteredWellKnownServiceTypes().Any(e => e.ObjectUri == "ServerForProgressMessageReceiver"))
+                    RemotingConfiguration.RegisterWellKnownServiceType(remotingObject.GetType(), "ServerForProgressMessageReceiver", WellKnownObjectMode.Singleton);
             }
             catch (Exception ex)
             {
@@ -74,7 +76,8 @@ namespace SybeZa.ProgressTool
 
         public void Dispose()
         {
-            // Unregisters only the channel passed to the constructor.
+            // Stops handing messages to this receiver's control and unregisters its channel.
+            FromCommunicationRemotingData.SendMessageEvent -= MessageMarshal_SendMessageEvent;
             if (_serverChannel != null)
             {
                 ChannelServices.UnregisterChannel(_serverChannel);
