@@ -74,13 +74,14 @@ namespace SybeZa.Algorithm
                 var curvecountB = loopB.CurveLoop.Count();
 
                 //如果一个点包含了一组不在同一个面上的点
-                // Both ways are tested: B's points in A, then A's points in B.
+                // Both ways are tested: B's points in A, then A's points in B. Points on the
+                // other loop's outline (a shared edge or corner) decide nothing and are left out.
                 {
                     var outPointPair =
                         from a in loopB.CurveLoop
                         from b in a.Tessellate()
                         select new { M = a, N = b };
-                    var outInPointPair = outPointPair.ToList();
+                    var outInPointPair = outPointPair.Where(a => PointDistanceToCurveLoop(a.N, loopA.CurveLoop) > 1e-6).ToList();
                     var count = outInPointPair.Count(a =>
                         CurveLoopTool.PointIsInLoop(a.N, loopA.CurveLoop, false));
                     //单一个怕不精确
@@ -94,7 +95,7 @@ namespace SybeZa.Algorithm
                         from a in loopA.CurveLoop
                         from b in a.Tessellate()
                         select new { M = a, N = b };
-                    var outInPointPair = outPointPair.ToList();
+                    var outInPointPair = outPointPair.Where(a => PointDistanceToCurveLoop(a.N, loopB.CurveLoop) > 1e-6).ToList();
 
                     var count = outInPointPair.Count(a =>
                         CurveLoopTool.PointIsInLoop(a.N, loopB.CurveLoop, false));

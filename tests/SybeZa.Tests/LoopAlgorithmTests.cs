@@ -115,6 +115,9 @@ namespace SybeZa.Tests
             groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new[] { Rect(0, 0, 2, 2), Rect(2, 0, 4, 2) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList());
             Assert.Equal(2, groups.Count);
             Assert.All(groups, g => Assert.Empty(g.HoleList));
+            // A square filling the notch of an L (three of its corners on the L's outline) lies beside it.
+            groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new[] { LShape(), Rect(5, 5, 10, 10) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList());
+            Assert.All(groups, g => Assert.Empty(g.HoleList));
         }
 
         [Fact]
