@@ -160,11 +160,12 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Returns null both when the curves miss and when no points come back.
+        /// Returns null both when the curves miss and when no points come back (curves lying
+        /// along each other give no points).
         /// </summary>
         public static List<XYZ> CurveIntersectCurve_Origin(Curve curve1, Curve curve2)
         {
-            if (curve1.Intersect(curve2, out IntersectionResultArray results) == SetComparisonResult.Disjoint)
+            if (curve1.Intersect(curve2, out IntersectionResultArray results) != SetComparisonResult.Overlap)
             {
                 return null;
             }

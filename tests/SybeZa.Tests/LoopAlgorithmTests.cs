@@ -75,6 +75,8 @@ namespace SybeZa.Tests
             Assert.Equal(LineIntersectState.NoIntersecting, CurveIntersectTool.LineIntersectLine(baseLine, Line.CreateBound(P(0, 1), P(10, 2)), 1e-6, out _));
             Line overlap = CurveIntersectTool.GetOverlopLine(baseLine, Line.CreateBound(P(5, 0), P(15, 0)), 1e-3);
             Assert.True(overlap.GetEndPoint(0).IsAlmostEqualTo(P(5, 0)) && overlap.GetEndPoint(1).IsAlmostEqualTo(P(10, 0)));
+            // A line lying along another has no single crossing point: no points come back.
+            Assert.Null(CurveIntersectTool.CurveIntersectCurve_Origin(baseLine, Line.CreateBound(P(2, 0), P(5, 0))));
 
             Line ray = Line.CreateUnbound(P(0, 0), XYZ.BasisX);
             Assert.False(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(-5, -1), P(-5, 1)), out _));
