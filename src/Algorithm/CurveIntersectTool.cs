@@ -125,9 +125,12 @@ namespace SybeZa.Algorithm
             }
         }
 
+        /// <summary>
+        /// The point where the lines meet; null when they miss or lie along each other.
+        /// </summary>
         public static XYZ LineIntersectLine_Origin(Line line1, Line line2)
         {
-            if (line1.Intersect(line2, out IntersectionResultArray results) == SetComparisonResult.Disjoint)
+            if (line1.Intersect(line2, out IntersectionResultArray results) != SetComparisonResult.Overlap)
             {
                 return null;
             }

@@ -77,6 +77,7 @@ namespace SybeZa.Tests
             Assert.True(overlap.GetEndPoint(0).IsAlmostEqualTo(P(5, 0)) && overlap.GetEndPoint(1).IsAlmostEqualTo(P(10, 0)));
             // A line lying along another has no single crossing point: no points come back.
             Assert.Null(CurveIntersectTool.CurveIntersectCurve_Origin(baseLine, Line.CreateBound(P(2, 0), P(5, 0))));
+            Assert.Null(CurveIntersectTool.LineIntersectLine_Origin(Line.CreateBound(P(2, 0), P(5, 0)), baseLine));
 
             Line ray = Line.CreateUnbound(P(0, 0), XYZ.BasisX);
             Assert.False(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(-5, -1), P(-5, 1)), out _));
