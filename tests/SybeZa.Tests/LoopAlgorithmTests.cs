@@ -75,6 +75,9 @@ namespace SybeZa.Tests
             Assert.Equal(LineIntersectState.NoIntersecting, CurveIntersectTool.LineIntersectLine(baseLine, Line.CreateBound(P(0, 1), P(10, 2)), 1e-6, out _));
             Line overlap = CurveIntersectTool.GetOverlopLine(baseLine, Line.CreateBound(P(5, 0), P(15, 0)), 1e-3);
             Assert.True(overlap.GetEndPoint(0).IsAlmostEqualTo(P(5, 0)) && overlap.GetEndPoint(1).IsAlmostEqualTo(P(10, 0)));
+            // Lines meeting in a T, at a corner or end to end share no stretch.
+            Assert.All(new[] { Line.CreateBound(P(5, 0), P(5, 5)), Line.CreateBound(P(0, 5), P(0, 0)), Line.CreateBound(P(10, 0), P(20, 0)) },
+                l => Assert.Null(CurveIntersectTool.GetOverlopLine(baseLine, l, 1e-3)));
             // A line lying along another has no single crossing point: no points come back.
             Assert.Null(CurveIntersectTool.CurveIntersectCurve_Origin(baseLine, Line.CreateBound(P(2, 0), P(5, 0))));
             Assert.Null(CurveIntersectTool.LineIntersectLine_Origin(Line.CreateBound(P(2, 0), P(5, 0)), baseLine));
