@@ -29,6 +29,9 @@ namespace SybeZa.Tests
                 Assert.Equal(new[] { 50.0, 50.0 }, loops.Select(l => System.Math.Round(Area(l), 6)));
                 Assert.All(loops, l => Assert.True(l.Count() == 3 && !l.IsOpen() && l.First().GetEndPoint(0).Z == 0));
             }
+            // Lines overshooting each corner by 0.5 bound the square as drawn, gaps closed or not.
+            var overshoot = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(P(-0.5, 0), P(10.5, 0)).CreateTransformed(Transform.CreateRotationAtPoint(XYZ.BasisZ, i * System.Math.PI / 2, P(5, 5)))).ToList();
+            Assert.Equal(100, Area(CloseLoopAlgorithm.GetClosedRegions_Max(overshoot, true).Single()), 6);
             var fromPoints = CloseLoopAlgorithm.GetClosedRegions_Max(new List<List<XYZ>> { new List<XYZ> { P(0, 0), P(4, 0), P(4, 3) } });
             Assert.Equal(6, Area(fromPoints.Single()), 6);
         }

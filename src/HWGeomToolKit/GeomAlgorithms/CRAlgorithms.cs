@@ -23,8 +23,9 @@ namespace HWGeomToolKit.GeomAlgorithms
         }
 
         // adjustClose: before the analysis, end points that touch no other curve are joined in
-        // pairs, nearest first, when they are at most CloseGap apart; both ends move to the
-        // midpoint of the gap. A null list gives no regions.
+        // pairs, nearest first, when they are at most CloseGap apart and their curves do not
+        // cross within CloseGap of them; both ends move to the midpoint of the gap. A null list
+        // gives no regions.
         public List<ClosedRegion> ClosedRegionsAnalysis(List<entity2> entities, bool adjustClose = false)
         {
             List<ClosedRegion> regions = new List<ClosedRegion>();
@@ -78,8 +79,11 @@ namespace HWGeomToolKit.GeomAlgorithms
                 for (int b = a + 1; b < freeEnds.Count; b++)
                 {
                     if (freeEnds[a].Item1 == freeEnds[b].Item1) continue;
-                    double d = (segs[freeEnds[a].Item1].End(freeEnds[a].Item2) - segs[freeEnds[b].Item1].End(freeEnds[b].Item2)).Len;
-                    if (d <= CloseGap) pairs.Add(Tuple.Create(d, a, b));
+                    Pt pa = segs[freeEnds[a].Item1].End(freeEnds[a].Item2);
+                    double d = (pa - segs[freeEnds[b].Item1].End(freeEnds[b].Item2)).Len;
+                    // Curves crossing near their ends (lines overshooting a corner) already meet.
+                    if (d <= CloseGap && !Intersections(segs[freeEnds[a].Item1], segs[freeEnds[b].Item1]).Any(p => (p - pa).Len <= CloseGap))
+                        pairs.Add(Tuple.Create(d, a, b));
                 }
             }
 
