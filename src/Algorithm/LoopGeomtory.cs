@@ -60,8 +60,8 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Walks other's vertices forwards from the match of this loop's first vertex, wrapping at
-        /// the end. Both lists must have the same count.
+        /// Mirrored: walks other's vertices forwards from the match of this loop's first vertex,
+        /// wrapping at the end. Both lists must have the same count.
         /// </summary>
         private bool IsEquals(LoopGeomtory other, bool isReflect)
         {
@@ -106,26 +106,9 @@ namespace SybeZa.Algorithm
                 }
                 else
                 {
-                    XYZ baseP = m_VexterNodes[0].m_Vector;
-
-                    //找到loopb 与 loopa 第一个顶点对应的点
-                    int baseIndex = other.m_VexterNodes.IndexOf(other.m_VexterNodes.OrderBy(a => a.m_Vector.DistanceTo(baseP)).FirstOrDefault());
-
-                    for (int i = 0; i < m_VexterNodes.Count; i++)
-                    {
-                        var verse = baseIndex + i;
-                        if (verse >= other.m_VexterNodes.Count)
-                        {
-                            verse = verse - other.m_VexterNodes.Count;
-                        }
-                        var thisVerse = m_VexterNodes[i];
-                        var otherVerse = other.m_VexterNodes[verse];
-                        if (thisVerse.m_Vector.IsAlmostEqualTo(otherVerse.m_Vector, 0.35) == false)
-                        {
-                            return false;
-                        }
-                    }
-                    return true;
+                    // Each vertex must have one of other's within the tolerance, whichever way
+                    // near-equal distances (two corners of a square a little off) were sorted.
+                    return m_VexterNodes.All(a => other.m_VexterNodes.Any(b => a.m_Vector.IsAlmostEqualTo(b.m_Vector, 0.35)));
                 }
             }
         }

@@ -65,6 +65,8 @@ namespace SybeZa.Tests
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0.1, 0, 2, 1.1), false));
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(Rect(0, 0, 1, 1), CurveLoop.Create(Polygon(0, 1, 1, 1, 1, 0, 0, 0))));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0, 0, 1, 2)));
+            // Two corners of a square 0.01 off (well within the comparison's tolerance) change which comes first.
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(Rect(0, 0, 2, 2), CurveLoop.Create(Polygon(0, 0, 1.99, 0, 2, 2, 0, 2.01))));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
         }
 
