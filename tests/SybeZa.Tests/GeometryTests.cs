@@ -108,6 +108,7 @@ namespace SybeZa.Tests
             Assert.True(P(0, 0).IsAlmostEqualTo(xAxis.IntersectWith(Line.CreateBound(P(0, -1), P(0, 1)))));
             Assert.False(xAxis.IsColinearTo(Line.CreateBound(P(-1, 1), P(1, 1)), 1e-6));
             Assert.True(xAxis.IsOn(P(0.5, 0), 1e-9));
+            Assert.True(XYZ.Zero.IsAlmostEqualTo(xAxis.ProjectIntersect(Line.CreateBound(P(0.2, 0), P(0.6, 0)), new ExtensionTol())));
             Assert.Equal(1, xAxis.GetOffsetLine(XYZ.BasisY).GetEndPoint(0).Y, 9);
             Assert.Equal(3, xAxis.Distance(Line.CreateBound(P(-1, 3), P(1, 3))), 9);
             Assert.Equal(0, xAxis.Distance(Line.CreateBound(P(0, -1), P(0, 1))), 9);
@@ -120,6 +121,8 @@ namespace SybeZa.Tests
             Assert.True(box.MinimumPoint.IsAlmostEqualTo(P(-Math.Sqrt(0.5), -Math.Sqrt(0.5), -1)) && box.MaximumPoint.IsAlmostEqualTo(P(10 + Math.Sqrt(0.5), 10 + Math.Sqrt(0.5), 3)));
             box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(2, 4);
             Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(4, 2, 10)));
+            box = Line.CreateBound(XYZ.Zero, P(0, 0, 10)).CreateOutline(1, 2);
+            Assert.True((box.MaximumPoint - box.MinimumPoint).IsAlmostEqualTo(P(2, 1, 10)));
             Arc arc = Arc.Create(P(1, 0), P(-1, 0), P(0, 1));
             Assert.True(P(0, 1).IsAlmostEqualTo(arc.MidPoint()));
             Line moved = Transform.CreateTranslation(P(0, 0, 2)).OfLine(xAxis);
@@ -139,6 +142,7 @@ namespace SybeZa.Tests
             CurveLoop rebuilt = stored.GetCurveLoop(XYZ.Zero, Transform.Identity);
             Assert.True(P(2, 0).IsAlmostEqualTo(rebuilt.First().GetEndPoint(1)));
             Assert.IsType<Arc>(rebuilt.Last());
+            Assert.Equal(ECurve.eArc, stored.curves.Last().eCurve);
             Assert.Equal(new GalmeRixform(Transform.CreateTranslation(P(5, 0))), new GalmeRixform(Transform.Identity));
         }
 
@@ -233,7 +237,9 @@ namespace SybeZa.Tests
             Assert.Equal("304.8", lines[Array.IndexOf(lines, "10", vertex) + 1]);
             int arc = Array.IndexOf(lines, "ARC");
             Assert.Equal("304.8", lines[Array.IndexOf(lines, "40", arc) + 1]);
-            Assert.Contains("TEXT", lines);
+            Assert.Equal(new[] { "62", "1" }, lines.Skip(Array.IndexOf(lines, "TEXT") + 3).Take(2));
+            var cylinder = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Curve> { Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), Arc.Create(P(-1, 0), P(1, 0), P(0, -1)) }) }, XYZ.BasisZ, 1);
+            Assert.DoesNotContain(dxfTool.ExcactGeometryFromSolid(cylinder), l => l.Length > 1.5);
         }
     }
 }

@@ -38,6 +38,13 @@ namespace SybeZa.Tests
             reversed.TryProcessCurveLoop(Poly(P(0, 0), P(0, 2), P(2, 2), P(2, 0)));
             Assert.Empty(reversed.GetNotOverLapCurveList());
             AssertSegment(data.GetOverLapCurveList().Single(), P(2, 0), P(2, 1));
+            // Every edge covered by a longer edge of a neighbour: the loop is full.
+            var middle = new CurveLoopOverlapData(square);
+            foreach (CurveLoop n in new[] { Poly(P(2, -1), P(4, -1), P(4, 3), P(2, 3)), Poly(P(-2, -1), P(0, -1), P(0, 3), P(-2, 3)), Poly(P(-1, 2), P(3, 2), P(3, 4), P(-1, 4)), Poly(P(-1, -2), P(3, -2), P(3, 0), P(-1, 0)) })
+                middle.TryProcessCurveLoop(n);
+            middle.ReCalculateOverlapLength();
+            middle.UpdateData();
+            Assert.True(middle.IsFull && middle.GetNotOverLapCurveList().Count == 0);
 
             // The covered pieces, on this loop's edges and in their direction.
             var big = new CurveLoopOverlapData(Poly(P(0, 0), P(4, 0), P(4, 4), P(0, 4)));
@@ -70,8 +77,11 @@ namespace SybeZa.Tests
             var arcData = new CurveOverLapData(quarterDisc().ElementAt(1));
             Assert.True(arcData.TryProcessCurve(quarterDisc().ElementAt(1)) && arcData.IsFull);
             Assert.True(CurveLoopOverlapData.IsSameCurveLoop(quarterDisc(), quarterDisc()));
+            Arc upper = Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), lower = Arc.Create(P(-1, 0), P(1, 0), P(0, -1));
+            Assert.False(CurveLoopOverlapData.IsSameCurveLoop(CurveLoop.Create(new List<Curve> { upper, lower }), CurveLoop.Create(new List<Curve> { lower.CreateReversed(), upper.CreateReversed() })));
             var lone = new CurveOverLapData(Arc.Create(P(11, 0), P(10, 1), P(10 + Math.Sqrt(0.5), Math.Sqrt(0.5))));
             Assert.Equal(Math.PI / 2, lone.GetNotOverLapCurveList().Single().Length, 6);
+            Assert.Equal(2, new CurveOverLapData(Arc.Create(P(0, 0), 2, 1, 2, XYZ.BasisX, XYZ.BasisY)).GetNotOverLapCurveList().Single().Length, 6);
             // A piece of an arc covers only that piece: 45°–69° of a 0°–90° arc, then 60°–120°.
             var quarter = new CurveOverLapData(quarterDisc().ElementAt(1));
             Assert.True(quarter.TryProcessCurve(Arc.Create(P(Math.Sqrt(0.5), Math.Sqrt(0.5)), P(Math.Cos(1.2), Math.Sin(1.2)), P(Math.Cos(1), Math.Sin(1)))) && !quarter.IsFull);

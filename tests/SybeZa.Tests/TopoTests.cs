@@ -41,13 +41,18 @@ namespace SybeZa.Tests
             Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
             Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
             Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);
+            // Two rectangles crossing as a plus: the outline of both, 12 edges.
+            Assert.Equal(12, HWUtils.MakeSrcMaxLoop(Poly(P(0, 2), P(6, 2), P(6, 4), P(0, 4)).Concat(Poly(P(2, 0), P(4, 0), P(4, 6), P(2, 6))).ToList()).Count);
             // An open chain is closed by MinProfile in the frame of its first line and point3.
             var loop = HWUtils.MakeStructureMinLoop(square.Take(3).ToList(), P(0, 1)).Single();
             Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 1)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
             var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
+            Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { hole, Edges(square) }).Single());
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square.Cast<Line>().ToList(), doc)));
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square, doc)));
+            // A profile whose first side is drawn in two pieces is drawn whole.
+            Assert.Equal(5, Draw(doc => HWUtils.DrawModelCurve(Poly(P(0, 0), P(1, 0), P(2, 0), P(2, 2), P(0, 2)), doc)));
         }
 
         [Fact]

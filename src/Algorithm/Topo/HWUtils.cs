@@ -26,9 +26,9 @@ namespace SybeZa.Algorithm.Topo
         [MethodImpl(MethodImplOptions.NoInlining)]
         static public void DrawModelCurve(List<TLine> lines, Document doc)
         {
-            // The plane normal comes from the endpoints of the first two lines, so the list needs
-            // at least two lines, or lines[1] throws.
-            TXYZ dirZ = (lines[1].GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(lines[1].GetEndPoint(0) - lines[0].GetEndPoint(0)).Normalize();
+            // The plane normal comes from the first line's start and the first later line not in
+            // line with it.
+            TXYZ dirZ = lines.Skip(1).Select(l => (l.GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - lines[0].GetEndPoint(0))).First(n => !n.IsZeroLength()).Normalize();
 
             lines.RemoveAll(l =>
             {
@@ -115,9 +115,9 @@ namespace SybeZa.Algorithm.Topo
                 Curve2Lines(curve, newLines);
             }
 
-            // The plane is built from the first two lines (chords of arcs included), as for a
-            // list of lines.
-            XYZ normal = (newLines[1].GetEndPoint(1) - newLines[0].GetEndPoint(0)).CrossProduct(newLines[1].GetEndPoint(0) - newLines[0].GetEndPoint(0)).Normalize();
+            // The plane is built from the first line's start and the first later line (chords of
+            // arcs included) not in line with it.
+            XYZ normal = newLines.Skip(1).Select(l => (l.GetEndPoint(1) - newLines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - newLines[0].GetEndPoint(0))).First(n => !n.IsZeroLength()).Normalize();
             XYZ point = newLines[0].GetEndPoint(0);
             Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(normal, point));
             // The original curves are drawn on the plane, not the tessellated lines.
@@ -369,8 +369,8 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Each loop is taken with the loops it contains, and the inner loops of that group are
-        /// returned (RootInnerLoop).
+        /// Each loop is taken first, with the loops it contains after it, and the inner loops of
+        /// that group are returned (RootInnerLoop).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<List<TopoEdge>> GetMaxLoopInnerEdges(List<List<TopoEdge>> loops)
@@ -379,7 +379,7 @@ namespace SybeZa.Algorithm.Topo
             List<List<TopoEdge>> outLoops = new List<List<TopoEdge>>();
             foreach (List<TopoEdge> edges in loops)
             {
-                entity = new LoopEntity(loops.FindAll(s => s == edges || TopoCommon.OutLoopContainsInnerLoop(edges, s)));
+                entity = new LoopEntity(new List<List<TopoEdge>> { edges }.Concat(loops.FindAll(s => s != edges && TopoCommon.OutLoopContainsInnerLoop(edges, s))).ToList());
                 entity.CalculateEntityBlock();
                 if (entity.RootInnerLoop != null)
                 {
