@@ -125,9 +125,12 @@ namespace SybeZa.Algorithm
             }
         }
 
+        /// <summary>
+        /// The point where the lines meet; null when they miss or lie along each other.
+        /// </summary>
         public static XYZ LineIntersectLine_Origin(Line line1, Line line2)
         {
-            if (line1.Intersect(line2, out IntersectionResultArray results) == SetComparisonResult.Disjoint)
+            if (line1.Intersect(line2, out IntersectionResultArray results) != SetComparisonResult.Overlap)
             {
                 return null;
             }
@@ -160,11 +163,12 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Returns null both when the curves miss and when no points come back.
+        /// Returns null both when the curves miss and when no points come back (curves lying
+        /// along each other give no points).
         /// </summary>
         public static List<XYZ> CurveIntersectCurve_Origin(Curve curve1, Curve curve2)
         {
-            if (curve1.Intersect(curve2, out IntersectionResultArray results) == SetComparisonResult.Disjoint)
+            if (curve1.Intersect(curve2, out IntersectionResultArray results) != SetComparisonResult.Overlap)
             {
                 return null;
             }
@@ -210,107 +214,9 @@ namespace SybeZa.Algorithm
                 }
                 else if (array.Size == 1)
                 {
-                    XYZ start1 = lineR.GetEndPoint(0).Round();
-                    XYZ end1 = lineR.GetEndPoint(1).Round();
-                    // Corners of the axis-aligned box spanned by lineL; the cross-product test
-                    // checks whether an end of lineR lies on lineL's line through that corner.
-                    List<Tuple<double, double>> lineADoubleDourPointSquare = new List<Tuple<double, double>>() {
-                            new Tuple<double, double>(start0.X,start0.Y),
-                            new Tuple<double, double>(start0.X,end0.Y),
-                            new Tuple<double, double>(end0.X,end0.Y),
-                            new Tuple<double, double>(end0.X,start0.Y)
-                };
-
-                    foreach (Tuple<double, double> point in lineADoubleDourPointSquare)
-                    {
-                        foreach (Tuple<double, double> point1 in new List<Tuple<double, double>>() { new Tuple<double, double>(start1.X, start1.Y), new Tuple<double, double>(end1.X, end1.Y) })
-                        {
-                            // 如果某线的起点或四分点落在另一条线之中。
-                            if (Math.Abs((point.Item1 - point1.Item1) * (end0.Y - start0.Y) - (end0.X - start0.X) * (point.Item2 - point1.Item2)).ApproximateLessThan(0.000001))
-                            {
-                                var crossPoint = array.get_Item(0).XYZPoint;
-                                if (point == lineADoubleDourPointSquare[0])
-                                {
-                                    return Line.CreateBound(start0, crossPoint);
-                                }
-                                else if (point == lineADoubleDourPointSquare[1])
-                                {
-                                    return Line.CreateBound(new XYZ(point1.Item1, point1.Item2, 0), crossPoint);
-                                }
-                                else if (point == lineADoubleDourPointSquare[2])
-                                {
-                                    if (end0.DoubleRound() == crossPoint.DoubleRound())
-                                    {
-                                        return lineL;
-                                    }
-                                    return Line.CreateBound(end0, crossPoint);
-                                }
-                                else if (point == lineADoubleDourPointSquare[3])
-                                {
-                                    return Line.CreateBound(new XYZ(point1.Item1, point1.Item2, 0), crossPoint);
-                                }
-                            }
-                        }
-                    }
-
-                    var point0 = array.get_Item(0).XYZPoint;
-                    // Candidate ends are those within minDistance of the single intersection point
-                    // that also lie on both lines.
-                    var b = new List<XYZ>() { start0.DoubleRound(), end0.DoubleRound(), start1.DoubleRound(), end1.DoubleRound() }.Where(r => point0.DistanceTo(r) <= minDistance).ToList();
-                    var res = b.Where(r => lineL.Distance(r) <= minDistance && lineR.Distance(r) <= minDistance).ToList();
-                    if (res.Count == 2)
-                    {
-                        var resLine = Line.CreateBound(res[0], res[1]);
-                        double length = 0;
-                        var boundLine = resLine.Uniform();
-                        switch (b.Count)
-                        {
-                            case 3:
-                                foreach (var sp in b)
-                                {
-                                    if (sp.IsAlmostEqualTo(boundLine.GetEndPoint(0)) == false)
-                                    {
-                                        var l1 = Line.CreateBound(sp, boundLine.GetEndPoint(1)).Length;
-                                        if (l1 > length)
-                                        {
-                                            length = l1;
-                                        }
-                                    }
-                                }
-
-                                // With three candidates, the span is kept only if it is shorter
-                                // than the farthest candidate.
-                                if (length != 0 && resLine.Length.ApproximateLessThan(length))
-                                {
-                                    return resLine;
-                                }
-                                break;
-                            case 4:
-
-                                List<double> rangeList = new List<double>();
-                                foreach (var sp in b)
-                                {
-                                    double ran = boundLine.Distance(sp);
-                                    if (ran != 0)
-                                    {
-                                        rangeList.Add(Line.CreateBound(sp, boundLine.GetEndPoint(0)).Length);
-                                        continue;
-                                    }
-                                    var l1 = Line.CreateBound(sp, boundLine.GetEndPoint(1)).Length;
-                                    if (l1 > length)
-                                    {
-                                        length = l1;
-                                    }
-                                }
-
-                                if (rangeList[0] > length || rangeList[1] > length)
-                                {
-                                    return null;
-                                }
-                                break;
-                        }
-                        return resLine;
-                    }
+                    // One shared point: the lines cross, meet in a T or at a corner, or touch end to
+                    // end, and share no stretch.
+                    return null;
                 }
                 else
                 {

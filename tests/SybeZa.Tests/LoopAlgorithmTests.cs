@@ -29,6 +29,9 @@ namespace SybeZa.Tests
                 Assert.Equal(new[] { 50.0, 50.0 }, loops.Select(l => System.Math.Round(Area(l), 6)));
                 Assert.All(loops, l => Assert.True(l.Count() == 3 && !l.IsOpen() && l.First().GetEndPoint(0).Z == 0));
             }
+            // Lines overshooting each corner by 0.5 bound the square as drawn, gaps closed or not.
+            var overshoot = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(P(-0.5, 0), P(10.5, 0)).CreateTransformed(Transform.CreateRotationAtPoint(XYZ.BasisZ, i * System.Math.PI / 2, P(5, 5)))).ToList();
+            Assert.Equal(100, Area(CloseLoopAlgorithm.GetClosedRegions_Max(overshoot, true).Single()), 6);
             var fromPoints = CloseLoopAlgorithm.GetClosedRegions_Max(new List<List<XYZ>> { new List<XYZ> { P(0, 0), P(4, 0), P(4, 3) } });
             Assert.Equal(6, Area(fromPoints.Single()), 6);
         }
@@ -62,6 +65,8 @@ namespace SybeZa.Tests
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0.1, 0, 2, 1.1), false));
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(Rect(0, 0, 1, 1), CurveLoop.Create(Polygon(0, 1, 1, 1, 1, 0, 0, 0))));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(0, 0, 1, 2)));
+            // Two corners of a square 0.01 off (well within the comparison's tolerance) change which comes first.
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(Rect(0, 0, 2, 2), CurveLoop.Create(Polygon(0, 0, 1.99, 0, 2, 2, 0, 2.01))));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
         }
 
@@ -75,6 +80,12 @@ namespace SybeZa.Tests
             Assert.Equal(LineIntersectState.NoIntersecting, CurveIntersectTool.LineIntersectLine(baseLine, Line.CreateBound(P(0, 1), P(10, 2)), 1e-6, out _));
             Line overlap = CurveIntersectTool.GetOverlopLine(baseLine, Line.CreateBound(P(5, 0), P(15, 0)), 1e-3);
             Assert.True(overlap.GetEndPoint(0).IsAlmostEqualTo(P(5, 0)) && overlap.GetEndPoint(1).IsAlmostEqualTo(P(10, 0)));
+            // Lines meeting in a T, at a corner or end to end share no stretch.
+            Assert.All(new[] { Line.CreateBound(P(5, 0), P(5, 5)), Line.CreateBound(P(0, 5), P(0, 0)), Line.CreateBound(P(10, 0), P(20, 0)) },
+                l => Assert.Null(CurveIntersectTool.GetOverlopLine(baseLine, l, 1e-3)));
+            // A line lying along another has no single crossing point: no points come back.
+            Assert.Null(CurveIntersectTool.CurveIntersectCurve_Origin(baseLine, Line.CreateBound(P(2, 0), P(5, 0))));
+            Assert.Null(CurveIntersectTool.LineIntersectLine_Origin(Line.CreateBound(P(2, 0), P(5, 0)), baseLine));
 
             Line ray = Line.CreateUnbound(P(0, 0), XYZ.BasisX);
             Assert.False(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(-5, -1), P(-5, 1)), out _));
@@ -114,6 +125,9 @@ namespace SybeZa.Tests
             // Two squares side by side (a vertex of each on the shared edge): two outlines, no hole.
             groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new[] { Rect(0, 0, 2, 2), Rect(2, 0, 4, 2) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList());
             Assert.Equal(2, groups.Count);
+            Assert.All(groups, g => Assert.Empty(g.HoleList));
+            // A square filling the notch of an L (three of its corners on the L's outline) lies beside it.
+            groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new[] { LShape(), Rect(5, 5, 10, 10) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList());
             Assert.All(groups, g => Assert.Empty(g.HoleList));
         }
 
