@@ -81,6 +81,10 @@ namespace SybeZa.Tests
             DirectShape column = Run(doc, () => DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel)));
             Run(doc, () => { column.SetShape(new GeometryObject[] { Box(P(19, 19, 10), P(21, 21, 12)) }); return column; });
             Assert.Equal(under.Id, ElementGeometryTool.GetRelativeElements_ByBB<Wall>(doc, column).Single().Id);
+            // A floor far wider than the search box, no edge of it near, fills the foot of the box grown by 0.5 ft.
+            DirectShape floor = Run(doc, () => DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Floors)));
+            Run(doc, () => { floor.SetShape(new GeometryObject[] { Box(P(-50, -50, 9), P(90, 90, 10)) }); return floor; });
+            Assert.Equal(floor.Id, ElementGeometryTool.GetRelativeElements_ByBB<DirectShape>(doc, column, null, 0, 0, 0.5).Single().Id);
         }
 
         [Fact]
