@@ -141,6 +141,17 @@ namespace SybeZa.Tests
             uidoc.Selection.SetElementIds(new List<ElementId> { near.Id, doc.GetLevel().First().Id });
             Assert.Equal(new[] { near.Id }, uidoc.GetSelection<DirectShape>().Select(e => e.Id));
             Assert.Equal(2, uidoc.GetSelection().Count());
+
+            // A room closed by four walls is shown in the plan of its storey.
+            Level l0 = doc.GetLevel().First();
+            XYZ[] c = { new XYZ(0, 20, 0), new XYZ(10, 20, 0), new XYZ(10, 26, 0), new XYZ(0, 26, 0) };
+            var room = Tx(doc, () =>
+            {
+                for (int i = 0; i < 4; i++) Wall.Create(doc, Line.CreateBound(c[i], c[(i + 1) % 4]), l0.Id, false);
+                return doc.Create.NewRoom(l0, new UV(5, 23));
+            });
+            var plan = Tx(doc, () => ViewPlan.Create(doc, TypeOf(doc, ViewFamily.FloorPlan), l0.Id));
+            Assert.Equal(room.Id, doc.GetRoom(plan).Single().Id);
         }
 
         [Fact]

@@ -72,6 +72,14 @@ namespace Autodesk.Revit.DB.Architecture
         public Level Level => Document.GetElement(LevelId) as Level;
         public double UnboundedHeight { get; set; } = 10;
 
+        // A bounded room's geometry (and so its box) is its solid; an unbounded room has none.
+        protected override void UpdateShape()
+        {
+            shape.Clear();
+            if (GetBoundarySegments(new SpatialElementBoundaryOptions()).Count > 0)
+                shape.Add(new SpatialElementGeometryCalculator(Document).CalculateSpatialElementGeometry(this).GetGeometry());
+        }
+
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
             double z = Level.Elevation;
