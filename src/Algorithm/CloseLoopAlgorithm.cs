@@ -271,12 +271,12 @@ namespace SybeZa.Algorithm
                 List<entity2> entitys = new List<entity2>();
 
                 // Tessellate gives ordered points along the arc, so n points give n - 1 chord
-                // segments.
+                // segments; a full circle (unbound) also gets the chord back to its start.
                 IList<XYZ> point = arc.Tessellate();
-                for(int i = 0; i < point.Count - 1; i++)
+                for(int i = 0; i < point.Count - (arc.IsBound ? 1 : 0); i++)
                 {
                     var xyz1 = point[i];
-                    var xyz2 = point[i + 1];
+                    var xyz2 = point[(i + 1) % point.Count];
                     point2 p1 = new point2(xyz1.X, xyz1.Y);
                     point2 p2 = new point2(xyz2.X, xyz2.Y);
                     entitys.Add(new lineseg2(p1, p2));

@@ -34,6 +34,9 @@ namespace SybeZa.Tests
             Assert.Equal(100, Area(CloseLoopAlgorithm.GetClosedRegions_Max(overshoot, true).Single()), 6);
             var fromPoints = CloseLoopAlgorithm.GetClosedRegions_Max(new List<List<XYZ>> { new List<XYZ> { P(0, 0), P(4, 0), P(4, 3) } });
             Assert.Equal(6, Area(fromPoints.Single()), 6);
+            // A drawn circle (one closed arc) bounds one region.
+            var circle = CloseLoopAlgorithm.GetClosedRegions_Max(new List<Curve> { Arc.Create(P(0, 0), 5, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY) });
+            Assert.InRange(Area(circle.Single()), 78.4, 25 * System.Math.PI);
         }
 
         [Fact]
