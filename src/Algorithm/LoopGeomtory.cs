@@ -106,9 +106,10 @@ namespace SybeZa.Algorithm
                 }
                 else
                 {
-                    // Each vertex must have one of other's within the tolerance, whichever way
-                    // near-equal distances (two corners of a square a little off) were sorted.
-                    return m_VexterNodes.All(a => other.m_VexterNodes.Any(b => a.m_Vector.IsAlmostEqualTo(b.m_Vector, 0.35)));
+                    // Each vertex of either loop must have one of the other's within the tolerance,
+                    // whichever way near-equal distances (two corners of a square a little off) were sorted.
+                    return m_VexterNodes.All(a => other.m_VexterNodes.Any(b => a.m_Vector.IsAlmostEqualTo(b.m_Vector, 0.35)))
+                        && other.m_VexterNodes.All(b => m_VexterNodes.Any(a => a.m_Vector.IsAlmostEqualTo(b.m_Vector, 0.35)));
                 }
             }
         }

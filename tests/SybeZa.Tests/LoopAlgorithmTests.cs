@@ -71,6 +71,8 @@ namespace SybeZa.Tests
             // Two corners of a square 0.01 off (well within the comparison's tolerance) change which comes first.
             Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(Rect(0, 0, 2, 2), CurveLoop.Create(Polygon(0, 0, 1.99, 0, 2, 2, 0, 2.01))));
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
+            // A right triangle with its top corner cut off (4 corners, each near one of the square's) is not the square.
+            Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(CurveLoop.Create(Polygon(0, 0, 20, 0, 20, 19.8, 19.8, 19.8)), Rect(0, 0, 20, 20)));
         }
 
         [Fact]
