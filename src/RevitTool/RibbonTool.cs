@@ -318,7 +318,7 @@ namespace SybeZa.RevitTool
                         p.Name = items[i].Name;
                         p.Text = items[i].Text;
                         p.ClassName = items[i].ClassName;
-                        p.AssemblyName = items[i].AssemblyPath;
+                        p.AssemblyName = items[i].AssemblyPath + ".dll";
                         p.ToolTip = items[i].ToolTips;
                         p.LongDescription = items[i].LongDescription;
                     }
@@ -494,7 +494,7 @@ namespace SybeZa.RevitTool
                         p.Name = items[i].Name;
                         p.Text = items[i].Text;
                         p.ClassName = items[i].ClassName;
-                        p.AssemblyName = items[i].AssemblyPath;
+                        p.AssemblyName = items[i].AssemblyPath + ".dll";
                         p.ToolTip = items[i].ToolTips;
                         p.LongDescription = items[i].LongDescription;
                         j++;
@@ -713,7 +713,7 @@ namespace SybeZa.RevitTool
                     p.Name = items[i].Name;
                     p.Text = items[i].Text;
                     p.ClassName = items[i].ClassName;
-                    p.AssemblyName = items[i].AssemblyPath;
+                    p.AssemblyName = items[i].AssemblyPath + ".dll";
                     p.ToolTip = items[i].ToolTips;
                     p.LongDescription = items[i].LongDescription;
                 }
