@@ -88,7 +88,8 @@ namespace SybeZa
         /// </summary>
         public int CurrentSelectedIndex { get => ComboBoxSelectedIndex + 1; set => ComboBoxSelectedIndex = value - 1; }
         /// <summary>
-        /// "Push" for a push button; any other value makes RibbonTool stack a combo box.
+        /// "Push" for a push button; any other value makes RibbonTool stack a pulldown when the entry
+        /// has CommandInfos, else a combo box.
         /// </summary>
         public string Type => CmdType == HWCommandType.Button ? "Push" : CmdType.ToString();
         public string ToolTips { get; set; }
