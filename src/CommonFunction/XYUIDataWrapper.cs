@@ -916,7 +916,7 @@ namespace SybeZa.CommonFunction
             xml_listitems.SetAttribute(nameof(xYListItems.ID), xYListItems.ID);
             xml_listitems.SetAttribute(nameof(xYListItems.Name), xYListItems.Name);
             xml_listitems.SetAttribute(nameof(xYListItems.Width), xYListItems.Width.ToString());
-            xml_listitems.SetAttribute(nameof(xYListItems.EditName), xYListItems.EditName.ToString());
+            xml_listitems.SetAttribute(nameof(xYListItems.EditName), xYListItems.EditName);
             // Dispatch is by the control's Name string, not its type, so only controls literally
             // named after a control kind are written.
             foreach (XYControl xyControl in xYListItems.ControlItems)

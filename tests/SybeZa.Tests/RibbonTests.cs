@@ -179,6 +179,7 @@ namespace SybeZa.Tests
       <XYRadioButton ID='r2' Name='竖' Height='20' Width='40' Alignment='Left'><Items IsChecked='True'><ActionData actionType='DN' data='w' reCompute='' /></Items></XYRadioButton>
     </XYRadioButtonGroup>
     <XYImage ID='img' Name='图' Enable='True' Content='a.png'><Item ID='i1' Name='上' Width='10' Height='20' IsDefault='True' /></XYImage>
+    <XYListBox ID='lb2' Name='楼层' Enable='True' Content='' />
   </XYGroupBox>
 </UIData>";
 
@@ -195,6 +196,7 @@ namespace SybeZa.Tests
             Assert.Same(ui.GetXYControlByID("lb"), text.Items[0].ActionData[0].data);
             Assert.True(ui.AddListItemToListBox("B", "b", "lb"));
             Assert.False(ui.AddListItemToListBox("B", "b", "tb"));
+            Assert.True(ui.AddListItemToListBox("一层", "f1", "lb2"));
 
             ui.SaveUIDataToXml(Path.Combine(dir, "saved.xml"), "UIData", "root");
             var saved = new XYUIDataWrapper(Path.Combine(dir, "saved.xml"));
@@ -216,6 +218,7 @@ namespace SybeZa.Tests
             var image = (XYImage)saved.GetXYControlByID("img");
             Assert.Equal("a.png", image.Content);
             Assert.Equal("上", image.Items[0].Name);
+            Assert.Equal("f1", Assert.Single(((XYListBox)saved.GetXYControlByID("lb2")).Items.ListItems).ID);
             Directory.Delete(dir, true);
         }
 
