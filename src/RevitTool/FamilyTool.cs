@@ -829,7 +829,8 @@ namespace SybeZa.RevitTool
                     {
                         using (Transaction ts = new Transaction(curDocument))
                         {
-                            ts.Start("rename");
+                            // Inside the caller's transaction none can be started here.
+                            if (bNeedStartTransition) ts.Start("rename");
                             // The rename step only reports a name. It sets familyName to the first
                             // family whose name contains the requested name, and renames nothing.
                             foreach (Element ele in new FilteredElementCollector(curDocument).OfClass(typeof(Family)))

@@ -140,6 +140,7 @@ namespace SybeZa.Tests
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, "E3Beam.rfa", false)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName<FamilySymbol>(doc, "E3Post.rfa", false)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Path.Combine(Tmp, "E3Slab.rfa"), false, false, out name)));
+            Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Rfa(Tmp, "E3Kerb", "K"), false, true, out name)) && name == "E3Kerb");
         }
 
         [Fact]
