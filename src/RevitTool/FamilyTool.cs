@@ -707,6 +707,8 @@ namespace SybeZa.RevitTool
                 {
                     ISet<ElementId> familySymbols = family.GetFamilySymbolIds();
                     List<FamilySymbol> reSym = null;
+                    // An empty symbolName selects the type named after the family, as on the first load.
+                    if (symbolName.Equals("")) symbolName = family.Name;
 
                     // When bReload is true, the lookup by name is skipped and the family is always
                     // loaded again from the temp project folder.

@@ -122,6 +122,10 @@ namespace SybeZa.Tests
             FamilySymbol c2 = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col);
             Assert.True(c2.IsActive && c2.Family == c1.Family);
             Assert.Same(c2, FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col));
+            // No type name: the type named after the family, on a second call too.
+            string rail = Rfa(Tmp, "HW_E3Rail", "R1", "E3Rail");
+            FamilySymbol r = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Rail", "", rail);
+            Assert.True(r.Name == "E3Rail" && r == FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Rail", "", rail));
 
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Tpl", "T1", "T2");
             Rfa(FilePathTool.GetProjectCommonFilePath(), "E3Tpl", "T1", "T2");
