@@ -74,13 +74,20 @@ namespace Autodesk.Revit.DB
                 return;
             }
             double z0 = BottomZ, z1 = TopZ;
-            if (!(Location is LocationCurve lc) || !(lc.Curve is Line line) || z1 - z0 < GeomTol.ShortCurve) return;
-            XYZ a = line.GetEndPoint(0), b = line.GetEndPoint(1);
-            a = new XYZ(a.X, a.Y, z0);
-            b = new XYZ(b.X, b.Y, z0);
-            XYZ side = XYZ.BasisZ.CrossProduct(b - a).Normalize() * (w / 2);
-            var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(a - side, b - side), Line.CreateBound(b - side, b + side), Line.CreateBound(b + side, a + side), Line.CreateBound(a + side, a - side) });
+            if (!(Location is LocationCurve lc) || !(lc.Curve is Line || lc.Curve is Arc) || z1 - z0 < GeomTol.ShortCurve) return;
+            // The footprint lies between the location curve offset half the width to either side
+            // (for an arc, two arcs about its centre), closed by straight ends.
+            Curve c = lc.Curve.CreateTransformed(Transform.CreateTranslation(XYZ.BasisZ * (z0 - lc.Curve.GetEndPoint(0).Z)));
+            Curve right = Offset(c, -w / 2), left = Offset(c, w / 2);
+            var loop = CurveLoop.Create(new List<Curve> { right, Line.CreateBound(right.GetEndPoint(1), left.GetEndPoint(1)), left.CreateReversed(), Line.CreateBound(left.GetEndPoint(0), right.GetEndPoint(0)) });
             shape.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new[] { loop }, XYZ.BasisZ, z1 - z0));
+        }
+
+        // The horizontal curve moved d to its left.
+        static Curve Offset(Curve c, double d)
+        {
+            XYZ At(double s) => c.Evaluate(s, true) + XYZ.BasisZ.CrossProduct(c.ComputeDerivatives(s, true).BasisX).Normalize() * d;
+            return c is Line ? (Curve)Line.CreateBound(At(0), At(1)) : Arc.Create(At(0), At(1), At(0.5));
         }
 
         static void CheckTypeAndLevel(Document document, ElementId wallTypeId, ElementId levelId)
