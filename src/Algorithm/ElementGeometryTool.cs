@@ -950,14 +950,12 @@ namespace SybeZa.Algorithm
             }
 
 
-            // For an arc, the length along it: the angle about the centre times the radius,
-            // rounded to 5 decimals.
+            // For an arc, the length along it: the angle about the centre from its start, in the
+            // arc's own sense (its parameter, also past 180°), times the radius, rounded to 5 decimals.
             if (wallcurve is Arc arc)
             {
                 //弧
-                XYZ ospt = arc.GetEndPoint(0);
-
-                return Math.Round(ArcTool.GetAngleBetween2XYZInOffSet(arc.Center, ospt, PtOnCurve) * arc.Radius, 5);
+                return Math.Round((arc.Project(PtOnCurve).Parameter - arc.GetEndParameter(0)) * arc.Radius, 5);
             }
 
             //线

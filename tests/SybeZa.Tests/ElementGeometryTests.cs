@@ -123,9 +123,12 @@ namespace SybeZa.Tests
             var bottom = ElementGeometryTool.GetWallBottomCurveLoops(wall).Single();
             Assert.True(bottom.Count() == 4 && bottom.All(c => Math.Abs(c.GetEndPoint(0).Z - 0.5) < 1e-9));
             // A wall on an arc stands between two arcs about the arc's centre.
-            Wall curved = Run(doc, () => Wall.Create(doc, Arc.Create(P(0, -20), P(10, -20), P(5, -15)), wall.GetTypeId(), l0.Id, 10, 0, false, false));
+            Arc arc = Arc.Create(P(5, -20), 5, 0, 1.5 * Math.PI, XYZ.BasisX, XYZ.BasisY);
+            Wall curved = Run(doc, () => Wall.Create(doc, arc, wall.GetTypeId(), l0.Id, 10, 0, false, false));
             var radii = ElementGeometryTool.GetWallBottomCurveLoops(curved).Single().OfType<Arc>().Select(a => a.Radius - 5).OrderBy(r => r).ToList();
             Assert.True(radii.Count == 2 && Math.Abs(radii[0] + wall.Width / 2) < 1e-9 && Math.Abs(radii[1] - wall.Width / 2) < 1e-9);
+            // Along an arc over 180°: 225° from its start.
+            Assert.Equal(5 * 1.25 * Math.PI, ElementGeometryTool.GetDistCurveSpt(arc, P(5 - 5 / Math.Sqrt(2), -20 - 5 / Math.Sqrt(2))), 4);
 
             var box = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(2, 1, 1) };
             Assert.Equal(2, ElementGeometryTool.CreateBoundingBoxXYZSolid(box).Volume, 9);
