@@ -137,6 +137,11 @@ namespace SybeZa.Tests
             ConnectorParamterInfo info = MepFittingUtility.FindConnectorParamterInfoFromCache(tee);
             Assert.Equal(("R", true, 3, "R2"), (info._mainName, info._bIsRadiusParam, info._iConnectorNum, info._otherNames.Single()));
             Assert.Same(info, MepFittingUtility.GetPipeFittingConnectorParamterInfo(net.Doc, tee));
+            // A fitting placed as a family instance has its family's connectors, and then joined to a pipe.
+            FamilyInstance placed = net.Make(() => net.Doc.Create.NewFamilyInstance(P(20, 0), tee.Symbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural));
+            Assert.True(MepFittingUtility.GetMainConnector(placed).GetMEPConnectorInfo().IsPrimary);
+            net.Run(() => C(b, 1).ConnectTo(placed.MEPModel.ConnectorManager.Lookup(1)));
+            Assert.Same(b, MepFittingUtility.GetMaxRadiusPipe(placed));
 
             // Sprinklers are left out of the fitting cache; their family is read on its own.
             FamilySymbol sprinkler = net.Fitting("G3 Sprinkler", PartType.Undefined, 1, false, new Category(BuiltInCategory.OST_Sprinklers, "Sprinklers"));

@@ -134,6 +134,20 @@ namespace Autodesk.Revit.DB
     public partial class FamilyInstance
     {
         public MEPModel MEPModel { get; internal set; }
+
+        // A placed instance of a family with connector elements has those connectors, unconnected, at its location.
+        internal FamilyInstance WithFamilyConnectors()
+        {
+            var elements = Symbol.Family.ConnectorElements;
+            if (elements.Count == 0) return this;
+            MEPModel = new MEPModel(this);
+            foreach (ConnectorElement e in elements)
+            {
+                XYZ origin = ((LocationPoint)Location).Point + e.CoordinateSystem.Origin;
+                MEPModel.ConnectorManager.Add(() => origin, e.Shape, e.Domain, e.IsPrimary);
+            }
+            return this;
+        }
     }
 
     public partial class Family
@@ -141,6 +155,7 @@ namespace Autodesk.Revit.DB
         Document definition;
         // The family's own document, holding its connector elements and family parameters.
         internal Document Definition => definition ?? (definition = new Document(Name) { OwnerFamily = this });
+        internal List<ConnectorElement> ConnectorElements => definition?.Elements.OfType<ConnectorElement>().OrderBy(e => e.Id).ToList() ?? new List<ConnectorElement>();
     }
 
     public partial class Document

@@ -83,7 +83,7 @@ namespace Autodesk.Revit.Creation
         {
             document.CheckModifiable();
             if (!symbol.IsActive) throw new Exceptions.ArgumentException("The symbol is not active.", "symbol");
-            return new FamilyInstance(symbol, new LocationPoint(location)) { StructuralType = structuralType };
+            return new FamilyInstance(symbol, new LocationPoint(location)) { StructuralType = structuralType }.WithFamilyConnectors();
         }
     }
 }
