@@ -274,16 +274,23 @@ namespace SybeZa.MEPTool
             //将当前元素筛入
             allFind.Add(currEle.Id);
 
-            //与当前管道直接相连的管道, and those joined to it through a fitting; past the start, not back
-            // through the connector the pipe was entered by (a tee's other leg is not on the way on)
+            //与当前管道直接相连的管道, and those joined to it through fittings (one or more joined to each other); past the
+            // start, not back through the connector the pipe was entered by (a tee's other leg is not on the way on)
             Connector entry = node.parentNode == null ? null : node.connector;
+            var passedFits = new HashSet<ElementId>();
+            IEnumerable<Element> Beyond(Connector c)
+            {
+                if (!(c.Owner is FamilyInstance fit) || fit.MEPModel?.ConnectorManager == null)
+                    return new[] { c.Owner };
+                if (!passedFits.Add(fit.Id))
+                    return new Element[0];
+                return fit.MEPModel.ConnectorManager.Connectors.OfType<Connector>().SelectMany(fc => fc.AllRefs.OfType<Connector>()).SelectMany(Beyond).ToList();
+            }
             List<MEPCurve> linkedCurves = currEle.GetMepConnectors().OfType<Connector>()
                 .Where(cn => cn.Domain == Domain.DomainPiping && cn != entry)
                 .SelectMany(cn => cn.AllRefs.OfType<Connector>())
                 .Where(c => c.Owner != null)
-                .SelectMany(c => c.Owner is FamilyInstance fit && fit.MEPModel?.ConnectorManager != null
-                    ? fit.MEPModel.ConnectorManager.Connectors.OfType<Connector>().SelectMany(fc => fc.AllRefs.OfType<Connector>()).Select(fc => fc.Owner)
-                    : new[] { c.Owner })
+                .SelectMany(Beyond)
                 .OfType<MEPCurve>()
                 .ToList();
 

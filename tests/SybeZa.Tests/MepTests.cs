@@ -241,6 +241,18 @@ namespace SybeZa.Tests
             Assert.Equal((true, elbow), (found, fits.Single()));
             // Through a tee to its branch, not by way of the tee's other leg.
             Assert.Equal(new[] { a.Id, b.Id, c.Id, tap.Id }, SearchRoute.CreateRoute(a, tap).Select(e => e.Id));
+            // Through two fittings joined to each other.
+            FamilySymbol union = net.Fitting("G6 Union", PartType.Union, 2);
+            Pipe far = net.Pipe(P(40, 0), P(50, 0));
+            net.Run(() =>
+            {
+                ConnectorManager u1 = net.Doc.Create.NewFamilyInstance(P(40, 0), union, Autodesk.Revit.DB.Structure.StructuralType.NonStructural).MEPModel.ConnectorManager;
+                ConnectorManager u2 = net.Doc.Create.NewFamilyInstance(P(40, 0), union, Autodesk.Revit.DB.Structure.StructuralType.NonStructural).MEPModel.ConnectorManager;
+                C(run, 1).ConnectTo(u1.Lookup(0));
+                u1.Lookup(1).ConnectTo(u2.Lookup(0));
+                u2.Lookup(1).ConnectTo(C(far, 0));
+            });
+            Assert.Equal(new[] { c.Id, run.Id, far.Id }, SearchRoute.CreateRoute(c, far).Select(e => e.Id));
         }
 
         [Fact]
