@@ -707,6 +707,8 @@ namespace SybeZa.RevitTool
                 {
                     ISet<ElementId> familySymbols = family.GetFamilySymbolIds();
                     List<FamilySymbol> reSym = null;
+                    // An empty symbolName selects the type named after the family, as on the first load.
+                    if (symbolName.Equals("")) symbolName = family.Name;
 
                     // When bReload is true, the lookup by name is skipped and the family is always
                     // loaded again from the temp project folder.
@@ -829,7 +831,8 @@ namespace SybeZa.RevitTool
                     {
                         using (Transaction ts = new Transaction(curDocument))
                         {
-                            ts.Start("rename");
+                            // Inside the caller's transaction none can be started here.
+                            if (bNeedStartTransition) ts.Start("rename");
                             // The rename step only reports a name. It sets familyName to the first
                             // family whose name contains the requested name, and renames nothing.
                             foreach (Element ele in new FilteredElementCollector(curDocument).OfClass(typeof(Family)))

@@ -122,6 +122,10 @@ namespace SybeZa.Tests
             FamilySymbol c2 = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col);
             Assert.True(c2.IsActive && c2.Family == c1.Family);
             Assert.Same(c2, FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col));
+            // No type name: the type named after the family, on a second call too.
+            string rail = Rfa(Tmp, "HW_E3Rail", "R1", "E3Rail");
+            FamilySymbol r = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Rail", "", rail);
+            Assert.True(r.Name == "E3Rail" && r == FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Rail", "", rail));
 
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Tpl", "T1", "T2");
             Rfa(FilePathTool.GetProjectCommonFilePath(), "E3Tpl", "T1", "T2");
@@ -140,6 +144,7 @@ namespace SybeZa.Tests
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, "E3Beam.rfa", false)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName<FamilySymbol>(doc, "E3Post.rfa", false)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Path.Combine(Tmp, "E3Slab.rfa"), false, false, out name)));
+            Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Rfa(Tmp, "E3Kerb", "K"), false, true, out name)) && name == "E3Kerb");
         }
 
         [Fact]
