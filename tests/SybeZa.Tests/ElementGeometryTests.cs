@@ -85,6 +85,12 @@ namespace SybeZa.Tests
             DirectShape floor = Run(doc, () => DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Floors)));
             Run(doc, () => { floor.SetShape(new GeometryObject[] { Box(P(-50, -50, 9), P(90, 90, 10)) }); return floor; });
             Assert.Equal(floor.Id, ElementGeometryTool.GetRelativeElements_ByBB<DirectShape>(doc, column, null, 0, 0, 0.5).Single().Id);
+            // A box through the arm of an L-shaped floor, far from its edges, finds it.
+            DirectShape lFloor = Run(doc, () => DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Floors)));
+            Run(doc, () => { lFloor.SetShape(new GeometryObject[] { GeometryCreationUtilities.CreateExtrusionGeometry(new[] { CurveLoop.Create(
+                Poly(P(0, 0, 20), P(60, 0, 20), P(60, 20, 20), P(20, 20, 20), P(20, 60, 20), P(0, 60, 20))) }, XYZ.BasisZ, 1) }); return lFloor; });
+            var arm = new BoundingBoxXYZ { Min = P(39, 9, 19), Max = P(41, 11, 22) };
+            Assert.Equal(lFloor.Id, ElementGeometryTool.GetElementInfoListByBoundingBox_InCurDocument(doc, arm, new ElementCategoryFilter(BuiltInCategory.OST_Floors)).Single()._element.Id);
         }
 
         [Fact]

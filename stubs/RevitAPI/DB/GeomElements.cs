@@ -23,7 +23,7 @@ namespace Autodesk.Revit.DB
                 if (Edges(solid).Any(seg => Inside(s, seg.Item1))) return true;
                 // The box's edges may also pass through a planar solid with no corner of either inside the other.
                 var sPlanes = s.Faces.Cast<Face>().OfType<PlanarFace>().ToList();
-                if (sPlanes.Count == s.Faces.Size && Edges(solid).Any(seg => Clips(sPlanes, seg.Item1, seg.Item2))) return true;
+                if (sPlanes.Count == s.Faces.Size && Edges(solid).Any(seg => Crosses(s, sPlanes, seg.Item1, seg.Item2))) return true;
             }
             return false;
         }
@@ -63,6 +63,21 @@ namespace Autodesk.Revit.DB
                 if (tE >= tL - tol) return false;
             }
             return faces.All(f => f.FaceNormal.DotProduct(f.Origin - (p0 + d * ((tE + tL) / 2))) > tol);
+        }
+
+        // Whether a piece of the segment lies inside the planar solid, convex or not: the pieces between the
+        // face planes are tested at their middles, a middle on a face (touching) not counting.
+        static bool Crosses(Solid s, List<PlanarFace> faces, XYZ p0, XYZ p1)
+        {
+            XYZ d = p1 - p0;
+            var ts = new List<double> { 0, 1 };
+            foreach (PlanarFace f in faces)
+            {
+                double den = f.FaceNormal.DotProduct(d);
+                if (Math.Abs(den) > 1e-12) ts.Add(Math.Min(1, Math.Max(0, f.FaceNormal.DotProduct(f.Origin - p0) / den)));
+            }
+            ts.Sort();
+            return ts.Zip(ts.Skip(1), (a, b) => p0 + d * ((a + b) / 2)).Any(m => faces.All(f => (f.Project(m)?.Distance ?? 1) > 1e-7) && Inside(s, m));
         }
 
         // Point in solid: a ray crossing the faces an odd number of times.
