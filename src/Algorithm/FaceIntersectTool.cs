@@ -438,10 +438,10 @@ namespace SybeZa.Algorithm
                     IntersectionResultArray result = null;
                     SetComparisonResult overlap = item.Intersect(inputCurve, out result);
 
-                    // Only edges that cross the curve at exactly one point count. Collinear
-                    // overlaps, with no single result, are left to the overlap-range code.
+                    // Edges that cross the curve count at each crossing (an arc may cross twice).
+                    // Collinear line overlaps, with no single result, are left to the overlap-range code.
                     if (overlap == SetComparisonResult.Overlap
-                        && result.Size == 1)
+                        && (result.Size == 1 || item is Arc))
                     {
                         foreach (IntersectionResult item2 in result)
                         {

@@ -29,6 +29,12 @@ namespace SybeZa.Tests
             Line axis = FaceIntersectTool.PlaneIntersect(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, 0, 2)), Plane.CreateByNormalAndOrigin(XYZ.BasisX, P(3, 0, 0)));
             Assert.True(axis.Distance(P(3, 7, 2)) < 1e-9 && axis.Direction.CrossProduct(XYZ.BasisY).IsZeroLength());
             Assert.Null(FaceIntersectTool.PlaneIntersect(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, 0, 0)), Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, 0, 1))));
+
+            // A half-ring floor: a wall crossing each of its arcs twice meets it in two pieces.
+            var ring = CurveLoop.Create(new List<Curve> { Line.CreateBound(P(3, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)), Line.CreateBound(P(-5, 0), P(-3, 0)), Arc.Create(P(-3, 0), P(3, 0), P(0, 3)) });
+            List<Curve> ringPieces = FaceIntersectTool.PlanarFaceIntersectPlanarFace(Face(XYZ.BasisZ, ring), Face(-XYZ.BasisY, CurveLoop.Create(Polygon(P(-20, 1, -5), P(20, 1, -5), P(20, 1, 5), P(-20, 1, 5)))));
+            Assert.Equal(2 * (System.Math.Sqrt(24) - System.Math.Sqrt(8)), ringPieces.Sum(c => c.Length), 9);
+            Assert.Equal(4, FaceIntersectTool.CurveLoopIntersectCurve(ring, Line.CreateBound(P(-10, 1), P(10, 1))).Count);
         }
 
         [Fact]
