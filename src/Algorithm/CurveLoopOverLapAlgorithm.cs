@@ -397,15 +397,8 @@ namespace SybeZa.Algorithm
                     catch
                     {
                     }
-                    // Holes are fetched again for each edge array, and every edge array gets the
-                    // full hole list.
-                    _inCurveLoops = face.GetHoleCurveLoops();
-                    List<CurveLoop> _inCurveLoops_HaveInit = new List<CurveLoop>();
-                    foreach (var _inCurveLoop in _inCurveLoops)
-                    {
-                        _inCurveLoops_HaveInit.AddRange(_inCurveLoop);
-                    }
-                    _loopsDataList.Add(new Loop_LoopsData(_outCurveLoop_HaveInit_Temp, _inCurveLoops_HaveInit));
+                    // The edge arrays hold the holes too, so no hole list is added to them.
+                    _loopsDataList.Add(new Loop_LoopsData(_outCurveLoop_HaveInit_Temp, new List<CurveLoop>()));
                 }
                 return _loopsDataList;
             }

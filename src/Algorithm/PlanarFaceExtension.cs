@@ -52,11 +52,12 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Replaces the loop's curves by the merged ones when they form a loop again.
+        /// Replaces the loop's curves by the merged ones when they form a loop again on this loop.
         /// </summary>
         public static void MergeCurveListToCurveLoop(this CurveLoop loop, List<Curve> merged)
         {
             var check = CurveLoop.Create(merged);
+            if (check.Any(c => loop.All(e => e.Distance(c.GetEndPoint(0)) > 1e-6))) return;
             loop.CurveLoopClear();
             foreach (var curve in check)
             {

@@ -237,6 +237,18 @@ namespace SybeZa.Tests
             Assert.Equal(6, curves.Count);
             Assert.Equal(12, curves.Sum(c => c.Length), 9);
             Assert.Single(CurveLoopOverLapAlgorithm.GetPlanarFaceOutLoops(top));
+
+            // A slab with an opening: its outline and the opening's, each once (8 edges, 20 ft).
+            DirectShape holed = Run(doc, () =>
+            {
+                var slab = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Floors));
+                slab.SetShape(new GeometryObject[] { GeometryCreationUtilities.CreateExtrusionGeometry(new[] { CurveLoop.Create(Poly(P(40, 0), P(44, 0), P(44, 4), P(40, 4))), CurveLoop.Create(Poly(P(41, 1), P(42, 1), P(42, 2), P(41, 2))) }, XYZ.BasisZ, 0.5) });
+                return slab;
+            });
+            top = ElementGeometryTool.GetElementSolid(holed).Faces.Cast<Face>().OfType<PlanarFace>().Single(f => f.FaceNormal.Z > 0.5);
+            SearchNeighborFacesOnSamePlane.AnalyseConnectedFaceListAndGetCurveList(doc, holed, top, ref curves, ref elements, ref faces);
+            Assert.Equal(8, curves.Count);
+            Assert.Equal(20, curves.Sum(c => c.Length), 9);
         }
     }
 }
