@@ -54,9 +54,9 @@ namespace DxfProgress
                     requests.SendFrame(closing ? "#XCZC" : "#CZCS");
                     finished = finished || (data.TotalSum > 0 && data.CommitSum >= data.TotalSum);
 
-                    // Once it shows full progress, reports the counts and that it is closing to the host; it
-                    // reports nothing before, since a report overwrites the host's (newer) counts.
-                    if (!finished)
+                    // When it first shows full progress, reports the counts and that it is closing to the host;
+                    // it reports nothing before or after, since a report overwrites the host's (newer) counts.
+                    if (!finished || closing)
                         continue;
                     var report = new FromCommunicationRemotingDataInfo
                     {

@@ -62,6 +62,22 @@ namespace SybeZa.Tests
             Assert.Equal(24, counted);
             // EndProgressBar sends the full count; the bar's own report of it comes back.
             Assert.Equal(30, control.CommitSum);
+            // Counting on past a full count: the bar reports that once, not over every later count.
+            int sends = 0;
+            var more = new RemotingProgressControl { CommitSum = 10, TotalSum = 10, MessageFormat = () => (++sends).ToString() };
+            RunBar(more, () =>
+            {
+                // The third send follows the bar's second answer, so its report of the first is in.
+                Assert.True(SpinWait.SpinUntil(() => sends > 2, 30000));
+                more.TotalSum = 1000;
+                for (int i = 0; i < 500; i++)
+                {
+                    Thread.Sleep(1);
+                    more.CommitSum++;
+                }
+                counted = more.CommitSum;
+            });
+            Assert.Equal(510, counted);
         }
 
         [Fact]
