@@ -136,14 +136,15 @@ namespace Autodesk.Revit.DB
 
     public partial class ExternalDefinition : Definition
     {
-        internal ExternalDefinition(DefinitionGroup owner, string name, Guid guid, ParameterType type, bool visible, string description, bool userModifiable) : base(name)
+        internal ExternalDefinition(DefinitionGroup owner, string name, Guid guid, string type, bool visible, string description, bool userModifiable) : base(name)
         {
             OwnerGroup = owner; GUID = guid; DataType = type; Visible = visible; Description = description; UserModifiable = userModifiable;
         }
 
         public DefinitionGroup OwnerGroup { get; }
         public Guid GUID { get; }
-        internal ParameterType DataType { get; }
+        // The data type as the file writes it (TEXT, NUMBER, YESNO ...), kept as read.
+        internal string DataType { get; }
         public bool Visible { get; }
         public string Description { get; }
         public bool UserModifiable { get; }
@@ -165,7 +166,7 @@ namespace Autodesk.Revit.DB
             if (string.IsNullOrEmpty(option.Name)) throw new Exceptions.ArgumentException("The name is empty.", "option");
             if (group.File.Groups.SelectMany(g => g.Definitions).Any(d => d.Name == option.Name))
                 throw new Exceptions.ArgumentException("A definition named \"" + option.Name + "\" exists in the file.", "option");
-            var d = new ExternalDefinition(group, option.Name, option.GUID == Guid.Empty ? Guid.NewGuid() : option.GUID, option.Type,
+            var d = new ExternalDefinition(group, option.Name, option.GUID == Guid.Empty ? Guid.NewGuid() : option.GUID, option.Type.ToString().ToUpperInvariant(),
                 option.Visible, option.Description, option.UserModifiable);
             Items.Add(d);
             group.File.Save();
@@ -223,7 +224,7 @@ namespace Autodesk.Revit.DB
                 if (f[0] == "GROUP" && f.Length >= 3) file.Groups.Items.Add(new DefinitionGroup(file, int.Parse(f[1]), f[2]));
                 if (f[0] != "PARAM" || f.Length < 9) continue;
                 DefinitionGroup g = file.Groups.Items.First(x => x.Id == int.Parse(f[5]));
-                g.Definitions.Items.Add(new ExternalDefinition(g, f[2], new Guid(f[1]), (ParameterType)Enum.Parse(typeof(ParameterType), f[3], true), f[6] == "1", f[7], f[8] == "1"));
+                g.Definitions.Items.Add(new ExternalDefinition(g, f[2], new Guid(f[1]), f[3], f[6] == "1", f[7], f[8] == "1"));
             }
             return file;
         }
@@ -238,7 +239,7 @@ namespace Autodesk.Revit.DB
             lines.AddRange(Groups.Items.Select(g => "GROUP\t" + g.Id + "\t" + g.Name));
             lines.Add("*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE");
             lines.AddRange(Groups.Items.SelectMany(g => g.Definitions.Items.Cast<ExternalDefinition>().Select(d => string.Join("\t", "PARAM", d.GUID.ToString(),
-                d.Name, d.DataType.ToString().ToUpperInvariant(), "", g.Id.ToString(), d.Visible ? "1" : "0", d.Description, d.UserModifiable ? "1" : "0"))));
+                d.Name, d.DataType, "", g.Id.ToString(), d.Visible ? "1" : "0", d.Description, d.UserModifiable ? "1" : "0"))));
             File.WriteAllLines(Filename, lines);
         }
     }
