@@ -262,6 +262,9 @@ namespace SybeZa.Tests
             // Inside the caller's transaction, e.g. on an element just made.
             Assert.True(Tx(doc, () => data.WriteField(level, "Label", "L1")));
             Assert.True(data.ReadField(level, "Label", out string label) && label == "L1");
+            // The caller's transaction rolled back takes the value written in it back.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); data.WriteField(level, "Label", "L2"); t.RollBack(); }
+            Assert.True(data.ReadField(level, "Label", out label) && label == "L1");
             Assert.Equal(UpdataState.Succeed, storage.UpdateData(level));
             Assert.Equal(UpdataState.Latest, storage.UpdateData(level));
             // A first value equal to the type's default is stored too.

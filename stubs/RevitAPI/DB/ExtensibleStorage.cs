@@ -1,6 +1,6 @@
 // Stand-in for the host's (Revit 2021) extensible storage, written from the library's calls: schemas built
 // once per session and found by GUID, simple fields of one value type, entities holding field values, and
-// elements keeping one entity per schema (set and deleted inside a transaction).
+// elements keeping one entity per schema (set and deleted inside a transaction, undone by its rollback).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -148,6 +148,7 @@ namespace Autodesk.Revit.DB
         {
             Document.CheckModifiable();
             if (entity == null || !entity.IsValid()) throw new Exceptions.ArgumentException("The entity is not valid.", "entity");
+            Keep(entity.Schema.GUID);
             entities[entity.Schema.GUID] = new Entity(entity);
         }
 
@@ -155,7 +156,15 @@ namespace Autodesk.Revit.DB
         {
             Document.CheckModifiable();
             if (schema == null) throw new Exceptions.ArgumentNullException("schema");
+            Keep(schema.GUID);
             return entities.Remove(schema.GUID);
+        }
+
+        // A rollback puts the schema's entity back as it was.
+        internal void Keep(Guid guid)
+        {
+            bool had = entities.TryGetValue(guid, out Entity old);
+            Document.Journal(() => { if (had) entities[guid] = old; else entities.Remove(guid); });
         }
     }
 
@@ -166,7 +175,7 @@ namespace Autodesk.Revit.DB
         {
             CheckModifiable();
             if (schema == null) throw new Exceptions.ArgumentNullException("schema");
-            foreach (Element e in Elements) e.entities.Remove(schema.GUID);
+            foreach (Element e in Elements) { e.Keep(schema.GUID); e.entities.Remove(schema.GUID); }
         }
     }
 }
