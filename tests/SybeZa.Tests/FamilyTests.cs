@@ -195,6 +195,9 @@ namespace SybeZa.Tests
             Assert.Contains("\tRate\tNUMBER\t", File.ReadAllText(file));
             var binding = (InstanceBinding)doc.ParameterBindings.get_Item(defs.get_Item("P2"));
             Assert.True(binding.Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Walls)));
+            // Bound in the caller's transaction, which then rolls back: not bound.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.LoadShareParam(doc, file, "G", new List<string> { "P3" }, new List<BuiltInCategory> { BuiltInCategory.OST_Floors }, BuiltInParameterGroup.PG_DATA); t.RollBack(); }
+            Assert.Null(doc.ParameterBindings.get_Item(doc.Application.OpenSharedParameterFile().Groups.get_Item("G").Definitions.get_Item("P3")));
 
             // The service keeps its file in the folder shipped next to the assembly.
 #pragma warning disable CS0618
