@@ -178,6 +178,9 @@ namespace SybeZa.Tests
             Assert.True(Tx(doc, () => FamilyTool.SetCoreWidth(wall, 0.5)));
             Assert.Equal(new[] { 20 / 304.8, 0.5, 0.5 }, wall.GetCompoundStructure().GetLayers().Select(l => l.Width));
             Assert.Equal(0.5, FamilyTool.GetCoreWidth(wall), 9);
+            // Set in the caller's transaction, which then rolls back: the width before.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.SetCoreWidth(wall, 1.0); t.RollBack(); }
+            Assert.Equal(0.5, FamilyTool.GetCoreWidth(wall), 9);
         }
 
         [Fact]
