@@ -188,14 +188,15 @@ namespace SybeZa.Tests
         {
             var doc = new Document();
             string file = Path.Combine(Tmp, "E6.txt");
-            // A file the host wrote, with a number parameter in group G.
-            File.WriteAllText(file, "*GROUP\tID\tNAME\nGROUP\t1\tG\nPARAM\t" + Guid.NewGuid() + "\tRate\tNUMBER\t\t1\t1\t\t1\n");
+            // A file the host wrote, with a number parameter and a door-type parameter in group G.
+            File.WriteAllText(file, "*GROUP\tID\tNAME\nGROUP\t1\tG\nPARAM\t" + Guid.NewGuid() + "\tRate\tNUMBER\t\t1\t1\t\t1\nPARAM\t" + Guid.NewGuid() + "\tDoor\tFAMILYTYPE\t-2000023\t1\t1\t\t1\n");
             Tx(doc, () => { FamilyTool.LoadShareParam(doc, file, "G", new List<string> { "P1", "P2" }, new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, BuiltInParameterGroup.PG_DATA); return 0; });
 
             // Read back from the file.
             Definitions defs = doc.Application.OpenSharedParameterFile().Groups.get_Item("G").Definitions;
-            Assert.Equal(new[] { "Rate", "P1", "P2" }, defs.Select(d => d.Name));
+            Assert.Equal(new[] { "Rate", "Door", "P1", "P2" }, defs.Select(d => d.Name));
             Assert.Contains("\tRate\tNUMBER\t", File.ReadAllText(file));
+            Assert.Contains("\tDoor\tFAMILYTYPE\t-2000023\t", File.ReadAllText(file));
             var binding = (InstanceBinding)doc.ParameterBindings.get_Item(defs.get_Item("P2"));
             Assert.True(binding.Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Walls)));
             // Bound in the caller's transaction, which then rolls back: not bound.

@@ -152,8 +152,9 @@ namespace Autodesk.Revit.DB
 
         public DefinitionGroup OwnerGroup { get; }
         public Guid GUID { get; }
-        // The data type as the file writes it (TEXT, NUMBER, YESNO ...), kept as read.
+        // The data type and category as the file writes them (TEXT, NUMBER, FAMILYTYPE with a category id ...), kept as read.
         internal string DataType { get; }
+        internal string DataCategory { get; set; } = "";
         public bool Visible { get; }
         public string Description { get; }
         public bool UserModifiable { get; }
@@ -233,7 +234,7 @@ namespace Autodesk.Revit.DB
                 if (f[0] == "GROUP" && f.Length >= 3) file.Groups.Items.Add(new DefinitionGroup(file, int.Parse(f[1]), f[2]));
                 if (f[0] != "PARAM" || f.Length < 9) continue;
                 DefinitionGroup g = file.Groups.Items.First(x => x.Id == int.Parse(f[5]));
-                g.Definitions.Items.Add(new ExternalDefinition(g, f[2], new Guid(f[1]), f[3], f[6] == "1", f[7], f[8] == "1"));
+                g.Definitions.Items.Add(new ExternalDefinition(g, f[2], new Guid(f[1]), f[3], f[6] == "1", f[7], f[8] == "1") { DataCategory = f[4] });
             }
             return file;
         }
@@ -248,7 +249,7 @@ namespace Autodesk.Revit.DB
             lines.AddRange(Groups.Items.Select(g => "GROUP\t" + g.Id + "\t" + g.Name));
             lines.Add("*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE");
             lines.AddRange(Groups.Items.SelectMany(g => g.Definitions.Items.Cast<ExternalDefinition>().Select(d => string.Join("\t", "PARAM", d.GUID.ToString(),
-                d.Name, d.DataType, "", g.Id.ToString(), d.Visible ? "1" : "0", d.Description, d.UserModifiable ? "1" : "0"))));
+                d.Name, d.DataType, d.DataCategory, g.Id.ToString(), d.Visible ? "1" : "0", d.Description, d.UserModifiable ? "1" : "0"))));
             File.WriteAllLines(Filename, lines);
         }
     }
