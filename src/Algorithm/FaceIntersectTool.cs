@@ -354,23 +354,22 @@ namespace SybeZa.Algorithm
             {
                 tempList.Add(new Tuple<XYZ, double>(item, inputCurve.Project(item).Parameter));
             }
-            // Sorting by parameter along the curve makes the points alternate between entering and
-            // leaving the loop, so consecutive pairs mark the inside spans.
+            // Sorted by parameter along the curve, consecutive points bound the spans; a span is inside
+            // when its middle lies in the loop (a point where the curve only touches a vertex, or
+            // runs along an edge, does not switch between inside and outside).
             tempList.Sort((a, b) => a.Item2.CompareTo(b.Item2));
+            Plane plane = Plane.CreateByNormalAndOrigin(normal, loop.First().GetEndPoint(0));
+            Transform toPlane = SybeZa.CommonFunction.TransformTool.GetTransformByPlane(plane);
+            CurveLoop planeLoop = CurveLoop.CreateViaTransform(loop, toPlane);
 
             // create line by two point
             List<Tuple<double, double>> returnValue = new List<Tuple<double, double>>();
-            // Steps in pairs. With an odd count, the last point has no partner and is ignored.
-            for (int i = 0; i <= tempList.Count - 2; i += 2)
+            for (int i = 0; i <= tempList.Count - 2; i++)
             {
-                try
+                XYZ middle = inputCurve.Evaluate((tempList[i].Item2 + tempList[i + 1].Item2) / 2, false);
+                if (CurveLoopTool.PointIsInLoop(toPlane.OfPoint(middle), planeLoop))
                 {
-                    var ranges = new Tuple<double, double>(tempList[i].Item2, tempList[i + 1].Item2);
-
-                    returnValue.Add(ranges);
-                }
-                catch (Exception ex)
-                {
+                    returnValue.Add(new Tuple<double, double>(tempList[i].Item2, tempList[i + 1].Item2));
                 }
             }
 
