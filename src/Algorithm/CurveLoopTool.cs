@@ -183,10 +183,11 @@ namespace SybeZa.Algorithm
                     }
                     {
                         // The shared stretch runs between the ends of either arc that lie on both
-                        // arcs, taken as this arc's parameters.
+                        // arcs, taken as this arc's parameters; its middle lies on both arcs (two
+                        // halves of a circle meet only at their ends).
                         var shared = new[] { arc1.GetEndPoint(0), arc1.GetEndPoint(1), arc0.GetEndPoint(0), arc0.GetEndPoint(1) }
                             .Where(p => arc0.Distance(p) < 1e-4 && arc1.Distance(p) < 1e-4).Select(p => arc0.Project(p).Parameter).ToList();
-                        if (shared.Count < 2 || shared.Max() - shared.Min() < 1e-6)
+                        if (shared.Count < 2 || shared.Max() - shared.Min() < 1e-6 || arc1.Distance(arc0.Evaluate((shared.Max() + shared.Min()) / 2, false)) > 1e-4)
                         {
                             return false;
                         }
