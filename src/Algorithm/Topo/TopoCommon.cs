@@ -141,6 +141,10 @@ namespace SybeZa.Algorithm.Topo
             List<XYZ> normalPtList = new List<XYZ>();
             foreach (TopoEdge edge in loop)
             {
+                // An edge counts only when its ends lie on either side of the ray (an end level with
+                // it counts as above), so a ray through a vertex or along an edge counts once.
+                if ((edge.EdgeKey.start.Y >= pt.Y) == (edge.EdgeKey.end.Y >= pt.Y))
+                    continue;
                 Autodesk.Revit.DB.Line curLine = Autodesk.Revit.DB.Line.CreateBound(edge.EdgeKey.start, edge.EdgeKey.end);
                 IntersectionResultArray intersectionArray;
                 SetComparisonResult comparelResult = line.Intersect(curLine, out intersectionArray);
