@@ -212,8 +212,8 @@ namespace SybeZa.ExtensionsSet
             }
 
             // Half the width along the line direction crossed with the helper axis gives the left
-            // offset. Width 2 gives an offset of length 1 for unit vectors.
-            XYZ transD = line.Direction.CrossProduct(tempLine.Direction).Multiply(with / 2);//偏左距离
+            // offset. Width 2 gives an offset of length 1, also for a sloped line.
+            XYZ transD = line.Direction.CrossProduct(tempLine.Direction).Normalize().Multiply(with / 2);//偏左距离
             // Half the height across both the line and the width; the side lines take it too.
             XYZ transH = line.Direction.CrossProduct(line.Direction.CrossProduct(tempLine.Direction)).Normalize().Multiply(height / 2);
 

@@ -136,6 +136,9 @@ namespace SybeZa.Tests
             var far = Shape(doc, new XYZ(0, 10, 0), new XYZ(0, 12, 0));
             Assert.Equal(new[] { near.Id }, new XYZ(1, 0.5, 0).FindElements(1, doc).Select(e => e.Id));
             Assert.Equal(new[] { far.Id }, Line.CreateBound(new XYZ(-1, 11, 0), new XYZ(1, 11, 0)).FindElements(1, 1, doc).Select(e => e.Id));
+            // A line sloped at 45° searches its full width: 0.9 beside it is within half of 2.
+            var side = Shape(doc, new XYZ(30, 0.9, 5), new XYZ(30, 0.95, 5));
+            Assert.Equal(new[] { side.Id }, Line.CreateBound(new XYZ(25, 0, 0), new XYZ(35, 0, 10)).FindElements(2, 2, doc).Select(e => e.Id));
 
             var uidoc = new UIDocument(doc);
             uidoc.Selection.SetElementIds(new List<ElementId> { near.Id, doc.GetLevel().First().Id });
