@@ -125,7 +125,7 @@ namespace SybeZa.MEPTool
         /// <summary>
         /// Depth-first walk over connected elements. Fittings are passed through to their other
         /// connectors, keeping the same parent, so collinearity is judged against the last curve. A
-        /// curve already in the list is skipped, which stops cycles.
+        /// curve already in the list, or the curve the walk started from, is skipped, which stops cycles.
         /// </summary>
         static void FindLink(Element findEle, Connector curCon, MepData parent,
             ref List<MepData> findMepDatas, bool bJustFindCollinearMep = false)
@@ -135,6 +135,9 @@ namespace SybeZa.MEPTool
                 if (null == curCon || !curCon.IsConnected)
                     return;
 
+                MepData root = parent;
+                while (null != root.parent)
+                    root = root.parent;
                 ConnectorSet connectors = curCon.AllRefs;
                 ConnectorSetIterator iter = connectors.ForwardIterator();
                 while (iter.MoveNext())
@@ -144,7 +147,7 @@ namespace SybeZa.MEPTool
                         continue;
 
                     Element find = linkcon.Owner;
-                    if (findMepDatas.Exists(p => p.mep.Id == find.Id))
+                    if (find.Id == root.mep.Id || findMepDatas.Exists(p => p.mep.Id == find.Id))
                         continue;
 
                     if (find is FamilyInstance fitting)

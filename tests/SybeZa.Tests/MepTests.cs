@@ -213,6 +213,10 @@ namespace SybeZa.Tests
             Assert.Empty(onStart);
             Assert.Equal(new[] { p2.Id, p3.Id }, onEnd.Select(d => d.mep.Id));
             Assert.Same(p2, onEnd[1].parent.mep);
+            // A looped main: the walk comes round to the pipe it started from, which is not one of its own links.
+            Pipe loop = net.Pipe(P(20, 10), P(0, 0));
+            net.Run(() => { C(branch, 1).ConnectTo(C(loop, 0)); C(loop, 1).ConnectTo(C(p1, 0)); });
+            Assert.Equal(new[] { p2.Id, p3.Id, branch.Id, loop.Id }, SearchLinkTool.FindLink(new MepData(p1, false)).Select(d => d.mep.Id));
         }
 
         [Fact]
