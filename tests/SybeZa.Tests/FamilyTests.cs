@@ -178,6 +178,9 @@ namespace SybeZa.Tests
             Assert.True(Tx(doc, () => FamilyTool.SetCoreWidth(wall, 0.5)));
             Assert.Equal(new[] { 20 / 304.8, 0.5, 0.5 }, wall.GetCompoundStructure().GetLayers().Select(l => l.Width));
             Assert.Equal(0.5, FamilyTool.GetCoreWidth(wall), 9);
+            // Set in the caller's transaction, which then rolls back: the width before.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.SetCoreWidth(wall, 1.0); t.RollBack(); }
+            Assert.Equal(0.5, FamilyTool.GetCoreWidth(wall), 9);
         }
 
         [Fact]
@@ -185,16 +188,20 @@ namespace SybeZa.Tests
         {
             var doc = new Document();
             string file = Path.Combine(Tmp, "E6.txt");
-            File.WriteAllText(file, "");
-            doc.Application.SharedParametersFilename = file;
-            doc.Application.OpenSharedParameterFile().Groups.Create("G");
+            // A file the host wrote, with a number parameter and a door-type parameter in group G.
+            File.WriteAllText(file, "*GROUP\tID\tNAME\nGROUP\t1\tG\nPARAM\t" + Guid.NewGuid() + "\tRate\tNUMBER\t\t1\t1\t\t1\nPARAM\t" + Guid.NewGuid() + "\tDoor\tFAMILYTYPE\t-2000023\t1\t1\t\t1\n");
             Tx(doc, () => { FamilyTool.LoadShareParam(doc, file, "G", new List<string> { "P1", "P2" }, new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, BuiltInParameterGroup.PG_DATA); return 0; });
 
             // Read back from the file.
             Definitions defs = doc.Application.OpenSharedParameterFile().Groups.get_Item("G").Definitions;
-            Assert.Equal(new[] { "P1", "P2" }, defs.Select(d => d.Name));
+            Assert.Equal(new[] { "Rate", "Door", "P1", "P2" }, defs.Select(d => d.Name));
+            Assert.Contains("\tRate\tNUMBER\t", File.ReadAllText(file));
+            Assert.Contains("\tDoor\tFAMILYTYPE\t-2000023\t", File.ReadAllText(file));
             var binding = (InstanceBinding)doc.ParameterBindings.get_Item(defs.get_Item("P2"));
             Assert.True(binding.Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Walls)));
+            // Bound in the caller's transaction, which then rolls back: not bound.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.LoadShareParam(doc, file, "G", new List<string> { "P3" }, new List<BuiltInCategory> { BuiltInCategory.OST_Floors }, BuiltInParameterGroup.PG_DATA); t.RollBack(); }
+            Assert.Null(doc.ParameterBindings.get_Item(doc.Application.OpenSharedParameterFile().Groups.get_Item("G").Definitions.get_Item("P3")));
 
             // The service keeps its file in the folder shipped next to the assembly.
 #pragma warning disable CS0618
@@ -262,6 +269,9 @@ namespace SybeZa.Tests
             // Inside the caller's transaction, e.g. on an element just made.
             Assert.True(Tx(doc, () => data.WriteField(level, "Label", "L1")));
             Assert.True(data.ReadField(level, "Label", out string label) && label == "L1");
+            // The caller's transaction rolled back takes the value written in it back.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); data.WriteField(level, "Label", "L2"); t.RollBack(); }
+            Assert.True(data.ReadField(level, "Label", out label) && label == "L1");
             Assert.Equal(UpdataState.Succeed, storage.UpdateData(level));
             Assert.Equal(UpdataState.Latest, storage.UpdateData(level));
             // A first value equal to the type's default is stored too.
