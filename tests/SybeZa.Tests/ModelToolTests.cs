@@ -292,6 +292,8 @@ namespace SybeZa.Tests
             });
             Assert.False(RevitViewTool.GetElementVisibilityInView(plan, shape));
             Assert.True(RevitViewTool.GetElementVisibilityInView(locked, shape));
+            // A model line is in the Lines category and shows in the plan.
+            Assert.True(RevitViewTool.GetElementVisibilityInView(plan, Tx(doc, () => doc.Create.NewModelCurve(Line.CreateBound(XYZ.Zero, XYZ.BasisY), sp))));
             Assert.False(RevitViewTool.GetCurrentViewMassVisibility(ui));
             RevitViewTool.SetCurrentViewMassVisibility(ui);
             Assert.True(RevitViewTool.GetCurrentViewMassVisibility(ui));
