@@ -264,6 +264,14 @@ namespace SybeZa.ExtensionsSet
 
             outline.AddPoint(RightLine.Evaluate(endParamArr[1], true));
 
+            // The box's other two long edges (width and height offset in opposite senses): for a line
+            // both sloped and diagonal in plan their corners lie outside the side lines' ones.
+            foreach (Line edge in new[] { line.GetOffsetLine(transD - transH), line.GetOffsetLine(transH - transD) })
+            {
+                outline.AddPoint(edge.GetEndPoint(0));
+                outline.AddPoint(edge.GetEndPoint(1));
+            }
+
             return outline;
         }
         /// <summary>

@@ -139,6 +139,9 @@ namespace SybeZa.Tests
             // A line sloped at 45° searches its full width: 0.9 beside it is within half of 2.
             var side = Shape(doc, new XYZ(30, 0.9, 5), new XYZ(30, 0.95, 5));
             Assert.Equal(new[] { side.Id }, Line.CreateBound(new XYZ(25, 0, 0), new XYZ(35, 0, 10)).FindElements(2, 2, doc).Select(e => e.Id));
+            // Sloped and diagonal in plan, it searches the whole box: this one lies a foot beside its start, below the slope.
+            var low = Shape(doc, new XYZ(50.3, -1, 0.8), new XYZ(50.3, -0.95, 0.8));
+            Assert.Equal(new[] { low.Id }, Line.CreateBound(new XYZ(50, 0, 0), new XYZ(60, 10, 10)).FindElements(2, 2, doc).Select(e => e.Id));
 
             var uidoc = new UIDocument(doc);
             uidoc.Selection.SetElementIds(new List<ElementId> { near.Id, doc.GetLevel().First().Id });
