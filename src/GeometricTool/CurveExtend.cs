@@ -205,7 +205,7 @@ namespace SybeZa.GeometricTool
             var spt2 = line2.GetEndPoint(0);
             var ept2 = line2.GetEndPoint(1);
             var pts = new List<XYZ> { spt1, ept1, spt2, ept2 };
-            pts.Sort((a, b) => a.DistanceTo(spt1).CompareTo(b.DistanceTo(spt1)));
+            pts.Sort((a, b) => (a - spt1).DotProduct(line1.Direction).CompareTo((b - spt1).DotProduct(line1.Direction)));
 
             //中间两个点不重合，算有重叠线
             if (pts[1].DistanceTo(pts[2]) <= LineEx.SameLine)

@@ -52,6 +52,7 @@ namespace SybeZa.Tests
             Assert.Equal(10, CurveExtend.GetMargeLine(new List<Line> { Line.CreateBound(P(0, 5), P(0, 8)), Line.CreateBound(P(0, 8), P(0, 15)) }).Length, 9);
             Line overlap = CurveExtend.GetOverlopLine(line, Line.CreateBound(P(5, 0), P(15, 0)));
             Assert.Equal(5, overlap.Length, 9);
+            Assert.True(P(5, 0).IsAlmostEqualTo(CurveExtend.GetOverlopLine(line, Line.CreateBound(P(-5, 0), P(5, 0))).GetEndPoint(1)));
             Line a = line, b = Line.CreateBound(P(5, 0), P(15, 0));
             CurveExtend.MakeIndependent(ref a, ref b);
             Assert.Equal((15.0, 5.0), (Math.Round(a.Length, 9), Math.Round(b.Length, 9)));
