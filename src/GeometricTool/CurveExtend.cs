@@ -92,6 +92,8 @@ namespace SybeZa.GeometricTool
                 if (!IsOverlopCurve(curve, margeLine))
                     return null;
             }
+            if (HasGap(margeLine, lines))
+                return null;
             return margeLine;
         }
 
@@ -172,6 +174,8 @@ namespace SybeZa.GeometricTool
                     if (!IsOverlopCurve(curve, margeArc))
                         return null;
                 }
+                if (HasGap(margeArc, arcs))
+                    return null;
                 return margeArc;
             }
             catch (Exception ex)
@@ -179,6 +183,21 @@ namespace SybeZa.GeometricTool
                 LogTrace.LogError(ExceptionExtend.GetMessage(ex));
                 return null;
             }
+        }
+
+        /// <summary>
+        /// True when the pieces, laid along the merged curve, leave a stretch of it uncovered.
+        /// </summary>
+        static bool HasGap<T>(Curve merged, List<T> pieces) where T : Curve
+        {
+            double reach = merged.GetEndParameter(0);
+            foreach (var range in pieces.Select(c => new[] { merged.Project(c.GetEndPoint(0)).Parameter, merged.Project(c.GetEndPoint(1)).Parameter }).OrderBy(r => r.Min()))
+            {
+                if ((range.Min() - reach) * (merged is Arc ? merged.Radius() : 1) > 0.001)
+                    return true;
+                reach = Math.Max(reach, range.Max());
+            }
+            return false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -65,6 +65,8 @@ namespace SybeZa.Tests
             Curve merged = CurveExtend.GetMarge(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, Math.PI / 2, Math.PI, XYZ.BasisX, XYZ.BasisY) });
             Assert.Equal(Math.PI, merged.Length, 6);
             Assert.True(P(0, 1).IsAlmostEqualTo(merged.Evaluate(0.5, true)));
+            Assert.Null(CurveExtend.GetMarge(new List<Curve> { Line.CreateBound(P(0, 5), P(6, 5)), Line.CreateBound(P(7, 5), P(9, 5)) }));
+            Assert.Null(CurveExtend.GetMarge(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, 1, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, 2, 3, XYZ.BasisX, XYZ.BasisY) }));
             Arc other = Arc.Create(Deg(45, 10), Deg(135, 10), Deg(100, 10));
             Assert.NotEqual(10, other.Radius);
             Arc shared = CurveExtend.GetOverlopArc(Arc.Create(Deg(0, 10), Deg(90, 10), Deg(45, 10)), other).Single();
