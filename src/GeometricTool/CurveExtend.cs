@@ -1014,15 +1014,9 @@ return new List<Arc> { arc1, subArc };
                     return curve.GetExtensionCurve(0, spance_mm);
                 }
 
-                //判断方向
-                var sign = spance_mm.SignInt();
-                if (sign == 0) sign = 1;
-                // cc is 1 minus the swept angle in radians, used to tilt the trial points.
-                var cc = 1 - curve.Length / curve.Radius();
-
-                var span_A = spance_mm / curve.Radius() * sign;
-                var sptEx = p0 + (dir1 * cc + span_A * (dir2 - dir1 * dir1.DotProduct(dir2))).Normalize() * curve.Radius();
-                var eptEx = p0 + (dir2 * cc - span_A * (dir2 - dir1 * dir1.DotProduct(dir2))).Normalize() * curve.Radius();
+                //判断方向: the trial points are the start and the end, each extended along the arc.
+                var sptEx = curve.GetExtensionCurve(spance_mm, 0).GetEndPoint(0);
+                var eptEx = curve.GetExtensionCurve(0, spance_mm).GetEndPoint(1);
 
                 bEx2Start = Math.Abs((sptEx - pt).GetLength()) < Math.Abs((eptEx - pt).GetLength());
                 if (bEx2Start)

@@ -75,6 +75,8 @@ namespace SybeZa.Tests
             Arc backwards = Arc.Create(Deg(143, 3), Deg(0, 3), Deg(70, 3));
             Assert.Equal(6, CurveExtend.GetOverlopArc(Arc.Create(XYZ.Zero, 3, 0, 2, XYZ.BasisX, XYZ.BasisY), backwards).Single().Length, 6);
             Arc arc270 = Arc.Create(XYZ.Zero, 1, 0, 1.5 * Math.PI, XYZ.BasisX, XYZ.BasisY);
+            Arc.Create(Deg(0, 5), Deg(60, 5), Deg(30, 5)).GetExCurve(Deg(70, 5), out bool toStart);
+            Assert.False(toStart);
             Assert.Equal(new[] { 250.0, 20 }, CurveExtend.SplitCurveByListPts(arc270, new List<XYZ> { Deg(250) }).Select(c => Math.Round(c.Length * 180 / Math.PI, 6)));
         }
 
