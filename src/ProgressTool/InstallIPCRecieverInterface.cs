@@ -28,6 +28,8 @@ namespace SybeZa.ProgressTool
             try
             {
                 FromCommunicationRemotingData remotingObject = new FromCommunicationRemotingData();
+                // Subscribed once, however often this is called, so Dispose ends it.
+                FromCommunicationRemotingData.SendMessageEvent -= MessageMarshal_SendMessageEvent;
                 FromCommunicationRemotingData.SendMessageEvent += MessageMarshal_SendMessageEvent;
                 // Singleton mode: every client call is served by one shared server object. The
                 // registration lasts as long as the process, so a later receiver reuses it.

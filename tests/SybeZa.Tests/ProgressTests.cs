@@ -100,6 +100,7 @@ namespace SybeZa.Tests
                 try
                 {
                     receiver.InitIpcChannel();
+                    receiver.InitIpcChannel();
                     string report = SerializerTool.SerializeStringFromObject(new FromCommunicationRemotingDataInfo
                     {
                         SenderID = pid,
