@@ -437,10 +437,11 @@ namespace SybeZa.Algorithm
                     IntersectionResultArray result = null;
                     SetComparisonResult overlap = item.Intersect(inputCurve, out result);
 
-                    // Edges that cross the curve count at each crossing (an arc may cross twice).
-                    // Collinear line overlaps, with no single result, are left to the overlap-range code.
+                    // Edges that cross the curve count at each crossing (an arc, edge or curve, may
+                    // cross twice). Collinear line overlaps, with no single result, are left to the
+                    // overlap-range code.
                     if (overlap == SetComparisonResult.Overlap
-                        && (result.Size == 1 || item is Arc))
+                        && (result.Size == 1 || item is Arc || inputCurve is Arc))
                     {
                         foreach (IntersectionResult item2 in result)
                         {

@@ -35,6 +35,8 @@ namespace SybeZa.Tests
             List<Curve> ringPieces = FaceIntersectTool.PlanarFaceIntersectPlanarFace(Face(XYZ.BasisZ, ring), Face(-XYZ.BasisY, CurveLoop.Create(Polygon(P(-20, 1, -5), P(20, 1, -5), P(20, 1, 5), P(-20, 1, 5)))));
             Assert.Equal(2 * (System.Math.Sqrt(24) - System.Math.Sqrt(8)), ringPieces.Sum(c => c.Length), 9);
             Assert.Equal(4, FaceIntersectTool.CurveLoopIntersectCurve(ring, Line.CreateBound(P(-10, 1), P(10, 1))).Count);
+            // An arc crossing the floor's bottom edge twice meets it at both points.
+            Assert.Equal(2, FaceIntersectTool.CurveLoopIntersectCurve(floor, Arc.Create(P(5, -1), 3, 0, System.Math.PI, XYZ.BasisX, XYZ.BasisY)).Count);
             // A wall along the step of a notched room: along the step and across the far arm, not over the notch.
             CurveLoop stepped = CurveLoop.Create(Polygon(P(0, 0), P(40, 0), P(40, 10), P(30, 10), P(30, 3), P(20, 3), P(20, 5), P(10, 5), P(10, 10), P(0, 10)));
             List<Curve> stepPieces = FaceIntersectTool.PlanarCurveLoopIntersectPlanarCurveLoop(stepped, CurveLoop.Create(Polygon(P(-5, 5, -5), P(45, 5, -5), P(45, 5, 5), P(-5, 5, 5))));
