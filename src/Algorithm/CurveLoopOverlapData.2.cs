@@ -36,7 +36,7 @@ namespace SybeZa.Algorithm
             MainCurveLoop = mainCurveLoop;
             Plane plane = Plane.CreateByNormalAndOrigin(normal, mainCurveLoop.First().GetEndPoint(0));
             Line line = curve as Line;
-            ProinputAs = line == null ? curve : line.IsBound
+            ProinputAs = line == null ? curve.CreateTransformed(Transform.CreateTranslation(plane.ProjectOnto(curve.GetEndPoint(0)) - curve.GetEndPoint(0))) : line.IsBound
                 ? Line.CreateBound(plane.ProjectOnto(line.GetEndPoint(0)), plane.ProjectOnto(line.GetEndPoint(1)))
                 : Line.CreateUnbound(plane.ProjectOnto(line.Origin), plane.ProjectOnto(line.Origin + line.Direction) - plane.ProjectOnto(line.Origin));
 

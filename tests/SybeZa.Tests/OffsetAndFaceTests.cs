@@ -37,6 +37,10 @@ namespace SybeZa.Tests
             Assert.Equal(4, FaceIntersectTool.CurveLoopIntersectCurve(ring, Line.CreateBound(P(-10, 1), P(10, 1))).Count);
             // An arc crossing the floor's bottom edge twice meets it at both points.
             Assert.Equal(2, FaceIntersectTool.CurveLoopIntersectCurve(floor, Arc.Create(P(5, -1), 3, 0, System.Math.PI, XYZ.BasisX, XYZ.BasisY)).Count);
+            // An arc 5 ft above the floor, over its left edge: the half over the floor is in it.
+            var over = new CurveLoopOverlapData(floor, Arc.Create(P(0, 2, 5), 1, 0, System.Math.PI, XYZ.BasisX, XYZ.BasisY), XYZ.BasisZ);
+            Assert.Equal(1, over.OverlapType);
+            Assert.Equal(System.Math.PI / 2, over.SingleLineOverlapRanges.Single().Item2, 9);
             // A wall along the step of a notched room: along the step and across the far arm, not over the notch.
             CurveLoop stepped = CurveLoop.Create(Polygon(P(0, 0), P(40, 0), P(40, 10), P(30, 10), P(30, 3), P(20, 3), P(20, 5), P(10, 5), P(10, 10), P(0, 10)));
             List<Curve> stepPieces = FaceIntersectTool.PlanarCurveLoopIntersectPlanarCurveLoop(stepped, CurveLoop.Create(Polygon(P(-5, 5, -5), P(45, 5, -5), P(45, 5, 5), P(-5, 5, 5))));
