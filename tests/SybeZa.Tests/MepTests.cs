@@ -194,6 +194,12 @@ namespace SybeZa.Tests
             });
             Assert.Equal(new[] { elbow.Id, elbow.Id, union.Id }, Enumerable.Range(0, 3).Select(i => rpm.GetRule(RoutingPreferenceRuleGroupType.Elbows, i).MEPPartId));
             Assert.Equal((1, elbow.Id), (rpm.GetNumberOfRules(RoutingPreferenceRuleGroupType.Junctions), rpm.GetRule(RoutingPreferenceRuleGroupType.Junctions, 0).MEPPartId));
+            // Rules set inside the caller's transaction, which then rolls back, are as they were.
+            var undone = new Transaction(net.Doc, "undone");
+            undone.Start();
+            Assert.True(MepFittingUtility.SetPipeTypeRoutingPreferenceRule(net.Type, RoutingPreferenceRuleGroupType.Elbows, new List<RoutingPreferenceRule> { rpm.GetRule(RoutingPreferenceRuleGroupType.Elbows, 2) }));
+            undone.RollBack();
+            Assert.Equal(new[] { elbow.Id, elbow.Id, union.Id }, Enumerable.Range(0, 3).Select(i => rpm.GetRule(RoutingPreferenceRuleGroupType.Elbows, i).MEPPartId));
         }
 
         [Fact]
