@@ -173,9 +173,9 @@ namespace SybeZa.Algorithm
             //把点最近的点条件加进去，要添加的
             var planeDirection = CurveLoopTool.CalculatePlaneDirection(resultMaxAreaLoop);
             // The point is pushed 1000 units along the plane direction before the containment
-            // test.
+            // test. Larger loops come first, so the last one holding the point is the innermost.
             var tesSelectedPoint = point + planeDirection * 1000;
-            var onlyWithoutHoleResult = CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList, tesSelectedPoint);
+            var onlyWithoutHoleResult = CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList.OrderByDescending(a => a.OutLoop.CurveLoopArea).ToList(), tesSelectedPoint);
             return onlyWithoutHoleResult;
         }
 

@@ -127,6 +127,9 @@ namespace SybeZa.Tests
             Assert.Same(outer, picked.OutLoop.CurveLoop);
             Assert.Single(picked.HoleList);
             Assert.True(picked.IsSub(new CurveLoopHasConvexLoops(hole, XYZ.BasisZ)));
+            // An island in the hole, loops listed inside out: a point on the island picks the island, not the hole around it.
+            CurveLoop island = Rect(6, 6, 9, 9);
+            Assert.Same(island, CurveLoopCompareInOut.GetCurveLoopHasHoleConstainsPoint(new List<CurveLoop> { island, hole, outer }, P(7, 7), XYZ.BasisZ).OutLoop.CurveLoop);
             // Two squares side by side (a vertex of each on the shared edge): two outlines, no hole.
             groups = CurveLoopCompareInOut.GroupCurveLoopHasHole(new[] { Rect(0, 0, 2, 2), Rect(2, 0, 4, 2) }.Select(l => new CurveLoopHasConvexLoops(l, XYZ.BasisZ)).ToList());
             Assert.Equal(2, groups.Count);
