@@ -92,6 +92,8 @@ namespace SybeZa.GeometricTool
                 if (!IsOverlopCurve(curve, margeLine))
                     return null;
             }
+            if (HasGap(margeLine, lines))
+                return null;
             return margeLine;
         }
 
@@ -172,6 +174,8 @@ namespace SybeZa.GeometricTool
                     if (!IsOverlopCurve(curve, margeArc))
                         return null;
                 }
+                if (HasGap(margeArc, arcs))
+                    return null;
                 return margeArc;
             }
             catch (Exception ex)
@@ -179,6 +183,21 @@ namespace SybeZa.GeometricTool
                 LogTrace.LogError(ExceptionExtend.GetMessage(ex));
                 return null;
             }
+        }
+
+        /// <summary>
+        /// True when the pieces, laid along the merged curve, leave a stretch of it uncovered.
+        /// </summary>
+        static bool HasGap<T>(Curve merged, List<T> pieces) where T : Curve
+        {
+            double reach = merged.GetEndParameter(0);
+            foreach (var range in pieces.Select(c => new[] { merged.Project(c.GetEndPoint(0)).Parameter, merged.Project(c.GetEndPoint(1)).Parameter }).OrderBy(r => r.Min()))
+            {
+                if ((range.Min() - reach) * (merged is Arc ? merged.Radius() : 1) > 0.001)
+                    return true;
+                reach = Math.Max(reach, range.Max());
+            }
+            return false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -205,7 +224,7 @@ namespace SybeZa.GeometricTool
             var spt2 = line2.GetEndPoint(0);
             var ept2 = line2.GetEndPoint(1);
             var pts = new List<XYZ> { spt1, ept1, spt2, ept2 };
-            pts.Sort((a, b) => a.DistanceTo(spt1).CompareTo(b.DistanceTo(spt1)));
+            pts.Sort((a, b) => (a - spt1).DotProduct(line1.Direction).CompareTo((b - spt1).DotProduct(line1.Direction)));
 
             //中间两个点不重合，算有重叠线
             if (pts[1].DistanceTo(pts[2]) <= LineEx.SameLine)
@@ -995,15 +1014,9 @@ return new List<Arc> { arc1, subArc };
                     return curve.GetExtensionCurve(0, spance_mm);
                 }
 
-                //判断方向
-                var sign = spance_mm.SignInt();
-                if (sign == 0) sign = 1;
-                // cc is 1 minus the swept angle in radians, used to tilt the trial points.
-                var cc = 1 - curve.Length / curve.Radius();
-
-                var span_A = spance_mm / curve.Radius() * sign;
-                var sptEx = p0 + (dir1 * cc + span_A * (dir2 - dir1 * dir1.DotProduct(dir2))).Normalize() * curve.Radius();
-                var eptEx = p0 + (dir2 * cc - span_A * (dir2 - dir1 * dir1.DotProduct(dir2))).Normalize() * curve.Radius();
+                //判断方向: the trial points are the start and the end, each extended along the arc.
+                var sptEx = curve.GetExtensionCurve(spance_mm, 0).GetEndPoint(0);
+                var eptEx = curve.GetExtensionCurve(0, spance_mm).GetEndPoint(1);
 
                 bEx2Start = Math.Abs((sptEx - pt).GetLength()) < Math.Abs((eptEx - pt).GetLength());
                 if (bEx2Start)
