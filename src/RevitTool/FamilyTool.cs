@@ -875,10 +875,10 @@ namespace SybeZa.RevitTool
                 string familyName = familyFileName.Split('.')[0];
 
                 // With no names given, only the family named after the template file is checked
-                // for a conflict.
+                // for a conflict; the caller's list is left as it was.
                 if (strNeedFamilyNames.Count == 0)
                 {
-                    strNeedFamilyNames.Add(familyName);
+                    strNeedFamilyNames = new List<string> { familyName };
                 }
 
                 Autodesk.Revit.DB.Family family = null;

@@ -113,6 +113,12 @@ namespace SybeZa.Tests
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Post", "P");
             Assert.True(FamilyTool.LoadFamilyFromFamilyName<FamilySymbol>(doc, "E3Post.rfa"));
             Assert.True(FamilyTool.isCommonFamilyExists(doc, "E3Post"));
+            // One empty list of names for two loads: the second leaves the first family loaded.
+            var noNames = new List<string>();
+            Rfa(FilePathTool.GetCommonFamilyPath(), "E3Lamp", "L");
+            Rfa(FilePathTool.GetCommonFamilyPath(), "E3Sign", "S");
+            Assert.True(FamilyTool.LoadFamilyFromFamilyName(doc, "E3Lamp.rfa", true, "", noNames) && FamilyTool.LoadFamilyFromFamilyName(doc, "E3Sign.rfa", true, "", noNames));
+            Assert.True(FamilyTool.isCommonFamilyExists(doc, "E3Lamp"));
 
             string col = Rfa(Tmp, "P_E3Col", "C1", "C2");
             Assert.Equal(col, FamilyTool.UpgradeFileIfNeed(doc.Application, col));
