@@ -60,8 +60,9 @@ namespace SybeZa.CommonFunction
         /// <returns></returns>
         private XYControl DFS_GetXYControlByID(XYControl xyControl, string id)
         {
-            // Callers pass only trigger targets here; a target that holds no controls has nothing
-            // to search.
+            // Callers pass only trigger targets here; a target that holds no controls, or one not
+            // found when its trigger was read (null), has nothing to search.
+            if (xyControl == null) return null;
             foreach (XYControl con in xyControl.Controls)
             {
                 if (con.ID.Equals(id))

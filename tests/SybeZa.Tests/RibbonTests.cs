@@ -245,6 +245,12 @@ namespace SybeZa.Tests
             // A trigger finds an earlier control of its own group.
             Assert.Same(ui.GetXYControlByID("lb"), ui.GetXYControlByID("cb").Items[0].ActionData[0].data);
             Assert.Null(ui.GetXYControlByID("missing"));
+            // A check box enabling a text box below it: that trigger reads as null, the rest is read.
+            File.WriteAllText(path, "<UIData><XYGroupBox ID='g' Name='g'><XYCheckBox ID='k' Name='k' Enable='True' Content='False'><Items><ActionData actionType='EN' data='t' reCompute='' /></Items></XYCheckBox><XYTextBox ID='t' Name='t' Enable='False' Content='' RecomputeDirty='False' /><XYTextBox ID='u' Name='u' Enable='True' Content='' RecomputeDirty='False'><ActionData actionType='DN' data='t' reCompute='' /></XYTextBox></XYGroupBox></UIData>".Replace('\'', '"'));
+            ui = new XYUIDataWrapper(path);
+            File.Delete(path);
+            Assert.Null(ui.GetXYControlByID("k").Items[0].ActionData[0].data);
+            Assert.Same(ui.GetXYControlByID("t"), ui.GetXYControlByID("u").Items[0].ActionData[0].data);
         }
 
         static void WriteWorkbook(string path, string sheet, string cellXml)
