@@ -52,6 +52,7 @@ namespace SybeZa.Tests
             Assert.Equal(10, CurveExtend.GetMargeLine(new List<Line> { Line.CreateBound(P(0, 5), P(0, 8)), Line.CreateBound(P(0, 8), P(0, 15)) }).Length, 9);
             Line overlap = CurveExtend.GetOverlopLine(line, Line.CreateBound(P(5, 0), P(15, 0)));
             Assert.Equal(5, overlap.Length, 9);
+            Assert.True(P(5, 0).IsAlmostEqualTo(CurveExtend.GetOverlopLine(line, Line.CreateBound(P(-5, 0), P(5, 0))).GetEndPoint(1)));
             Line a = line, b = Line.CreateBound(P(5, 0), P(15, 0));
             CurveExtend.MakeIndependent(ref a, ref b);
             Assert.Equal((15.0, 5.0), (Math.Round(a.Length, 9), Math.Round(b.Length, 9)));
@@ -64,6 +65,8 @@ namespace SybeZa.Tests
             Curve merged = CurveExtend.GetMarge(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, Math.PI / 2, Math.PI, XYZ.BasisX, XYZ.BasisY) });
             Assert.Equal(Math.PI, merged.Length, 6);
             Assert.True(P(0, 1).IsAlmostEqualTo(merged.Evaluate(0.5, true)));
+            Assert.Null(CurveExtend.GetMarge(new List<Curve> { Line.CreateBound(P(0, 5), P(6, 5)), Line.CreateBound(P(7, 5), P(9, 5)) }));
+            Assert.Null(CurveExtend.GetMarge(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, 1, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, 2, 3, XYZ.BasisX, XYZ.BasisY) }));
             Arc other = Arc.Create(Deg(45, 10), Deg(135, 10), Deg(100, 10));
             Assert.NotEqual(10, other.Radius);
             Arc shared = CurveExtend.GetOverlopArc(Arc.Create(Deg(0, 10), Deg(90, 10), Deg(45, 10)), other).Single();
@@ -72,6 +75,8 @@ namespace SybeZa.Tests
             Arc backwards = Arc.Create(Deg(143, 3), Deg(0, 3), Deg(70, 3));
             Assert.Equal(6, CurveExtend.GetOverlopArc(Arc.Create(XYZ.Zero, 3, 0, 2, XYZ.BasisX, XYZ.BasisY), backwards).Single().Length, 6);
             Arc arc270 = Arc.Create(XYZ.Zero, 1, 0, 1.5 * Math.PI, XYZ.BasisX, XYZ.BasisY);
+            Arc.Create(Deg(0, 5), Deg(60, 5), Deg(30, 5)).GetExCurve(Deg(70, 5), out bool toStart);
+            Assert.False(toStart);
             Assert.Equal(new[] { 250.0, 20 }, CurveExtend.SplitCurveByListPts(arc270, new List<XYZ> { Deg(250) }).Select(c => Math.Round(c.Length * 180 / Math.PI, 6)));
         }
 
