@@ -15,8 +15,10 @@ namespace SybeZa.Algorithm
             // line与arc相交，需要将线无限延长,arc不会
             Line lengthenLine = GeometricTool.CurveExtend.SafeCreate(lineL.Origin - 10000 * lineL.Direction, lineL.Origin + 10000 * lineL.Direction);
 
-            // Both curves become polylines, so hits on arcs are only as exact as the tessellation.
+            // Both curves become polylines, so hits on arcs are only as exact as the tessellation;
+            // a closed curve (a full circle, unbound) also gets the chord back to its start.
             var curveRGeometry = curveR.Tessellate().Select(a => a).ToList();
+            if (!curveR.IsBound) curveRGeometry.Add(curveRGeometry[0]);
             var lengthenGeometry = lengthenLine.Tessellate().Select(a => a).ToList();
             var lst = new List<XYZ>();
             for (int i = 0; i < curveRGeometry.Count() - 1; i++)

@@ -99,6 +99,9 @@ namespace SybeZa.Tests
 
             List<XYZ> points = CurveIntersectTool.LineIntersectCurve(Line.CreateBound(P(0, 3), P(10, 3)), Arc.Create(P(10, 0), P(0, 0), P(5, 5)), 1e-6);
             Assert.Equal(new[] { 1.0, 9.0 }, points.Select(p => System.Math.Round(p.X, 2)).OrderBy(x => x));
+            // A line crossing a drawn circle (one unbound arc) just inside its start point meets it twice.
+            points = CurveIntersectTool.LineIntersectCurve(Line.CreateBound(P(4.99, -10), P(4.99, 10)), Arc.Create(P(0, 0), 5, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY), 1e-6);
+            Assert.Equal(new[] { -0.3, 0.3 }, points.Select(p => System.Math.Round(p.Y, 1)).OrderBy(y => y));
         }
 
         [Fact]
