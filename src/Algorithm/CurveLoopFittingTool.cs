@@ -287,12 +287,14 @@ namespace SybeZa.Algorithm
                 {
                     // Non-adjacent segments whose gap lies between minDistance and 10 times
                     // minDistance count as a near self-touch. For example, with minDistance 0.01,
-                    // a gap of 0.05 rejects the loop.
-                    for (int i = 0; i < endPointList.Count - 1; i++)
+                    // a gap of 0.05 rejects the loop. Each start point is tested against every
+                    // segment two or more places away around the loop, so the start curve does not matter.
+                    for (int i = 0; i < endPointList.Count; i++)
                     {
                         var tmpPoint = curveList[i].GetEndPoint(0);
-                        for (int j = i + 2; j < curveList.Count; j++)
+                        for (int j = 0; j < curveList.Count; j++)
                         {
+                            if (Math.Min(Math.Abs(i - j), curveList.Count - Math.Abs(i - j)) < 2) continue;
                             var clost = curveList[j].Distance(tmpPoint);
                             if (clost > minDistance && clost < minDistance * 10)
                             {
