@@ -175,6 +175,13 @@ namespace SybeZa.Tests
             // A view at 45° spans every corner of the wall's box.
             BoundingBoxXYZ seen = ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, new View(doc) { ViewDirection = P(1, 1, 0) });
             Assert.Equal((10 + wall.Width) / Math.Sqrt(2) + 60, seen.Max.X - seen.Min.X, 9);
+            // A section looking north at the wall: up in the view is world Z, the wall's height (0.5 to 9).
+            Transform north = Transform.Identity;
+            north.BasisY = XYZ.BasisZ; north.BasisZ = -XYZ.BasisY;
+            ViewSection section = Run(doc, () => ViewSection.CreateSection(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>()
+                .First(t => t.ViewFamily == ViewFamily.Section).Id, new BoundingBoxXYZ { Min = P(-10, 0, 0), Max = P(10, 12, 20), Transform = north }));
+            seen = ElementGeometryTool.GetMaxBoundingBoxAtView(new List<Wall> { wall }, section);
+            Assert.Equal(8.5 + 60, seen.Max.Y - seen.Min.Y, 9);
 
             // Room between the four walls: on their centre lines, 10 x 6 and 10 high.
             Room room = Run(doc, () => doc.Create.NewRoom(l0, new UV(5, 3)));

@@ -179,7 +179,9 @@ namespace Autodesk.Revit.DB
         public static ViewSection CreateSection(Document document, ElementId viewFamilyTypeId, BoundingBoxXYZ sectionBox)
         {
             document.CheckModifiable();
-            return Document.NewView(new ViewSection(document) { Name = "Section", CropBox = sectionBox }, ViewType.Section, viewFamilyTypeId, ViewFamily.Section);
+            // As on the host, the box's frame orients the view: its Z axis points towards the viewer.
+            return Document.NewView(new ViewSection(document) { Name = "Section", CropBox = sectionBox, ViewDirection = sectionBox.Transform.BasisZ, Origin = sectionBox.Transform.Origin },
+                ViewType.Section, viewFamilyTypeId, ViewFamily.Section);
         }
     }
 
