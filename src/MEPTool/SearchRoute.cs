@@ -278,27 +278,25 @@ namespace SybeZa.MEPTool
             // start, not back through the connector the pipe was entered by (a tee's other leg is not on the way on)
             Connector entry = node.parentNode == null ? null : node.connector;
             var passedFits = new HashSet<ElementId>();
-            IEnumerable<Element> Beyond(Connector c)
+            IEnumerable<Connector> Beyond(Connector c)
             {
                 if (!(c.Owner is FamilyInstance fit) || fit.MEPModel?.ConnectorManager == null)
-                    return new[] { c.Owner };
+                    return new[] { c };
                 if (!passedFits.Add(fit.Id))
-                    return new Element[0];
+                    return new Connector[0];
                 return fit.MEPModel.ConnectorManager.Connectors.OfType<Connector>().SelectMany(fc => fc.AllRefs.OfType<Connector>()).SelectMany(Beyond).ToList();
             }
-            List<MEPCurve> linkedCurves = currEle.GetMepConnectors().OfType<Connector>()
+            List<Connector> linkedCurves = currEle.GetMepConnectors().OfType<Connector>()
                 .Where(cn => cn.Domain == Domain.DomainPiping && cn != entry)
                 .SelectMany(cn => cn.AllRefs.OfType<Connector>())
                 .Where(c => c.Owner != null)
                 .SelectMany(Beyond)
-                .OfType<MEPCurve>()
+                .Where(c => c.Owner is MEPCurve)
                 .ToList();
 
-            var currCurve = currEle.Location as LocationCurve;
-            Autodesk.Revit.DB.Curve currLine = currCurve != null ? currCurve.Curve : null;
-
-            foreach (MEPCurve item in linkedCurves)
+            foreach (Connector reached in linkedCurves)
             {
+                MEPCurve item = (MEPCurve)reached.Owner;
                 // Skips pipes already visited, including this pipe itself, which shows up in its
                 // own connectors' AllRefs.
                 if (allFind.Exists(p => p.Equals(item.Id)))
@@ -315,11 +313,10 @@ namespace SybeZa.MEPTool
                 XYZ itemPoint1 = itemLine.GetEndPoint(0);
                 XYZ itemPoint2 = itemLine.GetEndPoint(1);
 
-                //靠近当前管道的端点作为子节点的起始点
                 XYZ fromPoint = itemPoint1;
-                // The child's end nearer to the current pipe becomes its entry point; with no
-                // current curve, end 0 is used.
-                if (currLine != null && currLine.Distance(itemPoint2) < currLine.Distance(itemPoint1))
+                // The child's end at the connector it was reached by becomes its entry point (the end
+                // nearer the current pipe may be the far one, as beside a return bend).
+                if (reached.Origin.DistanceTo(itemPoint2) < reached.Origin.DistanceTo(itemPoint1))
                 {
                     fromPoint = itemPoint2;
                 }

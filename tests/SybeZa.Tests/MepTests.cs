@@ -263,6 +263,10 @@ namespace SybeZa.Tests
                 u2.Lookup(1).ConnectTo(C(far, 0));
             });
             Assert.Equal(new[] { c.Id, run.Id, far.Id }, SearchRoute.CreateRoute(c, far).Select(e => e.Id));
+            // Back along a return bend: the pipe beside the start pipe, drawn from its far end, is entered at the bend.
+            Pipe u1 = net.Pipe(P(0, 20), P(10, 20)), u2 = net.Pipe(P(2, 21), P(10, 21)), u3 = net.Pipe(P(2, 21), P(-5, 21));
+            net.Run(() => { net.Doc.Create.NewElbowFitting(C(u1, 1), C(u2, 1)); C(u2, 0).ConnectTo(C(u3, 0)); });
+            Assert.Equal(new[] { u1.Id, u2.Id, u3.Id }, SearchRoute.CreateRoute(u1, u3).Select(e => e.Id));
         }
 
         [Fact]
