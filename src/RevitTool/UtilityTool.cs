@@ -242,8 +242,8 @@ namespace SybeZa.RevitTool
             }
             else
             {
-                // Gives a vertical plane containing dir and Z. Example: dir (1,0,0) gives normal
-                // (1,0,0)×(0,0,1) = (0,-1,0).
+                // Gives a vertical plane containing dir and Z (a horizontal dir took the branch above).
+                // Example: dir (1,0,1) gives normal (1,0,1)×(0,0,1) = (0,-1,0).
                 XYZ normal = dir.CrossProduct(XYZ.BasisZ);
                 plane = Plane.CreateByNormalAndOrigin(normal, origin);
             }
