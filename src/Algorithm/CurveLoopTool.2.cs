@@ -84,12 +84,13 @@ namespace SybeZa.Algorithm
                 return new List<Line>();
             }
 
-            // A closed curve drops its repeated last point and the lambda below closes back to the
-            // first point; an open curve keeps its points and is not closed.
+            // A closed curve drops its last point where it repeats the first (a circle's does not)
+            // and the lambda below closes back to the first point; an open curve keeps its points
+            // and is not closed.
             var isClosed = complexCurve.GetEndPoint(0).IsAlmostEqualTo(complexCurve.GetEndPoint(1));
             var points = complexCurve.Tessellate();
             var result = points
-                .Take(points.Count - (isClosed ? 1 : 0))
+                .Take(points.Count - (isClosed && points.Last().IsAlmostEqualTo(points[0]) ? 1 : 0))
                 .Where((a, i) => i == 0 || !a.IsAlmostEqualTo(points[i - 1])).ToList();
 
             // 相邻的点

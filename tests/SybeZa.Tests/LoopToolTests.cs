@@ -101,6 +101,9 @@ namespace SybeZa.Tests
             Assert.True(lines.First().GetEndPoint(0).IsAlmostEqualTo(P(1, 0)) && lines.Last().GetEndPoint(1).IsAlmostEqualTo(P(-1, 0)));
             // A curve from the world origin keeps its start there.
             Assert.True(CurveLoopTool.ConvertComplexCurveToLines(Arc.Create(P(0, 0), P(2, 0), P(1, -1))).First().GetEndPoint(0).IsZeroLength());
+            // A drawn circle (one closed arc): every point of its tessellation is a corner of the lines.
+            Arc circle = Arc.Create(P(0, 0), 1, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY);
+            Assert.All(circle.Tessellate(), p => Assert.Contains(CurveLoopTool.ConvertComplexCurveToLines(circle), l => l.GetEndPoint(0).IsAlmostEqualTo(p)));
             Assert.IsType<Arc>(CurveLoopTool.ConvertComplexCurveLoopToSimple(CurveLoop.Create(new List<Curve> { half, Line.CreateBound(P(-1, 0), P(1, 0)) })).First());
 
             var lShape = new List<XYZ> { P(0, 0), P(2, 0), P(2, 1), P(1, 1), P(1, 2), P(0, 2) };
