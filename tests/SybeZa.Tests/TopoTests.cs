@@ -38,6 +38,8 @@ namespace SybeZa.Tests
             Assert.Equal(1, HWUtils.CalcuArea(square), 6);
             Assert.Equal(-1, HWUtils.CalcuArea(Poly(P(0, 0), P(0, 1), P(1, 1), P(1, 0))), 6);
             Assert.Equal(4, HWUtils.CalcuArea(Poly(P(0, 0), P(2, 0), P(2, 2), P(0, 2))), 6);
+            // A drawn circle (one closed arc, r 2): the chords close back to its start.
+            Assert.InRange(HWUtils.CalcuArea(new List<Curve> { Arc.Create(P(5, 5), 2, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY) }), 12.4, 4 * System.Math.PI);
             Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
             Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
             Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);

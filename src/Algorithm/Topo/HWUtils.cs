@@ -255,7 +255,8 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// Appends the chords between consecutive tessellation points. Coincident points and chords
+        /// Appends the chords between consecutive tessellation points, and for a closed curve (a
+        /// circle, unbound) the chord back to its start. Coincident points and chords
         /// shorter than 1e-9 are skipped because Line.CreateBound throws on curves that are too
         /// short.
         /// </summary>
@@ -263,6 +264,7 @@ namespace SybeZa.Algorithm.Topo
         public static void Curve2Lines(Curve curve, List<TLine> lines)
         {
             List<XYZ> xyzArray = curve.Tessellate();
+            if (!curve.IsBound) xyzArray.Add(xyzArray[0]);
             for (int k = 0; k < xyzArray.Count - 1; ++k)
             {
                 XYZ xYZ = xyzArray[k];
