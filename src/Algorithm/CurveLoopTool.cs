@@ -173,8 +173,9 @@ namespace SybeZa.Algorithm
                     {
                         return false;
                     }
-                    //完全覆盖 (this arc's ends and middle all lie on the other arc)
-                    if (new[] { arc0.GetEndPoint(0), arc0.Evaluate(0.5, true), arc0.GetEndPoint(1) }.All(p => arc1.Distance(p) < 1e-4))
+                    //完全覆盖 (this arc's ends, middle and quarter points all lie on the other arc; a
+                    // circle's two ends are one point)
+                    if (new[] { arc0.GetEndPoint(0), arc0.Evaluate(0.25, true), arc0.Evaluate(0.5, true), arc0.Evaluate(0.75, true), arc0.GetEndPoint(1) }.All(p => arc1.Distance(p) < 1e-4))
                     {
                         ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
                         this.MaxParameter = this.MinParameter;

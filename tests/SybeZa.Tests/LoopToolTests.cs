@@ -91,6 +91,10 @@ namespace SybeZa.Tests
             Assert.True(quarter.TryProcessCurve(Arc.Create(P(Math.Sqrt(0.5), Math.Sqrt(0.5)), P(Math.Cos(1.2), Math.Sin(1.2)), P(Math.Cos(1), Math.Sin(1)))) && !quarter.IsFull);
             Assert.True(quarter.TryProcessCurve(Arc.Create(P(0.5, Math.Sqrt(0.75)), P(-0.5, Math.Sqrt(0.75)), P(0, 1))));
             Assert.Equal(Math.PI / 4, quarter.GetNotOverLapCurveList().Single().Length, 6);
+            // A drawn circle (one closed arc) with its upper half over it: the lower half is left.
+            var circle = new CurveOverLapData(Arc.Create(P(0, 0), 1, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY));
+            Assert.True(circle.TryProcessCurve(Arc.Create(P(1, 0), P(-1, 0), P(0, 1))) && !circle.IsFull);
+            Assert.Equal(Math.PI, circle.GetNotOverLapCurveList().Single().Length, 6);
         }
 
         [Fact]
