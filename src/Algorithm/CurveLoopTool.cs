@@ -270,6 +270,12 @@ namespace SybeZa.Algorithm
         {
             var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
             var curveList = new List<Curve>();
+            // A closed curve (a circle, unbound) with nothing over it comes back whole; its ends are
+            // one point, so the walk below would take it for a sliver.
+            if (!MainCurve.IsBound && paramterList.Count == 0)
+            {
+                return new List<Curve> { MainCurve.Clone() };
+            }
 
             var isInitMin = MainCurve.GetEndParameter(0);
             var isInitMax = 0 + MainCurve.GetEndParameter(1);

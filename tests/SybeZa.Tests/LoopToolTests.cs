@@ -95,6 +95,8 @@ namespace SybeZa.Tests
             var circle = new CurveOverLapData(Arc.Create(P(0, 0), 1, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY));
             Assert.True(circle.TryProcessCurve(Arc.Create(P(1, 0), P(-1, 0), P(0, 1))) && !circle.IsFull);
             Assert.Equal(Math.PI, circle.GetNotOverLapCurveList().Single().Length, 6);
+            // With nothing over it, the whole circle is left.
+            Assert.Equal(2 * Math.PI, new CurveOverLapData(Arc.Create(P(0, 0), 1, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY)).GetNotOverLapCurveList().Single().Length, 6);
         }
 
         [Fact]
