@@ -158,6 +158,8 @@ namespace SybeZa.Tests
             });
             var plan = Tx(doc, () => ViewPlan.Create(doc, TypeOf(doc, ViewFamily.FloorPlan), l0.Id));
             Assert.Equal(room.Id, doc.GetRoom(plan).Single().Id);
+            // Types of a category are found by it (isElmType defaults to true): the walls' type.
+            Assert.Equal(new[] { new FilteredElementCollector(doc).OfClass(typeof(Wall)).First().GetTypeId() }, doc.FilterElement(new List<BuiltInCategory> { BuiltInCategory.OST_Walls }).Select(e => e.Id));
         }
 
         [Fact]

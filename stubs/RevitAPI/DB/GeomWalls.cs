@@ -22,7 +22,11 @@ namespace Autodesk.Revit.DB
     // A wall type is a system type with layers; its width is theirs.
     public partial class WallType : HostObjAttributes
     {
-        internal WallType(Document document, string familyName, string name, CompoundStructure structure) : base(document, familyName, name, structure) { }
+        // As on the host, a wall type is in the Walls category, as its walls are.
+        internal WallType(Document document, string familyName, string name, CompoundStructure structure) : base(document, familyName, name, structure)
+        {
+            Category = new Category(BuiltInCategory.OST_Walls, "Walls");
+        }
         public WallKind Kind { get; } = WallKind.Basic;
         public double Width => GetCompoundStructure().GetWidth();
 
