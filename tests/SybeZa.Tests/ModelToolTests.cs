@@ -127,6 +127,7 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { 0.0, 10, 20 }, doc.GetLevel().Select(l => l.Elevation));
             Assert.Equal(new[] { 20.0, 10, 0 }, doc.GetLevel(true).Select(l => l.Elevation));
             Assert.Equal(5, doc.FilterElement<ViewFamilyType>().Count());
+            Assert.Single(doc.GetTextElementType());
             Assert.Equal(3, doc.FilterElement(new List<BuiltInCategory> { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Levels }, false).Count());
             Assert.IsType<LogicalOrFilter>(FilterElmService.ToElementFilter(new List<BuiltInCategory> { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Levels, BuiltInCategory.OST_Grids }));
             Tx(doc, () => View3D.CreateIsometric(doc, TypeOf(doc, ViewFamily.ThreeDimensional)));

@@ -47,6 +47,8 @@ namespace Autodesk.Revit.DB
             new ViewFamilyType(this, ViewFamily.ThreeDimensional, "3D View") { FamilyName = "3D View" };
             new ViewFamilyType(this, ViewFamily.Section, "Building Section") { FamilyName = "Section" };
             new ViewFamilyType(this, ViewFamily.Elevation, "Building Elevation") { FamilyName = "Elevation" };
+            // A new project holds a text type, as the host's does.
+            new TextElementType(this) { Name = "2.5mm Arial" };
         }
 
         public View ActiveView
@@ -222,7 +224,7 @@ namespace Autodesk.Revit.DB
 
     public partial class TextElementType : ElementType
     {
-        TextElementType(Document document) : base(document) { }
+        internal TextElementType(Document document) : base(document) { }
     }
 }
 
