@@ -127,6 +127,7 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { 0.0, 10, 20 }, doc.GetLevel().Select(l => l.Elevation));
             Assert.Equal(new[] { 20.0, 10, 0 }, doc.GetLevel(true).Select(l => l.Elevation));
             Assert.Equal(5, doc.FilterElement<ViewFamilyType>().Count());
+            Assert.Single(doc.GetTextElementType());
             Assert.Equal(3, doc.FilterElement(new List<BuiltInCategory> { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Levels }, false).Count());
             Assert.IsType<LogicalOrFilter>(FilterElmService.ToElementFilter(new List<BuiltInCategory> { BuiltInCategory.OST_Walls, BuiltInCategory.OST_Levels, BuiltInCategory.OST_Grids }));
             Tx(doc, () => View3D.CreateIsometric(doc, TypeOf(doc, ViewFamily.ThreeDimensional)));
@@ -158,6 +159,8 @@ namespace SybeZa.Tests
             });
             var plan = Tx(doc, () => ViewPlan.Create(doc, TypeOf(doc, ViewFamily.FloorPlan), l0.Id));
             Assert.Equal(room.Id, doc.GetRoom(plan).Single().Id);
+            // Types of a category are found by it (isElmType defaults to true): the walls' type.
+            Assert.Equal(new[] { new FilteredElementCollector(doc).OfClass(typeof(Wall)).First().GetTypeId() }, doc.FilterElement(new List<BuiltInCategory> { BuiltInCategory.OST_Walls }).Select(e => e.Id));
         }
 
         [Fact]
