@@ -62,6 +62,8 @@ namespace SybeZa.CommonFunction
 
                         case Arc arc:
                         {
+                            // A drawn circle (unbound) has no ends to rebuild from: move it whole onto Z = 0.
+                            if (!arc.IsBound) { var moved = (Arc)arc.CreateTransformed(transform); retCurves.Add(moved.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -moved.Center.Z)))); break; }
                             // 获取弧线的 起点， 终点 ， 中点
                             var two_endPts = new List<XYZ>{ arc.GetEndPoint(0), arc.GetEndPoint(1) };
                             var curveProject_pts = two_endPts.Select(o => curve.Project(o).Parameter).ToList();

@@ -180,6 +180,8 @@ namespace SybeZa.Tests
             var slope = Line.CreateBound(XYZ.Zero, P(0, 1, 1).Normalize());
             List<Curve> flat = TransformTool.GetCurveListDataInPlane(new[] { slope }, plane);
             Assert.True(P(0, 1).IsAlmostEqualTo(flat.Single().GetEndPoint(1)));
+            var ring = Arc.Create(plane, 2, 0, 2 * Math.PI);
+            Assert.Equal(4 * Math.PI, TransformTool.GetCurveListDataInPlane(new[] { ring }, plane).Single().Length, 6);
             var wall = Plane.CreateByOriginAndBasis(XYZ.Zero, XYZ.BasisZ, XYZ.BasisY);
             Assert.False(TransformTool.GetTransformByPlane(wall).IsIdentity);
             Assert.True(XYZ.BasisZ.IsAlmostEqualTo(ExUtils.CreatePlane(XYZ.BasisX, XYZ.BasisY, XYZ.Zero).Normal));
