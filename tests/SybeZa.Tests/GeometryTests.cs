@@ -149,6 +149,8 @@ namespace SybeZa.Tests
             Assert.IsType<Arc>(rebuilt.Last());
             Assert.Equal(ECurve.eArc, stored.curves.Last().eCurve);
             Assert.Equal(new GalmeRixform(Transform.CreateTranslation(P(5, 0))), new GalmeRixform(Transform.Identity));
+            var circle = CurveLoop.Create(new List<Curve> { Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(12, 10)), 2, 0, 2 * Math.PI) });
+            Assert.Equal(4 * Math.PI, new HWCurveLoop(circle, origin).GetCurveLoop(origin, Transform.Identity).GetExactLength(), 6);
         }
 
         [Fact]

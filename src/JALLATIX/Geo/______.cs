@@ -168,6 +168,13 @@ namespace JALLATIX.Geo
                 HWCurve hWCurve;
                 if (i is Line)
                     hWCurve = new HWLine(i.GetEndPoint(0).Subtract(CoordinateSystemOrgion), i.GetEndPoint(1).Subtract(CoordinateSystemOrgion));
+                else if (i is Arc && !i.IsBound)
+                {
+                    // A drawn circle has one point for both ends: it is stored as two half arcs.
+                    XYZ At(double angle) => i.Evaluate(angle, false).Subtract(CoordinateSystemOrgion);
+                    curves.Add(new HWArc(At(0), At(Math.PI), At(Math.PI / 2)));
+                    hWCurve = new HWArc(At(Math.PI), At(0), At(Math.PI * 1.5));
+                }
                 else if (i is Arc)
                     hWCurve = new HWArc(i.GetEndPoint(0).Subtract(CoordinateSystemOrgion), i.GetEndPoint(1).Subtract(CoordinateSystemOrgion), (i as Arc).Evaluate(.5, true).Subtract(CoordinateSystemOrgion));
                 else
