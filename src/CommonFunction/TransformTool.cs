@@ -197,6 +197,7 @@ namespace SybeZa.CommonFunction
                     var arc = sourceCurve as Arc;
                     // 获取弧线的 起点， 终点 ， 中点
                     var newCurve = arc.CreateTransformed(transform);
+                    if (!arc.IsBound) { returnList.Add(newCurve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -((Arc)newCurve).Center.Z)))); return; }
                     var start = newCurve.GetEndPoint(0);
                     var end = newCurve.GetEndPoint(1);
                     // Averaging the end parameters is only the true midpoint when the arc does not

@@ -184,6 +184,7 @@ namespace SybeZa.Tests
             Assert.True(P(0, 1).IsAlmostEqualTo(flat.Single().GetEndPoint(1)));
             var ring = Arc.Create(plane, 2, 0, 2 * Math.PI);
             Assert.Equal(4 * Math.PI, TransformTool.GetCurveListDataInPlane(new[] { ring }, plane).Single().Length, 6);
+            Assert.Equal(4 * Math.PI, TransformTool.GetCurveListData2XOYPlane(new List<Curve> { ring }, TransformTool.GetTransformByPlane(plane)).Single().Length, 6);
             var wall = Plane.CreateByOriginAndBasis(XYZ.Zero, XYZ.BasisZ, XYZ.BasisY);
             Assert.False(TransformTool.GetTransformByPlane(wall).IsIdentity);
             Assert.True(XYZ.BasisZ.IsAlmostEqualTo(ExUtils.CreatePlane(XYZ.BasisX, XYZ.BasisY, XYZ.Zero).Normal));
