@@ -927,9 +927,10 @@ return new List<Arc> { arc1, subArc };
                 var nomal = (curve as Arc).Normal;
                 var dir1 = (pt1 - curve.Origin()).Normalize();
                 var dir2 = (pt2 - curve.Origin()).Normalize();
-                // The points are swapped so pt1 comes first in angle from the arc start. The third
-                // point is pt1 turned by half the angle from pt1 to pt2 about the centre.
-                if (dir.AngleOnPlaneTo(dir1, nomal) > dir.AngleOnPlaneTo(dir2, nomal))
+                // The points are swapped so pt1 comes first in angle from the arc start (a circle's
+                // end, its start again, comes last). The third point is pt1 turned by half the
+                // angle from pt1 to pt2 about the centre.
+                if (dir.AngleOnPlaneTo(dir1, nomal) > dir.AngleOnPlaneTo(dir2, nomal) && (curve.IsBound || !pt2.IsAlmostEqualTo(spt)))
                 {
                     var pt = pt1;
                     pt1 = pt2;
