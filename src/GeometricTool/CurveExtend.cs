@@ -630,6 +630,9 @@ return new List<Arc> { arc1, subArc };
             }
             if (curve is Arc)
             {
+                // A drawn circle (unbound) has one point for both ends: it is moved down whole.
+                if (!curve.IsBound)
+                    return curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.Origin().Z)));
                 try
                 {
 

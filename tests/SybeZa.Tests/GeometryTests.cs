@@ -80,6 +80,7 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { 250.0, 20 }, CurveExtend.SplitCurveByListPts(arc270, new List<XYZ> { Deg(250) }).Select(c => Math.Round(c.Length * 180 / Math.PI, 6)));
             Arc ring = Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, 0, 3)), 1, 0, 2 * Math.PI);
             Assert.True(P(0, -1, 3).IsAlmostEqualTo(CurveExtend.SplitCurveByListPts(ring, new List<XYZ> { P(0, 1, 3), P(-1, 0, 3) })[2].Evaluate(0.5, true)));
+            Assert.Equal(2 * Math.PI, CurveExtend.Get2DCurveAtXOY(ring).Length, 6);
         }
 
         [Fact]
