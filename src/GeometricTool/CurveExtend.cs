@@ -672,6 +672,8 @@ return new List<Arc> { arc1, subArc };
                 return Line.CreateBound(new XYZ(spt.X, spt.Y, Zval), new XYZ(ept.X, ept.Y, Zval));
             if (curve is Arc)
             {
+                if (!curve.IsBound)
+                    return curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, Zval - curve.Origin().Z)));
                 try
                 {
 
