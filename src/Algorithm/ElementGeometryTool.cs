@@ -1266,22 +1266,14 @@ namespace SybeZa.Algorithm
             double dMinY = double.MaxValue;
             double dMaxX = double.MinValue;
             double dMaxY = double.MinValue;
-            foreach (Curve item in beamProfile)
+            // Every tessellated point counts, so a round or arched section counts by its bulge
+            // (a drawn circle's two ends are one point).
+            foreach (XYZ point in beamProfile.SelectMany(item => item.Tessellate()))
             {
-                XYZ startPoint = item.GetEndPoint(0);
-                XYZ endPoint = item.GetEndPoint(1);
-
-                dMinX = Math.Min(dMinX, startPoint.X);
-                dMinX = Math.Min(dMinX, endPoint.X);
-
-                dMaxX = Math.Max(dMaxX, startPoint.X);
-                dMaxX = Math.Max(dMaxX, endPoint.X);
-
-                dMinY = Math.Min(dMinY, startPoint.Y);
-                dMinY = Math.Min(dMinY, endPoint.Y);
-
-                dMaxY = Math.Max(dMaxY, startPoint.Y);
-                dMaxY = Math.Max(dMaxY, endPoint.Y);
+                dMinX = Math.Min(dMinX, point.X);
+                dMaxX = Math.Max(dMaxX, point.X);
+                dMinY = Math.Min(dMinY, point.Y);
+                dMaxY = Math.Max(dMaxY, point.Y);
             }
 
             // Width is the X extent and height is the Y extent of the profile in its own section

@@ -199,6 +199,10 @@ namespace SybeZa.Tests
             Assert.NotNull(ElementGeometryTool.GetBeamSideLines(beam, out List<Curve> sides, out List<Curve> ends));
             Assert.True(sides.Count == 2 && ends.Count == 2 && sides.All(c => Math.Abs(c.Length - 10) < 1e-9));
             Assert.Equal(20, ElementGeometryTool.GetElementSolids(beam).Single().Volume, 9);
+            // A round beam, 1 across: its section is one drawn circle.
+            FamilySymbol roundType = Symbol(doc, BuiltInCategory.OST_GenericModel, new List<GeometryObject> { Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, -0.5)), 0.5, 0, 2 * Math.PI) });
+            ElementGeometryTool.GetBeamWidthHeight(Run(doc, () => doc.Create.NewFamilyInstance(Line.CreateBound(P(0, 30, 0), P(10, 30, 0)), roundType, l0, StructuralType.Beam)), out bw, out bh);
+            Assert.Equal((1.0, 1.0), (Math.Round(bw, 2), Math.Round(bh, 2)));
         }
 
         [Fact]
