@@ -256,6 +256,9 @@ namespace SybeZa.GeometricTool
                 // An arc running the other way round the circle is turned to arc1's sense first.
                 if (arc1.Normal.DotProduct(arc2.Normal) < 0)
                     arc2 = (Arc)arc2.CreateReversed();
+                // A drawn circle (unbound, its ends one point) holds any arc of its own circle whole.
+                if (!arc2.IsBound && arc1.Center.IsAlmostEqualTo(arc2.Center) && arc1.Normal.IsAlmostEqualTo(arc2.Normal))
+                    return new List<Arc> { arc1 };
                 var pts = new List<Tuple<XYZ, double>>();
                 var _5mm = MathTool.mmToRevit(5.0);
 

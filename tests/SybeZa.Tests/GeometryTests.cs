@@ -82,6 +82,7 @@ namespace SybeZa.Tests
             Assert.True(P(0, -1, 3).IsAlmostEqualTo(CurveExtend.SplitCurveByListPts(ring, new List<XYZ> { P(0, 1, 3), P(-1, 0, 3) })[2].Evaluate(0.5, true)));
             Assert.Equal(2 * Math.PI, CurveExtend.Get2DCurveAtXOY(ring).Length, 6);
             Assert.Equal(1, CurveExtend.MoveCurve2Zval(ring, 1).Evaluate(1, false).Z, 9);
+            Assert.Equal(Math.PI, CurveExtend.GetOverlopArc(Arc.Create(Deg(0), Deg(180), Deg(90)), Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero), 1, 0, 2 * Math.PI)).Single().Length, 6);
         }
 
         [Fact]
