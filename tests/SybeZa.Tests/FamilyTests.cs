@@ -163,6 +163,9 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { "内墙 120_3", "外墙 240_2" }, types.Select(t => t.Name).OrderBy(n => n));
             Assert.Equal(240 / 304.8, types.Single(t => t.Name == "外墙 240_2").GetCompoundStructure().GetWidth(), 9);
             Assert.False(doc.IsModifiable);
+            // "外墙 240_2_9" asked in the caller's transaction, which then rolls back: the type here keeps its name.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.LoadSystemFamily(doc, Template(Tmp, "E4Again", "基本墙|外墙 240_2|Structure 200"), new List<string> { "外墙 240_2_9" }, false); t.RollBack(); }
+            Assert.Equal(new[] { "内墙 120_3", "外墙 240_2" }, types.Select(t => t.Name).OrderBy(n => n));
 
             Assert.True(FamilyTool.LoadSystemFamily<WallType>(doc, Template(Tmp, "E4One", "基本墙|常规|Structure 200|Wall"), "常规 - 200mm"));
             Template(FilePathTool.GetCommonFamilyPath(), "E4One", "基本墙|常规|Structure 250|Wall");
