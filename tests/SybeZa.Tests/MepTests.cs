@@ -219,6 +219,11 @@ namespace SybeZa.Tests
             Assert.Empty(onStart);
             Assert.Equal(new[] { p2.Id, p3.Id }, onEnd.Select(d => d.mep.Id));
             Assert.Same(p2, onEnd[1].parent.mep);
+            // A union to a further pipe made in a transaction that then rolls back: the run still ends at p3.
+            Pipe p4 = net.Pipe(P(30, 0), P(40, 0));
+            using (var t = new Transaction(net.Doc, "undone")) { t.Start(); net.Doc.Create.NewUnionFitting(C(p3, 1), C(p4, 0)); t.RollBack(); }
+            SearchLinkTool.SearchCollinearMep(p1, out onStart, out onEnd);
+            Assert.Equal(new[] { p2.Id, p3.Id }, onEnd.Select(d => d.mep.Id));
             // A looped main: the walk comes round to the pipe it started from, which is not one of its own links.
             Pipe loop = net.Pipe(P(20, 10), P(0, 0));
             net.Run(() => { C(branch, 1).ConnectTo(C(loop, 0)); C(loop, 1).ConnectTo(C(p1, 0)); });

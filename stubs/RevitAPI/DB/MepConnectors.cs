@@ -86,6 +86,7 @@ namespace Autodesk.Revit.DB
             if (connector.Domain != Domain) throw new Exceptions.ArgumentException("The connectors are of different domains.", "connector");
             refs.Add(connector);
             connector.refs.Add(this);
+            Owner.Document.Journal(() => { refs.Remove(connector); connector.refs.Remove(this); });
         }
     }
 
