@@ -65,6 +65,9 @@ namespace SybeZa.Tests
             Assert.Equal("B", FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "B").Name);
             Assert.Equal("A", FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "C", true).Name);
             Assert.Null(FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "C"));
+            // Activated in the caller's transaction, which then rolls back: B is not active again.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.GetFamilySymbol(doc, "", "E1Beam", "B", true); t.RollBack(); }
+            Assert.False(FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "B").IsActive);
             Assert.True(FamilyTool.GetFamilySymbol(doc, "", "E1Beam", "B").IsActive);
             Assert.Equal("A", Tx(doc, () => FamilyTool.GetFamilySymbol(doc, fam, "X")).Name);
             bool created = true;

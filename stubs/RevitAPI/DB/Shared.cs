@@ -46,6 +46,7 @@ namespace Autodesk.Revit.DB
         public void Activate()
         {
             Document.CheckModifiable();
+            if (!IsActive) Document.Journal(() => IsActive = false);
             IsActive = true;
         }
     }
