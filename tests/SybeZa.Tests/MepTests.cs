@@ -117,7 +117,11 @@ namespace SybeZa.Tests
         public void G2_Diameter()
         {
             var net = new Net();
-            Assert.Equal(0.5, net.Pipe(P(0, 0), P(5, 0), 0.5).Diameter());
+            Pipe pipe = net.Pipe(P(0, 0), P(5, 0), 0.5);
+            Assert.Equal(0.5, pipe.Diameter());
+            // Resized in a transaction that then rolls back: the size before.
+            using (var t = new Transaction(net.Doc, "undone")) { t.Start(); pipe.Diameter = 0.8; t.RollBack(); }
+            Assert.Equal(0.5, pipe.Diameter());
             var ductType = new DuctType(net.Doc, ConnectorProfileType.Rectangular);
             Assert.Equal(0.6, net.Duct(ductType, P(0, 0), P(5, 0), 0.3, 0.6).Diameter());
         }

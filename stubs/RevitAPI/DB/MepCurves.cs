@@ -22,9 +22,16 @@ namespace Autodesk.Revit.DB
         }
 
         public ConnectorManager ConnectorManager { get; }
-        public double Diameter { get => diameter; set { Document.CheckModifiable(); diameter = value; } }
-        public double Width { get => width; set { Document.CheckModifiable(); width = value; } }
-        public double Height { get => height; set { Document.CheckModifiable(); height = value; } }
+        public double Diameter { get => diameter; set { Resize(); diameter = value; } }
+        public double Width { get => width; set { Resize(); width = value; } }
+        public double Height { get => height; set { Resize(); height = value; } }
+
+        void Resize()
+        {
+            Document.CheckModifiable();
+            double d = diameter, w = width, h = height;
+            Document.Journal(() => { diameter = d; width = w; height = h; });
+        }
     }
 
     public abstract partial class MEPCurveType : ElementType
