@@ -89,6 +89,8 @@ namespace SybeZa.Tests
             Assert.Equal(TransactionStatus.Committed, GalmeRixaction.ProcessStatusSilently(doc, "ok", () => { doc.PostFailure(new FailureMessage(Minor)); return true; }));
             Assert.Equal(TransactionStatus.RolledBack, GalmeRixaction.ProcessStatusSilently(doc, "no", () => false));
             Assert.Equal(TransactionStatus.Error, GalmeRixaction.ProcessStatusSilently(doc, "bad", () => { Level.Create(doc, 10); doc.PostFailure(new FailureMessage(Broken)); return true; }));
+            // An error posted before a sub-transaction that rolls back is still there at the commit.
+            Assert.Equal(TransactionStatus.Error, GalmeRixaction.ProcessStatusSilently(doc, "bad", () => { Level.Create(doc, 11); doc.PostFailure(new FailureMessage(Broken)); Assert.Throws<Exception>(() => GalmeRixaction.SubTransaction(doc, () => throw new Exception())); return true; }));
             Assert.Equal(4, Levels(doc));
 
             var trans = new Transaction(doc, "own");

@@ -49,7 +49,6 @@ namespace Autodesk.Revit.DB
                 }
             }
             finally { undoing = false; }
-            posted.Clear();
         }
 
         public ICollection<ElementId> Delete(ElementId elementId)
@@ -69,6 +68,7 @@ namespace Autodesk.Revit.DB
         {
             CheckModifiable();
             posted.Add(message);
+            Journal(() => posted.Remove(message));
             return new FailureMessageKey();
         }
 
