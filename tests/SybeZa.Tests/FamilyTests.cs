@@ -225,6 +225,9 @@ namespace SybeZa.Tests
             foreach (Definition q in new[] { q1, hw.get_Item("Q2") })
                 Assert.True(((TypeBinding)doc.ParameterBindings.get_Item(q)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Levels))
                     && ((TypeBinding)doc.ParameterBindings.get_Item(q)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Floors)));
+            // Taken off the levels in the caller's transaction, which then rolls back: still on the levels.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); service.RemoveShareParam(new[] { "Q1" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels), true); t.RollBack(); }
+            Assert.True(((TypeBinding)doc.ParameterBindings.get_Item(q1)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Levels)));
             service.RemoveShareParam(new[] { "Q1", "Q2" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels));
             service.RemoveShareParam(new[] { "Q1", "Q2" }, Category.GetCategory(doc, BuiltInCategory.OST_Floors));
 #pragma warning restore CS0618

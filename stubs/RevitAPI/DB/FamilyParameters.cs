@@ -29,7 +29,8 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => categories.GetEnumerator();
     }
 
-    public abstract partial class Binding { }
+    // The map hands out copies: a change to one reaches the document only through Insert or ReInsert.
+    public abstract partial class Binding { internal Binding Copy() => (Binding)MemberwiseClone(); }
 
     public abstract partial class ElementBinding : Binding
     {
@@ -72,7 +73,7 @@ namespace Autodesk.Revit.DB
         int IndexOf(Definition key) => items.FindIndex(kv => kv.Key.Name == key?.Name);
         public int Size => items.Count;
         public bool Contains(Definition key) => IndexOf(key) >= 0;
-        public Binding get_Item(Definition key) => IndexOf(key) is int i && i >= 0 ? items[i].Value : null;
+        public Binding get_Item(Definition key) => IndexOf(key) is int i && i >= 0 ? items[i].Value.Copy() : null;
         public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(items.ToList());
 
         void Check(Definition key, Binding item)
