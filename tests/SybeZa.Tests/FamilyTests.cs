@@ -131,6 +131,9 @@ namespace SybeZa.Tests
             FamilySymbol c2 = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col);
             Assert.True(c2.IsActive && c2.Family == c1.Family);
             Assert.Same(c2, FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col));
+            // Loaded and renamed in a group that then rolls back: not loaded.
+            using (var g = new TransactionGroup(doc, "undone")) { g.Start(); Assert.NotNull(FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Bar", "B", Rfa(Tmp, "P_E3Bar", "B"))); g.RollBack(); }
+            Assert.False(FamilyTool.isCommonFamilyExists(doc, "E3Bar"));
             // No type name: the type named after the family, on a second call too.
             string rail = Rfa(Tmp, "HW_E3Rail", "R1", "E3Rail");
             FamilySymbol r = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Rail", "", rail);
