@@ -743,15 +743,18 @@ namespace SybeZa.RevitTool
                     else
                     {
                         // The recursive call passes bReload true and the temp file path. The
-                        // reloaded family is then renamed to familyName before the type is looked
-                        // up.
+                        // reloaded family is then renamed to familyName, in its own transaction as
+                        // the load's rename, before the type is looked up.
                         string tempFilePath = FilePathTool.GetTempProjectPath() + curFileFamilyName + ".rfa";
 
 
                         FamilySymbol tempSymbol = LoadFamilyAndRenameAndActivate(doc, strCategory, curFileFamilyName, symbolName, tempFilePath, true);
                         if (tempSymbol != null)
                         {
+                            Transaction ts = new Transaction(doc);
+                            ts.Start("重命名族名称");
                             tempSymbol.Family.Name = familyName;
+                            ts.Commit();
                         }
 
                         // The type is looked up again through GetFamilySymbol, which falls back to

@@ -151,6 +151,9 @@ namespace SybeZa.Tests
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName<FamilySymbol>(doc, "E3Post.rfa", false)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Path.Combine(Tmp, "E3Slab.rfa"), false, false, out name)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Rfa(Tmp, "E3Kerb", "K"), false, true, out name)) && name == "E3Kerb");
+            // Named in other case, a type only the temp copy holds: reloaded, renamed in a transaction of its own.
+            Rfa(FilePathTool.GetTempProjectPath(), "E3Slab", "S", "T2");
+            Assert.Equal("T2", FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "e3slab", "T2", Path.Combine(Tmp, "E3Slab.rfa")).Name);
         }
 
         [Fact]
