@@ -30,7 +30,20 @@ namespace Autodesk.Revit.DB
     }
 
     // The map hands out copies: a change to one reaches the document only through Insert or ReInsert.
-    public abstract partial class Binding { internal Binding Copy() => (Binding)MemberwiseClone(); }
+    public abstract partial class Binding
+    {
+        internal Binding Copy()
+        {
+            var copy = (Binding)MemberwiseClone();
+            if (copy is ElementBinding e)
+            {
+                var categories = new CategorySet();
+                foreach (Category c in e.Categories) categories.Insert(c);
+                e.Categories = categories;
+            }
+            return copy;
+        }
+    }
 
     public abstract partial class ElementBinding : Binding
     {
