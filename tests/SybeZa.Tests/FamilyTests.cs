@@ -65,6 +65,9 @@ namespace SybeZa.Tests
             Assert.Equal("B", FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "B").Name);
             Assert.Equal("A", FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "C", true).Name);
             Assert.Null(FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "C"));
+            // Activated in the caller's transaction, which then rolls back: B is not active again.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.GetFamilySymbol(doc, "", "E1Beam", "B", true); t.RollBack(); }
+            Assert.False(FamilyTool.FindFamilySymbol(doc, "", "E1Beam", "B").IsActive);
             Assert.True(FamilyTool.GetFamilySymbol(doc, "", "E1Beam", "B").IsActive);
             Assert.Equal("A", Tx(doc, () => FamilyTool.GetFamilySymbol(doc, fam, "X")).Name);
             bool created = true;
@@ -128,6 +131,9 @@ namespace SybeZa.Tests
             FamilySymbol c2 = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col);
             Assert.True(c2.IsActive && c2.Family == c1.Family);
             Assert.Same(c2, FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Col", "C2", col));
+            // Loaded and renamed in a group that then rolls back: not loaded.
+            using (var g = new TransactionGroup(doc, "undone")) { g.Start(); Assert.NotNull(FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Bar", "B", Rfa(Tmp, "P_E3Bar", "B"))); g.RollBack(); }
+            Assert.False(FamilyTool.isCommonFamilyExists(doc, "E3Bar"));
             // No type name: the type named after the family, on a second call too.
             string rail = Rfa(Tmp, "HW_E3Rail", "R1", "E3Rail");
             FamilySymbol r = FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "E3Rail", "", rail);
@@ -151,6 +157,9 @@ namespace SybeZa.Tests
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName<FamilySymbol>(doc, "E3Post.rfa", false)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Path.Combine(Tmp, "E3Slab.rfa"), false, false, out name)));
             Assert.True(Tx(doc, () => FamilyTool.LoadFamilyFromFamilyName(doc, Rfa(Tmp, "E3Kerb", "K"), false, true, out name)) && name == "E3Kerb");
+            // Named in other case, a type only the temp copy holds: reloaded, renamed in a transaction of its own.
+            Rfa(FilePathTool.GetTempProjectPath(), "E3Slab", "S", "T2");
+            Assert.Equal("T2", FamilyTool.LoadFamilyAndRenameAndActivate(doc, "", "e3slab", "T2", Path.Combine(Tmp, "E3Slab.rfa")).Name);
         }
 
         [Fact]
@@ -163,6 +172,9 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { "内墙 120_3", "外墙 240_2" }, types.Select(t => t.Name).OrderBy(n => n));
             Assert.Equal(240 / 304.8, types.Single(t => t.Name == "外墙 240_2").GetCompoundStructure().GetWidth(), 9);
             Assert.False(doc.IsModifiable);
+            // "外墙 240_2_9" asked in the caller's transaction, which then rolls back: the type here keeps its name.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); FamilyTool.LoadSystemFamily(doc, Template(Tmp, "E4Again", "基本墙|外墙 240_2|Structure 200"), new List<string> { "外墙 240_2_9" }, false); t.RollBack(); }
+            Assert.Equal(new[] { "内墙 120_3", "外墙 240_2" }, types.Select(t => t.Name).OrderBy(n => n));
 
             Assert.True(FamilyTool.LoadSystemFamily<WallType>(doc, Template(Tmp, "E4One", "基本墙|常规|Structure 200|Wall"), "常规 - 200mm"));
             Template(FilePathTool.GetCommonFamilyPath(), "E4One", "基本墙|常规|Structure 250|Wall");
@@ -219,6 +231,9 @@ namespace SybeZa.Tests
             foreach (Definition q in new[] { q1, hw.get_Item("Q2") })
                 Assert.True(((TypeBinding)doc.ParameterBindings.get_Item(q)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Levels))
                     && ((TypeBinding)doc.ParameterBindings.get_Item(q)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Floors)));
+            // Taken off the levels in the caller's transaction, which then rolls back: still on the levels.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); service.RemoveShareParam(new[] { "Q1" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels), true); t.RollBack(); }
+            Assert.True(((TypeBinding)doc.ParameterBindings.get_Item(q1)).Categories.Contains(Category.GetCategory(doc, BuiltInCategory.OST_Levels)));
             service.RemoveShareParam(new[] { "Q1", "Q2" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels));
             service.RemoveShareParam(new[] { "Q1", "Q2" }, Category.GetCategory(doc, BuiltInCategory.OST_Floors));
 #pragma warning restore CS0618
