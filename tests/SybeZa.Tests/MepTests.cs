@@ -213,9 +213,10 @@ namespace SybeZa.Tests
             net.Rule(net.Type, RoutingPreferenceRuleGroupType.Unions, net.Fitting("G5 Coupling", PartType.Union, 2));
             net.Rule(net.Type, RoutingPreferenceRuleGroupType.Junctions, net.Fitting("G5 Tee", PartType.Tee, 3));
             Pipe p1 = net.Pipe(P(0, 0), P(10, 0)), p2 = net.Pipe(P(10, 0), P(20, 0)), p3 = net.Pipe(P(20, 0), P(30, 0)), branch = net.Pipe(P(20, 0), P(20, 10));
+            FamilyInstance union = null;
             net.Run(() =>
             {
-                net.Doc.Create.NewUnionFitting(C(p1, 1), C(p2, 0));
+                union = net.Doc.Create.NewUnionFitting(C(p1, 1), C(p2, 0));
                 net.Doc.Create.NewTeeFitting(C(p2, 1), C(p3, 0), C(branch, 0));
             });
 
@@ -232,6 +233,10 @@ namespace SybeZa.Tests
             Pipe loop = net.Pipe(P(20, 10), P(0, 0));
             net.Run(() => { C(branch, 1).ConnectTo(C(loop, 0)); C(loop, 1).ConnectTo(C(p1, 0)); });
             Assert.Equal(new[] { p2.Id, p3.Id, branch.Id, loop.Id }, SearchLinkTool.FindLink(new MepData(p1, false)).Select(d => d.mep.Id));
+            // The union deleted: p1's end joins nothing, so the run from it ends there.
+            net.Run(() => net.Doc.Delete(union.Id));
+            SearchLinkTool.SearchCollinearMep(p1, out onStart, out onEnd);
+            Assert.Empty(onEnd);
         }
 
         [Fact]

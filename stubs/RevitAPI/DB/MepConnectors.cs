@@ -88,6 +88,12 @@ namespace Autodesk.Revit.DB
             connector.refs.Add(this);
             Owner.Document.Journal(() => { refs.Remove(connector); connector.refs.Remove(this); });
         }
+
+        // A deleted element's connectors let go of those they were joined to.
+        internal void Unjoin()
+        {
+            foreach (Connector c in refs.ToList()) { refs.Remove(c); c.refs.Remove(this); Owner.Document.Journal(() => { refs.Add(c); c.refs.Add(this); }); }
+        }
     }
 
     public partial class ConnectorSet : IEnumerable

@@ -58,6 +58,8 @@ namespace Autodesk.Revit.DB
             if (element == null) throw new Exceptions.ArgumentException("The element does not exist in the document.", "elementId");
             var deleted = new List<ElementId>();
             foreach (Element e in elements.Values.Where(e => e.DependsOn(element)).ToList()) deleted.AddRange(Delete(e.Id));
+            ConnectorManager cm = (element as MEPCurve)?.ConnectorManager ?? (element as FamilyInstance)?.MEPModel?.ConnectorManager;
+            foreach (Connector c in cm?.Connectors.Cast<Connector>() ?? Enumerable.Empty<Connector>()) c.Unjoin();
             elements.Remove(elementId);
             Journal(() => elements[elementId] = element);
             deleted.Add(elementId);
