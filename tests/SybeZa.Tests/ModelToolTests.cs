@@ -163,6 +163,9 @@ namespace SybeZa.Tests
             Assert.Equal(room.Id, doc.GetRoom(plan).Single().Id);
             // Types of a category are found by it (isElmType defaults to true): the walls' type.
             Assert.Equal(new[] { new FilteredElementCollector(doc).OfClass(typeof(Wall)).First().GetTypeId() }, doc.FilterElement(new List<BuiltInCategory> { BuiltInCategory.OST_Walls }).Select(e => e.Id));
+            // A pipe is found by its category, Pipes.
+            var pipe = Tx(doc, () => Autodesk.Revit.DB.Plumbing.Pipe.Create(doc, ElementId.InvalidElementId, new Autodesk.Revit.DB.Plumbing.PipeType(doc).Id, l0.Id, new XYZ(0, 40, 0), new XYZ(10, 40, 0)));
+            Assert.Equal(new[] { pipe.Id }, doc.FilterElement<Element>(BuiltInCategory.OST_PipeCurves).Select(e => e.Id));
         }
 
         [Fact]

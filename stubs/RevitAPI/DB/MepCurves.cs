@@ -59,7 +59,7 @@ namespace Autodesk.Revit.DB.Plumbing
     public partial class Pipe : MEPCurve
     {
         Pipe(Document document, ElementId typeId, ElementId levelId, XYZ start, XYZ end)
-            : base(document, typeId, levelId, start, end, ConnectorProfileType.Round, Domain.DomainPiping) { }
+            : base(document, typeId, levelId, start, end, ConnectorProfileType.Round, Domain.DomainPiping) { Category = new Category(BuiltInCategory.OST_PipeCurves, "Pipes"); }
 
         public PipeType PipeType => Document.GetElement(TypeId) as PipeType;
 
@@ -90,7 +90,7 @@ namespace Autodesk.Revit.DB.Mechanical
     public partial class Duct : MEPCurve
     {
         Duct(Document document, DuctType type, ElementId levelId, XYZ start, XYZ end)
-            : base(document, type.Id, levelId, start, end, type.Shape, Domain.DomainHvac) { }
+            : base(document, type.Id, levelId, start, end, type.Shape, Domain.DomainHvac) { Category = new Category(BuiltInCategory.OST_DuctCurves, "Ducts"); }
 
         public DuctType DuctType => Document.GetElement(TypeId) as DuctType;
 
@@ -112,7 +112,7 @@ namespace Autodesk.Revit.DB.Electrical
     public partial class CableTray : MEPCurve
     {
         CableTray(Document document, ElementId typeId, ElementId levelId, XYZ start, XYZ end)
-            : base(document, typeId, levelId, start, end, ConnectorProfileType.Rectangular, Domain.DomainCableTrayConduit) { }
+            : base(document, typeId, levelId, start, end, ConnectorProfileType.Rectangular, Domain.DomainCableTrayConduit) { Category = new Category(BuiltInCategory.OST_CableTray, "Cable Trays"); }
 
         public static CableTray Create(Document document, ElementId cableTrayType, XYZ startPoint, XYZ endPoint, ElementId levelId)
         {

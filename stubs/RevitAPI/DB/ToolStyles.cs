@@ -29,6 +29,7 @@ namespace Autodesk.Revit.DB
             { BuiltInCategory.OST_Lines, "Lines" }, { BuiltInCategory.OST_Mass, "Mass" }, { BuiltInCategory.OST_SketchPlanes, "Sketch Planes" },
             { BuiltInCategory.OST_DetailComponents, "Detail Items" }, { BuiltInCategory.OST_Views, "Views" }, { BuiltInCategory.OST_Grids, "Grids" },
             { BuiltInCategory.OST_Rooms, "Rooms" },
+            { BuiltInCategory.OST_PipeCurves, "Pipes" }, { BuiltInCategory.OST_DuctCurves, "Ducts" }, { BuiltInCategory.OST_CableTray, "Cable Trays" },
         };
 
         readonly Document document;
