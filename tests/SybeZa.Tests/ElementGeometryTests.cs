@@ -163,6 +163,10 @@ namespace SybeZa.Tests
             // A door on a wall along Y turns with the wall.
             FamilyInstance side = Run(doc, () => doc.Create.NewFamilyInstance(P(10, 3, 0), doorType, east, StructuralType.NonStructural));
             Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(((LocationCurve)east.Location).Curve, side), 9);
+            // The side door changed to a 4 ft type has that type's width.
+            FamilySymbol wide = Symbol(doc, BuiltInCategory.OST_Doors, new GeometryObject[] { Box(P(-2, -0.4, 0), P(2, 0.4, 7)) });
+            Run(doc, () => { wide.AddParameter("宽度", StorageType.Double, BuiltInParameter.DOOR_WIDTH).Set(4.0); return side.ChangeTypeId(wide.Id); });
+            Assert.Equal(4, ElementGeometryTool.GetWindowDoorWidth(side), 9);
             Assert.Equal(2, ElementGeometryTool.GetRectOpeningWidth(opening), 9);
             Assert.Equal(4, ElementGeometryTool.GetRectOpeningHeight(opening), 9);
 

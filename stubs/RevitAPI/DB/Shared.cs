@@ -58,7 +58,8 @@ namespace Autodesk.Revit.DB
             Symbol = symbol; Category = symbol.Category; TypeId = symbol.Id; Location = location;
         }
 
-        public FamilySymbol Symbol { get; set; }
+        // As on the host, the symbol is the instance's type, also after ChangeTypeId.
+        public FamilySymbol Symbol { get => Document.GetElement(TypeId) as FamilySymbol; set => TypeId = value.Id; }
         public Element Host { get; set; }
         public StructuralType StructuralType { get; set; }
     }
