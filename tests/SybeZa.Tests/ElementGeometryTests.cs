@@ -167,6 +167,9 @@ namespace SybeZa.Tests
             FamilySymbol wide = Symbol(doc, BuiltInCategory.OST_Doors, new GeometryObject[] { Box(P(-2, -0.4, 0), P(2, 0.4, 7)) });
             Run(doc, () => { wide.AddParameter("宽度", StorageType.Double, BuiltInParameter.DOOR_WIDTH).Set(4.0); return side.ChangeTypeId(wide.Id); });
             Assert.Equal(4, ElementGeometryTool.GetWindowDoorWidth(side), 9);
+            // Changed back in a transaction that then rolls back, it stays 4 ft.
+            using (var t = new Transaction(doc, "undone")) { t.Start(); side.ChangeTypeId(doorType.Id); t.RollBack(); }
+            Assert.Equal(4, ElementGeometryTool.GetWindowDoorWidth(side), 9);
             Assert.Equal(2, ElementGeometryTool.GetRectOpeningWidth(opening), 9);
             Assert.Equal(4, ElementGeometryTool.GetRectOpeningHeight(opening), 9);
 

@@ -228,6 +228,8 @@ namespace Autodesk.Revit.DB
         {
             Document.CheckModifiable();
             if (!(Document.GetElement(typeId) is ElementType)) throw new RvtArg("The type is not valid.", "typeId");
+            ElementId old = TypeId;
+            Document.Journal(() => TypeId = old);
             TypeId = typeId;
             return typeId;
         }
