@@ -1217,9 +1217,9 @@ namespace SybeZa.Algorithm
         {
             Profile sectbeam; //梁截面位置
             var beamProfile = new List<Curve>();
-            // A beam whose location is a vertical line returns an empty profile immediately.
+            // A beam whose location is a vertical line (drawn up or down) returns an empty profile immediately.
             if (beam.Location is LocationCurve beamLocation && beamLocation.Curve is Line line &&
-                line.Direction.IsAlmostEqualTo(XYZ.BasisZ) == true)
+                line.Direction.CrossProduct(XYZ.BasisZ).IsZeroLength() == true)
             {
                 return beamProfile;
             }

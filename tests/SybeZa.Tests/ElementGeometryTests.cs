@@ -203,6 +203,9 @@ namespace SybeZa.Tests
             FamilySymbol roundType = Symbol(doc, BuiltInCategory.OST_GenericModel, new List<GeometryObject> { Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, -0.5)), 0.5, 0, 2 * Math.PI) });
             ElementGeometryTool.GetBeamWidthHeight(Run(doc, () => doc.Create.NewFamilyInstance(Line.CreateBound(P(0, 30, 0), P(10, 30, 0)), roundType, l0, StructuralType.Beam)), out bw, out bh);
             Assert.Equal((1.0, 1.0), (Math.Round(bw, 2), Math.Round(bh, 2)));
+            // A vertical beam has no section profile, drawn up or down.
+            foreach (Line post in new[] { Line.CreateBound(P(0, 40, 0), P(0, 40, 10)), Line.CreateBound(P(5, 40, 10), P(5, 40, 0)) })
+                Assert.Empty(ElementGeometryTool.GetBeamSectProfile(Run(doc, () => doc.Create.NewFamilyInstance(post, beamType, l0, StructuralType.Beam))));
         }
 
         [Fact]
