@@ -171,10 +171,10 @@ namespace SybeZa.Algorithm
             var withOutHoleList = CurveLoopCompareInOut.GroupCurveLoopHasHole(new List<CurveLoopHasConvexLoops> { outCurveloop }.Concat(curveLoops.Select(a => new CurveLoopHasConvexLoops(a, normal))).ToList());
 
             //把点最近的点条件加进去，要添加的
-            var planeDirection = CurveLoopTool.CalculatePlaneDirection(resultMaxAreaLoop);
-            // The point is pushed 1000 units along the plane direction before the containment
-            // test. Larger loops come first, so the last one holding the point is the innermost.
-            var tesSelectedPoint = point + planeDirection * 1000;
+            // The point is pushed 1000 units up, off the edges, before the containment test, which
+            // is made in plan (so a pitched loop keeps the point over it). Larger loops come first,
+            // so the last one holding the point is the innermost.
+            var tesSelectedPoint = point + XYZ.BasisZ * 1000;
             var onlyWithoutHoleResult = CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList.OrderByDescending(a => a.OutLoop.CurveLoopArea).ToList(), tesSelectedPoint);
             return onlyWithoutHoleResult;
         }

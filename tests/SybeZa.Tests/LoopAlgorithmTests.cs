@@ -130,6 +130,10 @@ namespace SybeZa.Tests
             Assert.Same(outer, picked.OutLoop.CurveLoop);
             Assert.Single(picked.HoleList);
             Assert.True(picked.IsSub(new CurveLoopHasConvexLoops(hole, XYZ.BasisZ)));
+            // The same on a roof pitched 40°, far off and raised: still the outline with its hole.
+            Transform roof = Transform.CreateTranslation(P(30000, 30000, 12.5)).Multiply(Transform.CreateRotation(XYZ.BasisX, 0.7));
+            List<CurveLoop> pitched = new[] { outer, hole }.Select(l => CurveLoopTool.TransformCurveLoop(l, roof)).ToList();
+            Assert.Same(pitched[0], CurveLoopCompareInOut.GetCurveLoopHasHoleConstainsPoint(pitched, roof.OfPoint(P(1, 1)), roof.OfVector(XYZ.BasisZ))?.OutLoop.CurveLoop);
             // An island in the hole, loops listed inside out: a point on the island picks the island, not the hole around it.
             CurveLoop island = Rect(6, 6, 9, 9);
             Assert.Same(island, CurveLoopCompareInOut.GetCurveLoopHasHoleConstainsPoint(new List<CurveLoop> { island, hole, outer }, P(7, 7), XYZ.BasisZ).OutLoop.CurveLoop);
