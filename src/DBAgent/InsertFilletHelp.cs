@@ -43,16 +43,16 @@ namespace SybeZa.DBAgent
     }
 
     /// <summary>
-    /// The attributes the drawing database keeps for an element, by attribute type.
+    /// The attributes the drawing database keeps for an element of a document, by attribute type.
     /// </summary>
     public class InsertAttribute
     {
-        private static readonly Dictionary<ElementId, Dictionary<Type, object>> store = new Dictionary<ElementId, Dictionary<Type, object>>();
-        private readonly ElementId id;
+        private static readonly Dictionary<Tuple<Document, ElementId>, Dictionary<Type, object>> store = new Dictionary<Tuple<Document, ElementId>, Dictionary<Type, object>>();
+        private readonly Tuple<Document, ElementId> id;
 
-        internal InsertAttribute(ElementId id)
+        internal InsertAttribute(Element element)
         {
-            this.id = id;
+            this.id = Tuple.Create(element.Document, element.Id);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace SybeZa.DBAgent
             {
                 return (T)value;
             }
-            throw new KeyNotFoundException("The element " + id + " has no " + typeof(T).Name + ".");
+            throw new KeyNotFoundException("The element " + id.Item2 + " has no " + typeof(T).Name + ".");
         }
 
         public void SetEntityAttribute<T>(T value) where T : class
@@ -84,7 +84,7 @@ namespace SybeZa.DBAgent
     {
         public DBInsert(Element element)
         {
-            InsertAttribute = new InsertAttribute(element.Id);
+            InsertAttribute = new InsertAttribute(element);
         }
 
         public InsertAttribute InsertAttribute { get; }

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using SybeZa.Algorithm;
+using SybeZa.DBAgent;
 using SybeZa.RevitTool;
 using Xunit;
 
@@ -155,6 +156,13 @@ namespace SybeZa.Tests
             Assert.Equal(door.Id, ElementGeometryTool.GetWallWindoors(wall).Single().Id);
             Assert.Equal(door.Id, ElementGeometryTool.GetWallWindoorsAndDoors(wall).Single().Id);
             Assert.Equal(new[] { door.Id, opening.Id }, ElementGeometryTool.GetWallInserts(wall).Select(e => e.Id));
+            // A column hosted in another model is no insert there because an element of this model with its id was marked modified.
+            var doc2 = new Document();
+            Wall wall2 = NewWall(doc2, Run(doc2, () => Level.Create(doc2, 0)), P(0, 0), P(10, 0));
+            FamilySymbol columnType = Symbol(doc2, BuiltInCategory.OST_Columns, new GeometryObject[0]);
+            FamilyInstance column = Run(doc2, () => doc2.Create.NewFamilyInstance(P(5, 0, 0), columnType, wall2, StructuralType.NonStructural));
+            doc.GetElement(column.Id).ToDBInsert().InsertAttribute.SetEntityAttribute(new BasicInfo { StatusInDGN = StatusInDGN.EntityModify });
+            Assert.Empty(ElementGeometryTool.GetWallInserts(wall2));
             Assert.Equal(3, ElementGeometryTool.GetWindowDoorWidth(door), 9);
             Assert.Equal(7, ElementGeometryTool.GetWindowDoorHeight(door), 9);
             Curve wallLine = ((LocationCurve)wall.Location).Curve;
