@@ -69,8 +69,8 @@ namespace SybeZa.ImportUnit
         {
             if (_currentProcessUnit == ImportUnit.Auto)
             {
-                // Auto is resolved here, so this method never returns Auto.
-                return GetImportDisplayUnits(null);
+                // Auto is resolved here from this object's display unit, so this method never returns Auto.
+                return this._displayUnit == DisplayUnit.METRIC ? ImportUnit.mm : ImportUnit.ft_in;
             }
             else
             {

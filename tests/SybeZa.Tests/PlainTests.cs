@@ -206,6 +206,11 @@ namespace SybeZa.Tests
             Assert.Equal(5.5, "5' - 6\"".setCLF(), 9);
             Assert.Equal(5.5, "5'-6\"".setCLF(), 9);
             Assert.Equal(new List<double> { 2, 3 }, new List<double> { 2, 3 }.AsUnit());
+            // An own instance on Auto with metric display gives mm, whatever the shared one holds (ft_in).
+            var own = new ImportInstanceUnits();
+            own.SetCurrentImportDisplayUnitType(DisplayUnit.METRIC);
+            own.SetCurrentImportUnit(SybeZa.ImportUnit.ImportUnit.Auto);
+            Assert.Equal(SybeZa.ImportUnit.ImportUnit.mm, own.GetCurrentImportUnit());
             ImportInstanceUnits.Instance.SetCurrentImportUnit(SybeZa.ImportUnit.ImportUnit.Auto);
             Assert.Equal(SybeZa.ImportUnit.ImportUnit.ft_in, ImportInstanceUnits.Instance.GetCurrentImportUnit());
 
