@@ -1808,7 +1808,7 @@ namespace SybeZa.RevitTool
         /// <param name="curDocument"></param>
         /// <param name="pathName"></param>
         /// <returns></returns>
-        private static bool LoadCommonFamily(Document curDocument, string pathName, bool bNeedStartTransition = true, bool bReload = false)
+        public static bool LoadCommonFamily(Document curDocument, string pathName, bool bNeedStartTransition = true, bool bReload = false)
         {
             try
             {

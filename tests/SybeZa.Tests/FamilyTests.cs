@@ -122,6 +122,7 @@ namespace SybeZa.Tests
             Rfa(FilePathTool.GetCommonFamilyPath(), "E3Sign", "S");
             Assert.True(FamilyTool.LoadFamilyFromFamilyName(doc, "E3Lamp.rfa", true, "", noNames) && FamilyTool.LoadFamilyFromFamilyName(doc, "E3Sign.rfa", true, "", noNames));
             Assert.True(FamilyTool.isCommonFamilyExists(doc, "E3Lamp"));
+            Assert.True(FamilyTool.LoadCommonFamily(doc, Rfa(Tmp, "E3Kerb", "K")) && FamilyTool.isCommonFamilyExists(doc, "E3Kerb"));
 
             string col = Rfa(Tmp, "P_E3Col", "C1", "C2");
             Assert.Equal(col, FamilyTool.UpgradeFileIfNeed(doc.Application, col));
