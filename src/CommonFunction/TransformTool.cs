@@ -63,7 +63,7 @@ namespace SybeZa.CommonFunction
                         case Arc arc:
                         {
                             // A drawn circle (unbound) has no ends to rebuild from: move it whole onto Z = 0.
-                            if (!arc.IsBound) { var moved = (Arc)arc.CreateTransformed(transform); retCurves.Add(moved.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -moved.Center.Z)))); break; }
+                            if (!arc.IsBound) { retCurves.Add(GeometricTool.CurveExtend.Get2DCurveAtXOY(arc.CreateTransformed(transform))); break; }
                             // 获取弧线的 起点， 终点 ， 中点
                             var two_endPts = new List<XYZ>{ arc.GetEndPoint(0), arc.GetEndPoint(1) };
                             var curveProject_pts = two_endPts.Select(o => curve.Project(o).Parameter).ToList();
@@ -197,7 +197,7 @@ namespace SybeZa.CommonFunction
                     var arc = sourceCurve as Arc;
                     // 获取弧线的 起点， 终点 ， 中点
                     var newCurve = arc.CreateTransformed(transform);
-                    if (!arc.IsBound) { returnList.Add(newCurve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -((Arc)newCurve).Center.Z)))); return; }
+                    if (!arc.IsBound) { returnList.Add(GeometricTool.CurveExtend.Get2DCurveAtXOY(newCurve)); return; }
                     var start = newCurve.GetEndPoint(0);
                     var end = newCurve.GetEndPoint(1);
                     // Averaging the end parameters is only the true midpoint when the arc does not

@@ -635,7 +635,7 @@ return new List<Arc> { arc1, subArc };
             {
                 // A drawn circle (unbound) has one point for both ends: it is moved down whole.
                 if (!curve.IsBound)
-                    return curve.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -curve.Origin().Z)));
+                    return MoveCurve2Zval(curve, 0);
                 try
                 {
 

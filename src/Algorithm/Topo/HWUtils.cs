@@ -23,12 +23,17 @@ namespace SybeZa.Algorithm.Topo
     {
         static public Document m_doc;
 
+        /// <summary>
+        /// The plane normal from the first line's start and the first later line not in line with it.
+        /// </summary>
+        static TXYZ PlaneNormal(List<TLine> lines) => lines.Skip(1)
+            .Select(l => (l.GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - lines[0].GetEndPoint(0)))
+            .First(n => !n.IsZeroLength()).Normalize();
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         static public void DrawModelCurve(List<TLine> lines, Document doc)
         {
-            // The plane normal comes from the first line's start and the first later line not in
-            // line with it.
-            TXYZ dirZ = lines.Skip(1).Select(l => (l.GetEndPoint(1) - lines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - lines[0].GetEndPoint(0))).First(n => !n.IsZeroLength()).Normalize();
+            TXYZ dirZ = PlaneNormal(lines);
 
             lines.RemoveAll(l =>
             {
@@ -115,9 +120,8 @@ namespace SybeZa.Algorithm.Topo
                 Curve2Lines(curve, newLines);
             }
 
-            // The plane is built from the first line's start and the first later line (chords of
-            // arcs included) not in line with it.
-            XYZ normal = newLines.Skip(1).Select(l => (l.GetEndPoint(1) - newLines[0].GetEndPoint(0)).CrossProduct(l.GetEndPoint(0) - newLines[0].GetEndPoint(0))).First(n => !n.IsZeroLength()).Normalize();
+            // The plane is built as for a list of lines (chords of arcs included).
+            XYZ normal = PlaneNormal(newLines);
             XYZ point = newLines[0].GetEndPoint(0);
             Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(normal, point));
             // The original curves are drawn on the plane, not the tessellated lines.
