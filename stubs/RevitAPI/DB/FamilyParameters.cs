@@ -95,14 +95,7 @@ namespace Autodesk.Revit.DB
             if (key == null) throw new Exceptions.ArgumentNullException("key");
             if (item == null) throw new Exceptions.ArgumentNullException("item");
             if (item is ElementBinding eb && eb.Categories.IsEmpty) throw new Exceptions.ArgumentException("The binding has no categories.", "item");
-            Keep();
-        }
-
-        // A rollback puts the bindings back as they were.
-        void Keep()
-        {
-            var before = items.ToList();
-            document.Journal(() => { items.Clear(); items.AddRange(before); });
+            document.JournalList(items); // a rollback puts the bindings back
         }
 
         // Adds a binding for a definition that has none yet; false when it is bound already.
@@ -134,7 +127,7 @@ namespace Autodesk.Revit.DB
             document.CheckModifiable();
             int i = IndexOf(key);
             if (i < 0) return false;
-            Keep();
+            document.JournalList(items);
             items.RemoveAt(i);
             return true;
         }

@@ -69,8 +69,7 @@ namespace Autodesk.Revit.DB
             owner.Document.CheckModifiable();
             var rules = Rules(groupType);
             if (index < 0 || index >= rules.Count + count) throw new Exceptions.ArgumentOutOfRangeException("index");
-            var before = rules.ToList();
-            owner.Document.Journal(() => { rules.Clear(); rules.AddRange(before); }); // a rollback puts the rules back
+            owner.Document.JournalList(rules); // a rollback puts the rules back
             return rules;
         }
 

@@ -25,6 +25,13 @@ namespace Autodesk.Revit.DB
             if (journal != null && !undoing) journal.Add(undo);
         }
 
+        // A rollback puts the list back as it is now.
+        internal void JournalList<T>(List<T> list)
+        {
+            var before = list.ToList();
+            Journal(() => { list.Clear(); list.AddRange(before); });
+        }
+
         internal int OpenJournal()
         {
             if (journal == null) journal = new List<Action>();
