@@ -495,7 +495,8 @@ namespace SybeZa.CommonFunction
             // Every update enables the text box regardless of its previous state.
             xYTextBox.Enable = true;
             xYTextBox.Content = content;
-            foreach (ActionData triger in xYTextBox.Items[0].ActionData)
+            foreach (XYListItem item in xYTextBox.Items)
+            foreach (ActionData triger in item.ActionData)
             {
                 TrigerAction(triger);
             }
@@ -740,7 +741,8 @@ namespace SybeZa.CommonFunction
         /// <param name="xYTextBox"></param>
         private void TrigerTextBox(XYTextBox xYTextBox)
         {
-            foreach (ActionData action in xYTextBox.Items[0].ActionData)
+            foreach (XYListItem item in xYTextBox.Items)
+            foreach (ActionData action in item.ActionData)
             {
                 TrigerAction(action);
             }

@@ -219,6 +219,11 @@ namespace SybeZa.Tests
             Assert.Equal("a.png", image.Content);
             Assert.Equal("上", image.Items[0].Name);
             Assert.Equal("f1", Assert.Single(((XYListBox)saved.GetXYControlByID("lb2")).Items.ListItems).ID);
+            // A text box without triggers updates; only the closing enable, on the WPF page, fails
+            // here (through code).
+            Exception update = Record.Exception(() => saved.UpdateXYControl("w", "30"));
+            Assert.Contains("PresentationFramework", update.Message);
+            Assert.Equal("30", ((XYTextBox)saved.GetXYControlByID("w")).Content);
             Directory.Delete(dir, true);
         }
 
