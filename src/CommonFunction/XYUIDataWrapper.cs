@@ -495,11 +495,7 @@ namespace SybeZa.CommonFunction
             // Every update enables the text box regardless of its previous state.
             xYTextBox.Enable = true;
             xYTextBox.Content = content;
-            foreach (XYListItem item in xYTextBox.Items)
-            foreach (ActionData triger in item.ActionData)
-            {
-                TrigerAction(triger);
-            }
+            TrigerTextBox(xYTextBox);
         }
 
         private void UpdateListBox(XYListBox xYListBox, string content)
