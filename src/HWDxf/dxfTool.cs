@@ -492,13 +492,12 @@ namespace HWDxf
                 {
                     GeometryInstance geomInst = geomObj as GeometryInstance;
 
-                    // Symbol geometry is in the coordinates of the family definition, not the
-                    // instance placement, so faces taken from it are not moved to where the
-                    // instance sits in the model.
-                    GeometryElement instGeomElem = geomInst.GetSymbolGeometry();
+                    // Instance geometry is placed where the instance sits in the model (symbol
+                    // geometry would be in the family's own coordinates).
+                    GeometryElement instGeomElem = geomInst.GetInstanceGeometry();
                     foreach (GeometryObject o in instGeomElem)
                     {
-                        // We want to get back to the solid for our symbol geometry; the Revit UI does not expose this to users.
+                        // We want to get back to the solid for our instance geometry; the Revit UI does not expose this to users.
                         if (o is Solid)
                         {
                             Solid fi = o as Solid;

@@ -255,6 +255,18 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { "62", "1" }, lines.Skip(Array.IndexOf(lines, "TEXT") + 3).Take(2));
             var cylinder = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Curve> { Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), Arc.Create(P(-1, 0), P(1, 0), P(0, -1)) }) }, XYZ.BasisZ, 1);
             Assert.DoesNotContain(dxfTool.ExcactGeometryFromSolid(cylinder), l => l.Length > 1.5);
+            var doc = new Document();
+            var boxType = new FamilySymbol(new Family(doc) { Name = "Box", FamilyCategory = new Category(BuiltInCategory.OST_GenericModel, "Generic Models") });
+            FamilyInstance placed;
+            using (var t = new Transaction(doc, "place"))
+            {
+                t.Start();
+                boxType.Activate();
+                boxType.SetShape(new GeometryObject[] { Box(1) });
+                placed = doc.Create.NewFamilyInstance(P(20, 0), boxType, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                t.Commit();
+            }
+            Assert.Equal(20, dxfTool.ExcactGeometryFromSolid(doc, placed).Min(l => Math.Min(l.GetEndPoint(0).X, l.GetEndPoint(1).X)), 9);
         }
     }
 }
