@@ -1153,11 +1153,9 @@ return new List<Arc> { arc1, subArc };
             arc2 = null;
             try
             {
-                if (!circle.IsBound)
-                    return false;
-                // A full circle has Length/Radius of 2π (about 6.28), so the threshold 6 accepts
-                // only curves sweeping more than about 344 degrees. Anything shorter is treated as
-                // an ordinary arc and left alone.
+                // A full circle (a drawn circle is unbound) has Length/Radius of 2π (about 6.28), so
+                // the threshold 6 accepts only curves sweeping more than about 344 degrees. Anything
+                // shorter is treated as an ordinary arc and left alone.
                 if (circle.Length / circle.Radius < 6)
                     return false;
 
@@ -1188,8 +1186,6 @@ return new List<Arc> { arc1, subArc };
                 return false;
             var arc = curve as Arc;
 
-            if (!arc.IsBound)
-                return false;
             // This uses the same 6-radian threshold as GetCircle2Arc, so a curve reported as a
             // circle here is also one GetCircle2Arc will try to split.
             if (arc.Length / arc.Radius < 6)
@@ -1209,7 +1205,7 @@ return new List<Arc> { arc1, subArc };
             allCurves.RemoveAll(p =>
             {
                 // Any curve that is not a Line is cast to Arc. A curve of another type gives null
-                // here, and the call on it throws.
+                // here; the call on it fails inside its try and returns false, so the curve stays.
                 if (p is Line)
                     return false;
                 if ((p as Arc).GetCircle2Arc(out Arc arc1, out Arc arc2))

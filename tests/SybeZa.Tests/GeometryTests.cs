@@ -61,6 +61,10 @@ namespace SybeZa.Tests
             Assert.True(nearCircle.GetCircle2Arc(out Arc half1, out Arc half2));
             Assert.Equal(Math.PI, half1.Length, 6);
             Assert.True(half1.GetEndPoint(1).IsAlmostEqualTo(half2.GetEndPoint(0)));
+            var drawn = new List<Curve> { Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero), 1, 0, 2 * Math.PI) };
+            Assert.True(drawn[0].IsCircle());
+            CurveExtend.ProcessCircle(ref drawn);
+            Assert.Equal(new[] { 1.0, 1 }, drawn.Select(c => Math.Round(c.Length / Math.PI, 6)));
 
             Curve merged = CurveExtend.GetMarge(new List<Curve> { Arc.Create(XYZ.Zero, 1, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), Arc.Create(XYZ.Zero, 1, Math.PI / 2, Math.PI, XYZ.BasisX, XYZ.BasisY) });
             Assert.Equal(Math.PI, merged.Length, 6);
