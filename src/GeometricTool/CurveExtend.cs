@@ -324,9 +324,10 @@ return new List<Arc> { arc1, subArc };
             if (spt1.Z != ept1.Z || ept1.Z != spt2.Z || spt2.Z != ept2.Z)
                 throw new Exception("线不在同一个平面上");
 
-            // When the starts already coincide, nothing changes. When spt1 meets ept2 or the ends
-            // coincide, line2's endpoints are swapped so that ept2 lies next to spt1 before the
-            // two lines are rebuilt.
+            // When the starts already coincide, nothing changes. When spt1 meets ept2, line2's
+            // endpoints are swapped so that ept2 lies next to spt1 before the two lines are
+            // rebuilt. When the ends coincide, the rebuild gives both lines back as they are (a
+            // swap there would leave line2 running from ept1 to ept1).
             if (spt1.DistanceTo(spt2) < LineEx.SameLine)
             {
                 return;
