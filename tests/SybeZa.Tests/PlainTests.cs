@@ -172,6 +172,7 @@ namespace SybeZa.Tests
             Assert.Equal(1.0, line.Length, 9);
             Arc circle = Arc.Create(XYZ.Zero, 304.8, 0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY);
             Assert.Equal(1.0, MathTool.mmToRevit(circle).Radius, 9);
+            Assert.Equal(304.8, MathTool.RevitTomm(MathTool.mmToRevit(circle)).Radius, 9);
             Assert.True(new XYZ(0, 0, 1).IsAlmostEqualTo(new Vector4(1, 0, 0).CrossProduct(new Vector4(0, 1, 0)).ToXYZ()));
         }
 
