@@ -259,6 +259,16 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { "62", "1" }, lines.Skip(Array.IndexOf(lines, "TEXT") + 3).Take(2));
             var cylinder = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Curve> { Arc.Create(P(1, 0), P(-1, 0), P(0, 1)), Arc.Create(P(-1, 0), P(1, 0), P(0, -1)) }) }, XYZ.BasisZ, 1);
             Assert.DoesNotContain(dxfTool.ExcactGeometryFromSolid(cylinder), l => l.Length > 1.5);
+            Face lid = cylinder.Faces.Cast<Face>().First(f => f is PlanarFace pf && pf.FaceNormal.Z > 0.5);
+            EdgeArray rim = lid.EdgeLoops.get_Item(0);
+            string rimPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dxf");
+            var rimDxf = new dxfTool(rimPath);
+            rimDxf.Add(lid);
+            rimDxf.Add(rim);
+            rimDxf.Add(rim.get_Item(0));
+            rimDxf.Save();
+            int pieces = rim.Cast<Edge>().Sum(e => e.AsCurve().Tessellate().Count - 1);
+            Assert.Equal(2 * pieces + rim.get_Item(0).AsCurve().Tessellate().Count - 1, File.ReadAllLines(rimPath).Count(l => l.Trim() == "POLYLINE"));
             var doc = new Document();
             var boxType = new FamilySymbol(new Family(doc) { Name = "Box", FamilyCategory = new Category(BuiltInCategory.OST_GenericModel, "Generic Models") });
             FamilyInstance placed;
