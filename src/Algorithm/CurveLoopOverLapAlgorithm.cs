@@ -28,15 +28,15 @@ namespace SybeZa.Algorithm
         /// <summary>
         /// 曲线环的每条线的重叠情况列表
         /// </summary>
-        public List<CurveOverLapData> CurveOverLapDataList { get; set; }
+        public List<CurveOverLapData> CurveOverLapDataList { get; set; } = new List<CurveOverLapData>();
         /// <summary>
         /// 构造函数，传入主曲线环，传入是否考虑反向重叠
         /// </summary>
         /// <param name="mainCurveLoop"></param>
         public CurveLoopOverlapData(CurveLoop mainCurveLoop, bool isCareResverseOverLap = true)
         {
-            // A null or near-zero-length loop (under 0.01) leaves every property at its default,
-            // so CurveOverLapDataList stays null and any later call on this instance throws.
+            // A null or near-zero-length loop (under 0.01) leaves every property at its default:
+            // no curves, so nothing of it is covered or reported.
             if (mainCurveLoop is null || mainCurveLoop.GetExactLength() < 0.01)
             {
                 return;

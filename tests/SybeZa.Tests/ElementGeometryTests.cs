@@ -285,16 +285,20 @@ namespace SybeZa.Tests
             Assert.Single(CurveLoopOverLapAlgorithm.GetPlanarFaceOutLoops(top));
 
             // A slab with an opening: its outline and the opening's, each once (8 edges, 20 ft).
-            DirectShape holed = Run(doc, () =>
+            DirectShape Holed(double x0, params XYZ[] hole) => Run(doc, () =>
             {
                 var slab = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Floors));
-                slab.SetShape(new GeometryObject[] { GeometryCreationUtilities.CreateExtrusionGeometry(new[] { CurveLoop.Create(Poly(P(40, 0), P(44, 0), P(44, 4), P(40, 4))), CurveLoop.Create(Poly(P(41, 1), P(42, 1), P(42, 2), P(41, 2))) }, XYZ.BasisZ, 0.5) });
+                slab.SetShape(new GeometryObject[] { GeometryCreationUtilities.CreateExtrusionGeometry(new[] { CurveLoop.Create(Poly(P(x0, 0), P(x0 + 4, 0), P(x0 + 4, 4), P(x0, 4))), CurveLoop.Create(Poly(hole.Select(p => p + P(x0, 0)).ToArray())) }, XYZ.BasisZ, 0.5) });
                 return slab;
             });
-            top = ElementGeometryTool.GetElementSolid(holed).Faces.Cast<Face>().OfType<PlanarFace>().Single(f => f.FaceNormal.Z > 0.5);
-            SearchNeighborFacesOnSamePlane.AnalyseConnectedFaceListAndGetCurveList(doc, holed, top, ref curves, ref elements, ref faces);
-            Assert.Equal(8, curves.Count);
-            Assert.Equal(20, curves.Sum(c => c.Length), 9);
+            // An opening 0.009 round (a loop under 0.01 long) is too small to count: the slab's outline alone.
+            foreach (var (holed, count, length) in new[] { (Holed(40, P(1, 1), P(2, 1), P(2, 2), P(1, 2)), 8, 20.0), (Holed(60, P(1, 1), P(1.003, 1), P(1.0015, 1.0026)), 4, 16.0) })
+            {
+                top = ElementGeometryTool.GetElementSolid(holed).Faces.Cast<Face>().OfType<PlanarFace>().Single(f => f.FaceNormal.Z > 0.5);
+                SearchNeighborFacesOnSamePlane.AnalyseConnectedFaceListAndGetCurveList(doc, holed, top, ref curves, ref elements, ref faces);
+                Assert.Equal(count, curves.Count);
+                Assert.Equal(length, curves.Sum(c => c.Length), 9);
+            }
         }
     }
 }
