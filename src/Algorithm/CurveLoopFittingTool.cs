@@ -229,7 +229,7 @@ namespace SybeZa.Algorithm
         public static bool CheckCurveLoopIsValid(CurveLoop inputCurveLoop, double minDistance, double minArea, bool isOpenValid = false)
         {
             // Curves at or below minDistance are left out of the checks that follow; the loop
-            // itself keeps them.
+            // itself keeps them. A loop with none left is not valid.
             var curveList = inputCurveLoop.ToList().Where(a => a.Length > minDistance).ToList();
 
             //Two : Check Is Open
@@ -260,7 +260,7 @@ namespace SybeZa.Algorithm
 
                 //3.1 : Check Area
                 var planeLine = CurveLoopTool.CalculatePlaneDirection(inputCurveLoop);
-                if (planeLine == null)
+                if (planeLine == null || endPointList.Count == 0)
                 {
                     return false;
                 }

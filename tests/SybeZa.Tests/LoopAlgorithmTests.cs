@@ -173,6 +173,7 @@ namespace SybeZa.Tests
             Assert.True(fromPoints.Count() == 4 && !fromPoints.IsOpen());
             Assert.True(CurveLoopFittingTool.CheckCurveLoopIsValid(fromPoints, 0.01, 0.01));
             Assert.False(CurveLoopFittingTool.CheckCurveLoopIsValid(Rect(0, 0, 10, 0.005), 0.01, 0.1));
+            Assert.False(CurveLoopFittingTool.CheckCurveLoopIsValid(Rect(0, 0, 0.005, 0.005), 0.01, 0.1));
             // A slot 0.05 wide (its floor near the bottom edge, within 10 x minDistance) is a near self-touch from any start.
             Assert.False(CurveLoopFittingTool.CheckCurveLoopIsValid(CurveLoop.Create(Polygon(0, 0, 10, 0, 10, 3, 6, 3, 6, 0.05, 4, 0.05, 4, 3, 0, 3)), 0.01, 1));
 
