@@ -143,10 +143,13 @@ namespace SybeZa.Algorithm
                     }
                     catch
                     {
+                        // A region whose curves do not join is left out.
+                        loop1 = null;
                         break;
                     }
                 }
-                curveLoops.Add(loop1);
+                if (loop1 != null)
+                    curveLoops.Add(loop1);
             }
             if (curveLoops.Count == 0)
             {
@@ -180,10 +183,13 @@ namespace SybeZa.Algorithm
                     }
                     catch
                     {
+                        // A region whose curves do not join is left out.
+                        loop1 = null;
                         break;
                     }
                 }
-                curveLoops.Add(loop1);
+                if (loop1 != null)
+                    curveLoops.Add(loop1);
             }
             
             return curveLoops;
