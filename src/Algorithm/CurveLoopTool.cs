@@ -207,41 +207,11 @@ namespace SybeZa.Algorithm
         /// </summary>
         public void ReCalculateOverlapLength()
         {
-            //左边 为 0，右边为 1
-
-            var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
-            var minValue = this.MinParameter;
-            var maxValue = this.MaxParameter;
-            foreach (var tmpParameter in paramterList)
-            {
-                // minValue rises to the highest region end and maxValue falls to the lowest region
-                // start, so Length is the gap between them, and zero when they cross.
-                if (minValue < tmpParameter.Item2)
-                {
-                    minValue = tmpParameter.Item2;
-                }
-
-                if (maxValue > tmpParameter.Item1)
-                {
-                    maxValue = tmpParameter.Item1;
-                }
-            }
-            if (maxValue < minValue)
-            {
-                maxValue = minValue;
-            }
-
-            //最大值不能超过mainCurveLen
-            var mainCurveLen = MainCurve.Length;
-            // Clamping keeps the result within the main curve's length.
-            if (maxValue > mainCurveLen)
-            {
-                maxValue = mainCurveLen;
-            }
-
-            this.Length = maxValue - minValue;
-            // Full also when the recorded regions together leave nothing of the curve uncovered.
-            IsFull = IsFull || GetNotOverLapCurveList().Count == 0;
+            // Length is what the recorded regions leave uncovered: the whole curve when there are
+            // none, zero when together they cover it, and then the curve is full too.
+            var notOverLapCurveList = GetNotOverLapCurveList();
+            this.Length = notOverLapCurveList.Sum(a => a.Length);
+            IsFull = IsFull || notOverLapCurveList.Count == 0;
         }
 
         public List<Curve> GetOverLapCurveList()

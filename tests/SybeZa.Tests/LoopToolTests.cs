@@ -56,6 +56,9 @@ namespace SybeZa.Tests
                 AssertSegment(pieces[0], P(4, 0), P(4, 4));
                 AssertSegment(pieces[1], P(0, 3), P(0, 1));
             }
+            // Left uncovered: the top and bottom edges and the two ends of the left one (4 + 4 + 1 + 1).
+            big.ReCalculateOverlapLength();
+            Assert.Equal(10, big.CurveOverLapDataList.Sum(c => c.Length), 9);
             // Two halves of a round floor: their arcs meet only at their ends, nothing is covered.
             var upperHalf = new CurveLoopOverlapData(CurveLoop.Create(new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) }));
             upperHalf.TryProcessCurve(Arc.Create(P(-5, 0), P(5, 0), P(0, -5)));
