@@ -535,8 +535,8 @@ namespace SybeZa.Algorithm
                     continue;
                 }
 
-                // The lookup uses Index + 1, one past the face's own index.
-                Tuple<int, List<int>> hideRefTuple = hideRefIndexList.Find(b => b.Item1 == validAnalysePlanarFaces[i].Index + 1);
+                // The group this face owns.
+                Tuple<int, List<int>> hideRefTuple = hideRefIndexList.Find(b => b.Item1 == validAnalysePlanarFaces[i].Index);
                 if(hideRefTuple == null)
                 {
                     continue;
@@ -546,8 +546,8 @@ namespace SybeZa.Algorithm
                 {
                     // 相应的曲线环会被隐藏掉，即那些闭合的面，闭合的（头尾相连的）
                     relativeIndexPairList.RemoveAll(b => hideRefTuple.Item2.Exists(c => c == b.Item1 || c == b.Item2));
-                    // Removing at i without stepping back skips the face that moves into slot i.
-                    validAnalysePlanarFaces.RemoveAt(i);
+                    // i steps back, so the face that moves into slot i is checked too.
+                    validAnalysePlanarFaces.RemoveAt(i--);
 
                     validelementPlanarFaceTuples.Add(tuple);
                 }
