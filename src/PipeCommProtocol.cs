@@ -143,8 +143,8 @@ namespace SybeZa
         /// <returns>收到对方的信息</returns>
         public string SendMessage(string information)
         {
-            // On any send or receive failure the empty string comes back, which callers treat as
-            // neither "#?" nor "#XCZC".
+            // On any send or receive failure, or once the bar process has exited, the empty string
+            // comes back, which callers treat as neither "#?" nor "#XCZC".
             string message = "";
             try
             {
@@ -152,7 +152,10 @@ namespace SybeZa
                 // leaves the socket unable to send again.
                 _RequestSocket.SendFrame(information);
 
-                message = _RequestSocket.ReceiveFrameString();
+                // The reply is awaited a cycle at a time for as long as the bar process runs.
+                while (!_RequestSocket.TryReceiveFrameString(TimeSpan.FromMilliseconds(ProcessTool.PROGRESS_CYCLE_UPDATE), out message))
+                    if (ProcessTool.process == null || ProcessTool.process.HasExited)
+                        return "";
             }
             catch (Exception )
             {
@@ -574,6 +577,9 @@ namespace SybeZa
         public void EndProgressBar()
         {
             ExitMessageSending();
+            // The sender thread ends its cycle first, so the two never use the request socket at once.
+            if (_MyThread != null)
+                _MyThread.Join();
 
             bool Exited = false;
             int trySum = 0;

@@ -78,6 +78,9 @@ namespace SybeZa.Tests
                 counted = more.CommitSum;
             });
             Assert.Equal(510, counted);
+            // A bar gone before EndProgressBar (closed or failed): EndProgressBar still ends.
+            var gone = new RemotingProgressControl { CommitSum = 1, TotalSum = 10 };
+            Assert.True(RunBar(gone, () => { Thread.Sleep(2 * ProcessTool.PROGRESS_CYCLE_UPDATE); ProcessTool.process.Kill(); ProcessTool.process.WaitForExit(); }).HasExited);
         }
 
         [Fact]
