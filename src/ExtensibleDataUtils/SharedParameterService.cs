@@ -21,7 +21,7 @@ namespace SybeZa.ExtensibleDataUtils
 
         private readonly string ShareParamFileName;
 
-        public SharedParameterService(Document document, string shareParamFileName = "")
+        public SharedParameterService(Document document, string shareParamFileName = "商船造价参数.txt")
         {
             _document = document;
             ShareParamFileName = shareParamFileName;
@@ -105,9 +105,8 @@ namespace SybeZa.ExtensibleDataUtils
             Assembly thisAssemblyToCopyFrom = Assembly.GetExecutingAssembly();
             var thisAssemblyDirectory = System.IO.Path.GetDirectoryName(thisAssemblyToCopyFrom.Location);
 
-            // The file sits in a fixed subfolder next to this assembly; with the default empty
-            // file name the path ends at that folder, so File.Exists is false and File.Create
-            // fails.
+            // The file sits in a fixed subfolder next to this assembly; by default it is the file
+            // shipped there.
             var fullPath = thisAssemblyDirectory + @"\商船造价行业算量插件核心参数\" + ShareParamFileName;
 
             // Create a new shared parameter file.
@@ -278,9 +277,10 @@ namespace SybeZa.ExtensibleDataUtils
         /// <param name="cate">被移除的族类型</param>
         private void RemoveShareParam(Definition definition, Category cate)
         {
-            // The cast assumes the definition is bound in this document; an unbound definition
-            // gives a null binding and the loop throws.
+            // A definition not bound in this document has nothing to remove.
             var elementBinding = (ElementBinding)this._document.ParameterBindings.get_Item(definition);
+            if (elementBinding == null)
+                return;
             CategorySet set = new CategorySet();
             foreach (Category bindingCate in elementBinding.Categories)
             {

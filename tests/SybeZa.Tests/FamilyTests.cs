@@ -240,6 +240,12 @@ namespace SybeZa.Tests
 #pragma warning restore CS0618
             Assert.Null(doc.ParameterBindings.get_Item(q1));
             Assert.Equal(2, doc.ParameterBindings.Size);
+#pragma warning disable CS0618
+            // Q1, in the file but bound no more, is left as it is; by default the service uses the file shipped there.
+            service.RemoveShareParam(new[] { "Q1" }, Category.GetCategory(doc, BuiltInCategory.OST_Levels));
+            new SharedParameterService(doc).AddSharedParamToCategory("HW", new[] { "Q3" }, BuiltInCategory.OST_Walls, true);
+#pragma warning restore CS0618
+            Assert.Equal(3, doc.ParameterBindings.Size);
         }
 
         class LengthData : ExtensibleDataBase
