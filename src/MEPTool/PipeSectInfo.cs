@@ -52,7 +52,8 @@ namespace SybeZa.MEPTool
         /// Expands the pipe's XY bounds by 5 ft on each side, moves the box into work-plane
         /// coordinates and intersects its edges with the flattened pipe line. With one hit, the
         /// side holding the picked point decides which pipe end is kept. With two hits, they are
-        /// ordered by distance from the pipe start.
+        /// ordered by distance from the pipe start. With none, the pipe lies wholly inside the box
+        /// and is kept whole.
         /// </summary>
         public static PipeSectInfo GetPipeSectInfoInWorkPlaneCoord(Element pipe, XYZ selectPt, Transform workPlaneTrans)
         {
@@ -123,7 +124,15 @@ namespace SybeZa.MEPTool
                 return pipeSectInfo;
             }
 
-            // This assumes at least two hits; with none it indexes an empty list.
+            // No hit, as in a plan work plane: the whole pipe.
+            if (allInterSection.Count == 0)
+            {
+                pipeSectInfo._minPoint = pipeLineStart;
+                pipeSectInfo._maxPoint = pipeLineEnd;
+                return pipeSectInfo;
+            }
+
+            // Otherwise there are at least two hits.
             double distancePoint0 = allInterSection[0].DistanceTo(pipeLineStart);
             double distancePoint01 = allInterSection[1].DistanceTo(pipeLineStart);
             pipeSectInfo._minPoint = distancePoint0 > distancePoint01 ? allInterSection[1] : allInterSection[0];

@@ -111,6 +111,9 @@ namespace SybeZa.Tests
             wp.BasisZ = wp.BasisX.CrossProduct(XYZ.BasisZ);
             info = PipeSectInfo.GetPipeSectInfoInWorkPlaneCoord(net.Pipe(P(0, 10, 0), P(20, 0, 2)), P(10, 5, 1), wp);
             Assert.Equal(new[] { -Math.Sqrt(20), 0, Math.Sqrt(320), 2 }.Select(v => Math.Round(v, 9)), new[] { info.MinX, info.MinY, info.MaxX, info.MaxY }.Select(v => Math.Round(v, 9)));
+            // In plan the pipe lies wholly inside its box: the whole pipe.
+            info = PipeSectInfo.GetPipeSectInfoInWorkPlaneCoord(slope, P(5, 0), Transform.Identity);
+            Assert.Equal(new[] { 0.0, 0, 10, 0 }, new[] { info.MinX, info.MinY, info.MaxX, info.MaxY });
         }
 
         [Fact]
