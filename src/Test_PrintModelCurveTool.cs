@@ -354,6 +354,9 @@ namespace SybeZa
                     SketchPlane sketchplane = SketchPlane.Create(curDoc, plane);
                     return curDoc.Create.NewModelCurve(curve, sketchplane);
                 }
+                // Level ends do not put an arc in XOY: one in a tilted or vertical plane is not drawn.
+                if (!arc.Normal.CrossProduct(XYZ.BasisZ).IsZeroLength())
+                    return null;
             }
             //如果输入线是在XOY平面里
             if (curve.GetEndPoint(0).Z == curve.GetEndPoint(1).Z || curve.GetEndPoint(0).IsAlmostEqualTo(curve.GetEndPoint(1)))

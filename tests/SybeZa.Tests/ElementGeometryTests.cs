@@ -249,6 +249,8 @@ namespace SybeZa.Tests
             Assert.NotNull(Run(doc, () => Test_PrintModelCurveTool.PrintModelline(doc, Line.CreateBound(P(0, 0, 0), P(0, 0, 3)))));
             Assert.NotNull(Run(doc, () => Test_PrintModelCurveTool.PrintModelArc(doc, Arc.Create(P(1, 0), P(-1, 0), P(0, 1)))));
             Assert.NotNull(Run(doc, () => Test_PrintModelCurveTool.PrintModelCurve(doc, Line.CreateBound(P(0, 0, 2), P(5, 0, 2)))));
+            // An arc standing in a vertical plane, its ends level, is not in XOY: not drawn.
+            Assert.Null(Run(doc, () => Test_PrintModelCurveTool.PrintModelCurve(doc, Arc.Create(P(0, 5), 1, -1, 1, XYZ.BasisZ, XYZ.BasisX))));
             Assert.Equal(31, Count());
         }
 
