@@ -105,8 +105,8 @@ namespace SybeZa.ExtensibleDataUtils
             Assembly thisAssemblyToCopyFrom = Assembly.GetExecutingAssembly();
             var thisAssemblyDirectory = System.IO.Path.GetDirectoryName(thisAssemblyToCopyFrom.Location);
 
-            // The file sits in a fixed subfolder next to this assembly; by default it is the file
-            // shipped there.
+            // The file sits in a fixed subfolder next to this assembly; by default it is named after
+            // the parameters' description and made below when missing.
             var fullPath = thisAssemblyDirectory + @"\商船造价行业算量插件核心参数\" + ShareParamFileName;
 
             // Create a new shared parameter file.
