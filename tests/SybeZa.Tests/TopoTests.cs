@@ -58,6 +58,8 @@ namespace SybeZa.Tests
             Assert.Equal(4, Draw(doc => HWUtils.DrawModelCurve(square, doc)));
             // A profile whose first side is drawn in two pieces is drawn whole.
             Assert.Equal(5, Draw(doc => HWUtils.DrawModelCurve(Poly(P(0, 0), P(1, 0), P(2, 0), P(2, 2), P(0, 2)), doc)));
+            // So it is as lines, where the first side drawn again (reversed) is drawn once.
+            Assert.Equal(5, Draw(doc => HWUtils.DrawModelCurve(Poly(P(0, 0), P(1, 0), P(2, 0), P(2, 2), P(0, 2)).Append(Line.CreateBound(P(1, 0), P(0, 0))).Cast<Line>().ToList(), doc)));
         }
 
         [Fact]

@@ -35,6 +35,9 @@ namespace SybeZa.Algorithm.Topo
         {
             TXYZ dirZ = PlaneNormal(lines);
 
+            // A line in the plane is left out only when it lies on the first earlier line of its
+            // direction (a repeat), so each side is drawn once and none is lost.
+            List<TLine> given = lines.ToList();
             lines.RemoveAll(l =>
             {
                 TXYZ dir = (l.GetEndPoint(1) - l.GetEndPoint(0));
@@ -49,9 +52,9 @@ namespace SybeZa.Algorithm.Topo
                 }
 
                 TLine opLine = l.CreateReversed() as TLine;
-                int k = lines.FindIndex(s =>
+                int k = given.FindIndex(0, given.IndexOf(l), s =>
                 {
-                    if (s != l && (s.EqualDir(l) || s.EqualDir(opLine)))
+                    if (s.EqualDir(l) || s.EqualDir(opLine))
                     {
                         return true;
                     }
@@ -61,7 +64,7 @@ namespace SybeZa.Algorithm.Topo
                 {
                     return false;
                 }
-                if ((lines[k].GetEndPoint(0) - l.GetEndPoint(0)).CrossProduct(lines[k].GetEndPoint(1) - l.GetEndPoint(0)).IsAlmostEqualTo(TXYZ.Zero))
+                if (IsPointOnSegment(l.GetEndPoint(0), given[k]) && IsPointOnSegment(l.GetEndPoint(1), given[k]))
                 {
                     return true;
                 }
