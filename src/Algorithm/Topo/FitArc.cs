@@ -170,12 +170,15 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// An edge continues the arc when either of its endpoints lies within 2 feet (Revit's
-        /// internal length unit) of the arc's start point. It then becomes used and the test
-        /// recurses along nextEdge.
+        /// An unused edge continues the arc when either of its endpoints lies within 2 feet
+        /// (Revit's internal length unit) of the arc's start point. It then becomes used, the test
+        /// recurses along nextEdge until an edge is used or does not continue it, and true is
+        /// returned.
         /// </summary>
         private bool TryFitArc(Arc arc, FitEdge secEdge)
         {
+            if (secEdge.m_bUse)
+                return false;
             XYZ pt1 = arc.GetEndPoint(0);
             XYZ pt2 = arc.GetEndPoint(1);
             double nLength = secEdge.m_curLine.GetEndPoint(0).DistanceTo(pt1);
@@ -184,8 +187,8 @@ namespace SybeZa.Algorithm.Topo
             {
                 secEdge.m_bUse = true;
                 curEdge = secEdge.nextEdge;
-                if (TryFitArc(arc, curEdge))
-                    return true;
+                TryFitArc(arc, curEdge);
+                return true;
             }
 
             nLength = secEdge.m_curLine.GetEndPoint(1).DistanceTo(pt1);
@@ -193,8 +196,8 @@ namespace SybeZa.Algorithm.Topo
             {
                 secEdge.m_bUse = true;
                 curEdge = secEdge.nextEdge;
-                if (TryFitArc(arc, curEdge))
-                    return true;
+                TryFitArc(arc, curEdge);
+                return true;
             }
             return false;
         }
