@@ -216,25 +216,27 @@ namespace SybeZa.Algorithm.Topo
             //只压缩内部边界,外边界按照面积排序
             m_srcLoops.Sort((s1, s2) => Math.Abs(TopoCommon.CalcuLoopArea(s1)).CompareTo(Math.Abs(TopoCommon.CalcuLoopArea(s2))));
             //将边界线分析成包含关系和相交关系
+            m_profiles = m_srcLoops.Select(p => new Profile(p)).ToList();
             for (int i = 0; i < m_srcLoops.Count; i++)
             {
-                Profile fproFile = new Profile(m_srcLoops[i]);
+                Profile fproFile = m_profiles[i];
                 // Starting at i tests each pair once. The relation is recorded only on the smaller
-                // loop, through a new Profile whose m_bUse is separate from the entry later added
-                // to m_profiles.
+                // loop, as the larger loop's own entry in m_profiles, so a search marks it used.
                 for (int j = i; j < m_srcLoops.Count; j++)
                 {
                     if (i == j)
                         continue;
 
                     if (LoopIntersectLoop(fproFile.m_loop, m_srcLoops[j]))
-                        fproFile.m_relatedLoops.Add(new Profile(m_srcLoops[j]));
+                        fproFile.m_relatedLoops.Add(m_profiles[j]);
                 }
-                m_profiles.Add(fproFile);
             }
 
             foreach (Profile profile in m_profiles)
             {
+                // A loop already reached through a related loop is in m_outLoops.
+                if (profile.m_bUse)
+                    continue;
                 List<TopoEdge> topoEdges = SearchFromOneProfile(profile);
                 if (topoEdges != null && topoEdges.Count > 0)
                     m_outLoops.Add(topoEdges);
@@ -283,7 +285,7 @@ namespace SybeZa.Algorithm.Topo
             double startU, endU;
             startU = dirLineFir.DotProduct(lineSec.GetEndPoint(0) - lineFir.GetEndPoint(0));
             endU = dirLineFir.DotProduct(lineSec.GetEndPoint(1) - lineFir.GetEndPoint(0));
-            if (Math.Min(startU, endU) <= 1 && 1 <= Math.Max(startU, endU))
+            if (Math.Min(startU, endU) <= lineFir.Length && 0 <= Math.Max(startU, endU))
                 return true;
 
             return false;
