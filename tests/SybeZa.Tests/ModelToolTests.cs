@@ -209,6 +209,8 @@ namespace SybeZa.Tests
             Assert.Equal(1, l[2].GetInteger(BuiltInParameter.LEVEL_IS_BUILDING_STORY));
             Assert.Equal("3000", l[2].GetValueAsString(BuiltInParameter.LEVEL_ELEV));
             Assert.Equal("C", l[2].GetValueAsString("Mark"));
+            // A text value has no display unit: it is shown as it is.
+            Assert.Equal("C", l[2].GetValueAsString(BuiltInParameter.ALL_MODEL_MARK));
         }
 
         [Fact]

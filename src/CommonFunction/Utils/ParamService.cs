@@ -101,16 +101,16 @@ namespace SybeZa.CommonFunction.Utils
                 Parameter param = instance.get_Parameter(builtInParameter);
                 if (null != param)
                 {
-                    if (formatOptions == null)
+                    if (formatOptions == null && param.StorageType == StorageType.Double)
                     {
                         // Formatting falls back to the parameter's own display unit only when the
-                        // caller passes no options.
+                        // caller passes no options; only a number has a display unit.
                         formatOptions = param.DisplayUnitType.ToFormatOptions();
                     }
 
-                    // Section reference parameters use the default AsValueString with no format
-                    // options.
-                    if (param.Definition.ParameterType == ParameterType.SectionRef)
+                    // Section reference parameters, and values without a display unit, use the
+                    // default AsValueString with no format options.
+                    if (param.Definition.ParameterType == ParameterType.SectionRef || formatOptions == null)
                     {
                         tempValue = param.AsValueString();
                     }
@@ -132,12 +132,12 @@ namespace SybeZa.CommonFunction.Utils
                 Parameter param = instance.LookupParameter(strName);
                 if (null != param)
                 {
-                    if (formatOptions == null)
+                    if (formatOptions == null && param.StorageType == StorageType.Double)
                     {
                         formatOptions = param.DisplayUnitType.ToFormatOptions();
                     }
 
-                    if (param.Definition.ParameterType == ParameterType.SectionRef)
+                    if (param.Definition.ParameterType == ParameterType.SectionRef || formatOptions == null)
                     {
                         tempValue = param.AsValueString();
                     }

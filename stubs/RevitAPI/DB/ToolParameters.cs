@@ -34,12 +34,13 @@ namespace Autodesk.Revit.DB
         internal Parameter Bind(Func<object> get, Action<object> set) { getter = get; setter = set; IsReadOnly = set == null; return this; }
         internal Parameter Default(object v) { stored = v; return this; }
 
-        // Lengths are shown in the document's length unit; other values have no display unit.
+        // Lengths are shown in the document's length unit; as on the host, asking a value with no
+        // display unit (text, integer, element id) for it throws.
         public DisplayUnitType DisplayUnitType
         {
             get
             {
-                if (StorageType != StorageType.Double) return DisplayUnitType.DUT_UNDEFINED;
+                if (StorageType != StorageType.Double) throw new Exceptions.InvalidOperationException("The parameter does not have a display unit type.");
                 ForgeTypeId unit = Element.Document.GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId();
                 return unit == UnitTypeId.Millimeters ? DisplayUnitType.DUT_MILLIMETERS : unit == UnitTypeId.Meters ? DisplayUnitType.DUT_METERS : DisplayUnitType.DUT_DECIMAL_FEET;
             }
