@@ -60,8 +60,8 @@ namespace SybeZa.CommonFunction
         /// <returns></returns>
         private XYControl DFS_GetXYControlByID(XYControl xyControl, string id)
         {
-            // Callers pass only trigger targets here; a target that holds no controls, or one not
-            // found when its trigger was read (null), has nothing to search.
+            // Callers pass trigger targets and the controls of a group here; one that holds no
+            // controls, or a target not found when its trigger was read (null), has nothing to search.
             if (xyControl == null) return null;
             foreach (XYControl con in xyControl.Controls)
             {
@@ -101,6 +101,10 @@ namespace SybeZa.CommonFunction
                 {
                     if (con.ID.Equals(id))
                         return con;
+                    // The radio buttons of a radio button group.
+                    XYControl child = DFS_GetXYControlByID(con, id);
+                    if (child != null)
+                        return child;
                     if (con.Items.Count != 0)
                     {
                         foreach (ActionData action in con.Items[0].ActionData)
@@ -149,7 +153,7 @@ namespace SybeZa.CommonFunction
 
         /// <summary>
         /// Reads a check box whose first child, when named "Items", holds its triggers. An element
-        /// with no children makes FirstChild null and throws.
+        /// with no children gets one item without triggers, as WriteCheckBox writes it.
         /// </summary>
         private XYCheckBox ReadCheckBox(XmlElement control, string id, string name)
         {
@@ -158,16 +162,16 @@ namespace SybeZa.CommonFunction
             xYCheckBox.Content = xYCheckBox.DefaultContent =
                     ((XmlElement)control).GetAttribute(nameof(xYCheckBox.Content));
             XmlNode xml_item = control.FirstChild;
-            if (xml_item.Name == "Items")
+            XYListItem item = new XYListItem();
+            if (xml_item?.Name == "Items")
             {
-                XYListItem item = new XYListItem();
                 XmlNodeList actionlist = xml_item.ChildNodes;
                 foreach (XmlElement xml_action in actionlist)
                 {
                     item.ActionData.AddRange(ReadTriger(xml_action));
                 }
-                xYCheckBox.Items.Add(item);
             }
+            xYCheckBox.Items.Add(item);
             // Init runs after the items are attached, so it sees the complete trigger list.
             xYCheckBox.Init();
             return xYCheckBox;
@@ -229,21 +233,21 @@ namespace SybeZa.CommonFunction
                     Alignment = SAlignment,
                 };
                 // IsChecked is read only when an "Items" child exists; otherwise the radio button
-                // keeps its default and gets no trigger item.
+                // keeps its default and gets one item without triggers.
                 XmlNode xml_item = xml_radioButton.FirstChild;
-                if (xml_item.Name == "Items")
+                XYListItem item = new XYListItem();
+                if (xml_item?.Name == "Items")
                 {
                     // Attributes["IsChecked"] returns null when absent, so the Value access throws
                     // instead of defaulting.
                     radioButton.IsChecked = bool.Parse(xml_item.Attributes["IsChecked"].Value);
-                    XYListItem item = new XYListItem();
                     XmlNodeList actionlist = xml_item.ChildNodes;
                     foreach (XmlElement xml_action in actionlist)
                     {
                         item.ActionData.AddRange(ReadTriger(xml_action));
                     }
-                    radioButton.Items.Add(item);
                 }
+                radioButton.Items.Add(item);
                 xYRadioButtonGroup.Controls.Add(radioButton);
             }
             xYRadioButtonGroup.Init();
@@ -470,8 +474,7 @@ namespace SybeZa.CommonFunction
         private void UpdateRadioButton(XYRadioButton xYRadioButton, bool content)
         {
             xYRadioButton.Enable = content;
-            // Assumes the control has at least one item; a radio button or check box read without
-            // an "Items" child throws here.
+            // Radio buttons and check boxes read from a file always hold one item.
             foreach (ActionData triger in xYRadioButton.Items[0].ActionData)
             {
                 TrigerAction(triger);
@@ -676,7 +679,7 @@ namespace SybeZa.CommonFunction
         {
             // Only Control elements are affected; an Image or other non-Control named element is
             // left alone.
-            if (_wpfPage.FindName(xYControl.ID) is System.Windows.Controls.Control control)
+            if (xYControl != null && _wpfPage.FindName(xYControl.ID) is System.Windows.Controls.Control control)
             {
                 control.IsEnabled = enable;
             }
@@ -692,7 +695,7 @@ namespace SybeZa.CommonFunction
             bool reCompute = triger.reCompute;
             XYControl xyControl = (XYControl)triger.data;
             // Expand and EN both enable, CLose and DN both disable; Show and UnShow do nothing. A
-            // null target throws at xyControl.ID.
+            // null target (not found when the trigger was read) is skipped.
             switch (triger.actionType)
             {
                 case ActionType.none:
@@ -999,9 +1002,8 @@ namespace SybeZa.CommonFunction
             }
 
             XYControl xyControl = (XYControl)actionData.data;
-            // A target no longer registered in the wrapper gives null and throws; the target must
-            // still be reachable through GetXYControlByID.
-            string id = this.GetXYControlByID(xyControl.ID).ID;
+            // A target not found when the trigger was read (null) is written as an empty ID.
+            string id = xyControl?.ID ?? "";
             xml_acttriger.SetAttribute(nameof(ActionData.actionType), actionType);
             xml_acttriger.SetAttribute(nameof(ActionData.data), id);
             xml_acttriger.SetAttribute(nameof(ActionData.reCompute), actionData.reCompute ? nameof(ActionData.reCompute) : "");

@@ -224,6 +224,15 @@ namespace SybeZa.Tests
             Exception update = Record.Exception(() => saved.UpdateXYControl("w", "30"));
             Assert.Contains("PresentationFramework", update.Message);
             Assert.Equal("30", ((XYTextBox)saved.GetXYControlByID("w")).Content);
+            // A check box and a radio button without children, and a trigger to a later control (read
+            // as null): the file loads, saves and reloads, and the radio button is found by its id.
+            string bare = Path.Combine(dir, "bare.xml");
+            File.WriteAllText(bare, "<UIData><XYGroupBox ID='g' Name='g'><XYCheckBox ID='k' Name='k' Enable='True' Content='True' /><XYRadioButtonGroup ID='q' Name='q' Enable='True' Content=''><XYRadioButton ID='q1' Name='q1' Height='1' Width='1' Alignment='Left' /></XYRadioButtonGroup><XYTextBox ID='u' Name='u' Enable='True' Content='' RecomputeDirty='False'><ActionData actionType='EN' data='t' reCompute='' /></XYTextBox><XYTextBox ID='t' Name='t' Enable='True' Content='' RecomputeDirty='False' /></XYGroupBox></UIData>".Replace('\'', '"'));
+            new XYUIDataWrapper(bare).SaveUIDataToXml(bare, "UIData", "root");
+            saved = new XYUIDataWrapper(bare);
+            Assert.True(((XYCheckBox)saved.GetXYControlByID("k")).IsChecked);
+            Assert.IsType<XYRadioButton>(saved.GetXYControlByID("q1"));
+            Assert.Null(saved.GetXYControlByID("u").Items[0].ActionData[0].data);
             Directory.Delete(dir, true);
         }
 
