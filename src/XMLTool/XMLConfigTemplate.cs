@@ -70,18 +70,25 @@ namespace SybeZa.XMLTool
                         if (_instance == null)
                         {
                             // Defaults stand when no file exists. A file that fails to load also
-                            // yields new T() through LoadFrom, and its error text is dropped.
-                            _instance = new T();
+                            // yields new T() through LoadFrom.
+                            T instance = new T();
+                            string errorMsg = string.Empty;
                             if (System.IO.File.Exists(ConfigPath))
                             {
                                 //加载，如果此时发生异常，那么就用默认配置构造一个.
-                                _instance = LoadFrom(ConfigPath, out string errorMsg);
+                                instance = LoadFrom(ConfigPath, out errorMsg);
                             }
-                            // The object is always written back, so the first access creates or
-                            // rewrites the file. If this throws, _instance is already set, and
-                            // later reads return it without retrying.
-                            SerializerFactory<T> serializeObject = new SerializerFactory<T>(_instance);
-                            serializeObject.SaveToXml(ConfigPath);
+                            // Set once loaded, so no other thread takes the defaults for the file's.
+                            _instance = instance;
+                            // The object is written back, so the first access creates or rewrites
+                            // the file; a file that failed to load is kept as it is. If this
+                            // throws, _instance is already set, and later reads return it without
+                            // retrying.
+                            if (errorMsg == string.Empty)
+                            {
+                                SerializerFactory<T> serializeObject = new SerializerFactory<T>(_instance);
+                                serializeObject.SaveToXml(ConfigPath);
+                            }
                         }
                     }
                 }

@@ -39,19 +39,22 @@ namespace SybeZa.XMLTool
             {
                 // When the file is missing, the last loaded or assigned value is returned, or
                 // new T() (the defaults) if there has been none. Load and save errors are not
-                // caught here.
-                if (System.IO.File.Exists(ConfigPath))
+                // caught here. One thread at a time reads and rewrites the file.
+                lock (_locker)
                 {
-                    SerializerFactory<T> loadObject = new SerializerFactory<T>(default(T));
-                    _instance = loadObject.LoadFromXML(ConfigPath);
-                    SerializerFactory<T> serializeObject = new SerializerFactory<T>(_instance);
-                    serializeObject.SaveToXml(ConfigPath);
+                    if (System.IO.File.Exists(ConfigPath))
+                    {
+                        SerializerFactory<T> loadObject = new SerializerFactory<T>(default(T));
+                        _instance = loadObject.LoadFromXML(ConfigPath);
+                        SerializerFactory<T> serializeObject = new SerializerFactory<T>(_instance);
+                        serializeObject.SaveToXml(ConfigPath);
+                    }
+                    else if (_instance == null)
+                    {
+                        _instance = new T();
+                    }
+                    return _instance;
                 }
-                else if (_instance == null)
-                {
-                    _instance = new T();
-                }
-                return _instance;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set

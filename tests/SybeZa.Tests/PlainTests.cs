@@ -99,6 +99,14 @@ namespace SybeZa.Tests
             Assert.Equal(11, TestSettingsLive.Instance.Value);
             live.Save(new TestSettingsLive { Value = 12 }, TestSettingsLive.ConfigPath);
             Assert.Equal(12, TestSettingsLive.Instance.Value);
+            // Read from several threads at once.
+            System.Threading.Tasks.Parallel.For(0, 200, i => Assert.Equal(12, TestSettingsLive.Instance.Value));
+
+            // A file that fails to load gives the defaults and is kept as it is.
+            File.WriteAllText(TestSettings.ConfigPath, "<TestSettings><Value>8</Val");
+            TestSettings.Instance = null;
+            Assert.Equal(7, TestSettings.Instance.Value);
+            Assert.Equal("<TestSettings><Value>8</Val", File.ReadAllText(TestSettings.ConfigPath));
         }
 
         [Fact]
