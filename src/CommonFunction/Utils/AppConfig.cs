@@ -38,12 +38,12 @@ namespace SybeZa.CommonFunction.Utils
 
                     SerializerFactory<AppConfig> serializerFactory = new SerializerFactory<AppConfig>(ConfigPath);
                     _instance = serializerFactory.Read();
-                    // A missing or unreadable file gives defaults, which are saved at once so the
-                    // file exists afterwards.
+                    // A missing or unreadable file gives defaults. They are saved at once so the
+                    // file exists afterwards; an unreadable file is kept as it is.
                     if (_instance == null)
                     {
                         _instance = new AppConfig();
-                        serializerFactory.Save(_instance);
+                        if (!File.Exists(ConfigPath)) serializerFactory.Save(_instance);
                     }
 
                     return _instance;
