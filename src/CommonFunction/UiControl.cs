@@ -169,6 +169,7 @@ namespace SybeZa.CommonFunction
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public XYListItem_Std(string id, string name = "", string isUserAdd = "", bool enable = true) : base(id, name, enable)
         {
+            IsUserAdd = bool.TryParse(isUserAdd, out bool userAdd) && userAdd;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
