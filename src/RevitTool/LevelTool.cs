@@ -346,9 +346,8 @@ namespace SybeZa.RevitTool
             }
             else
             {
-                // With a view, only element types are collected. Combined with the category filter
-                // below, this usually matches nothing and falls through to the default box.
-                collector.WherePasses(new ElementClassFilter(typeof(ElementType)));
+                // With a view, only the elements shown in it are collected.
+                collector = new FilteredElementCollector(doc, view.Id).WhereElementIsNotElementType();
             }
             Outline boxFilter = new Outline(new XYZ(-diameter, -diameter, lowZ), new XYZ(diameter, diameter, upZ));
             BoundingBoxIntersectsFilter filter = new BoundingBoxIntersectsFilter(boxFilter);
@@ -401,17 +400,16 @@ namespace SybeZa.RevitTool
             {
                 if (!bDefaultBox) return null;
                 // With no qualifying elements, a default box ±50 ft in plan is built. Its bottom
-                // is set to -Elevation for storeys above zero, so its height is measured from that
-                // Z.
+                // is the storey for storeys above zero, and its height is measured from that Z.
                 if (currentlevel.Elevation > 0)
                 {
-                    box.Min = new XYZ(-50, -50, -currentlevel.Elevation);
+                    box.Min = new XYZ(-50, -50, currentlevel.Elevation);
                 }
                 else
                 {
                     box.Min = new XYZ(-50, -50, 0);
                 }
-                box.Max = new XYZ(50, 50, MathTool.mmToRevit(3000 - 2) - box.Min.Z);
+                box.Max = new XYZ(50, 50, MathTool.mmToRevit(3000 - 2) + box.Min.Z);
                 if (doc.IsFamilyDocument)
                 {
                     // Family documents have no storeys to work with, so the active view's crop box

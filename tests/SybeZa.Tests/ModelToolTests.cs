@@ -254,7 +254,13 @@ namespace SybeZa.Tests
             BoundingBoxXYZ box = LevelTool.GetDocMaxBox(doc);
             Assert.Equal((0.0, 1.0, 20.0, 3.0), (box.Min.X, box.Min.Z, box.Max.X, box.Max.Z));
             Assert.Equal(20, LevelTool.GetMaxBox(doc, low, high).Max.X);
-            Assert.Equal(-50, LevelTool.GetCurLevelMaxBox(doc, high).Min.X);
+            BoundingBoxXYZ empty = LevelTool.GetCurLevelMaxBox(doc, high);
+            // The default box of a storey with nothing on it starts at the storey, not below zero.
+            Assert.Equal((-50.0, 100.0), (empty.Min.X, empty.Min.Z));
+            Assert.Equal(100 + 2998 / 304.8, empty.Max.Z, 9);
+            // With a view, the box of what the view shows.
+            var plan = Tx(doc, () => ViewPlan.Create(doc, TypeOf(doc, ViewFamily.FloorPlan), low.Id));
+            Assert.Equal(20, LevelTool.GetCurLevelMaxBox(doc, low, view: plan).Max.X);
         }
 
         [Fact]
