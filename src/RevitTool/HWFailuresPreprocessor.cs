@@ -68,8 +68,9 @@ namespace SybeZa.RevitTool
                     _nErrorNums++;
                 }
             }
-            // Resolves only the remaining warnings and then asks to commit.
-            failuresAccessor.ResolveFailures(failList);
+            // Resolves only the remaining warnings, none of those just deleted, and then asks to
+            // commit.
+            failuresAccessor.ResolveFailures(failuresAccessor.GetFailureMessages().Where(failure => failure.GetSeverity() != FailureSeverity.Error).ToList());
             return FailureProcessingResult.ProceedWithCommit;
         }
 

@@ -75,9 +75,9 @@ namespace SybeZa.RevitTool
                     _nErrorNums++;
                 }
             }
-            // Resolves every message in the list, including those just deleted. This is followed
-            // by a request to commit.
-            failuresAccessor.ResolveFailures(failList);
+            // Resolves every message still there, not those just deleted. This is followed by a
+            // request to commit.
+            failuresAccessor.ResolveFailures(failuresAccessor.GetFailureMessages());
 
             return FailureProcessingResult.ProceedWithCommit;
         }

@@ -335,8 +335,12 @@ namespace Autodesk.Revit.DB
             foreach (FailureMessageAccessor m in Remaining.Where(m => m.GetSeverity() == FailureSeverity.Warning).ToList()) m.Deleted = true;
         }
 
-        // Resolves what has a resolution; the stand-in's failures have none, so nothing changes.
-        public void ResolveFailures(IList<FailureMessageAccessor> failures) { }
+        // Resolves what has a resolution; the stand-in's failures have none, so nothing changes. A failure
+        // already deleted is no longer in the accessor, as on the host.
+        public void ResolveFailures(IList<FailureMessageAccessor> failures)
+        {
+            if (failures.Any(f => f.Deleted)) throw new Exceptions.ArgumentException("A failure is no longer in the accessor.", "failures");
+        }
     }
 
     public partial class PerformanceAdviserRuleId
