@@ -281,7 +281,6 @@ namespace SybeZa.RevitTool
                                     {
                                         if (CanCreateWall(item7, item6))
                                         {
-                                            list4 = list5;
                                             flag = true;
                                             break;
                                         }
@@ -305,7 +304,6 @@ namespace SybeZa.RevitTool
                                     {
                                         if (CanCreateWall(item9.ToList(), item8.ToList()))
                                         {
-                                            list4 = list5;
                                             flag = true;
                                             break;
                                         }
@@ -484,7 +482,6 @@ namespace SybeZa.RevitTool
                                             if (testWall != null && testWall.IsValidObject)
                                             {
                                                 document.Delete(testWall.Id);
-                                                list4 = list5;
                                                 flag = true;
                                                 break;
                                             }
@@ -501,7 +498,6 @@ namespace SybeZa.RevitTool
                             catch (Exception ex)
                             {
                                 errorMsg = ex.Message;
-                                list4 = list5;
                                 flag = true;
                                 break;
                             }
