@@ -1725,7 +1725,7 @@ namespace SybeZa.RevitTool
         }
 
 
-        public static bool ButCADLinkManage(string strPath = null, int nLinkType = 3, int nManageType = 0)
+        public static bool ButCADLinkManage(string strPath = null, int nLinkType = 3, int nManageType = 0, int nRetry = 100)
         {
 
             try
@@ -1820,12 +1820,12 @@ namespace SybeZa.RevitTool
                 // The message test matches the .NET null-reference text only when exception
                 // messages come in Chinese. That text also appears when a found element lacks
                 // ValuePattern or InvokePattern. The retry waits 10 ms and calls again with the
-                // same arguments, and its result is returned.
-                if (ex.Message.Contains("未将对象引用设置到对象的实例"))
+                // same arguments, at most nRetry times, and its result is returned.
+                if (ex.Message.Contains("未将对象引用设置到对象的实例") && nRetry > 0)
                 {
                     Thread.Sleep(10);
 
-                    return ButCADLinkManage(strPath, nLinkType, nManageType);
+                    return ButCADLinkManage(strPath, nLinkType, nManageType, nRetry - 1);
                 }
                 return false;
             }
