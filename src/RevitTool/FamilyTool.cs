@@ -1421,6 +1421,8 @@ namespace SybeZa.RevitTool
                         curDocument.GetElement(id).Name = typeName;
                     }
                     if (bNeedStartTransition) tranCopy.Commit();
+                    // The template, renamed only for the copy, is closed unsaved.
+                    MyTempDocument.Close(false);
                 }
                 else
                 {
@@ -1685,11 +1687,12 @@ namespace SybeZa.RevitTool
             try
             {
                 // As a first step, the file is opened in the running application. If that
-                // succeeds, the path is returned unchanged and nothing is saved.
+                // succeeds, it is closed again and the path is returned unchanged; nothing is saved.
                 Document depDoc = app.OpenDocumentFile(strFilePath);
 
                 if (depDoc != null)
                 {
+                    depDoc.Close(false);
                     return strFilePath;
                 }
             }
