@@ -439,12 +439,21 @@ namespace SybeZa.RevitTool
                 {
                     return null;
                 }
-                // FamilyManager belongs to family documents. This step relies on doc being a
-                // family document, and the new type's name is read back from the created type.
+                // FamilyManager belongs to family documents, where the new type's name is read
+                // back from the created type. A project document has none: there the new type is a
+                // copy of the family's first type, given back activated.
                 FamilyManager fm = doc.FamilyManager;
                 //加载族
                 Transaction ts = new Transaction(doc);
                 ts.Start("加载族");
+                if (fm == null)
+                {
+                    result = (doc.GetElement(symbolIds.First()) as FamilySymbol).Duplicate(symbolName) as FamilySymbol;
+                    result.Activate();
+                    ts.Commit();
+                    bIsCreate = true;
+                    return result;
+                }
                 symbolName = fm.CreateNewType(symbolName).Name;
                 doc.Regenerate();
                 ts.Commit();

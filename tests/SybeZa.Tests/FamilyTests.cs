@@ -80,6 +80,9 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { "A", "B" }, FamilyTool.GetAllFamilyTypes(doc.EditFamily(fam)).Select(t => t.Name));
             Assert.Empty(FamilyTool.GetAllFamilyTypes(doc));
             Assert.Equal(ViewFamily.FloorPlan, FamilyTool.LoadViewFamilyTypeOfSystemFamily(doc, "Floor Plan").ViewFamily);
+            // A missing type with bNeedCreate in a project: made, activated, the transaction closed.
+            FamilySymbol c = FamilyTool.GetFamilySymbol(doc, "E1Beam", "C", true, out created);
+            Assert.True(created && c.Name == "C" && c.IsActive && c.Family == fam && !doc.IsModifiable);
 
             var concrete = (Material)doc.GetElement(Tx(doc, () => Material.Create(doc, "Concrete - Cast")));
             concrete.MaterialClass = "Concrete";
