@@ -439,12 +439,21 @@ namespace SybeZa.RevitTool
                 {
                     return null;
                 }
-                // FamilyManager belongs to family documents. This step relies on doc being a
-                // family document, and the new type's name is read back from the created type.
+                // FamilyManager belongs to family documents, where the new type's name is read
+                // back from the created type. A project document has none: there the new type is a
+                // copy of the family's first type, given back activated.
                 FamilyManager fm = doc.FamilyManager;
                 //加载族
                 Transaction ts = new Transaction(doc);
                 ts.Start("加载族");
+                if (fm == null)
+                {
+                    result = (doc.GetElement(symbolIds.First()) as FamilySymbol).Duplicate(symbolName) as FamilySymbol;
+                    result.Activate();
+                    ts.Commit();
+                    bIsCreate = true;
+                    return result;
+                }
                 symbolName = fm.CreateNewType(symbolName).Name;
                 doc.Regenerate();
                 ts.Commit();
@@ -1421,6 +1430,8 @@ namespace SybeZa.RevitTool
                         curDocument.GetElement(id).Name = typeName;
                     }
                     if (bNeedStartTransition) tranCopy.Commit();
+                    // The template, renamed only for the copy, is closed unsaved.
+                    MyTempDocument.Close(false);
                 }
                 else
                 {
@@ -1685,11 +1696,12 @@ namespace SybeZa.RevitTool
             try
             {
                 // As a first step, the file is opened in the running application. If that
-                // succeeds, the path is returned unchanged and nothing is saved.
+                // succeeds, it is closed again and the path is returned unchanged; nothing is saved.
                 Document depDoc = app.OpenDocumentFile(strFilePath);
 
                 if (depDoc != null)
                 {
+                    depDoc.Close(false);
                     return strFilePath;
                 }
             }
