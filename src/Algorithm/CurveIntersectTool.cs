@@ -34,10 +34,12 @@ namespace SybeZa.Algorithm
                     }
                     else if (result == LineIntersectState.LineAlapLine)
                     {
-                        // For collinear segments, the shared endpoints stand in for the
-                        // intersection.
-                        if (line.Distance(lengthenGeometry[j]) <= minDistance) lst.Add(lengthenGeometry[j]);
-                        if (line.Distance(lengthenGeometry[j + 1]) <= minDistance) lst.Add(lengthenGeometry[j + 1]);
+                        // For collinear segments, the ends of each lying on the other stand in for
+                        // the intersection: the segment's own ends (those off lineL are dropped
+                        // below) and lineL's ends on the segment.
+                        lst.Add(curveRGeometry[i]);
+                        lst.Add(curveRGeometry[i + 1]);
+                        if (lineL.IsBound) lst.AddRange(lineL.Tessellate().Where(a => line.Distance(a) <= minDistance));
                     }
                 }
             }

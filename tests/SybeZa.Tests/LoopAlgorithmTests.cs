@@ -91,6 +91,9 @@ namespace SybeZa.Tests
             // A line lying along another has no single crossing point: no points come back.
             Assert.Null(CurveIntersectTool.CurveIntersectCurve_Origin(baseLine, Line.CreateBound(P(2, 0), P(5, 0))));
             Assert.Null(CurveIntersectTool.LineIntersectLine_Origin(Line.CreateBound(P(2, 0), P(5, 0)), baseLine));
+            // A curve lying along the line meets it at the ends of their overlap.
+            Assert.Equal(new[] { 2.0, 5.0 }, CurveIntersectTool.LineIntersectCurve(baseLine, Line.CreateBound(P(2, 0), P(5, 0)), 1e-6).Select(p => p.X).OrderBy(x => x));
+            Assert.Equal(new[] { 5.0, 10.0 }, CurveIntersectTool.LineIntersectCurve(baseLine, Line.CreateBound(P(5, 0), P(15, 0)), 1e-6).Select(p => p.X).OrderBy(x => x));
 
             Line ray = Line.CreateUnbound(P(0, 0), XYZ.BasisX);
             Assert.False(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(-5, -1), P(-5, 1)), out _));
