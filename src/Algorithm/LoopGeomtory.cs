@@ -60,8 +60,8 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Mirrored: walks other's vertices forwards from the match of this loop's first vertex,
-        /// wrapping at the end. Both lists must have the same count.
+        /// Mirrored: pairs this loop's vertices with other's mirrored ones, both sorted by distance
+        /// from their own box corner. Both lists must have the same count.
         /// </summary>
         private bool IsEquals(LoopGeomtory other, bool isReflect)
         {
@@ -85,15 +85,11 @@ namespace SybeZa.Algorithm
                     zs.Sort();
                     var baseP = new XYZ(xs.First(), ys.First(), zs.First());
 
-                    //找到loopb 与 loopa 第一个顶点对应的点
-                    var baseIndex = other.m_VexterNodes.IndexOf(other.m_VexterNodes.OrderBy(a => a.m_Vector.DistanceTo(baseP)).FirstOrDefault());
+                    //找到loopb 与 loopa 第一个顶点对应的点 (the mirrored vertices sorted as this loop's are)
+                    var verses = lsts.OrderBy(a => a.DistanceTo(baseP).Round(6)).ThenBy(a => a.X.Round(6)).ThenBy(a => a.Y.Round(6)).Select(a => lsts.IndexOf(a)).ToList();
                     for (int i = 0; i < m_VexterNodes.Count; i++)
                     {
-                        var verse = baseIndex + i;
-                        if (verse >= other.m_VexterNodes.Count)
-                        {
-                            verse = verse - other.m_VexterNodes.Count;
-                        }
+                        var verse = verses[i];
                         var thisVerse = m_VexterNodes[i];
                         var otherVerse = other.m_VexterNodes[verse];
                         XYZ vect = otherVerse.m_Vector;

@@ -73,6 +73,8 @@ namespace SybeZa.Tests
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
             // A right triangle with its top corner cut off (4 corners, each near one of the square's) is not the square.
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(CurveLoop.Create(Polygon(0, 0, 20, 0, 20, 19.8, 19.8, 19.8)), Rect(0, 0, 20, 20)));
+            // A triangle and its mirror image in the line through its corners (2,2) and (0,3) match when mirrors count.
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(CurveLoop.Create(Polygon(4, 0, 0, 3, 2, 2)), CurveLoop.Create(Polygon(4.8, 1.6, 0, 3, 2, 2))));
         }
 
         [Fact]
