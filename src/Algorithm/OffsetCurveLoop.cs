@@ -156,10 +156,8 @@ namespace SybeZa.Algorithm
                         //标准要求，首位相接
                         var lastUnit = curveUnits[curveUnits.Count - 1];
                         XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
-                        if (CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint))
-                        {
-                            newCurves[0] = StartAt(newCurves[0], lastEndPoint);
-                        }
+                        CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint);
+                        newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                     }
                 }
             }
@@ -245,10 +243,8 @@ namespace SybeZa.Algorithm
                         //标准要求，首位相接
                         var lastUnit = curveUnits[curveUnits.Count - 1];
                         XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
-                        if (CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint))
-                        {
-                            newCurves[0] = StartAt(newCurves[0], lastEndPoint);
-                        }
+                        CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint);
+                        newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                     }
                 }
             }

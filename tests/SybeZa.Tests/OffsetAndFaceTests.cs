@@ -97,6 +97,11 @@ namespace SybeZa.Tests
             result = new CurveLoop();
             Assert.True(OffsetCurveLoop2.Run(null, XYZ.BasisZ, split, Enumerable.Repeat(1.0, 5).ToList(), true, ref error, ref result) && !result.IsOpen());
             Assert.Equal(16, CurveLoopTool.CalCulateArea(CurveLoop.Create(OffsetCurveLoop2.OffsetWithLength(null, XYZ.BasisZ, split, Enumerable.Repeat(1.0, 5).ToList(), true))), 9);
+            // With the left piece set back 2, the offset still closes: the right piece starts where the left one ends.
+            var setBack = new List<double> { 1, 1, 1, 1, 2 };
+            result = new CurveLoop();
+            Assert.True(OffsetCurveLoop2.Run(null, XYZ.BasisZ, split, setBack, true, ref error, ref result) && !result.IsOpen());
+            Assert.False(CurveLoop.Create(OffsetCurveLoop2.OffsetWithLength(null, XYZ.BasisZ, split, setBack, true)).IsOpen());
         }
 
         [Fact]
