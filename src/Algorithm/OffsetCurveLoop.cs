@@ -59,6 +59,11 @@ namespace SybeZa.Algorithm
                     flag = false;
                 }
             }
+            else if (curUnit.m_OffsetedCurve == null || nexUnit.m_OffsetedCurve == null)
+            {
+                // A curve that is neither line nor arc has no offset curve (see CurveUnit2) and meets nothing.
+                flag = false;
+            }
             else
             {
                 // A corner with an arc: the extended curves (a line unbound, an arc on its full
@@ -94,7 +99,7 @@ namespace SybeZa.Algorithm
                 var curUnit = curveUnits[i];
                 var nexUnit = curveUnits[(i + 1) % curveUnits.Count]; //因为单一平面环，最后一个肯定和第一个相接
 
-                XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
+                XYZ curEndPt = curUnit.m_OffsetedCurve?.GetEndPoint(1);
                 // Where the next curve is not met (a collinear neighbour), curEndPt stays this curve's
                 // own end; the curve still starts at the previous curve's end below.
                 CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
@@ -155,7 +160,8 @@ namespace SybeZa.Algorithm
                         //曲线分割点，需要新建curve
                         //标准要求，首位相接
                         var lastUnit = curveUnits[curveUnits.Count - 1];
-                        XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
+                        // (a last curve that is neither line nor arc leaves the first curve's start as it is)
+                        XYZ lastEndPoint = lastUnit.m_OffsetedCurve?.GetEndPoint(1) ?? newCurves[0].GetEndPoint(0);
                         CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint);
                         newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                     }
@@ -183,7 +189,7 @@ namespace SybeZa.Algorithm
                 var curUnit = curveUnits[i];
                 var nexUnit = curveUnits[(i + 1) % curveUnits.Count]; //因为单一平面环，最后一个肯定和第一个相接
 
-                XYZ curEndPt = curUnit.m_OffsetedCurve.GetEndPoint(1);
+                XYZ curEndPt = curUnit.m_OffsetedCurve?.GetEndPoint(1);
                 // Where the next curve is not met (a collinear neighbour), curEndPt stays this curve's
                 // own end; the curve still starts at the previous curve's end below.
                 CalculateExtendIntersectPoint(plane, faceNomal, curUnit, nexUnit, ref curEndPt);
@@ -242,7 +248,8 @@ namespace SybeZa.Algorithm
                         //曲线分割点，需要新建curve
                         //标准要求，首位相接
                         var lastUnit = curveUnits[curveUnits.Count - 1];
-                        XYZ lastEndPoint = lastUnit.m_OffsetedCurve.GetEndPoint(1);
+                        // (a last curve that is neither line nor arc leaves the first curve's start as it is)
+                        XYZ lastEndPoint = lastUnit.m_OffsetedCurve?.GetEndPoint(1) ?? newCurves[0].GetEndPoint(0);
                         CalculateExtendIntersectPoint(plane, faceNomal, lastUnit, curUnit, ref lastEndPoint);
                         newCurves[0] = StartAt(newCurves[0], lastEndPoint);
                     }
