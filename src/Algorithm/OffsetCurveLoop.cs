@@ -292,8 +292,15 @@ namespace SybeZa.Algorithm
                 }
             }
 
-            // CurveLoop.Create throws when consecutive curves do not meet end to start.
-            newCurveLoops.Add(CurveLoop.Create(newCurves));
+            // CurveLoop.Create throws when consecutive curves do not meet end to start; the list
+            // then stays empty and the failure is reported below.
+            try
+            {
+                newCurveLoops.Add(CurveLoop.Create(newCurves));
+            }
+            catch
+            {
+            }
 
             if (newCurveLoops.Count == 0)
             {
