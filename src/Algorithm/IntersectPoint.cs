@@ -169,11 +169,11 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Hash uses Point only, so two points with different Index but the same XYZ hash alike.
+        /// Hash uses Point's coordinates only, so two points with different Index but the same XYZ hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return Point.GetHashCode();
+            return (Point.X, Point.Y, Point.Z).GetHashCode();
         }
 
         public override bool Equals(object obj)
@@ -185,7 +185,7 @@ namespace SybeZa.Algorithm
 
             var other = (IntersectPoint)obj;
 
-            return other.Point == Point;
+            return other.Point.IsAlmostEqualTo(Point);
         }
     }
 }
