@@ -73,6 +73,8 @@ namespace SybeZa.Tests
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(rect, Rect(5, 5, 7, 6)));
             // A right triangle with its top corner cut off (4 corners, each near one of the square's) is not the square.
             Assert.False(CompareCurveLoopAlgorithm.CompareCurveLoopShape(CurveLoop.Create(Polygon(0, 0, 20, 0, 20, 19.8, 19.8, 19.8)), Rect(0, 0, 20, 20)));
+            // A triangle and its mirror image in the line through its corners (2,2) and (0,3) match when mirrors count.
+            Assert.True(CompareCurveLoopAlgorithm.CompareCurveLoopShape(CurveLoop.Create(Polygon(4, 0, 0, 3, 2, 2)), CurveLoop.Create(Polygon(4.8, 1.6, 0, 3, 2, 2))));
         }
 
         [Fact]
@@ -91,6 +93,9 @@ namespace SybeZa.Tests
             // A line lying along another has no single crossing point: no points come back.
             Assert.Null(CurveIntersectTool.CurveIntersectCurve_Origin(baseLine, Line.CreateBound(P(2, 0), P(5, 0))));
             Assert.Null(CurveIntersectTool.LineIntersectLine_Origin(Line.CreateBound(P(2, 0), P(5, 0)), baseLine));
+            // A curve lying along the line meets it at the ends of their overlap.
+            Assert.Equal(new[] { 2.0, 5.0 }, CurveIntersectTool.LineIntersectCurve(baseLine, Line.CreateBound(P(2, 0), P(5, 0)), 1e-6).Select(p => p.X).OrderBy(x => x));
+            Assert.Equal(new[] { 5.0, 10.0 }, CurveIntersectTool.LineIntersectCurve(baseLine, Line.CreateBound(P(5, 0), P(15, 0)), 1e-6).Select(p => p.X).OrderBy(x => x));
 
             Line ray = Line.CreateUnbound(P(0, 0), XYZ.BasisX);
             Assert.False(CurveIntersectTool.RayIntersectLineseg(ray, Line.CreateBound(P(-5, -1), P(-5, 1)), out _));
