@@ -48,6 +48,9 @@ namespace SybeZa.Tests
             // An open chain is closed by MinProfile in the frame of its first line and point3.
             var loop = HWUtils.MakeStructureMinLoop(square.Take(3).ToList(), P(0, 1)).Single();
             Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 1)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
+            // A chain in a vertical plane (a wall's elevation) is closed in that plane.
+            loop = HWUtils.MakeStructureMinLoop(Poly(P(0, 0), P(10, 0), new XYZ(10, 0, 5), new XYZ(0, 0, 5)).Take(3).ToList(), new XYZ(0, 0, 5)).Single();
+            Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(new XYZ(0, 0, 5)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
             var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { hole, Edges(square) }).Single());

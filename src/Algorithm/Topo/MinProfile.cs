@@ -42,8 +42,11 @@ namespace SybeZa.Algorithm.Topo
             XYZ point2 = curves[0].GetEndPoint(1);
 
             Transform transform = Transform.Identity;
+            // An orthonormal frame: X along the first curve, Z normal to the plane of the three
+            // points, Y in that plane towards point3.
             transform.BasisX = (point2 - point1).Normalize();
-            transform.BasisY = (point3 - point1).Normalize();
+            transform.BasisZ = transform.BasisX.CrossProduct(point3 - point1).Normalize();
+            transform.BasisY = transform.BasisZ.CrossProduct(transform.BasisX);
 
             TTransform transform1 = Transform.CreateTranslation(point1); 
             TTransform transform2 = TTransform.CreateRotation(XYZ.BasisX, SybeZa.GeometricTool.MathCalculation.AngleBetweenZVector(point1, point2, point3));
