@@ -100,14 +100,17 @@ namespace SybeZa.Algorithm.Topo
                     continue;
                 }
                 bFit = true;
-                Curve2Line(curve as Arc, lines);
+                // An arc gives two lines, any other curve (or a drawn circle) its chords.
+                if (curve is Arc arc && arc.IsBound) Curve2Line(arc, lines);
+                else HWUtils.Curve2Lines(curve, lines);
             }
             return lines;
         }
 
         /// <summary>
-        /// Replaces an arc with two lines that meet at v2. res is the central angle. Example:
-        /// radius 1 with chord √2 gives 2*asin(0.707)=π/2. A chord equal to the diameter gives π.
+        /// Replaces an arc with two lines from its ends that meet at v2, its midpoint. res is the
+        /// central angle of the chord. Example: radius 1 with chord √2 gives 2*asin(0.707)=π/2. A
+        /// chord equal to the diameter gives π.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Curve2Line(Arc curve, List<TLine> lines)
@@ -116,7 +119,7 @@ namespace SybeZa.Algorithm.Topo
             List<XYZ> vs = curve.Tessellate();
             if (curve.Radius > (vs[0] - curve.Center).GetLength() + (vs[1] - curve.Center).GetLength() - curve.GetEndPoint(1).DistanceTo(curve.GetEndPoint(0)))
             {
-                res = Math.Asin((curve.GetEndPoint(1) - curve.GetEndPoint(0)).GetLength() / curve.Radius);
+                res = 2 * Math.Asin((curve.GetEndPoint(1) - curve.GetEndPoint(0)).GetLength() * 0.5 / curve.Radius);
             }
             else
             {
@@ -130,22 +133,17 @@ namespace SybeZa.Algorithm.Topo
                 }
             }
 
-            // radio is tan(res/2). For res=π/2 it is 1, so v2 lies (|v|-radius) beyond v along the
-            // direction v1→v.
+            // radio is tan(res/2). For res=π/2 it is 1, so v2 lies (|v-centre|-radius) beyond v
+            // along the direction v1→v: v itself, as v is on the arc.
             radio = Math.Tan(res * 0.5);
 
-            TTransform transform = TTransform.CreateTranslation(-curve.Center);
-            TTransform transform1 = TTransform.CreateRotation(XYZ.BasisZ, res * 0.5);
-            TTransform transform2 = transform.Inverse;
-
-            // Each point is moved to the arc centre, rotated by res/2 about Z, and moved back. The
-            // arc must lie in a plane normal to Z for this to stay on its circle.
-            XYZ v = transform2.OfPoint(transform1.OfPoint(transform.OfPoint(curve.Evaluate(0.5, true))));
-            XYZ v1 = transform2.OfPoint(transform1.OfPoint(transform.OfPoint(curve.GetEndPoint(0))));
-            XYZ v2 = (v - v1).Normalize() * (v.GetLength() - curve.Radius) / radio + v;
+            // v is the arc's midpoint and v1 its start; the lines run from its start and to its end.
+            XYZ v = curve.Evaluate(0.5, true);
+            XYZ v1 = curve.GetEndPoint(0);
+            XYZ v2 = (v - v1).Normalize() * ((v - curve.Center).GetLength() - curve.Radius) / radio + v;
             TLine line = TLine.CreateBound(v1, v2);
             lines.Add(line);
-            lines.Add(TLine.CreateBound(v2, transform2.OfPoint(transform1.OfPoint(transform.OfPoint(curve.GetEndPoint(1))))));
+            lines.Add(TLine.CreateBound(v2, curve.GetEndPoint(1)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
