@@ -54,6 +54,10 @@ namespace SybeZa.Tests
             var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { hole, Edges(square) }).Single());
+            // Three nested loops: the innermost is the inner loop of the outline (in place of the
+            // loop that holds it) and of that loop, once each.
+            var ring = Edges(Poly(P(0.2, 0.2), P(0.8, 0.2), P(0.8, 0.8), P(0.2, 0.8)));
+            Assert.Equal(new[] { hole, hole }, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), ring, hole }));
             // An L-shaped outline with an opening level with its inner corner.
             var opening = Edges(Poly(P(1, 5), P(2, 5), P(2, 6), P(1, 6)));
             Assert.Same(opening, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(Poly(P(0, 0), P(10, 0), P(10, 5), P(5, 5), P(5, 10), P(0, 10))), opening }).Single());

@@ -128,9 +128,10 @@ namespace SybeZa.Algorithm.Topo
             }
         }
         /// <summary>
-        /// Groups loops into blocks. A loop that contains the first loop of an existing block joins
-        /// that block; otherwise it starts a new block with all its children. The result depends on
-        /// the order of m_edgeLoops.
+        /// Groups loops into blocks. A loop already in a block (a child of its first loop) is left
+        /// there; a loop that contains the first loop of an existing block joins that block;
+        /// otherwise it starts a new block with all its children. The result depends on the order
+        /// of m_edgeLoops.
         /// </summary>
         public void CalculateEntityBlock()
         {
@@ -139,8 +140,8 @@ namespace SybeZa.Algorithm.Topo
             for (int ii = 0; ii < m_edgeLoops.Count; ii++)
             {
                 EdgeLoop edgeLoop = m_edgeLoops[ii];
-                bool bRet = false;
-                for (int jj = 0; jj < m_entitys.Count; jj++)
+                bool bRet = m_entitys.Exists(e => e.Contains(m_edgeLoops[ii].CurLoop));
+                for (int jj = 0; !bRet && jj < m_entitys.Count; jj++)
                 {
                     // This tests whether the current loop contains the block's first loop, not the
                     // other way round.
@@ -164,9 +165,12 @@ namespace SybeZa.Algorithm.Topo
                 m_entitys.Add(edgeEntity);
 
                 // A childless child is recorded as an inner hole. For a child that has children,
-                // its children are recorded instead of it.
+                // its children are recorded instead of it. A child inside another child (listed
+                // under every loop that contains it) is reached through that child alone.
                 for (int rr = 0; rr < m_edgeLoops[ii].ChildLoops.Count; rr++)
                 {
+                    if (m_edgeLoops[ii].ChildLoops.Exists(c => c.ChildLoops.Contains(m_edgeLoops[ii].ChildLoops[rr])))
+                        continue;
                     if (m_edgeLoops[ii].ChildLoops[rr].ChildLoops.Count == 0)
                     {
                         m_rootInnerLoop.Add(m_edgeLoops[ii].ChildLoops[rr].CurLoop);
