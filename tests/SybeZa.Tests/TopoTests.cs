@@ -41,6 +41,12 @@ namespace SybeZa.Tests
             // A drawn circle (one closed arc, r 2): the chords close back to its start.
             Assert.InRange(HWUtils.CalcuArea(new List<Curve> { Arc.Create(P(5, 5), 2, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY) }), 12.4, 4 * System.Math.PI);
             Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
+            // Two lines that do not close, or a triangle listed with a stray line, are no outline; a
+            // line closed by an arc is.
+            Assert.False(HWUtils.MakeValidFaceProfile(square.Take(2).ToList(), out _));
+            var tri = Poly(P(0, 0), P(1, 0), P(1, 1));
+            Assert.False(HWUtils.MakeValidFaceProfile(new List<Curve> { tri[0], tri[1], Line.CreateBound(P(5, 5), P(6, 6)), tri[2] }, out _));
+            Assert.True(HWUtils.MakeValidFaceProfile(new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) }, out _));
             Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
             Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);
             // Two rectangles crossing as a plus: the outline of both, 12 edges.

@@ -139,8 +139,8 @@ namespace SybeZa.Algorithm.Topo
                     }
                     else
                     {
-                        // Reaching the last curve as a neighbour ends the scan early with the
-                        // chain accepted so far.
+                        // Reaching the last curve as a neighbour ends the scan; the chain is
+                        // checked below.
                         break;
                     }
                 }
@@ -148,19 +148,20 @@ namespace SybeZa.Algorithm.Topo
                 return false;
             }
             // When the chain reached the second-to-last curve, the last curve must start where it
-            // ends, and the first two curves must also join.
+            // ends, and end where the first curve starts. A chain that reached the last curve from
+            // an earlier one skipped the curves between.
             if (i == m_srcCurves.Count - 2)
             {
                 if ((m_srcCurves.Last().GetEndPoint(0) - m_srcCurves.GetRange(0, m_srcCurves.Count - 1).Last().GetEndPoint(1)).GetLength() > 1e-9)
                 {
                     return false;
                 }
-                if ((m_srcCurves[1].GetEndPoint(0) - m_srcCurves[0].GetEndPoint(1)).GetLength() > 1e-9)
+                if ((m_srcCurves.Last().GetEndPoint(1) - m_srcCurves[0].GetEndPoint(0)).GetLength() > 1e-9)
                 {
                     return false;
                 }
             }
-            return true;
+            return i == m_srcCurves.Count - 2;
         }
 
         /// <summary>
