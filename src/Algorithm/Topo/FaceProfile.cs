@@ -183,7 +183,7 @@ namespace SybeZa.Algorithm.Topo
             {
                 if (index == 0)
                 {
-                    transForm3 = new TransForm3D((m_locLines[1].GetEndPoint(1) - m_locLines[1].GetEndPoint(0)).CrossProduct(m_locLines[0].GetEndPoint(1) - m_locLines[1].GetEndPoint(0)),
+                    transForm3 = new TransForm3D((m_locLines[1].GetEndPoint(1) - m_locLines[1].GetEndPoint(0)).CrossProduct(m_locLines[0].GetEndPoint(0) - m_locLines[1].GetEndPoint(0)),
                     m_locLines[0].GetEndPoint(1), HWUtils.m_doc);
                 }
                 if (index < m_locLines.Count - 1)
