@@ -236,11 +236,12 @@ namespace SybeZa.Algorithm.Topo
             transform = transForm3.getCoordinateTransForm(curves[0].GetEndPoint(0)).Inverse;
             m_wLineLoops.Add(OutLine(m_LocalLines).Select(l => l.CreateTransformed(transform) as TLine).ToList());
             // Loops are ordered by the side of point3 on which the line before the first line not
-            // passing through point3 ends. If a loop's first line misses point3, or every line
-            // contains it, the index goes negative and the sort throws.
+            // passing through point3 ends; the loop is closed, so the line before the first one is
+            // the last one.
+            Func<List<TLine>, XYZ> end = l => l[(l.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) + l.Count - 1) % l.Count].GetEndPoint(1);
             m_wLineLoops.Sort((p, s) =>
             {
-                return (s[s.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) - 1].GetEndPoint(1) - p[p.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) - 1].GetEndPoint(1)).CrossProduct(point3 - p[p.FindIndex(r => !HWUtils.IsPointOnSegment(point3, r)) - 1].GetEndPoint(1)).Z.CompareTo(0);
+                return (end(s) - end(p)).CrossProduct(point3 - end(p)).Z.CompareTo(0);
             });
             Fit2ArcCurve();
         }
