@@ -99,11 +99,11 @@ namespace SybeZa.Algorithm.Topo
             {
                 /*已经是逆时针方向，*/
                 XYZ start = edge.EdgeKey.start;
-                XYZ dir = edge.Direction;
-                nArea += start.Y * Math.Abs(dir.X) - start.X * Math.Abs(dir.Y);
+                XYZ end = edge.EdgeKey.end;
+                nArea += start.X * end.Y - end.X * start.Y;
             }
 
-            return nArea;
+            return nArea * 0.5;
         }
 
         /// <summary>
