@@ -41,6 +41,12 @@ namespace SybeZa.Tests
             // A drawn circle (one closed arc, r 2): the chords close back to its start.
             Assert.InRange(HWUtils.CalcuArea(new List<Curve> { Arc.Create(P(5, 5), 2, 0, 2 * System.Math.PI, XYZ.BasisX, XYZ.BasisY) }), 12.4, 4 * System.Math.PI);
             Assert.True(HWUtils.MakeValidFaceProfile(square, out _));
+            // Two lines that do not close, or a triangle listed with a stray line, are no outline; a
+            // line closed by an arc is.
+            Assert.False(HWUtils.MakeValidFaceProfile(square.Take(2).ToList(), out _));
+            var tri = Poly(P(0, 0), P(1, 0), P(1, 1));
+            Assert.False(HWUtils.MakeValidFaceProfile(new List<Curve> { tri[0], tri[1], Line.CreateBound(P(5, 5), P(6, 6)), tri[2] }, out _));
+            Assert.True(HWUtils.MakeValidFaceProfile(new List<Curve> { Line.CreateBound(P(-5, 0), P(5, 0)), Arc.Create(P(5, 0), P(-5, 0), P(0, 5)) }, out _));
             Assert.Equal(4, HWUtils.MakeSrcMaxLoop(square).Count);
             Assert.Equal(4, HWUtils.MakeSrcMaxLoopFit(square).Count);
             // Two rectangles crossing as a plus: the outline of both, 12 edges.
@@ -48,9 +54,16 @@ namespace SybeZa.Tests
             // An open chain is closed by MinProfile in the frame of its first line and point3.
             var loop = HWUtils.MakeStructureMinLoop(square.Take(3).ToList(), P(0, 1)).Single();
             Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(P(0, 1)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
+            // A chain in a vertical plane (a wall's elevation) is closed in that plane.
+            loop = HWUtils.MakeStructureMinLoop(Poly(P(0, 0), P(10, 0), new XYZ(10, 0, 5), new XYZ(0, 0, 5)).Take(3).ToList(), new XYZ(0, 0, 5)).Single();
+            Assert.True(loop.Last().GetEndPoint(0).IsAlmostEqualTo(new XYZ(0, 0, 5)) && loop.Last().GetEndPoint(1).IsAlmostEqualTo(P(0, 0)));
             var hole = Edges(Poly(P(0.4, 0.4), P(0.6, 0.4), P(0.6, 0.6), P(0.4, 0.6)));
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), hole }).Single());
             Assert.Same(hole, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { hole, Edges(square) }).Single());
+            // Three nested loops: the innermost is the inner loop of the outline (in place of the
+            // loop that holds it) and of that loop, once each.
+            var ring = Edges(Poly(P(0.2, 0.2), P(0.8, 0.2), P(0.8, 0.8), P(0.2, 0.8)));
+            Assert.Equal(new[] { hole, hole }, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(square), ring, hole }));
             // An L-shaped outline with an opening level with its inner corner.
             var opening = Edges(Poly(P(1, 5), P(2, 5), P(2, 6), P(1, 6)));
             Assert.Same(opening, HWUtils.GetMaxLoopInnerEdges(new List<List<TopoEdge>> { Edges(Poly(P(0, 0), P(10, 0), P(10, 5), P(5, 5), P(5, 10), P(0, 10))), opening }).Single());
