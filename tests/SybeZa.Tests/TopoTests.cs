@@ -73,6 +73,18 @@ namespace SybeZa.Tests
             Assert.Equal(5, Draw(doc => HWUtils.DrawModelCurve(Poly(P(0, 0), P(1, 0), P(2, 0), P(2, 2), P(0, 2)), doc)));
             // So it is as lines, where the first side drawn again (reversed) is drawn once.
             Assert.Equal(5, Draw(doc => HWUtils.DrawModelCurve(Poly(P(0, 0), P(1, 0), P(2, 0), P(2, 2), P(0, 2)).Append(Line.CreateBound(P(1, 0), P(0, 0))).Cast<Line>().ToList(), doc)));
+
+            // FitArc and InnerLoopProfile, which no public call reaches yet. A D (a side, a half
+            // circle of r 5 in 16 chords, two sides) is fitted as side, arc, side, side; a square
+            // keeps its lines.
+            var topo = typeof(HWUtils).Assembly;
+            System.Func<XYZ[], List<Curve>> fitArc = p => (List<Curve>)topo.GetType("SybeZa.Algorithm.Topo.FitArc").GetMethod("MakeFitArc")
+                .Invoke(null, new object[] { Poly(p).Cast<Line>().ToList(), 0.0 });
+            var halfCircle = Enumerable.Range(0, 17).Select(i => P(10 + 5 * System.Math.Sin(i * System.Math.PI / 16), 5 - 5 * System.Math.Cos(i * System.Math.PI / 16)));
+            var fitted = fitArc(halfCircle.Prepend(P(0, 0)).Append(P(0, 10)).ToArray());
+            Assert.Equal(new[] { "Line", "Arc", "Line", "Line" }, fitted.Select(c => c.GetType().Name));
+            Assert.True(((Arc)fitted[1]).Center.IsAlmostEqualTo(P(10, 5)) && fitted[1].GetEndPoint(1).IsAlmostEqualTo(P(10, 10)));
+            Assert.Equal(4, fitArc(new[] { P(0, 0), P(1, 0), P(1, 1), P(0, 1) }).OfType<Line>().Count());
         }
 
         [Fact]

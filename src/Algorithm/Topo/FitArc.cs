@@ -95,8 +95,12 @@ namespace SybeZa.Algorithm.Topo
                 if (!curEdge.m_bUse)
                 {
                     curEdge.m_bUse = true;
-                    nextEdge.m_bUse = true;
-                    TwoEdgeFitArcDo(curEdge, nextEdge, ref arc);
+                    // The last edge's next is the first one, already fitted or output.
+                    if (!nextEdge.m_bUse)
+                    {
+                        nextEdge.m_bUse = true;
+                        TwoEdgeFitArcDo(curEdge, nextEdge, ref arc);
+                    }
                     if (arc == null)
                     {
                         nextEdge.m_bUse = false;
@@ -107,7 +111,7 @@ namespace SybeZa.Algorithm.Topo
                         bool bFind = false;
                         for (int i = nIndex + 1; i < m_fitEdges.Count; i++)
                         {
-                            if (TryFitArc(arc, m_fitEdges[i]))
+                            if (TryFitArc(ref arc, m_fitEdges[i]))
                             {
                                 // nIndex moves to the last edge that continued the arc, so the
                                 // walk resumes after it.
@@ -121,7 +125,7 @@ namespace SybeZa.Algorithm.Topo
                         {
                             for (int i = 0; i < nIndex; i++)
                             {
-                                if (TryFitArc(arc, m_fitEdges[i]))
+                                if (TryFitArc(ref arc, m_fitEdges[i]))
                                 {
                                     nIndex = i;
                                     bFind = true;
@@ -171,44 +175,52 @@ namespace SybeZa.Algorithm.Topo
 
         /// <summary>
         /// An unused edge continues the arc when either of its endpoints lies within 2 feet
-        /// (Revit's internal length unit) of the arc's start point. It then becomes used, the test
-        /// recurses along nextEdge until an edge is used or does not continue it, and true is
-        /// returned.
+        /// (Revit's internal length unit) of the arc's end point, and its other end and its middle
+        /// lie on the arc's circle within 0.0635001, that end off the arc's ends. The arc is then
+        /// extended to that other end, the edge becomes used, the test recurses along nextEdge
+        /// until an edge is used or does not continue it, and true is returned.
         /// </summary>
-        private bool TryFitArc(Arc arc, FitEdge secEdge)
+        private bool TryFitArc(ref Arc arc, FitEdge secEdge)
         {
             if (secEdge.m_bUse)
                 return false;
             XYZ pt1 = arc.GetEndPoint(0);
             XYZ pt2 = arc.GetEndPoint(1);
-            double nLength = secEdge.m_curLine.GetEndPoint(0).DistanceTo(pt1);
+            XYZ center = arc.Center;
+            double radius = arc.Radius;
+            Func<XYZ, bool> onArc = p => Math.Abs(center.DistanceTo(p) - radius) <= 0.0635001d;
+            Func<XYZ, bool> extendsArc = p => onArc(p) && !p.IsAlmostEqualTo(pt1) && !p.IsAlmostEqualTo(pt2);
+            XYZ midPt = secEdge.m_curLine.Evaluate(0.5, true);
+            double nLength = secEdge.m_curLine.GetEndPoint(0).DistanceTo(pt2);
             FitEdge curEdge = null;
-            if (nLength < 2)
+            if (nLength < 2 && onArc(midPt) && extendsArc(secEdge.m_curLine.GetEndPoint(1)))
             {
                 secEdge.m_bUse = true;
+                arc = Arc.Create(pt1, secEdge.m_curLine.GetEndPoint(1), pt2);
                 curEdge = secEdge.nextEdge;
-                TryFitArc(arc, curEdge);
+                TryFitArc(ref arc, curEdge);
                 return true;
             }
 
-            nLength = secEdge.m_curLine.GetEndPoint(1).DistanceTo(pt1);
-            if(nLength < 2)
+            nLength = secEdge.m_curLine.GetEndPoint(1).DistanceTo(pt2);
+            if(nLength < 2 && onArc(midPt) && extendsArc(secEdge.m_curLine.GetEndPoint(0)))
             {
                 secEdge.m_bUse = true;
+                arc = Arc.Create(pt1, secEdge.m_curLine.GetEndPoint(0), pt2);
                 curEdge = secEdge.nextEdge;
-                TryFitArc(arc, curEdge);
+                TryFitArc(ref arc, curEdge);
                 return true;
             }
             return false;
         }
 
         /// <summary>
-        /// A candidate centre is found by intersecting a 1000-long perpendicular at line1's end,
-        /// turned a quarter turn about the plane normal, with a 100-long segment along line2 from
-        /// its start. The edges are marked as arc only when the centre is equally far, within
-        /// 0.0635001, from line1's end, line2's start and the point 100 along line2. With preCenter
-        /// set, the distance from preCenter to the centre must also be within m_nTolerance of
-        /// radius.
+        /// A candidate centre is found by intersecting the perpendiculars, 1000 to either side, at
+        /// the middles of line1 and line2, turned a quarter turn about the plane normal: the centre
+        /// of the circle through line1's ends and line2's end. The edges are marked as arc only
+        /// when the centre is equally far, within 0.0635001, from line1's middle, line2's start and
+        /// line2's middle, so neither line strays from the arc by more. With preCenter set, the
+        /// distance from preCenter to the centre must also be within m_nTolerance of radius.
         /// </summary>
         private bool TryFitArc(FitEdge firEdge, FitEdge secEdge, XYZ preCenter = null, double radius = 0.0)
         {
@@ -216,28 +228,30 @@ namespace SybeZa.Algorithm.Topo
             Autodesk.Revit.DB.Line line2 = secEdge.m_curLine;
             XYZ line1Dir = line1.Direction;
             XYZ line1EndPt = line1.GetEndPoint(1);
+            XYZ line1MidPt = line1.Evaluate(0.5, true);
             Transform transform = Transform.CreateRotation(m_normal, Math.PI / 2);
             XYZ rotateDir = transform.OfVector(line1Dir);
-            Autodesk.Revit.DB.Line vertLine = Autodesk.Revit.DB.Line.CreateBound(line1EndPt, line1EndPt.Add(rotateDir * 1000));
+            Autodesk.Revit.DB.Line vertLine = Autodesk.Revit.DB.Line.CreateBound(line1MidPt.Subtract(rotateDir * 1000), line1MidPt.Add(rotateDir * 1000));
             XYZ line2Dir = line2.Direction;
             XYZ line2Start = line2.GetEndPoint(0);
-            Transform moveTransform = Transform.CreateTranslation(line2Dir * 100);
+            Transform moveTransform = Transform.CreateTranslation(line2Dir * line2.Length / 2);
             XYZ line2MoveStart = moveTransform.OfPoint(line2Start);
-            Autodesk.Revit.DB.Line crossLine = Autodesk.Revit.DB.Line.CreateBound(line2Start, line2MoveStart);
+            XYZ line2RotateDir = transform.OfVector(line2Dir);
+            Autodesk.Revit.DB.Line crossLine = Autodesk.Revit.DB.Line.CreateBound(line2MoveStart.Subtract(line2RotateDir * 1000), line2MoveStart.Add(line2RotateDir * 1000));
             IntersectionResultArray intersectionResultArray;
             SetComparisonResult setInter = vertLine.Intersect(crossLine, out intersectionResultArray);
             if (intersectionResultArray != null && intersectionResultArray.Size > 0)
             {
                 XYZ pt = intersectionResultArray.get_Item(0).XYZPoint;
                 double nDis = pt.DistanceTo(line2Start);
-                List<XYZ> ptList = new List<XYZ>() { line1EndPt, line2Start, line2MoveStart };
+                List<XYZ> ptList = new List<XYZ>() { line1MidPt, line2Start, line2MoveStart };
                 bool bIn = true, bInRadius = true;
                 for (int i = 0; i < ptList.Count; i++)
                 {
                     if (Math.Abs(nDis - pt.DistanceTo(ptList[i])) > 0.0635001d)
                         bIn = false;
                 }
-                Arc arc = m_arc = Arc.Create(line2Start, line2MoveStart, pt);
+                Arc arc = m_arc = Arc.Create(line1.GetEndPoint(0), line2.GetEndPoint(1), line1EndPt);
                 if (preCenter != null)
                 {
                    nDis = preCenter.DistanceTo(pt);
