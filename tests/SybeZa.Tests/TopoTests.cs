@@ -85,6 +85,11 @@ namespace SybeZa.Tests
             Assert.Equal(new[] { "Line", "Arc", "Line", "Line" }, fitted.Select(c => c.GetType().Name));
             Assert.True(((Arc)fitted[1]).Center.IsAlmostEqualTo(P(10, 5)) && fitted[1].GetEndPoint(1).IsAlmostEqualTo(P(10, 10)));
             Assert.Equal(4, fitArc(new[] { P(0, 0), P(1, 0), P(1, 1), P(0, 1) }).OfType<Line>().Count());
+            // Loops 10 ft apart with parallel sides are not related: each is its own, smaller first.
+            var far = Edges(Poly(P(0, 10), P(2, 10), P(2, 12), P(0, 12)));
+            object inner = System.Activator.CreateInstance(topo.GetType("SybeZa.Algorithm.Topo.InnerLoopProfile"), new List<List<TopoEdge>> { far, Edges(square) });
+            inner.GetType().GetMethod("Do").Invoke(inner, null);
+            Assert.NotSame(far, ((List<List<TopoEdge>>)inner.GetType().GetProperty("OutLoops").GetValue(inner))[0]);
         }
 
         [Fact]

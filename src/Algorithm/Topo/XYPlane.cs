@@ -268,7 +268,7 @@ namespace SybeZa.Algorithm.Topo
         }
 
         /// <summary>
-        /// 两个直线是否靠近
+        /// 两个直线是否靠近: parallel, on one line within 1e-3, and overlapping along it.
         /// </summary>
         /// <param name="lineFir"></param>
         /// <param name="lineSec"></param>
@@ -280,6 +280,9 @@ namespace SybeZa.Algorithm.Topo
             //直线平行
             XYZ dirVertical = new XYZ(dirLineFir.Y, -dirLineFir.X, dirLineFir.Z);
             if (Math.Abs(dirVertical.DotProduct(dirlineSec)) > 1e-3)
+                return false;
+            //直线共线
+            if (Math.Abs(dirVertical.DotProduct(lineSec.GetEndPoint(0) - lineFir.GetEndPoint(0))) > 1e-3)
                 return false;
             //计算是否投影有交集
             double startU, endU;
