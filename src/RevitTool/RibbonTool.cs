@@ -941,11 +941,9 @@ namespace SybeZa.RevitTool
                     Source = panelSource,
                     Name = panelId + "OBMEVAN"
                 };
-                int count = ribbonTab.Panels.Count;
                 // Inserting at 0 puts the new panel first in the tab. Any exception makes the
                 // method return null instead of a panel.
                 ribbonTab.Panels.Insert(0, ribbonPanel);
-                int count_after = ribbonTab.Panels.Count;
                 return ribbonPanel;
             }
             catch (Exception ex)
@@ -1339,7 +1337,6 @@ namespace SybeZa.RevitTool
 
                 //合并查询条件
                 AndCondition conditions = new AndCondition(new PropertyCondition[] { TopoSurfaceProperty, ControlTypeProperty });
-                AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
                 AutomationElementCollection listAut = autoEleNormalDlg.FindAll(TreeScope.Children, conditions);
 
@@ -1358,7 +1355,6 @@ namespace SybeZa.RevitTool
                             el.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                             InvokePattern invokeClick = pattern as InvokePattern;
-                            AutomationElement.AutomationElementInformation i = el.Current;
                             invokeClick.Invoke();
                             return true;
                         }
@@ -1369,7 +1365,6 @@ namespace SybeZa.RevitTool
                             el.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                             InvokePattern invokeClick = pattern as InvokePattern;
-                            AutomationElement.AutomationElementInformation i = el.Current;
                             invokeClick.Invoke();
                             return true;
                         }
@@ -1731,7 +1726,6 @@ namespace SybeZa.RevitTool
             try
             {
                 bool b = false;
-                int count = 0;
                 while (!b)
                 {
                     IntPtr h = FindWindow("#32770", "CAD 链接管理");
@@ -1855,8 +1849,6 @@ namespace SybeZa.RevitTool
                     // none, which gives false. Coordinates are truncated, so 120.7 becomes 120.
                     var uiPos = radioOpenBtn.GetClickablePoint();
                     System.Drawing.Point pos = new System.Drawing.Point((int)uiPos.X, (int)uiPos.Y);
-
-                    int iAc = 0;
 
                     //选中ACAD 2013 DWG (*.dwg)
 
