@@ -1157,31 +1157,31 @@ namespace SybeZa.RevitTool
                 // instead of a radio option as the first element.
                 IntPtr h = FindWindow("#32770", "属性");
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
-                PropertyCondition TopoSurfaceProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "13603");
+                PropertyCondition FirstBtnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "13603");
                 PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
                 PropertyCondition IsEnabledProperty = new PropertyCondition(AutomationElement.IsEnabledProperty, true);
                 //合并查询条件
-                AndCondition conditions = new AndCondition(new PropertyCondition[] { TopoSurfaceProperty, ControlTypeProperty, IsEnabledProperty });
-                AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
+                AndCondition conditions = new AndCondition(new PropertyCondition[] { FirstBtnProperty, ControlTypeProperty, IsEnabledProperty });
+                AutomationElement FirstBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
                 PropertyCondition btnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1");
                 PropertyCondition btnControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
                 //合并查询条件
                 AndCondition btnConditions = new AndCondition(new PropertyCondition[] { btnProperty, btnControlTypeProperty, IsEnabledProperty });
-                AutomationElement WriteLineTool = autoEleNormalDlg.FindFirst(TreeScope.Children, btnConditions);
+                AutomationElement OkBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, btnConditions);
 
-                if (radioOpenBtn != null)
+                if (FirstBtn != null)
                 {
                     object pattern;
-                    radioOpenBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
+                    FirstBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                     InvokePattern invokeClick = pattern as InvokePattern;
                     invokeClick.Invoke();
                 }
-                if (WriteLineTool != null)
+                if (OkBtn != null)
                 {
                     object pattern;
-                    WriteLineTool.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
+                    OkBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                     InvokePattern invokeClick = pattern as InvokePattern;
                     invokeClick.Invoke();
@@ -1210,36 +1210,36 @@ namespace SybeZa.RevitTool
                 }
 
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
-                PropertyCondition TopoSurfaceProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "2");
+                PropertyCondition CancelBtnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "2");
                 PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
                 PropertyCondition IsEnabledProperty = new PropertyCondition(AutomationElement.IsEnabledProperty, true);
                 //合并查询条件
-                AndCondition conditions = new AndCondition(new PropertyCondition[] { TopoSurfaceProperty, ControlTypeProperty, IsEnabledProperty });
-                AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
+                AndCondition conditions = new AndCondition(new PropertyCondition[] { CancelBtnProperty, ControlTypeProperty, IsEnabledProperty });
+                AutomationElement CancelBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
                 PropertyCondition btnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1");
                 PropertyCondition btnControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
                 //合并查询条件
                 AndCondition btnConditions = new AndCondition(new PropertyCondition[] { btnProperty, btnControlTypeProperty, IsEnabledProperty });
-                AutomationElement WriteLineTool = autoEleNormalDlg.FindFirst(TreeScope.Children, btnConditions);
+                AutomationElement OkBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, btnConditions);
 
-                if (radioOpenBtn != null)
+                if (CancelBtn != null)
                 {
                     // The id "2" element is clicked only when its name is 取消. The id "1" element
                     // below is clicked after it, whatever its name.
-                    if (radioOpenBtn.Current.Name.CompareTo("取消") == 0)
+                    if (CancelBtn.Current.Name.CompareTo("取消") == 0)
                     {
                         object pattern;
-                        radioOpenBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
+                        CancelBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                         InvokePattern invokeClick = pattern as InvokePattern;
                         invokeClick.Invoke();
                     }
                 }
-                if (WriteLineTool != null)
+                if (OkBtn != null)
                 {
                     object pattern;
-                    WriteLineTool.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
+                    OkBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                     InvokePattern invokeClick = pattern as InvokePattern;
                     invokeClick.Invoke();
@@ -1279,16 +1279,16 @@ namespace SybeZa.RevitTool
                     }
 
                     AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
-                    PropertyCondition TopoSurfaceProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1");
+                    PropertyCondition OkBtnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1");
                     PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
                     PropertyCondition IsEnabledProperty = new PropertyCondition(AutomationElement.IsEnabledProperty, true);
                     //合并查询条件
-                    AndCondition conditions = new AndCondition(new PropertyCondition[] { TopoSurfaceProperty, ControlTypeProperty, IsEnabledProperty });
-                    AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
+                    AndCondition conditions = new AndCondition(new PropertyCondition[] { OkBtnProperty, ControlTypeProperty, IsEnabledProperty });
+                    AutomationElement OkBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
-                    if (radioOpenBtn != null)
+                    if (OkBtn != null)
                     {
-                        if (radioOpenBtn.Current.Name.CompareTo("确定") == 0 || radioOpenBtn.Current.Name.Equals("是"))
+                        if (OkBtn.Current.Name.CompareTo("确定") == 0 || OkBtn.Current.Name.Equals("是"))
                         {
                             // count is still 0 on the only pass that reaches here, so the click
                             // always follows a 1000 ms wait.
@@ -1298,7 +1298,7 @@ namespace SybeZa.RevitTool
                             }
                             count++;
                             object pattern;
-                            radioOpenBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
+                            OkBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                             InvokePattern invokeClick = pattern as InvokePattern;
                             invokeClick.Invoke();
@@ -1332,11 +1332,11 @@ namespace SybeZa.RevitTool
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 // No IsEnabled condition here, unlike the other helpers, so disabled buttons are
                 // found too. The first child named 是 or 确定 is invoked.
-                PropertyCondition TopoSurfaceProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1");
+                PropertyCondition OkBtnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "1");
                 PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
 
                 //合并查询条件
-                AndCondition conditions = new AndCondition(new PropertyCondition[] { TopoSurfaceProperty, ControlTypeProperty });
+                AndCondition conditions = new AndCondition(new PropertyCondition[] { OkBtnProperty, ControlTypeProperty });
 
                 AutomationElementCollection listAut = autoEleNormalDlg.FindAll(TreeScope.Children, conditions);
 
@@ -1738,7 +1738,7 @@ namespace SybeZa.RevitTool
                         PropertyCondition IsEnabledProperty = new PropertyCondition(AutomationElement.IsEnabledProperty, true);
                         //合并查询条件
                         AndCondition conditions = new AndCondition(new PropertyCondition[] { LinkedCADFilesProperty, ControlTypeProperty, IsEnabledProperty });
-                        AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
+                        AutomationElement PathEdit = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
 
                         //获取"File Setting为文件目录"按钮按钮
@@ -1766,12 +1766,12 @@ namespace SybeZa.RevitTool
                         // Steps run in this order: path text, button "2", link-type option "1010",
                         // manage button "1201". Each step is skipped when its element is missing
                         // or disabled. The path is written only when strPath is non-empty.
-                        if (radioOpenBtn != null)
+                        if (PathEdit != null)
                         {
                             if (!String.IsNullOrEmpty(strPath))
                             {
                                 object pattern;
-                                radioOpenBtn.TryGetCurrentPattern(ValuePattern.Pattern, out pattern);
+                                PathEdit.TryGetCurrentPattern(ValuePattern.Pattern, out pattern);
 
                                 ValuePattern valueClick = pattern as ValuePattern;
                                 valueClick.SetValue(strPath);
@@ -1835,10 +1835,10 @@ namespace SybeZa.RevitTool
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 //获取"ACADXX"单选框：
                 PropertyCondition IdProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "65535");
-                PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ClassNameProperty, "RADIUS");
+                PropertyCondition ClassNameProperty = new PropertyCondition(AutomationElement.ClassNameProperty, "RADIUS");
 
                 //合并查询条件
-                AndCondition conditions = new AndCondition(new PropertyCondition[] { IdProperty, ControlTypeProperty });
+                AndCondition conditions = new AndCondition(new PropertyCondition[] { IdProperty, ClassNameProperty });
                 AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
 
@@ -1877,17 +1877,17 @@ namespace SybeZa.RevitTool
 
                 AutomationElement autoEleNormalDlg = AutomationElement.FromHandle(h);
                 //获取"是"按钮
-                PropertyCondition LinkedCADFilesProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "6");
+                PropertyCondition YesBtnProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "6");
                 PropertyCondition ControlTypeProperty = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button);
                 PropertyCondition IsEnabledProperty = new PropertyCondition(AutomationElement.IsEnabledProperty, true);
                 //合并查询条件
-                AndCondition conditions = new AndCondition(new PropertyCondition[] { LinkedCADFilesProperty, ControlTypeProperty, IsEnabledProperty });
-                AutomationElement radioOpenBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
+                AndCondition conditions = new AndCondition(new PropertyCondition[] { YesBtnProperty, ControlTypeProperty, IsEnabledProperty });
+                AutomationElement YesBtn = autoEleNormalDlg.FindFirst(TreeScope.Children, conditions);
 
-                if (radioOpenBtn != null)
+                if (YesBtn != null)
                 {
                     object pattern;
-                    radioOpenBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
+                    YesBtn.TryGetCurrentPattern(InvokePattern.Pattern, out pattern);
 
                     InvokePattern invokeClick = pattern as InvokePattern;
                     invokeClick.Invoke();
