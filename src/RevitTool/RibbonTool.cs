@@ -1261,12 +1261,12 @@ namespace SybeZa.RevitTool
             // Returns true only after a click. If no window is found, FromHandle throws on the
             // zero handle and the method returns false at once. While the dialog exists but has no
             // enabled child with id "1" named 确定 or 是, the loop keeps polling with no limit.
-            bool b = false;
+            bool bClicked = false;
             try
             {
                 int count = 0;
 
-                while (!b)
+                while (!bClicked)
                 {
                     // A 1 ms pause per pass is the only delay while polling.
                     Thread.Sleep(1);
@@ -1302,13 +1302,13 @@ namespace SybeZa.RevitTool
 
                             InvokePattern invokeClick = pattern as InvokePattern;
                             invokeClick.Invoke();
-                            b = true;
+                            bClicked = true;
                         }
                     }
 
                 }
 
-                return b;
+                return bClicked;
             }
             catch (Exception ex)
             {
@@ -1400,17 +1400,17 @@ namespace SybeZa.RevitTool
 
             try
             {
-                bool b = true;
+                bool bAddPrefix = true;
                 // The Revit.Systems panel uses its id as is. Other panels get the
                 // Revit.ModifyPanelBarVisName_ prefix, so "X" becomes
                 // "Revit.ModifyPanelBarVisName_X".
                 if (moshiPanelId.Equals("Revit.Systems"))
                 {
-                    b = false;
+                    bAddPrefix = false;
                 }
 
                 PropertyCondition AutomationIdProperty = null;
-                if (b)
+                if (bAddPrefix)
                 {
                     AutomationIdProperty = new PropertyCondition(AutomationElement.AutomationIdProperty, "Revit.ModifyPanelBarVisName_" + moshiPanelId);
                 }
