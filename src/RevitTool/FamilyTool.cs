@@ -817,7 +817,7 @@ namespace SybeZa.RevitTool
 
                                 // A same-named family from a different file is deleted before the
                                 // reload. Instances of it in the model are deleted with it.
-                                ICollection<ElementId> eles = curDocument.Delete(fam.Id);
+                                curDocument.Delete(fam.Id);
 
                                 curDocument.Regenerate();
 
@@ -915,14 +915,13 @@ namespace SybeZa.RevitTool
                                 using (Transaction ts = new Transaction(curDocument))
                                 {
                                     ts.Start("删除族");
-                                    bool bRet = false;
 
                                     // For this one file name, the deletion goes through the family
-                                    // found last, and its result is not read. For every other
-                                    // file, the deletion uses a fresh lookup.
+                                    // found last. For every other file, the deletion uses a fresh
+                                    // lookup.
                                     if (!familyFileName.Equals("混凝土 - 现浇 - 墙.rfa"))
                                     {
-                                        bRet = curDocument.Delete(fam.Id).Count > 0;
+                                        curDocument.Delete(fam.Id);
                                     }
                                     else
                                     {
@@ -1001,11 +1000,10 @@ namespace SybeZa.RevitTool
                             using (Transaction ts = new Transaction(curDocument))
                             {
                                 ts.Start("删除族");
-                                bool bRet = false;
 
                                 if (!familyFileName.Equals("混凝土 - 现浇 - 墙.rfa"))
                                 {
-                                    bRet = curDocument.Delete(fam.Id).Count > 0;
+                                    curDocument.Delete(fam.Id);
                                 }
                                 else
                                 {
@@ -1258,7 +1256,7 @@ namespace SybeZa.RevitTool
                     opt.SetDuplicateTypeNamesHandler(dupHandle);
 
                     if (bNeedStartTransition) tranCopy.Start("复制类型");
-                    ICollection<ElementId> ret = ElementTransformUtils.CopyElements(MyTempDocument, matList, curDocument, null, opt);
+                    ElementTransformUtils.CopyElements(MyTempDocument, matList, curDocument, null, opt);
                     if (bNeedStartTransition) tranCopy.Commit();
                 }
                 else
