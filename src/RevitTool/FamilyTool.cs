@@ -391,13 +391,11 @@ namespace SybeZa.RevitTool
             string nowFileNameKey = System.IO.Path.GetFileNameWithoutExtension(doc.PathName).ToLower();
             // Family and type names may be passed as file names. A ".rfa" anywhere in the string
             // reduces it to the file name without extension.
-            bool flag = familyName.Contains(".rfa");
-            if (flag)
+            if (familyName.Contains(".rfa"))
             {
                 familyName = System.IO.Path.GetFileNameWithoutExtension(familyName);
             }
-            bool flag2 = symbolName.Contains(".rfa");
-            if (flag2)
+            if (symbolName.Contains(".rfa"))
             {
                 symbolName = System.IO.Path.GetFileNameWithoutExtension(symbolName);
             }
