@@ -723,8 +723,8 @@ namespace SybeZa.RevitTool
                     {
                         reSym = familySymbols.Where(p =>
                         {
-                            Element card = doc.GetElement(p);
-                            if (card.Name.Equals(symbolName))
+                            Element element = doc.GetElement(p);
+                            if (element.Name.Equals(symbolName))
                                 return true;
 
                             return false;
@@ -1068,14 +1068,14 @@ namespace SybeZa.RevitTool
                 {
                     // A definition is reused when it exists in the group. Otherwise it is created
                     // as Text in the file.
-                    Definition lateralreinf = group.Definitions[paramName] ??
+                    Definition definition = group.Definitions[paramName] ??
                     group.Definitions.Create(new ExternalDefinitionCreationOptions(paramName, ParameterType.Text));
 
                     // Each parameter gets its own binding to the same category set. Binding a
                     // definition that is already bound makes Insert return false with no error.
                     InstanceBinding instanceBinding = doc.Application.Create.NewInstanceBinding(catSet);
 
-                    doc.ParameterBindings.Insert(lateralreinf, instanceBinding, builtInParameterGroup);
+                    doc.ParameterBindings.Insert(definition, instanceBinding, builtInParameterGroup);
                 });
             }
             catch (Exception ex)
@@ -1731,14 +1731,14 @@ namespace SybeZa.RevitTool
                 }
                 // This holds the text before the first underscore of the file name. Names whose
                 // prefix contains "20" are returned as they are, without a save.
-                string ret = strFileName.Split('_')[0];
+                string namePrefix = strFileName.Split('_')[0];
 
                 Document g_doc;
                 if (!bRet)
                 {
                     return strFilePath;
                 }
-                if (ret.Contains("20"))
+                if (namePrefix.Contains("20"))
                 {
                     return strFilePath;
                 }
