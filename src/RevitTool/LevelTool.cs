@@ -46,8 +46,7 @@ namespace SybeZa.RevitTool
             List<Level> items = GetAllLevels(curDoc);
             // Uses an exact, case-sensitive name match. When more than one storey has the name,
             // the first one in elevation order is returned. Returns null when none match.
-            Level level = items.Find(p => p.Name.Equals(levelName));
-            return level;
+            return items.Find(p => p.Name.Equals(levelName));
         }
         /// <summary>
         /// 获取标高.
@@ -330,12 +329,10 @@ namespace SybeZa.RevitTool
         /// <returns></returns>
         public static BoundingBoxXYZ GetCurLevelMaxBox(Document doc, Level currentlevel, int upLevelmin_mm = 1000, Autodesk.Revit.DB.View view = null, bool bDefaultBox = true)
         {
-            Level downLevel = LevelTool.GetDownLevel(doc, currentlevel);
             double lowZ = 0;
             double upZ = 0;
             lowZ = currentlevel.ProjectElevation;
-            // The search band runs from this storey up by 2 × 3000 mm. downLevel is not used in
-            // it.
+            // The search band runs from this storey up by 2 × 3000 mm.
             upZ = lowZ + 2 * MathTool.mmToRevit(3000);
             // 1E5 ft covers the whole plan area for the filter and is the seed for min/max.
             double diameter = 1E5;
