@@ -137,7 +137,7 @@ namespace SybeZa.RevitTool{
                     case StorageType.Double:
                         // The value is written in internal units, so no unit conversion happens
                         // between the two elements.
-                        parameter.Set((double)param.AsDouble());
+                        parameter.Set(param.AsDouble());
                         break;
                     case StorageType.ElementId:
                         parameter.Set(param.AsElementId());
