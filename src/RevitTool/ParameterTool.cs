@@ -315,8 +315,8 @@ namespace SybeZa.RevitTool{
         /// <returns>object类型</returns>
         [SkipObfus]
         public static Object GetElementParamterValue(this Element ele, int nValue) {
-            BuiltInParameter objValue = (BuiltInParameter)nValue;
-            return ele.GetElementParamterValue(objValue);
+            BuiltInParameter builtInParameter = (BuiltInParameter)nValue;
+            return ele.GetElementParamterValue(builtInParameter);
         }
 
         /// <summary>
