@@ -74,13 +74,12 @@ namespace SybeZa.RevitTool {
         public static bool GetElementVisibilityInView(View view,Element element) {
             FilteredElementCollector cate_collector = new FilteredElementCollector(view.Document, view.Id);
             List<Element> cate_elems = cate_collector.OfCategoryId(element.Category.Id).ToElements().ToList();
-            bool isExist = cate_elems.Exists(a => {
+            return cate_elems.Exists(a => {
                 if (a.Id.Equals(element.Id)) {
                     return true;
                 }
                 return false;
             });
-            return isExist;
         }
     }
 }

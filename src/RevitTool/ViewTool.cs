@@ -12,12 +12,10 @@ namespace SybeZa.RevitTool
         /// <returns></returns>
         public static string GetViewTypeNeme(ViewType viewType)
         {
-            ViewType d = viewType;
             // Ceiling, engineering and floor plans get the plan label and 3D views the 3D label.
             // Every other type, including sections, sheets and schedules, gets the elevation
             // label.
-            string result = ((d == ViewType.CeilingPlan || d == ViewType.EngineeringPlan || d == ViewType.FloorPlan) ? "平面视图" : (((d != ViewType.ThreeD) ? false : true) ? "三维视图" : "立面视图"));
-            return result;
+            return ((viewType == ViewType.CeilingPlan || viewType == ViewType.EngineeringPlan || viewType == ViewType.FloorPlan) ? "平面视图" : (((viewType != ViewType.ThreeD) ? false : true) ? "三维视图" : "立面视图"));
         }
 
         /// <summary>
