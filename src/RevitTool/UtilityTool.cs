@@ -95,7 +95,7 @@ namespace SybeZa.RevitTool
 		{
 			// Builds a loop from (curve index, keep direction) pairs, reversing a clone of each
 			// curve whose flag is false, and returns null if CurveLoop.Create throws.
-			Func<List<Tuple<int, bool>>, List<Curve>, CurveLoop> func = delegate (List<Tuple<int, bool>> Indeics, List<Curve> CurveList)
+			Func<List<Tuple<int, bool>>, List<Curve>, CurveLoop> createLoop = delegate (List<Tuple<int, bool>> Indeics, List<Curve> CurveList)
 			{
 				CurveLoop result;
 				try
@@ -116,9 +116,9 @@ namespace SybeZa.RevitTool
 				}
 				return result;
 			};
-			// Same construction as func but reports only whether CurveLoop.Create accepts the
+			// Same construction as createLoop but reports only whether CurveLoop.Create accepts the
 			// pairs, so candidate orders can be tested without keeping the loop.
-			Func<List<Tuple<int, bool>>, List<Curve>, bool> func2 = delegate (List<Tuple<int, bool>> Indeics, List<Curve> CurveList)
+			Func<List<Tuple<int, bool>>, List<Curve>, bool> canCreateLoop = delegate (List<Tuple<int, bool>> Indeics, List<Curve> CurveList)
 			{
 				bool result;
 				try
@@ -143,11 +143,11 @@ namespace SybeZa.RevitTool
 			List<Tuple<int, bool>> list = null;
 			for (int i = 0; i < curveList.Count; i++)
 			{
-				if (list == null || func2(list, curveList) == false)
+				if (list == null || canCreateLoop(list, curveList) == false)
 				{
 					list = ((list != null) ? list.Where((Tuple<int, bool> a) => a.Item1 == i).ToList<Tuple<int, bool>>() : new List<Tuple<int, bool>>());
 				}
-				if (func2(list.Concat(new List<Tuple<int, bool>>
+				if (canCreateLoop(list.Concat(new List<Tuple<int, bool>>
 				{
 					new Tuple<int, bool>(i, true)
 				}).ToList<Tuple<int, bool>>(), curveList))
@@ -157,7 +157,7 @@ namespace SybeZa.RevitTool
 						new Tuple<int, bool>(i, true)
 					}).ToList<Tuple<int, bool>>();
 				}
-				else if (func2(list.Concat(new List<Tuple<int, bool>>
+				else if (canCreateLoop(list.Concat(new List<Tuple<int, bool>>
 				{
 					new Tuple<int, bool>(i, false)
 				}).ToList<Tuple<int, bool>>(), curveList))
@@ -172,14 +172,14 @@ namespace SybeZa.RevitTool
 					// A lone first curve may run against the rest: it is turned round.
 					foreach (var pair in new[] { true, false }.Select(keep => new List<Tuple<int, bool>> { new Tuple<int, bool>(list[0].Item1, !list[0].Item2), new Tuple<int, bool>(i, keep) }))
 					{
-						if (func2(pair, curveList)) { list = pair; break; }
+						if (canCreateLoop(pair, curveList)) { list = pair; break; }
 					}
 				}
 			}
 			// The list stays null only when curveList is empty, so an empty input returns null.
 			if (list != null)
 			{
-				return func(list, curveList);
+				return createLoop(list, curveList);
 			}
 			return null;
 		}
