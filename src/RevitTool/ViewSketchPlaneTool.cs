@@ -74,12 +74,12 @@ namespace SybeZa.RevitTool
 					ElementId elementId = view.GetDependentElements(filter).FirstOrDefault();
 					if (!((elementId == null) ? true : !elementId.IsValid()))
 					{
-						SketchPlane sketchPlane2 = view.Document.GetElement(elementId) as SketchPlane;
-						if (!((sketchPlane2 == null) ? true : !sketchPlane2.IsValidObject))
+						SketchPlane dependentSketchPlane = view.Document.GetElement(elementId) as SketchPlane;
+						if (!((dependentSketchPlane == null) ? true : !dependentSketchPlane.IsValidObject))
 						{
-							SketchPlaneState item2 = new SketchPlaneState(view, sketchPlane2, view.GetIsElementHidden(sketchPlane2.Id));
+							SketchPlaneState dependentItem = new SketchPlaneState(view, dependentSketchPlane, view.GetIsElementHidden(dependentSketchPlane.Id));
 							view.SetCategoryHidden(BuiltInCategory.OST_SketchPlanes, true);
-							ViewSketchPlaneTool._sketchPlaneStateList.Add(item2);
+							ViewSketchPlaneTool._sketchPlaneStateList.Add(dependentItem);
 						}
 					}
 				}
@@ -96,10 +96,10 @@ namespace SybeZa.RevitTool
 		/// </summary>
 		public static void PopAll()
 		{
-			bool flag;
+			bool restored;
 			do
 			{
-				flag = false;
+				restored = false;
 				foreach (SketchPlaneState item in ViewSketchPlaneTool._sketchPlaneStateList)
 				{
 					if (item == null)
@@ -126,7 +126,7 @@ namespace SybeZa.RevitTool
 									}
 								}
 								view.SetCategoryHidden(BuiltInCategory.OST_SketchPlanes, item.IsHidden);
-								flag = true;
+								restored = true;
 							}
 							catch (Exception ex)
 							{
@@ -136,7 +136,7 @@ namespace SybeZa.RevitTool
 				}
 				ViewSketchPlaneTool._sketchPlaneStateList.Clear();
 			}
-			while (flag);
+			while (restored);
 		}
 
 		public ViewSketchPlaneTool()
