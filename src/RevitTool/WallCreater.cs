@@ -61,7 +61,6 @@ namespace SybeZa.RevitTool
                 MessageBox.Show("BigNumberAddOne执行到状态最大值了");
                 return false;
             }
-            bool flag = false;
             bigValue[0]++;
             int num = 0;
             for (int i = 1; i < bigValue.Count; i++)
@@ -82,10 +81,6 @@ namespace SybeZa.RevitTool
                 {
                     bigValue[i] = 0;
                     bigValue[i]++;
-                }
-                else
-                {
-                    flag = true;
                 }
             }
             return true;
@@ -264,7 +259,6 @@ namespace SybeZa.RevitTool
                             continue;
                         }
                         bool flag = false;
-                        int num3 = 0;
                         List<List<Curve>> list6 = new List<List<Curve>>();
                         List<CurveLoop> list7 = new List<CurveLoop>();
                         for (int j = 0; j < list4.Count; j++)
@@ -272,7 +266,6 @@ namespace SybeZa.RevitTool
                             if (list4[j] == 0)
                             {
                                 List<Curve> item6 = list[j];
-                                num3 += item6.Count();
                                 if (list6.Count > 0)
                                 {
                                     // Two outer groups that can form a wall together reject this
@@ -295,7 +288,6 @@ namespace SybeZa.RevitTool
                             else
                             {
                                 CurveLoop item8 = CurveLoop.Create(list[j]);
-                                num3 += item8.Count();
                                 if (list7 != null)
                                 {
                                     // Two opening loops that can form a wall together also reject
@@ -373,11 +365,8 @@ namespace SybeZa.RevitTool
             {
                 List<List<Curve>> list = new List<List<Curve>>();
                 int num = 0;
-                string errorStr1 = "";
                 list.Add(wallProfile.ToList());
                 num += wallProfile.Count();
-                List<int> curLoopAValue0 = new List<int>();
-                List<int> curLoopAMaxValue = new List<int>();
                 foreach (CurveLoop holeProfile in holeProfiles)
                 {
                     List<Curve> item2 = holeProfile.ToList();
@@ -399,13 +388,10 @@ namespace SybeZa.RevitTool
                                 List<Curve> list3 = item3.Except(item2).ToList();
                                 list.Add(list3);
                                 num -= list3.Count;
-                                curLoopAValue0.Add(0);
-                                curLoopAMaxValue.Add(1);
                                 break;
                             }
                             catch (Exception ex)
                             {
-                                errorStr1 = ex.Message;
                             }
                         }
                     }
@@ -432,7 +418,6 @@ namespace SybeZa.RevitTool
                             continue;
                         }
                         bool flag = false;
-                        int num3 = 0;
                         List<List<Curve>> list6 = new List<List<Curve>>();
                         List<CurveLoop> list7 = new List<CurveLoop>();
                         for (int j = 0; j < list4.Count; j++)
@@ -442,7 +427,6 @@ namespace SybeZa.RevitTool
                                 if (list4[j] == 0)
                                 {
                                     List<Curve> item6 = list[j];
-                                    num3 += item6.Count();
                                     if (list6.Count > 0)
                                     {
                                         foreach (List<Curve> item7 in list6)
@@ -454,10 +438,6 @@ namespace SybeZa.RevitTool
                                             if (testWall != null && testWall.IsValidObject)
                                             {
                                                 document.Delete(testWall.Id);
-                                                for (int t = 0; t < curLoopAValue0.Count; t++)
-                                                {
-                                                    curLoopAValue0[t] = 0;
-                                                }
                                                 flag = true;
                                                 break;
                                             }
@@ -473,7 +453,6 @@ namespace SybeZa.RevitTool
                                 else
                                 {
                                     CurveLoop item8 = CurveLoop.Create(list[j]);
-                                    num3 += item8.Count();
                                     if (list7 != null)
                                     {
                                         foreach (CurveLoop item9 in list7)
@@ -561,11 +540,8 @@ namespace SybeZa.RevitTool
                                                 where p.GetEndPoint(0).DistanceTo(p.GetEndPoint(1)) > 0.001 && p.GetEndPoint(0).IsAlmostEqualTo(p.GetEndPoint(1))
                                                 select p.Clone()).ToList())
                         {
-                            Curve curTest = item.CreateReversed();
                             XYZ xyzS = item.GetEndPoint(0);
                             XYZ xyzE = item.GetEndPoint(1);
-                            XYZ xyzSTest = curTest.GetEndPoint(0);
-                            XYZ xyzETest = curTest.GetEndPoint(1);
                             if (item.IsBound && item.IsCyclic)
                             {
                                 try
