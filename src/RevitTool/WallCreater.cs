@@ -155,9 +155,7 @@ namespace SybeZa.RevitTool
                                     }
                                     wall.ChangeTypeId(wallTypeId);
 
-                                    wall2 = wall;
-                                    result = wall2;
-                                    return result;
+                                    return wall;
                                 }
                             }
                         }
@@ -501,10 +499,9 @@ namespace SybeZa.RevitTool
                             _profile2.AddRange(item11);
                         }
 
-                        Wall wall = Create(document, CurveLoop.Create(_profile2), list8, wallTypeId, levelId, structural, normal);
                         // Returns the result of the first combination that passes the checks,
                         // without trying later ones.
-                        return wall;
+                        return Create(document, CurveLoop.Create(_profile2), list8, wallTypeId, levelId, structural, normal);
                     }
                 }
             }
@@ -656,8 +653,7 @@ namespace SybeZa.RevitTool
                                 }
                                 // Returns on the first orientation whose loop CurveLoop.Create
                                 // accepts. Later orientations are tried only after an exception.
-                                Wall result = Create(document, CurveLoop.Create(curves), new List<CurveLoop>(), wallTypeId, levelId, structural, normal);
-                                return result;
+                                return Create(document, CurveLoop.Create(curves), new List<CurveLoop>(), wallTypeId, levelId, structural, normal);
                             }
                             catch (Exception ex2)
                             {
@@ -672,8 +668,7 @@ namespace SybeZa.RevitTool
                         errorMsg += "\r\n" + ex1.Message;
                         // Last attempt with the original profile and no normal. An exception from
                         // this call propagates to the caller.
-                        Wall result = Wall.Create(document, profile: wallProfile.Concat(holeProfiles.SelectMany(p => p)).ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: null);
-                        return result;
+                        return Wall.Create(document, profile: wallProfile.Concat(holeProfiles.SelectMany(p => p)).ToList(), wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: null);
                     }
                 }
                 else
