@@ -62,10 +62,10 @@ namespace SybeZa.RevitTool
                 return false;
             }
             bigValue[0]++;
-            int num = 0;
+            int carryDone = 0;
             for (int i = 1; i < bigValue.Count; i++)
             {
-                if (num == 0)
+                if (carryDone == 0)
                 {
                     if (bigValue[i - 1] > bitMaxValue[i - 1])
                     {
@@ -74,7 +74,7 @@ namespace SybeZa.RevitTool
                     }
                     else
                     {
-                        num = 1;
+                        carryDone = 1;
                     }
                 }
                 else if (bigValue[i] > bitMaxValue[i] - 1)
@@ -99,56 +99,56 @@ namespace SybeZa.RevitTool
                 Wall result;
                 try
                 {
-                    Wall wall2=null;
+                    Wall profileWall=null;
                     if (normal == null)
                     {
-                        wall2 = Wall.Create(document, profile: _profile, wallTypeId: wallTypeId, levelId: levelId, structural: structural);
+                        profileWall = Wall.Create(document, profile: _profile, wallTypeId: wallTypeId, levelId: levelId, structural: structural);
                     }
                     else
                     {
                         // The rectangle shortcut needs a normal that passes IsVertical against Z,
                         // no openings, and a profile made only of lines.
-                        bool flag = normal.IsVertical(XYZ.BasisZ) && holeProfiles.Count == 0 && _profile.Count((Curve p) => p is Line) == _profile.Count;
-                        if (flag)
+                        bool canTryRectangle = normal.IsVertical(XYZ.BasisZ) && holeProfiles.Count == 0 && _profile.Count((Curve p) => p is Line) == _profile.Count;
+                        if (canTryRectangle)
                         {
                             CurveLoop curveLoop = wallProfile.MergeCollinear();
                             List<Curve> list = curveLoop.ToList<Curve>();
                             Line line = null;
                             Line line2 = null;
-                            XYZ normalize = null;
-                            XYZ normalize2 = null;
-                            bool flag2;
+                            XYZ direction = null;
+                            XYZ direction2 = null;
+                            bool isRectangle;
                             // After merging collinear segments there must be exactly four lines,
                             // with opposite sides equal within 0.001 internal units (feet), and
                             // the two adjacent side directions must pass IsVertical.
-                            if (list.Count == 4 && Math.Abs((line = list[0] as Line).Length - list[2].Length) < 0.001 && Math.Abs((line2 = list[1] as Line).Length - list[3].Length) < 0.001) flag2 = (normalize = line.Direction.Normalize()).IsVertical(normalize2 = line2.Direction.Normalize()); else flag2 = false;
-                            if (flag2)
+                            if (list.Count == 4 && Math.Abs((line = list[0] as Line).Length - list[2].Length) < 0.001 && Math.Abs((line2 = list[1] as Line).Length - list[3].Length) < 0.001) isRectangle = (direction = line.Direction.Normalize()).IsVertical(direction2 = line2.Direction.Normalize()); else isRectangle = false;
+                            if (isRectangle)
                             {
 
-                                Line line3 = null;
+                                Line locationLine = null;
                                 // Of the two opposite sides, the one whose start point has the
                                 // lower Z becomes the wall's location line.
-                                if (normalize.IsVertical(XYZ.BasisZ))
+                                if (direction.IsVertical(XYZ.BasisZ))
                                 {
-                                    line3 = line;
+                                    locationLine = line;
                                     if (line.GetEndPoint(0).Z > list[2].GetEndPoint(0).Z)
                                     {
-                                        line3 = list[2] as Line;
+                                        locationLine = list[2] as Line;
                                     }
                                 }
-                                else if (normalize2.IsVertical(XYZ.BasisZ))
+                                else if (direction2.IsVertical(XYZ.BasisZ))
                                 {
-                                    line3 = line2;
+                                    locationLine = line2;
                                     if (line2.GetEndPoint(0).Z > list[3].GetEndPoint(0).Z)
                                     {
-                                        line3 = list[3] as Line;
+                                        locationLine = list[3] as Line;
                                     }
                                 }
-                                if (line3 != null)
+                                if (locationLine != null)
                                 {
                                     // This overload creates the wall with a default type, so the
                                     // requested type is applied afterwards with ChangeTypeId.
-                                    Wall wall = Wall.Create(document, line3, levelId, structural);
+                                    Wall wall = Wall.Create(document, locationLine, levelId, structural);
                                     if (wall.WallType.Kind != WallKind.Basic)
                                     {
                                         document.Regenerate();
@@ -161,9 +161,9 @@ namespace SybeZa.RevitTool
                         }
                         // Used when the rectangle shortcut does not apply: profile-based creation
                         // with the given normal.
-                        wall2 = Wall.Create(document, profile: _profile, wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: normal);
+                        profileWall = Wall.Create(document, profile: _profile, wallTypeId: wallTypeId, levelId: levelId, structural: structural, normal: normal);
                     }
-                    result = wall2;
+                    result = profileWall;
                 }
                 catch (Exception ex) when (ExceptionCapture.Catch(ex))
                 {
@@ -208,129 +208,129 @@ namespace SybeZa.RevitTool
             // then added as two new groups.
             if (holeProfiles.Count != 0)
             {
-                List<List<Curve>> list = new List<List<Curve>>();
-                int num = 0;
-                list.Add(wallProfile.ToList());
-                num += wallProfile.Count();
+                List<List<Curve>> groups = new List<List<Curve>>();
+                int curveCount = 0;
+                groups.Add(wallProfile.ToList());
+                curveCount += wallProfile.Count();
                 foreach (CurveLoop holeProfile in holeProfiles)
                 {
-                    List<Curve> item2 = holeProfile.ToList();
-                    num += item2.Count;
-                    foreach (List<Curve> item3 in list)
+                    List<Curve> holeCurves = holeProfile.ToList();
+                    curveCount += holeCurves.Count;
+                    foreach (List<Curve> group in groups)
                     {
                         // A group is only split while the total curve count exceeds twice the
                         // number of groups.
-                        if (item3.Count > item2.Count && num > list.Count * 2 && CanCreateWall(item3, item2))
+                        if (group.Count > holeCurves.Count && curveCount > groups.Count * 2 && CanCreateWall(group, holeCurves))
                         {
-                            List<Curve> list2 = item2.Except(item3).ToList();
-                            list.Add(list2);
-                            num -= list2.Count;
+                            List<Curve> holeOnlyCurves = holeCurves.Except(group).ToList();
+                            groups.Add(holeOnlyCurves);
+                            curveCount -= holeOnlyCurves.Count;
 
-                            List<Curve> list3 = item3.Except(item2).ToList();
-                            list.Add(list3);
-                            num -= list3.Count;
+                            List<Curve> groupOnlyCurves = group.Except(holeCurves).ToList();
+                            groups.Add(groupOnlyCurves);
+                            curveCount -= groupOnlyCurves.Count;
                             break;
                         }
                     }
                 }
-                if (list.Count == 2)
+                if (groups.Count == 2)
                 {
-                    return Create(document, CurveLoop.Create(list[0]), new List<CurveLoop>(), wallTypeId, levelId, structural);
+                    return Create(document, CurveLoop.Create(groups[0]), new List<CurveLoop>(), wallTypeId, levelId, structural);
                 }
                 // Enumerates group combinations with the digit counter. Digit 0 merges the group
                 // into the outer profile; digit 1 uses it as an opening loop. Combinations with at
                 // most one opening group are skipped.
-                if (list.Count > 2)
+                if (groups.Count > 2)
                 {
-                    List<int> list4 = new List<int>();
-                    List<int> list5 = new List<int>();
-                    for (int i = 0; i < list.Count; i++)
+                    List<int> digitCounter = new List<int>();
+                    List<int> digitLimits = new List<int>();
+                    for (int i = 0; i < groups.Count; i++)
                     {
-                        list4.Add(0);
-                        list5.Add(1);
+                        digitCounter.Add(0);
+                        digitLimits.Add(1);
                     }
-                    while (BigNumberAddOne(ref list4, list5))
+                    while (BigNumberAddOne(ref digitCounter, digitLimits))
                     {
-                        int num2 = list4.Where((int p) => p == 1).ToList().Count();
-                        if (num2 <= 1)
+                        int openingCount = digitCounter.Where((int p) => p == 1).ToList().Count();
+                        if (openingCount <= 1)
                         {
                             continue;
                         }
-                        bool flag = false;
-                        List<List<Curve>> list6 = new List<List<Curve>>();
-                        List<CurveLoop> list7 = new List<CurveLoop>();
-                        for (int j = 0; j < list4.Count; j++)
+                        bool rejected = false;
+                        List<List<Curve>> outerGroups = new List<List<Curve>>();
+                        List<CurveLoop> openingLoops = new List<CurveLoop>();
+                        for (int j = 0; j < digitCounter.Count; j++)
                         {
-                            if (list4[j] == 0)
+                            if (digitCounter[j] == 0)
                             {
-                                List<Curve> item6 = list[j];
-                                if (list6.Count > 0)
+                                List<Curve> outerGroup = groups[j];
+                                if (outerGroups.Count > 0)
                                 {
                                     // Two outer groups that can form a wall together reject this
                                     // combination.
-                                    foreach (List<Curve> item7 in list6)
+                                    foreach (List<Curve> otherOuterGroup in outerGroups)
                                     {
-                                        if (CanCreateWall(item7, item6))
+                                        if (CanCreateWall(otherOuterGroup, outerGroup))
                                         {
-                                            flag = true;
+                                            rejected = true;
                                             break;
                                         }
                                     }
                                 }
-                                if (flag)
+                                if (rejected)
                                 {
                                     break;
                                 }
-                                list6.Add(item6);
+                                outerGroups.Add(outerGroup);
                             }
                             else
                             {
-                                CurveLoop item8 = CurveLoop.Create(list[j]);
-                                if (list7 != null)
+                                CurveLoop openingLoop = CurveLoop.Create(groups[j]);
+                                if (openingLoops != null)
                                 {
                                     // Two opening loops that can form a wall together also reject
                                     // this combination.
-                                    foreach (CurveLoop item9 in list7)
+                                    foreach (CurveLoop otherOpeningLoop in openingLoops)
                                     {
-                                        if (CanCreateWall(item9.ToList(), item8.ToList()))
+                                        if (CanCreateWall(otherOpeningLoop.ToList(), openingLoop.ToList()))
                                         {
-                                            flag = true;
+                                            rejected = true;
                                             break;
                                         }
                                     }
                                 }
-                                if (flag)
+                                if (rejected)
                                 {
                                     break;
                                 }
-                                list7.Add(item8);
+                                openingLoops.Add(openingLoop);
                             }
                         }
-                        if (flag)
+                        if (rejected)
                         {
                             continue;
                         }
                         // A combination is only built when the number of outer groups equals the
                         // number of 1 digits.
-                        if (list6.Count != num2)
+                        if (outerGroups.Count != openingCount)
                         {
                             continue;
                         }
-                        List<CurveLoop> list8 = new List<CurveLoop>();
-                        foreach (CurveLoop item10 in list7)
+                        List<CurveLoop> holeLoops = new List<CurveLoop>();
+                        foreach (CurveLoop loop in openingLoops)
                         {
-                            list8.Add(item10);
+                            holeLoops.Add(loop);
                         }
 
-                        List<Curve> _profile2 = new List<Curve>();
-                        foreach (List<Curve> item11 in list6)
+                        List<Curve> outerCurves = new List<Curve>();
+                        foreach (List<Curve> groupCurves in outerGroups)
                         {
-                            _profile2.AddRange(item11);
+                            outerCurves.AddRange(groupCurves);
                         }
 
                         // The first combination that yields a valid wall is returned; otherwise
                         // the search continues.
-                        Wall wall=Create(document, CurveLoop.Create(_profile2), list8, wallTypeId, levelId, structural,normal);
+                        Wall wall=Create(document, CurveLoop.Create(outerCurves), holeLoops, wallTypeId, levelId, structural,normal);
                         if (IsValidWall(wall))
                         {
                             return wall;
@@ -361,31 +361,31 @@ namespace SybeZa.RevitTool
             string errorMsg = "";
             if (holeProfiles.Count != 0)
             {
-                List<List<Curve>> list = new List<List<Curve>>();
-                int num = 0;
-                list.Add(wallProfile.ToList());
-                num += wallProfile.Count();
+                List<List<Curve>> groups = new List<List<Curve>>();
+                int curveCount = 0;
+                groups.Add(wallProfile.ToList());
+                curveCount += wallProfile.Count();
                 foreach (CurveLoop holeProfile in holeProfiles)
                 {
-                    List<Curve> item2 = holeProfile.ToList();
-                    num += item2.Count;
-                    foreach (List<Curve> item3 in list)
+                    List<Curve> holeCurves = holeProfile.ToList();
+                    curveCount += holeCurves.Count;
+                    foreach (List<Curve> group in groups)
                     {
-                        if (item3.Count > item2.Count && num > list.Count * 2)
+                        if (group.Count > holeCurves.Count && curveCount > groups.Count * 2)
                         {
                             try
                             {
                                 // A trial that throws leaves this group unsplit, and the next
                                 // group is tried; a trial wall is deleted again.
-                                document.Delete(Wall.Create(document, item3.Concat(item2).ToList(), wallTypeId, levelId, structural).Id);
+                                document.Delete(Wall.Create(document, group.Concat(holeCurves).ToList(), wallTypeId, levelId, structural).Id);
 
-                                List<Curve> list2 = item2.Except(item3).ToList();
-                                list.Add(list2);
-                                num -= list2.Count;
+                                List<Curve> holeOnlyCurves = holeCurves.Except(group).ToList();
+                                groups.Add(holeOnlyCurves);
+                                curveCount -= holeOnlyCurves.Count;
 
-                                List<Curve> list3 = item3.Except(item2).ToList();
-                                list.Add(list3);
-                                num -= list3.Count;
+                                List<Curve> groupOnlyCurves = group.Except(holeCurves).ToList();
+                                groups.Add(groupOnlyCurves);
+                                curveCount -= groupOnlyCurves.Count;
                                 break;
                             }
                             catch (Exception ex)
@@ -394,114 +394,114 @@ namespace SybeZa.RevitTool
                         }
                     }
                 }
-                if (list.Count == 2)
+                if (groups.Count == 2)
                 {
-                    return Create(document, CurveLoop.Create(list[0]), new List<CurveLoop>(), wallTypeId, levelId, structural, normal);
+                    return Create(document, CurveLoop.Create(groups[0]), new List<CurveLoop>(), wallTypeId, levelId, structural, normal);
                 }
-                if (list.Count > 2)
+                if (groups.Count > 2)
                 {
-                    List<int> list4 = new List<int>();
-                    List<int> list5 = new List<int>();
-                    for (int i = 0; i < list.Count; i++)
+                    List<int> digitCounter = new List<int>();
+                    List<int> digitLimits = new List<int>();
+                    for (int i = 0; i < groups.Count; i++)
                     {
-                        list4.Add(0);
-                        list5.Add(1);
+                        digitCounter.Add(0);
+                        digitLimits.Add(1);
                     }
                     // Any exception while testing a combination abandons that combination.
-                    while (BigNumberAddOne(ref list4, list5))
+                    while (BigNumberAddOne(ref digitCounter, digitLimits))
                     {
-                        int count1 = list4.Where((int p) => p == 1).ToList().Count();
-                        if (count1 <= 1)
+                        int openingCount = digitCounter.Where((int p) => p == 1).ToList().Count();
+                        if (openingCount <= 1)
                         {
                             continue;
                         }
-                        bool flag = false;
-                        List<List<Curve>> list6 = new List<List<Curve>>();
-                        List<CurveLoop> list7 = new List<CurveLoop>();
-                        for (int j = 0; j < list4.Count; j++)
+                        bool rejected = false;
+                        List<List<Curve>> outerGroups = new List<List<Curve>>();
+                        List<CurveLoop> openingLoops = new List<CurveLoop>();
+                        for (int j = 0; j < digitCounter.Count; j++)
                         {
                             try
                             {
-                                if (list4[j] == 0)
+                                if (digitCounter[j] == 0)
                                 {
-                                    List<Curve> item6 = list[j];
-                                    if (list6.Count > 0)
+                                    List<Curve> outerGroup = groups[j];
+                                    if (outerGroups.Count > 0)
                                     {
-                                        foreach (List<Curve> item7 in list6)
+                                        foreach (List<Curve> otherOuterGroup in outerGroups)
                                         {
-                                            Wall testWall = Create(document, CurveLoop.Create(item7), new List<CurveLoop>
+                                            Wall testWall = Create(document, CurveLoop.Create(otherOuterGroup), new List<CurveLoop>
                                         {
-                                            CurveLoop.Create(item6)
+                                            CurveLoop.Create(outerGroup)
                                         }, wallTypeId, levelId, structural);
                                             if (testWall != null && testWall.IsValidObject)
                                             {
                                                 document.Delete(testWall.Id);
-                                                flag = true;
+                                                rejected = true;
                                                 break;
                                             }
                                         }
                                     }
-                                    if (flag)
+                                    if (rejected)
                                     {
                                         break;
                                     }
 
-                                    list6.Add(item6);
+                                    outerGroups.Add(outerGroup);
                                 }
                                 else
                                 {
-                                    CurveLoop item8 = CurveLoop.Create(list[j]);
-                                    if (list7 != null)
+                                    CurveLoop openingLoop = CurveLoop.Create(groups[j]);
+                                    if (openingLoops != null)
                                     {
-                                        foreach (CurveLoop item9 in list7)
+                                        foreach (CurveLoop otherOpeningLoop in openingLoops)
                                         {
-                                            Wall testWall = Create(document, item8, new List<CurveLoop> { item9 }, wallTypeId, levelId, structural);
+                                            Wall testWall = Create(document, openingLoop, new List<CurveLoop> { otherOpeningLoop }, wallTypeId, levelId, structural);
                                             if (testWall != null && testWall.IsValidObject)
                                             {
                                                 document.Delete(testWall.Id);
-                                                flag = true;
+                                                rejected = true;
                                                 break;
                                             }
                                         }
                                     }
-                                    if (flag)
+                                    if (rejected)
                                     {
                                         break;
                                     }
 
-                                    list7.Add(item8);
+                                    openingLoops.Add(openingLoop);
                                 }
                             }
                             catch (Exception ex)
                             {
                                 errorMsg = ex.Message;
-                                flag = true;
+                                rejected = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (rejected)
                         {
                             continue;
                         }
-                        if (list6.Count != count1)
+                        if (outerGroups.Count != openingCount)
                         {
                             continue;
                         }
-                        List<CurveLoop> list8 = new List<CurveLoop>();
-                        foreach (CurveLoop item10 in list7)
+                        List<CurveLoop> holeLoops = new List<CurveLoop>();
+                        foreach (CurveLoop loop in openingLoops)
                         {
-                            list8.Add(item10);
+                            holeLoops.Add(loop);
                         }
 
-                        List<Curve> _profile2 = new List<Curve>();
-                        foreach (List<Curve> item11 in list6)
+                        List<Curve> outerCurves = new List<Curve>();
+                        foreach (List<Curve> groupCurves in outerGroups)
                         {
-                            _profile2.AddRange(item11);
+                            outerCurves.AddRange(groupCurves);
                         }
 
                         // Returns the result of the first combination that passes the checks,
                         // without trying later ones.
-                        return Create(document, CurveLoop.Create(_profile2), list8, wallTypeId, levelId, structural, normal);
+                        return Create(document, CurveLoop.Create(outerCurves), holeLoops, wallTypeId, levelId, structural, normal);
                     }
                 }
             }
@@ -597,18 +597,18 @@ namespace SybeZa.RevitTool
                                 XYZ endPointE = curLoopANew[i].GetEndPoint(1);
                                 pointListTest.Add(endPointE);
                             }
-                            bool flag = true;
+                            bool pointsDistinct = true;
                             // Rejects orientations in which consecutive end points coincide within
                             // 0.001, or in which an inner end point meets the first end point.
                             for (int i = 1; i < pointListTest.Count - 1; i++)
                             {
                                 if (pointListTest[i].DistanceTo(pointListTest[i + 1]) < 0.001)
                                 {
-                                    flag = false;
+                                    pointsDistinct = false;
                                     break;
                                 }
                             }
-                            if (!flag)
+                            if (!pointsDistinct)
                             {
                                 continue;
                             }
@@ -616,11 +616,11 @@ namespace SybeZa.RevitTool
                             {
                                 if (pointListTest[i].DistanceTo(pointListTest[0]) < 0.001)
                                 {
-                                    flag = false;
+                                    pointsDistinct = false;
                                     break;
                                 }
                             }
-                            if (!flag)
+                            if (!pointsDistinct)
                             {
                                 continue;
                             }
