@@ -42,7 +42,7 @@ namespace SybeZa.RevitTool
         public void ShowSelectElement(UIApplication uiapp, List<SelLayerInfo> AllSelect)
         {
             Document doc = uiapp.ActiveUIDocument.Document;
-            GalmeRixaction.Process(doc, HWCultureInfo.TextExtension.T("显示选择图层"), delegate
+            HWTransaction.Process(doc, HWCultureInfo.TextExtension.T("显示选择图层"), delegate
             {
                 foreach (SelLayerInfo item in AllSelect)
                 {
@@ -63,7 +63,7 @@ namespace SybeZa.RevitTool
         public void HideSelectElement(UIApplication uiapp, List<SelLayerInfo> AllSelect)
         {
             Document doc = uiapp.ActiveUIDocument.Document;
-            GalmeRixaction.Process(doc, HWCultureInfo.TextExtension.T("隐藏选择图层"), delegate
+            HWTransaction.Process(doc, HWCultureInfo.TextExtension.T("隐藏选择图层"), delegate
             {
                 foreach (SelLayerInfo item in AllSelect)
                 {

@@ -63,38 +63,38 @@ namespace SybeZa.Tests
         public void D1_Transactions()
         {
             var doc = new Document();
-            var level = (Level)GalmeRixaction.Run(doc, "run", () => Level.Create(doc, 1));
+            var level = (Level)HWTransaction.Run(doc, "run", () => Level.Create(doc, 1));
             Assert.True(level.IsValidObject);
-            Assert.Throws<InvalidOperationException>(() => GalmeRixaction.Run(doc, "throw", () => { Level.Create(doc, 2); throw new InvalidOperationException(); }));
-            GalmeRixaction.Process(doc, "no", () => { Level.Create(doc, 3); return false; });
-            GalmeRixaction.ProcessSilentlyToCalcualteAndRollBackcess(doc, "try", () => Level.Create(doc, 4));
+            Assert.Throws<InvalidOperationException>(() => HWTransaction.Run(doc, "throw", () => { Level.Create(doc, 2); throw new InvalidOperationException(); }));
+            HWTransaction.Process(doc, "no", () => { Level.Create(doc, 3); return false; });
+            HWTransaction.ProcessSilentlyToCalcualteAndRollBackcess(doc, "try", () => Level.Create(doc, 4));
             Assert.Equal(1, Levels(doc));
 
-            GalmeRixaction.ProcessGroup(doc, "group", () =>
+            HWTransaction.ProcessGroup(doc, "group", () =>
             {
-                GalmeRixaction.Process(doc, "a", () => { Level.Create(doc, 5); });
-                GalmeRixaction.ProcessSilently(doc, "b", () => { doc.PostFailure(new FailureMessage(Minor).SetFailingElement(level.Id)); Level.Create(doc, 6); });
+                HWTransaction.Process(doc, "a", () => { Level.Create(doc, 5); });
+                HWTransaction.ProcessSilently(doc, "b", () => { doc.PostFailure(new FailureMessage(Minor).SetFailingElement(level.Id)); Level.Create(doc, 6); });
             });
-            Assert.Throws<Exception>(() => GalmeRixaction.ProcessGroup(doc, "undo", () => { GalmeRixaction.Process(doc, "c", () => { Level.Create(doc, 7); }); throw new Exception(); }));
+            Assert.Throws<Exception>(() => HWTransaction.ProcessGroup(doc, "undo", () => { HWTransaction.Process(doc, "c", () => { Level.Create(doc, 7); }); throw new Exception(); }));
             Assert.Equal(3, Levels(doc));
 
             Tx(doc, () =>
             {
-                Assert.Equal(TransactionStatus.Committed, GalmeRixaction.SubTransaction(doc, () => Level.Create(doc, 8)));
-                Assert.Throws<Exception>(() => GalmeRixaction.ProcessSubTransaction(doc, "sub", () => { Level.Create(doc, 9); throw new Exception(); }));
+                Assert.Equal(TransactionStatus.Committed, HWTransaction.SubTransaction(doc, () => Level.Create(doc, 8)));
+                Assert.Throws<Exception>(() => HWTransaction.ProcessSubTransaction(doc, "sub", () => { Level.Create(doc, 9); throw new Exception(); }));
                 return 0;
             });
             Assert.Equal(new[] { 1.0, 5, 6, 8 }, LevelTool.GetAllLevels(doc).Select(l => l.Elevation));
 
-            Assert.Equal(TransactionStatus.Committed, GalmeRixaction.ProcessStatusSilently(doc, "ok", () => { doc.PostFailure(new FailureMessage(Minor)); return true; }));
-            Assert.Equal(TransactionStatus.RolledBack, GalmeRixaction.ProcessStatusSilently(doc, "no", () => false));
-            Assert.Equal(TransactionStatus.Error, GalmeRixaction.ProcessStatusSilently(doc, "bad", () => { Level.Create(doc, 10); doc.PostFailure(new FailureMessage(Broken)); return true; }));
+            Assert.Equal(TransactionStatus.Committed, HWTransaction.ProcessStatusSilently(doc, "ok", () => { doc.PostFailure(new FailureMessage(Minor)); return true; }));
+            Assert.Equal(TransactionStatus.RolledBack, HWTransaction.ProcessStatusSilently(doc, "no", () => false));
+            Assert.Equal(TransactionStatus.Error, HWTransaction.ProcessStatusSilently(doc, "bad", () => { Level.Create(doc, 10); doc.PostFailure(new FailureMessage(Broken)); return true; }));
             // An error posted before a sub-transaction that rolls back is still there at the commit.
-            Assert.Equal(TransactionStatus.Error, GalmeRixaction.ProcessStatusSilently(doc, "bad", () => { Level.Create(doc, 11); doc.PostFailure(new FailureMessage(Broken)); Assert.Throws<Exception>(() => GalmeRixaction.SubTransaction(doc, () => throw new Exception())); return true; }));
+            Assert.Equal(TransactionStatus.Error, HWTransaction.ProcessStatusSilently(doc, "bad", () => { Level.Create(doc, 11); doc.PostFailure(new FailureMessage(Broken)); Assert.Throws<Exception>(() => HWTransaction.SubTransaction(doc, () => throw new Exception())); return true; }));
             Assert.Equal(4, Levels(doc));
 
             var trans = new Transaction(doc, "own");
-            Assert.True(GalmeRixaction.SetTransactionSilently(ref trans));
+            Assert.True(HWTransaction.SetTransactionSilently(ref trans));
             var hw = trans.GetFailureHandlingOptions().SetFailuresPreprocessor(new HWFailuresPreprocessor());
             trans.SetFailureHandlingOptions(hw);
             trans.Start();
@@ -108,12 +108,12 @@ namespace SybeZa.Tests
             // An error used to make MyFailuresPreprocessor throw from DeleteWarning, and the catch then
             // called RollBack on a transaction Commit had already rolled back, hiding why it failed.
             var doc = new Document();
-            var ex = Assert.Throws<Exception>(() => GalmeRixaction.ProcessSilently(doc, "bad", () => { Level.Create(doc, 1); doc.PostFailure(new FailureMessage(Broken)); }));
+            var ex = Assert.Throws<Exception>(() => HWTransaction.ProcessSilently(doc, "bad", () => { Level.Create(doc, 1); doc.PostFailure(new FailureMessage(Broken)); }));
             Assert.Equal("关闭Transaction异常", ex.Message);
             Assert.Equal(0, Levels(doc));
             // A locked-move warning no longer stops the warnings after it from being deleted.
             int before = MyFailuresPreprocessor._nErrorNums;
-            GalmeRixaction.ProcessSilently(doc, "warn", () =>
+            HWTransaction.ProcessSilently(doc, "warn", () =>
             {
                 doc.PostFailure(new FailureMessage(BuiltInFailures.InaccurateFailures.PositionLockedMove));
                 doc.PostFailure(new FailureMessage(Minor));

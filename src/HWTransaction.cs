@@ -5,7 +5,7 @@ using SybeZa.RevitTool;
 
 namespace SybeZa
 {
-    public class GalmeRixaction
+    public class HWTransaction
     {
         public delegate Object TFun();
         public delegate void VTFun();
