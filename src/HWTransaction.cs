@@ -126,7 +126,7 @@ namespace SybeZa
         /// <param name="curDoc"></param>
         /// <param name="TransName"></param>
         /// <param name="Fun"></param>
-        public static void ProcessSilentlyToCalcualteAndRollBackcess(Document curDoc, string TransName, VTFun Fun)
+        public static void ProcessSilentlyToCalcualteAndRollBack(Document curDoc, string TransName, VTFun Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
 

@@ -67,7 +67,7 @@ namespace SybeZa.Tests
             Assert.True(level.IsValidObject);
             Assert.Throws<InvalidOperationException>(() => HWTransaction.Run(doc, "throw", () => { Level.Create(doc, 2); throw new InvalidOperationException(); }));
             HWTransaction.Process(doc, "no", () => { Level.Create(doc, 3); return false; });
-            HWTransaction.ProcessSilentlyToCalcualteAndRollBackcess(doc, "try", () => Level.Create(doc, 4));
+            HWTransaction.ProcessSilentlyToCalcualteAndRollBack(doc, "try", () => Level.Create(doc, 4));
             Assert.Equal(1, Levels(doc));
 
             HWTransaction.ProcessGroup(doc, "group", () =>
