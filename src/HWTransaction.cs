@@ -59,7 +59,6 @@ namespace SybeZa
         public static void ProcessSubTransaction(Document curDoc, string TransName, VTFun Fun)
         {
             SubTransaction trans = new SubTransaction(curDoc);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -87,7 +86,6 @@ namespace SybeZa
         public static void Process(Document curDoc, string TransName, VTFun Fun, bool bAddProgress = false)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            int nTransactionMode = curDoc.IsMode;
             if (bAddProgress == true)
             {
             }
@@ -162,8 +160,6 @@ namespace SybeZa
         public static void Process(Document curDoc, string TransName, Func<bool> Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            bool bCommited = false;
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -201,7 +197,6 @@ namespace SybeZa
         public static void ProcessGroup(Document curDoc, string TransName, VTFun Fun)
         {
             TransactionGroup trans = new TransactionGroup(curDoc, TransName);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -256,7 +251,6 @@ namespace SybeZa
         public static void ProcessSilently(Document curDoc, string TransName, VTFun Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -292,7 +286,6 @@ namespace SybeZa
         public static void ProcessSilently_ProcessErrorByRoollBack(Document curDoc, string TransName, VTFun Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -328,7 +321,6 @@ namespace SybeZa
         public static void ProcessSilently(Document curDoc, string TransName, Action<Transaction> Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -363,8 +355,6 @@ namespace SybeZa
         public static void ProcessSilently(Document curDoc, string TransName, Func<bool> Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            bool bCommited = false;
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -406,7 +396,6 @@ namespace SybeZa
         public static bool ProcessSilentlyReturnStatus(Document curDoc, string TransName, VTFun Fun)
         {
             Transaction trans = new Transaction(curDoc, TransName);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
@@ -488,7 +477,6 @@ namespace SybeZa
         public static TransactionStatus SubTransaction(Document curDoc, VTFun Fun)
         {
             SubTransaction trans = new SubTransaction(curDoc);
-            int nTransactionMode = curDoc.IsMode;
 
             try
             {
