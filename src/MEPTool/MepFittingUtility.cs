@@ -172,7 +172,6 @@ namespace SybeZa.MEPTool
         {
             double maxRadius = 0;
             Pipe maxPipe = null;
-            bool bFind = false;
             Pipe rc = null;
             linkCon = null;
             try
@@ -198,8 +197,6 @@ namespace SybeZa.MEPTool
                                     linkCon = link;
                                     maxRadius = link.Radius;
                                 }
-
-                                bFind = true;
                             }
                         }
                     }
@@ -310,7 +307,7 @@ namespace SybeZa.MEPTool
                 if (fitting.Category?.Id.IntegerValue != (int)BuiltInCategory.OST_Sprinklers)
                 {
                     // Only the caching side effect of this call is used.
-                    ConnectorParamterInfo info = GetPipeFittingConnectorParamterInfo(curDoc, fitting);
+                    GetPipeFittingConnectorParamterInfo(curDoc, fitting);
                 }
             }
 
@@ -322,7 +319,7 @@ namespace SybeZa.MEPTool
         public static ConnectorParamterInfo FindConnectorParamterInfoFromCache(FamilyInstance fitting)
         {
             string hashKey = fitting.Symbol.Family.Name;
-            bool bCanfind = _familyConnectorParamterInfoCache.TryGetValue(hashKey, out var info);
+            _familyConnectorParamterInfoCache.TryGetValue(hashKey, out var info);
             return info;
         }
 
@@ -458,8 +455,7 @@ namespace SybeZa.MEPTool
             Parameter parameter = ce.get_Parameter(bGetRadius ? BuiltInParameter.CONNECTOR_RADIUS : BuiltInParameter.CONNECTOR_WIDTH);
             if (parameter == null)
                 return null;
-            FamilyParameter familyParameter = familyDoc.FamilyManager.GetAssociatedFamilyParameter(parameter);
-            return familyParameter;
+            return familyDoc.FamilyManager.GetAssociatedFamilyParameter(parameter);
         }
 
         /// <summary>
