@@ -28,7 +28,7 @@ namespace SybeZa.MEPTool
             if ((startSelect is MEPCurve) && (endSelect is MEPCurve))
             {
                 var startCurve = (startSelect as MEPCurve).Location as LocationCurve;
-                var startConnectors = ((Element)startSelect).GetMepConnectors();
+                var startConnectors = startSelect.GetMepConnectors();
                 // A pipe with no connectors cannot lead anywhere, so an empty route is returned.
                 if (startConnectors.Count == 0)
                 {
@@ -184,7 +184,7 @@ namespace SybeZa.MEPTool
                         bLoop = false;
                         break;
                     }
-                    var node = parentNode as MapNode;
+                    var node = parentNode;
                     route.Add(node.element);
                     i++;
                     if (node.element is MEPCurve)
