@@ -38,18 +38,9 @@ namespace SybeZa.MEPTool
 
                 XYZ startPoint1 = startLine.GetEndPoint(0);
 
-                var endCurve = (endSelect as MEPCurve).Location as LocationCurve;
-
-                Autodesk.Revit.DB.Curve endLine = endCurve.Curve;
-
-                XYZ endPoint1 = endLine.GetEndPoint(0);
-
                 // The start node takes the first connector of the start pipe, so GetRoute can scan
                 // fittings at that end.
                 var searchNode = new MapNode() { element = startSelect, fromPoint = startPoint1, parentNode=null,connector=startConnectors[0],isTravel= false };
-                // findNode is not used by the search; the end is matched by element id in
-                // FindChild.
-                var findNode = new MapNode() { element = endSelect, fromPoint = endPoint1 };
                 List<ElementId> allFind = new List<ElementId>();
                 // Depth-first search from the start pipe; null means the end pipe was never
                 // reached. allFind is shared across the whole recursion so each pipe is visited
@@ -79,14 +70,7 @@ namespace SybeZa.MEPTool
 
                 XYZ startPoint1 = startLine.GetEndPoint(0);
 
-                var endCurve = (endSelect as MEPCurve).Location as LocationCurve;
-
-                Autodesk.Revit.DB.Curve endLine = endCurve.Curve;
-
-                XYZ endPoint1 = endLine.GetEndPoint(0);
-
                 var searchNode = new MapNode() { element = startSelect, fromPoint = startPoint1, connector = startSelect.GetMepConnectors().FirstOrDefault() };
-                var findNode = new MapNode() { element = endSelect, fromPoint = endPoint1 };
                 List<ElementId> allFind = new List<ElementId>();
                 var retNode = FindChild(ref searchNode, ref endSelect, ref allFind);
                 // bFindAtEndPt is true only when the search reached the end pipe; otherwise
@@ -245,7 +229,6 @@ namespace SybeZa.MEPTool
 
             // A fitting met at two nodes (a start pipe's end and the next pipe's entry) is listed once.
             connectFits = connectFits.Distinct().ToList();
-            var retList = new List<Element>();
             // After reversing, the start pipe comes first and the end pipe last; any side pipes
             // added while scanning appear beside the node they were found at.
             route.Reverse(0, route.Count);
