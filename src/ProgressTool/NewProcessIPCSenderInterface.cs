@@ -43,8 +43,7 @@ namespace SybeZa.ProgressTool
         {
             try
             {
-                string uri = "ipc://" + this._bindProcessId.ToString() + "/ServerForProgressMessageReceiver";
-                return uri;
+                return "ipc://" + this._bindProcessId.ToString() + "/ServerForProgressMessageReceiver";
             }
             catch (Exception ex)
             {
@@ -87,8 +86,7 @@ namespace SybeZa.ProgressTool
             {
                 // The port comes from NewProcessNetMQInterface.CalcuRandomPort, and any exception from it
                 // propagates.
-                int port = NewProcessNetMQInterface.CalcuRandomPort();
-                return port;
+                return NewProcessNetMQInterface.CalcuRandomPort();
             }
             catch (Exception ex)
             {
