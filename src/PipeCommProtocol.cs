@@ -313,7 +313,6 @@ namespace SybeZa
                 if (_usedPortBuffer.Count >= 15) // 列表太长，删除
                     _usedPortBuffer.Clear();
 
-                int separatPort = 1;
                 uint useablePortCount = 0xFFFF;
                 System.Random rand = new Random();
                 // Loops until the port is in 1024..65534, not handed out recently and not already
@@ -481,10 +480,8 @@ namespace SybeZa
                     strSplitted[0] += (" "+strSplitted[i]);
                 }
 
-                bool bNomeaningValue = false;
                 // 进度条启动
                 ProcessTool.process = ProcessTool.NewProcess(strSplitted[0], false, false, false);
-                if (ProcessTool.process != null) bNomeaningValue = true;
             }
             catch
             {
