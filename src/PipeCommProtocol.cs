@@ -511,8 +511,8 @@ namespace SybeZa
                 ProgressTool.BarStatue value;
                 // When the process is not matched, it retries with the first process that has the
                 // same name.
-                bool sncbm = ProcessTool.TryGetFromParams(_MyBarStatue, ProcessTool.process, out value);
-                if (!sncbm)
+                bool found = ProcessTool.TryGetFromParams(_MyBarStatue, ProcessTool.process, out value);
+                if (!found)
                 {
                     System.Diagnostics.Process[] processes = System.Diagnostics.Process.GetProcesses();
                     foreach (System.Diagnostics.Process sps in processes)
