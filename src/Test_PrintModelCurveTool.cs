@@ -117,9 +117,7 @@ namespace SybeZa
                 GroupModelCurveIds.Add(modelCurveItem.Id);
             }
 
-            Group group = curDoc.Create.NewGroup(GroupModelCurveIds);
-
-            return group;
+            return curDoc.Create.NewGroup(GroupModelCurveIds);
         }
 
         /// <summary>
@@ -256,15 +254,12 @@ namespace SybeZa
 
                     SketchPlane skArrowplane = SketchPlane.Create(curDoc, plane);
 
-                    ModelCurve modelCurveArrowfinger = curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
-                    ModelCurve modelCurveArrowtail = curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
 
                 }
 
-                ModelCurve modelCurve = curDoc.Create.NewModelCurve(line, skplane); //建立面板轮廓线
-
-
-                return modelCurve;
+                return curDoc.Create.NewModelCurve(line, skplane); //建立面板轮廓线
             }
             catch(Exception)
             {
@@ -300,14 +295,12 @@ namespace SybeZa
 
                     SketchPlane skArrowplane = SketchPlane.Create(curDoc, plane);
 
-                    ModelCurve modelCurveArrowfinger = curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
-                    ModelCurve modelCurveArrowtail = curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
 
                 }
 
-                ModelCurve modelCurve = curDoc.Create.NewModelCurve(arc, skplane); //建立面板轮廓线
-
-                return modelCurve;
+                return curDoc.Create.NewModelCurve(arc, skplane); //建立面板轮廓线
             }
             catch (Exception)
             {
