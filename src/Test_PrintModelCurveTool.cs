@@ -326,7 +326,7 @@ namespace SybeZa
             instance.LookupParameter("说明").Set(textContent);
             // Divides by 304.8 to turn millimetres into feet, the internal length unit: 304.8 mm
             // becomes 1 ft.
-            familySym.LookupParameter("大小").Set(textSize / 304.8);
+            familySym.LookupParameter("大小").Set(textSize / Config.ft2mm);
         }
 
         /// <summary>
