@@ -65,8 +65,8 @@ namespace SybeZa
                 {
                     // On this path the first curve's start point is the plane origin, so curves
                     // must lie in that plane.
-                    var vv = curves[0].GetEndPoint(0);
-                    geomPlane = Plane.CreateByNormalAndOrigin(normal, vv);
+                    var startPoint = curves[0].GetEndPoint(0);
+                    geomPlane = Plane.CreateByNormalAndOrigin(normal, startPoint);
 
                     skplane = SketchPlane.Create(curDoc, geomPlane);
 
