@@ -97,13 +97,11 @@ namespace SybeZa.ExtensibleDataUtils
             }
             else if (typeof(IEnumerable<double>).IsAssignableFrom(typeof(T)))
             {
-                var ex = new ApplicationException("double集合, 暂未实现");
-                throw ex;
+                throw new ApplicationException("double集合, 暂未实现");
             }
             else if (typeof(IEnumerable<XYZ>).IsAssignableFrom(typeof(T)))
             {
-                var ex = new ApplicationException("XYZ集合, 暂未实现");
-                throw ex;
+                throw new ApplicationException("XYZ集合, 暂未实现");
             }
             else if (typeof(T) == typeof(double))
             {
@@ -138,8 +136,7 @@ namespace SybeZa.ExtensibleDataUtils
             }
             else
             {
-                var ex = new Exception("未实现其他类型.");
-                throw ex;
+                throw new Exception("未实现其他类型.");
             }
 
             try
@@ -204,13 +201,11 @@ namespace SybeZa.ExtensibleDataUtils
                 }
                 else if (typeof(IEnumerable<double>).IsAssignableFrom(typeof(T)))
                 {
-                    var ex = new ApplicationException("double集合, 暂未实现");
-                    throw ex;
+                    throw new ApplicationException("double集合, 暂未实现");
                 }
                 else if (typeof(IEnumerable<XYZ>).IsAssignableFrom(typeof(T)))
                 {
-                    var ex = new ApplicationException("XYZ集合, 暂未实现");
-                    throw ex;
+                    throw new ApplicationException("XYZ集合, 暂未实现");
                 }
                 else if (typeof(T) == typeof(double))
                 {
@@ -234,8 +229,7 @@ namespace SybeZa.ExtensibleDataUtils
                 }
                 else
                 {
-                    var ex = new Exception("未实现其他类型.");
-                    throw ex;
+                    throw new Exception("未实现其他类型.");
                 }
                 return true;
             }

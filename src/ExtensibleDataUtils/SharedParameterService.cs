@@ -61,13 +61,11 @@ namespace SybeZa.ExtensibleDataUtils
             // opens a transaction.
             if (cate == null)
             {
-                var ex = new ApplicationException("Failed to get Category data.");
-                throw ex;
+                throw new ApplicationException("Failed to get Category data.");
             }
             if (group == null)
             {
-                var ex = new ApplicationException("Failed to get or create Group data.");
-                throw ex;
+                throw new ApplicationException("Failed to get or create Group data.");
             }
             // When the caller already holds an open transaction the bindings run directly;
             // otherwise Run wraps them so all names bind together.
@@ -91,8 +89,7 @@ namespace SybeZa.ExtensibleDataUtils
             // Both the shared parameter file and the group are created on first use, so calling
             // this has side effects on disk and in the definition file even if no binding follows.
             DefinitionFile file = GetOrCreateSharedParamsFile(_document.Application);
-            DefinitionGroup group = GetOrCreateSharedParamsGroup(file, groupName);
-            return group;
+            return GetOrCreateSharedParamsGroup(file, groupName);
         }
 
         /// <summary>
@@ -202,13 +199,11 @@ namespace SybeZa.ExtensibleDataUtils
             {
                 if (bIstanceParam)
                 {
-                    var instanceBinding = _document.Application.Create.NewInstanceBinding(catesParam);
-                    targetBinding = instanceBinding;
+                    targetBinding = _document.Application.Create.NewInstanceBinding(catesParam);
                 }
                 else
                 {
-                    var typeBinding = _document.Application.Create.NewTypeBinding(catesParam);
-                    targetBinding = typeBinding;
+                    targetBinding = _document.Application.Create.NewTypeBinding(catesParam);
                 }
             }
 
