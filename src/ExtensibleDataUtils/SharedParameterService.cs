@@ -99,8 +99,8 @@ namespace SybeZa.ExtensibleDataUtils
         /// <returns></returns>
         private DefinitionFile GetOrCreateSharedParamsFile(Application app)
         {
-            Assembly thisAssemblyToCopyFrom = Assembly.GetExecutingAssembly();
-            var thisAssemblyDirectory = System.IO.Path.GetDirectoryName(thisAssemblyToCopyFrom.Location);
+            Assembly thisAssembly = Assembly.GetExecutingAssembly();
+            var thisAssemblyDirectory = System.IO.Path.GetDirectoryName(thisAssembly.Location);
 
             // The file sits in a fixed subfolder next to this assembly; by default it is named after
             // the parameters' description and made below when missing.
