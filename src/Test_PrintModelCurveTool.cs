@@ -65,8 +65,8 @@ namespace SybeZa
                 {
                     // On this path the first curve's start point is the plane origin, so curves
                     // must lie in that plane.
-                    var vv = curves[0].GetEndPoint(0);
-                    geomPlane = Plane.CreateByNormalAndOrigin(normal, vv);
+                    var startPoint = curves[0].GetEndPoint(0);
+                    geomPlane = Plane.CreateByNormalAndOrigin(normal, startPoint);
 
                     skplane = SketchPlane.Create(curDoc, geomPlane);
 
@@ -117,9 +117,7 @@ namespace SybeZa
                 GroupModelCurveIds.Add(modelCurveItem.Id);
             }
 
-            Group group = curDoc.Create.NewGroup(GroupModelCurveIds);
-
-            return group;
+            return curDoc.Create.NewGroup(GroupModelCurveIds);
         }
 
         /// <summary>
@@ -256,15 +254,12 @@ namespace SybeZa
 
                     SketchPlane skArrowplane = SketchPlane.Create(curDoc, plane);
 
-                    ModelCurve modelCurveArrowfinger = curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
-                    ModelCurve modelCurveArrowtail = curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
 
                 }
 
-                ModelCurve modelCurve = curDoc.Create.NewModelCurve(line, skplane); //建立面板轮廓线
-
-
-                return modelCurve;
+                return curDoc.Create.NewModelCurve(line, skplane); //建立面板轮廓线
             }
             catch(Exception)
             {
@@ -300,14 +295,12 @@ namespace SybeZa
 
                     SketchPlane skArrowplane = SketchPlane.Create(curDoc, plane);
 
-                    ModelCurve modelCurveArrowfinger = curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
-                    ModelCurve modelCurveArrowtail = curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowfinger, skArrowplane);
+                    curDoc.Create.NewModelCurve(lineArrowtail, skArrowplane);
 
                 }
 
-                ModelCurve modelCurve = curDoc.Create.NewModelCurve(arc, skplane); //建立面板轮廓线
-
-                return modelCurve;
+                return curDoc.Create.NewModelCurve(arc, skplane); //建立面板轮廓线
             }
             catch (Exception)
             {
@@ -333,7 +326,7 @@ namespace SybeZa
             instance.LookupParameter("说明").Set(textContent);
             // Divides by 304.8 to turn millimetres into feet, the internal length unit: 304.8 mm
             // becomes 1 ft.
-            familySym.LookupParameter("大小").Set(textSize / 304.8);
+            familySym.LookupParameter("大小").Set(textSize / Config.ft2mm);
         }
 
         /// <summary>

@@ -61,13 +61,11 @@ namespace SybeZa.ExtensibleDataUtils
             // opens a transaction.
             if (cate == null)
             {
-                var ex = new ApplicationException("Failed to get Category data.");
-                throw ex;
+                throw new ApplicationException("Failed to get Category data.");
             }
             if (group == null)
             {
-                var ex = new ApplicationException("Failed to get or create Group data.");
-                throw ex;
+                throw new ApplicationException("Failed to get or create Group data.");
             }
             // When the caller already holds an open transaction the bindings run directly;
             // otherwise Run wraps them so all names bind together.
@@ -91,8 +89,7 @@ namespace SybeZa.ExtensibleDataUtils
             // Both the shared parameter file and the group are created on first use, so calling
             // this has side effects on disk and in the definition file even if no binding follows.
             DefinitionFile file = GetOrCreateSharedParamsFile(_document.Application);
-            DefinitionGroup group = GetOrCreateSharedParamsGroup(file, groupName);
-            return group;
+            return GetOrCreateSharedParamsGroup(file, groupName);
         }
 
         /// <summary>
@@ -102,8 +99,8 @@ namespace SybeZa.ExtensibleDataUtils
         /// <returns></returns>
         private DefinitionFile GetOrCreateSharedParamsFile(Application app)
         {
-            Assembly thisAssemblyToCopyFrom = Assembly.GetExecutingAssembly();
-            var thisAssemblyDirectory = System.IO.Path.GetDirectoryName(thisAssemblyToCopyFrom.Location);
+            Assembly thisAssembly = Assembly.GetExecutingAssembly();
+            var thisAssemblyDirectory = System.IO.Path.GetDirectoryName(thisAssembly.Location);
 
             // The file sits in a fixed subfolder next to this assembly; by default it is named after
             // the parameters' description and made below when missing.
@@ -202,13 +199,11 @@ namespace SybeZa.ExtensibleDataUtils
             {
                 if (bIstanceParam)
                 {
-                    var instanceBinding = _document.Application.Create.NewInstanceBinding(catesParam);
-                    targetBinding = instanceBinding;
+                    targetBinding = _document.Application.Create.NewInstanceBinding(catesParam);
                 }
                 else
                 {
-                    var typeBinding = _document.Application.Create.NewTypeBinding(catesParam);
-                    targetBinding = typeBinding;
+                    targetBinding = _document.Application.Create.NewTypeBinding(catesParam);
                 }
             }
 
