@@ -251,8 +251,7 @@ namespace SybeZa.Units
         public static string T(this double mmValue, string format)
         {
             // Formats with the current culture, so the decimal mark follows the system locale.
-            string result = mmValue.ToString(format);
-            return result;
+            return mmValue.ToString(format);
         }
 
         /// <summary>
@@ -266,7 +265,7 @@ namespace SybeZa.Units
             string doubleString = string.Empty;
             // The parse result is not checked, so a failed parse leaves 0 and writes "0.000".
             // Example: "2.5m" is read as 2500 mm and stored as x="2500.000".
-            bool ok = Convert.string2mm(strValue, out double result);
+            Convert.string2mm(strValue, out double result);
             doubleString = result.ToString("f3", System.Globalization.CultureInfo.InvariantCulture);
 
             //将毫米保存成.
@@ -277,7 +276,7 @@ namespace SybeZa.Units
             docXML.AppendChild(xmldecl);
 
             XmlElement root = docXML.CreateElement("Root");
-            root.SetAttribute("x", doubleString.ToString());
+            root.SetAttribute("x", doubleString);
             // y is always "0". p records the unit type that is current at save time.
             root.SetAttribute("y", "0");
             root.SetAttribute("p", GeometryCommon.Instance.GetCurrentUnitType().ToString());
@@ -294,8 +293,7 @@ namespace SybeZa.Units
         public static string getPDF(this string strValue)
         {
             // Reads the number with no document and formats it with the shared document.
-            double num = strValue.UTD();
-            double result = num;
+            double result = strValue.UTD();
             return result.T(document);
         }
 
@@ -337,8 +335,7 @@ namespace SybeZa.Units
             int mark = unit == ImportUnit.ft_in ? strValue.IndexOf('\'') : -1;
             double feet = mark >= 0 ? strValue.Substring(0, mark).UTD() : 0.0;
             string rest = mark >= 0 ? strValue.Substring(mark + 1).TrimStart(' ', '-') : strValue;
-            double dbuff = (feet + rest.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
-            return dbuff;
+            return (feet + rest.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
         }
 
         /// <summary>
@@ -465,12 +462,8 @@ namespace SybeZa.Units
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool setBaySize(this string strValue, out double result)
         {
-            result = 0.0;
-            bool ok = false;
             //调用方法将String转换成Double数值.
-            ok = UnitParseFeatureHelper.TryStringToInternalValue(document, strValue, out double buf);
-            result = buf;
-            return ok;
+            return UnitParseFeatureHelper.TryStringToInternalValue(document, strValue, out result);
         }
 
         /// <summary>
@@ -522,7 +515,6 @@ namespace SybeZa.Units
             // "默认长度" wins over any number in the text and gives 15000 mm.
             if (strValue.Contains("默认长度"))
             {
-                itemMatched = true;
                 result = 15000.0.mmToRevit();
                 return true;
             }
