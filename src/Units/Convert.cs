@@ -47,7 +47,7 @@ namespace SybeZa.Units
             }
             else if (unit == ImportUnit.mm)
             {
-                return (val / 304.8).RU();
+                return (val / Config.ft2mm).RU();
             }
             else
             {
@@ -64,14 +64,14 @@ namespace SybeZa.Units
         public static double UM2DF(this double val)
         {
             // Converts millimetres to feet: 304.8 gives 1.0.
-            return (val / 304.8).RU();
+            return (val / Config.ft2mm).RU();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double UDF2M(this double val)
         {
             // Converts feet to millimetres, the inverse of UM2DF, with no RU step.
-            return (val * 304.8);
+            return (val * Config.ft2mm);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace SybeZa.Units
             var unit = ImportInstanceUnits.GetImportDisplayUnits(null);
             // Under ft_in, 12 gives 12 / 304.8 / 12 = 1 / 304.8. In metric, 1 gives the same
             // value.
-            double result = (val / 304.8) / (unit == ImportUnit.ft_in ? 12 : 1.0);
+            double result = (val / Config.ft2mm) / (unit == ImportUnit.ft_in ? 12 : 1.0);
             return result.RU();
         }
 
@@ -100,15 +100,15 @@ namespace SybeZa.Units
         {
             // Works out to about val / 12, rounded to the nearest int by Convert.ToInt32. Example:
             // 36 gives 3.
-            double toMM = (val / 304.8) / 12;
+            double toMM = (val / Config.ft2mm) / 12;
             toMM = toMM.RU();
-            return System.Convert.ToInt32(toMM * 304.8);
+            return System.Convert.ToInt32(toMM * Config.ft2mm);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string UInt2S(this int mmValue)
         {
-            double val = (mmValue / 304.8).RU();
+            double val = (mmValue / Config.ft2mm).RU();
             return val.T(document);
         }
 
@@ -150,7 +150,7 @@ namespace SybeZa.Units
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string mm2Revit2S(this double val)
         {
-            double dbuff = val / 304.8;
+            double dbuff = val / Config.ft2mm;
             return (dbuff.RU()).T(document);
         }
 
@@ -171,14 +171,14 @@ namespace SybeZa.Units
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string UT(this double mmValue, Document doc)
         {
-            double val = (mmValue / 304.8).RU();
+            double val = (mmValue / Config.ft2mm).RU();
             return val.T(doc);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string UT(this int mmValue, Document doc)
         {
-            double val = (mmValue / 304.8).RU();
+            double val = (mmValue / Config.ft2mm).RU();
             return val.T(doc);
         }
 
@@ -335,7 +335,7 @@ namespace SybeZa.Units
             int mark = unit == ImportUnit.ft_in ? strValue.IndexOf('\'') : -1;
             double feet = mark >= 0 ? strValue.Substring(0, mark).UTD() : 0.0;
             string rest = mark >= 0 ? strValue.Substring(mark + 1).TrimStart(' ', '-') : strValue;
-            return (feet + rest.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : 304.8)).RU();
+            return (feet + rest.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / (unit == ImportUnit.ft_in ? 12.0 : Config.ft2mm)).RU();
         }
 
         /// <summary>
@@ -351,11 +351,11 @@ namespace SybeZa.Units
             {
                 // Multiplies by 304.8 and shows at most two decimals. Under ft_in an inch mark and
                 // a suffix are appended.
-                return (value * 304.8).T("#0.##") + "\"(显示值)";
+                return (value * Config.ft2mm).T("#0.##") + "\"(显示值)";
             }
             else
             {
-                return (value * 304.8).T("#0.##");
+                return (value * Config.ft2mm).T("#0.##");
             }
         }
 
@@ -370,7 +370,7 @@ namespace SybeZa.Units
             var unit = ImportInstanceUnits.GetImportDisplayUnits(null);
             // Marks are stripped as in setCLF, and the number is then divided by 304.8 in every
             // unit before SqrtJ2.
-            double dbuff = (strValue.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / 304.8).RU();
+            double dbuff = (strValue.Replace("\"", string.Empty).Replace("\'", string.Empty).UTD() / Config.ft2mm).RU();
             if (unit == ImportUnit.ft_in)
             {
                 return dbuff.RU().SqrtJ2();
@@ -410,7 +410,7 @@ namespace SybeZa.Units
             // multiplied by 304.8 even when parsing failed: 10 gives 3048.
             if (display == DisplayUnit.IMPERIAL)
             {
-                result = result * 304.8;
+                result = result * Config.ft2mm;
             }
             return ok;
         }
