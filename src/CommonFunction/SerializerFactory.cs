@@ -29,8 +29,7 @@ namespace SybeZa.CommonFunction
         {
             var srF = new System.IO.StringReader(builder);
             XmlSerializer mySerializer = new XmlSerializer(typeof(T));
-            T returnValue = (T)mySerializer.Deserialize(srF);
-            return returnValue;
+            return (T)mySerializer.Deserialize(srF);
         }
 
         public string Save(T targe)

@@ -67,8 +67,7 @@ namespace SybeZa.CommonFunction
         {
             // The JSON includes strParamVal and bIsValid, since XmlIgnore does not affect
             // Json.NET.
-            var result = JsonConvert.SerializeObject(this);
-            return result;
+            return JsonConvert.SerializeObject(this);
         }
 
 

@@ -33,8 +33,7 @@ namespace SybeZa.CommonFunction.Utils
         {
             // Valid only for built-in categories; a user-created category's ID does not map to a
             // BuiltInCategory member.
-            var builtInCategory = (BuiltInCategory)category.Id.IntegerValue;
-            return builtInCategory;
+            return (BuiltInCategory)category.Id.IntegerValue;
         }
     }
 }

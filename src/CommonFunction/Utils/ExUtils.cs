@@ -27,14 +27,12 @@ namespace SybeZa.CommonFunction.Utils
         /// <returns></returns>
         public static CurveLoop CreateViaTransform(this CurveLoop loop, Transform transform)
         {
-            CurveLoop result = CurveLoop.CreateViaTransform(loop, transform);
-            return result;
+            return CurveLoop.CreateViaTransform(loop, transform);
         }
 
         public static Plane CreatePlane(XYZ normal, XYZ origin)
         {
-            Plane plane = Plane.CreateByNormalAndOrigin(normal, origin);
-            return plane;
+            return Plane.CreateByNormalAndOrigin(normal, origin);
         }
 
 
@@ -44,8 +42,7 @@ namespace SybeZa.CommonFunction.Utils
         {
             // The normal follows the right-hand rule: xVec × yVec, so swapping the arguments flips
             // it. Parallel vectors give a zero normal, which plane creation rejects.
-            Plane plane = CreatePlane(xVec.CrossProduct(yVec), origin);
-            return plane;
+            return CreatePlane(xVec.CrossProduct(yVec), origin);
         }
         /// <summary>
         /// 创建标高
@@ -55,11 +52,9 @@ namespace SybeZa.CommonFunction.Utils
         /// <returns></returns>
         public static Level CreateLevel(this Document document, double elevation)
         {
-            Level level;
             // The API expects feet, so millimetres are converted first; 3000 mm gives about 9.84
             // ft.
-            level = Level.Create(document, elevation.mmToRevit());
-            return level;
+            return Level.Create(document, elevation.mmToRevit());
         }
 
     }

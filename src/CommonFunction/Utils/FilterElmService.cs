@@ -24,8 +24,6 @@ namespace SybeZa.CommonFunction.Utils
         public static IEnumerable<T> FilterElement<T>(this Document document,
             BuiltInCategory category = BuiltInCategory.INVALID, View view = null) where T : Element
         {
-            ElementFilter categoryFilter = ToElementFilter(new List<BuiltInCategory> { category });
-
             FilteredElementCollector elements;
             if (view != null)
             {
