@@ -114,8 +114,7 @@ namespace SybeZa.XMLTool
             try
             {
                 SerializerFactory<T> serializeObject = new SerializerFactory<T>(default(T));
-                T returnOBJ = serializeObject.LoadFromXML(strFilePath);
-                return returnOBJ;
+                return serializeObject.LoadFromXML(strFilePath);
             }
             catch (Exception err)
             {
@@ -132,8 +131,7 @@ namespace SybeZa.XMLTool
             try
             {
                 SerializerFactory<T> serializeObject = new SerializerFactory<T>(obj);
-                string path = serializeObject.SaveToXml(strFilePath);
-                return path;
+                return serializeObject.SaveToXml(strFilePath);
             }
             catch (Exception err)
             {
