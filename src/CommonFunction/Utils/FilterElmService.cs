@@ -35,25 +35,25 @@ namespace SybeZa.CommonFunction.Utils
             }
 
             bool isElmType = typeof(ElementType).IsAssignableFrom(typeof(T));
-            ElementCategoryFilter element = null;
+            ElementCategoryFilter categoryFilter = null;
             if (category != BuiltInCategory.INVALID)
             {
-                element = new ElementCategoryFilter(category);
+                categoryFilter = new ElementCategoryFilter(category);
             }
 
-            if (isElmType && element != null)
+            if (isElmType && categoryFilter != null)
             {
                 // ToElements runs the collector here, so the result is a fixed snapshot and not a
                 // lazy query.
-                return elements.WhereElementIsElementType().WherePasses(element).ToElements().OfType<T>();
+                return elements.WhereElementIsElementType().WherePasses(categoryFilter).ToElements().OfType<T>();
             }
 
-            else if (!isElmType && element != null)
+            else if (!isElmType && categoryFilter != null)
             {
-                return elements.WhereElementIsNotElementType().WherePasses(element).ToElements().OfType<T>();
+                return elements.WhereElementIsNotElementType().WherePasses(categoryFilter).ToElements().OfType<T>();
             }
 
-            else if (isElmType && element == null)
+            else if (isElmType && categoryFilter == null)
             {
                 return elements.WhereElementIsElementType().ToElements().OfType<T>();
             }
@@ -211,8 +211,8 @@ namespace SybeZa.CommonFunction.Utils
                         }
                         else
                         {
-                            ElementCategoryFilter urlFilter2 = new ElementCategoryFilter(categoryList[i]);
-                            elementFilter = new LogicalOrFilter(elementFilter, urlFilter2);
+                            ElementCategoryFilter categoryFilter = new ElementCategoryFilter(categoryList[i]);
+                            elementFilter = new LogicalOrFilter(elementFilter, categoryFilter);
                         }
                     }
                 }
