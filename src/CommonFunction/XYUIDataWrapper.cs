@@ -134,9 +134,9 @@ namespace SybeZa.CommonFunction
             XYTextBox xytextBox = new XYTextBox() { ID = id, Name = name };
             // bool.Parse throws when the Enable attribute is missing or empty, so every text box
             // element must carry Enable and RecomputeDirty.
-            xytextBox.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xytextBox.Enable)));
+            xytextBox.Enable = bool.Parse(control.GetAttribute(nameof(xytextBox.Enable)));
             xytextBox.Content = xytextBox.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xytextBox.Content));
+                    control.GetAttribute(nameof(xytextBox.Content));
             bool recomputeDirty = bool.Parse(control.GetAttribute(nameof(xytextBox.RecomputeDirty)));
             xytextBox.RecomputeDirty = recomputeDirty;
             XmlNodeList actionlist = control.ChildNodes;
@@ -158,9 +158,9 @@ namespace SybeZa.CommonFunction
         private XYCheckBox ReadCheckBox(XmlElement control, string id, string name)
         {
             XYCheckBox xYCheckBox = new XYCheckBox() { ID = id, Name = name };
-            xYCheckBox.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xYCheckBox.Enable)));
+            xYCheckBox.Enable = bool.Parse(control.GetAttribute(nameof(xYCheckBox.Enable)));
             xYCheckBox.Content = xYCheckBox.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xYCheckBox.Content));
+                    control.GetAttribute(nameof(xYCheckBox.Content));
             XmlNode xml_item = control.FirstChild;
             XYListItem item = new XYListItem();
             if (xml_item?.Name == "Items")
@@ -182,12 +182,12 @@ namespace SybeZa.CommonFunction
             // The image is given the picture folder; items are added through the image's own Add
             // so width and height come from each child element.
             XYImage xyimage = new XYImage(_picDirection) { ID = id, Name = name };
-            xyimage.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xyimage.Enable)));
+            xyimage.Enable = bool.Parse(control.GetAttribute(nameof(xyimage.Enable)));
             xyimage.Content = xyimage.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xyimage.Content));
+                    control.GetAttribute(nameof(xyimage.Content));
             // DefaultContent is set to Content first and then overwritten by the DefaultContent
             // attribute, which becomes empty when the attribute is absent.
-            xyimage.DefaultContent = ((XmlElement)control).GetAttribute("DefaultContent");
+            xyimage.DefaultContent = control.GetAttribute("DefaultContent");
             XmlNodeList xml_list = control.ChildNodes;
             foreach (XmlElement xml_item in xml_list)
             {
@@ -213,9 +213,9 @@ namespace SybeZa.CommonFunction
         private XYRadioButtonGroup ReadRadioButtonGroup(XmlElement control, string id, string name)
         {
             XYRadioButtonGroup xYRadioButtonGroup = new XYRadioButtonGroup() { ID = id, Name = name };
-            xYRadioButtonGroup.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xYRadioButtonGroup.Enable)));
+            xYRadioButtonGroup.Enable = bool.Parse(control.GetAttribute(nameof(xYRadioButtonGroup.Enable)));
             xYRadioButtonGroup.Content = xYRadioButtonGroup.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xYRadioButtonGroup.Content));
+                    control.GetAttribute(nameof(xYRadioButtonGroup.Content));
             XmlNodeList xml_radioButtons = control.ChildNodes;
             foreach (XmlElement xml_radioButton in xml_radioButtons)
             {
@@ -263,8 +263,8 @@ namespace SybeZa.CommonFunction
 
             ActionType actionType;
             bool reCompute;
-            string sActionType = (xml_item as XmlElement).GetAttribute(nameof(ActionData.actionType));
-            string sreCompute = (xml_item as XmlElement).GetAttribute(nameof(ActionData.reCompute));
+            string sActionType = xml_item.GetAttribute(nameof(ActionData.actionType));
+            string sreCompute = xml_item.GetAttribute(nameof(ActionData.reCompute));
             // Matching is exact and case sensitive; any unknown or missing action name becomes
             // none, which TrigerAction ignores.
             switch (true)
@@ -306,7 +306,7 @@ namespace SybeZa.CommonFunction
             // The target is resolved against controls already loaded, so a trigger must name a
             // control that appears earlier in the file or is reachable through an earlier EN
             // trigger; otherwise data is null.
-            var data = this.GetXYControlByID((xml_item as XmlElement).GetAttribute(nameof(ActionData.data)));
+            var data = this.GetXYControlByID(xml_item.GetAttribute(nameof(ActionData.data)));
             ActionData triger = new ActionData()
             {
                 actionType = actionType,
@@ -327,9 +327,9 @@ namespace SybeZa.CommonFunction
         private XYListBox ReadListBox(XmlElement control, string id, string name)
         {
             XYListBox xyListBox = new XYListBox() { ID = id, Name = name };
-            xyListBox.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xyListBox.Enable)));
+            xyListBox.Enable = bool.Parse(control.GetAttribute(nameof(xyListBox.Enable)));
             // Unlike the other readers, DefaultContent is not set from Content here.
-            xyListBox.Content = ((XmlElement)control).GetAttribute(nameof(xyListBox.Content));
+            xyListBox.Content = control.GetAttribute(nameof(xyListBox.Content));
             XmlNodeList xml_childrens = control.ChildNodes;
             foreach (XmlElement xml_children in xml_childrens)
             {
@@ -436,7 +436,7 @@ namespace SybeZa.CommonFunction
                 return;
             // foreach over XmlElement throws InvalidCastException on comments or whitespace nodes,
             // so group and control levels must contain elements only.
-            foreach (XmlElement xml_group in ((XmlNode)root).ChildNodes)
+            foreach (XmlElement xml_group in root.ChildNodes)
             {
                 string groupName = xml_group.GetAttribute(nameof(XYGroupBox.Name));
                 string groupID = xml_group.GetAttribute(nameof(XYGroupBox.ID));
@@ -509,7 +509,7 @@ namespace SybeZa.CommonFunction
             if (xYListBox.SelectedLID != "")
             {
                 XYListItem xYListItem =
-                    (XYListItem)xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
+                    xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
                 if (xYListItem != null)
                 {
                     foreach (ActionData triger in xYListItem.ActionData)
@@ -521,7 +521,7 @@ namespace SybeZa.CommonFunction
             XYListItem tmpItem;
             // Matches the item by display name, not ID; with no match the old selection stays in
             // place.
-            tmpItem = (XYListItem)xYListBox.Items.ListItems.Find(a => a.Name.Equals(content));
+            tmpItem = xYListBox.Items.ListItems.Find(a => a.Name.Equals(content));
             if (tmpItem != null)
             {
                 xYListBox.SelectedLID = tmpItem.ID;
@@ -668,10 +668,10 @@ namespace SybeZa.CommonFunction
 
                 // Priority: the requested ID, then the first IsDefault item, then the first item.
                 // An empty list throws at index 0.
-                if (((XYListItems)xyControl.Items).ListItems.FindAll(a => ((XYListItem)a).IsDefault).Count > 0)
-                    comboBox.SelectedItem = ((XYListItems)xyControl.Items).ListItems.Find(a => ((XYListItem)a).IsDefault);
+                if (xyControl.Items.ListItems.FindAll(a => a.IsDefault).Count > 0)
+                    comboBox.SelectedItem = xyControl.Items.ListItems.Find(a => a.IsDefault);
                 else
-                    comboBox.SelectedItem = ((XYListItems)xyControl.Items).ListItems[0];
+                    comboBox.SelectedItem = xyControl.Items.ListItems[0];
             }
             return;
         }
@@ -764,7 +764,7 @@ namespace SybeZa.CommonFunction
             if (xYListBox.SelectedLID != "")
             {
                 XYListItem xYListItem =
-                    (XYListItem)xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
+                    xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
                 if (xYListItem != null)
                 {
                     foreach (ActionData triger in xYListItem.ActionData)
@@ -776,7 +776,7 @@ namespace SybeZa.CommonFunction
             XYListItem tmpItem;
             // Selects the item whose name equals the list's own Name attribute, the initial
             // selection written in the XML.
-            tmpItem = (XYListItem)xYListBox.Items.ListItems.Find(a => a.Name.Equals(xYListBox.Items.Name));
+            tmpItem = xYListBox.Items.ListItems.Find(a => a.Name.Equals(xYListBox.Items.Name));
             if (tmpItem != null)
             {
                 xYListBox.SelectedLID = tmpItem.ID;
@@ -950,7 +950,7 @@ namespace SybeZa.CommonFunction
                 // saved file.
                 if (xYListItem.GetType().Equals(typeof(XYListItem)))
                 {
-                    WriteListItem((XYListItem)xYListItem, xml_listitems, doc);
+                    WriteListItem(xYListItem, xml_listitems, doc);
                 }
             }
             xml_listbox.AppendChild(xml_listitems);
@@ -1024,9 +1024,9 @@ namespace SybeZa.CommonFunction
                 XmlElement xmlElement = doc.CreateElement(nameof(XYImage) + "Items");
                 xmlElement.SetAttribute(nameof(items.ID), items.ID);
                 xmlElement.SetAttribute(nameof(items.Name), items.Name);
-                xmlElement.SetAttribute(nameof(items.Width), ((XYListItem)items).Width.ToString());
-                xmlElement.SetAttribute(nameof(items.Height), ((XYListItem)items).Height.ToString());
-                xmlElement.SetAttribute("IsDefault", ((XYListItem)items).IsDefault.ToString());
+                xmlElement.SetAttribute(nameof(items.Width), items.Width.ToString());
+                xmlElement.SetAttribute(nameof(items.Height), items.Height.ToString());
+                xmlElement.SetAttribute("IsDefault", items.IsDefault.ToString());
                 foreach (ActionData aciontData in items.ActionData)
                 {
                     WriteTriger(aciontData, xmlElement, doc);
