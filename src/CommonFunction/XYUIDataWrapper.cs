@@ -545,20 +545,16 @@ namespace SybeZa.CommonFunction
             switch (true)
             {
                 case true when xyControl is XYCheckBox && data is bool:
-                    bool content = (bool)data;
-                    UpdateCheckBox((XYCheckBox)xyControl, content);
+                    UpdateCheckBox((XYCheckBox)xyControl, (bool)data);
                     break;
                 case true when xyControl is XYTextBox && data is string:
-                    string content2 = (string)data;
-                    UpdateTextBox((XYTextBox)xyControl, content2);
+                    UpdateTextBox((XYTextBox)xyControl, (string)data);
                     break;
                 case true when xyControl is XYRadioButton && data is bool:
-                    bool content3 = (bool)data;
-                    UpdateRadioButton((XYRadioButton)xyControl, content3);
+                    UpdateRadioButton((XYRadioButton)xyControl, (bool)data);
                     break;
                 case true when xyControl is XYListBox && data is string:
-                    string content4 = (string)data;
-                    UpdateListBox((XYListBox)xyControl, content4);
+                    UpdateListBox((XYListBox)xyControl, (string)data);
                     break;
                 default:
                     break;
@@ -690,9 +686,7 @@ namespace SybeZa.CommonFunction
         /// <param name="triger"></param>
         private void TrigerAction(ActionData triger)
         {
-            // reCompute is read but has no effect on the action performed.
-            string sreCompute = nameof(ActionData.reCompute);
-            bool reCompute = triger.reCompute;
+            // reCompute has no effect on the action performed.
             XYControl xyControl = (XYControl)triger.data;
             // Expand and EN both enable, CLose and DN both disable; Show and UnShow do nothing. A
             // null target (not found when the trigger was read) is skipped.
