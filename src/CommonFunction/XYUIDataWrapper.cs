@@ -885,14 +885,14 @@ namespace SybeZa.CommonFunction
 
         private void WriteRadioButtonGroup(XYRadioButtonGroup xYRadioButtonGroup, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_radioButton = doc.CreateElement(nameof(XYRadioButtonGroup));
-            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.ID), xYRadioButtonGroup.ID);
-            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.Name), xYRadioButtonGroup.Name);
-            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.Enable), xYRadioButtonGroup.Enable.ToString());
-            xml_group.AppendChild(xml_radioButton);
+            XmlElement xml_radioButtonGroup = doc.CreateElement(nameof(XYRadioButtonGroup));
+            xml_radioButtonGroup.SetAttribute(nameof(xYRadioButtonGroup.ID), xYRadioButtonGroup.ID);
+            xml_radioButtonGroup.SetAttribute(nameof(xYRadioButtonGroup.Name), xYRadioButtonGroup.Name);
+            xml_radioButtonGroup.SetAttribute(nameof(xYRadioButtonGroup.Enable), xYRadioButtonGroup.Enable.ToString());
+            xml_group.AppendChild(xml_radioButtonGroup);
             foreach (XYControl xyControl in xYRadioButtonGroup.Controls)
             {
-                WriteRadioButton((XYRadioButton)xyControl, xml_radioButton, doc);
+                WriteRadioButton((XYRadioButton)xyControl, xml_radioButtonGroup, doc);
             }
         }
         private void WriteListBox(XYListBox xYListBox, XmlElement xml_group, XmlDocument doc)
@@ -1006,43 +1006,43 @@ namespace SybeZa.CommonFunction
         }
         private void WriteImage(XYImage xYImage, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_listbox = doc.CreateElement(nameof(XYImage));
-            xml_listbox.SetAttribute(nameof(xYImage.ID), xYImage.ID);
-            xml_listbox.SetAttribute(nameof(xYImage.Name), xYImage.Name);
-            xml_listbox.SetAttribute(nameof(xYImage.Enable), xYImage.Enable.ToString());
-            xml_listbox.SetAttribute(nameof(xYImage.Content), xYImage.Content);
-            xml_listbox.SetAttribute(nameof(xYImage.DefaultContent), xYImage.DefaultContent.ToString());
-            foreach (XYListItem items in xYImage.Items)
+            XmlElement xml_image = doc.CreateElement(nameof(XYImage));
+            xml_image.SetAttribute(nameof(xYImage.ID), xYImage.ID);
+            xml_image.SetAttribute(nameof(xYImage.Name), xYImage.Name);
+            xml_image.SetAttribute(nameof(xYImage.Enable), xYImage.Enable.ToString());
+            xml_image.SetAttribute(nameof(xYImage.Content), xYImage.Content);
+            xml_image.SetAttribute(nameof(xYImage.DefaultContent), xYImage.DefaultContent.ToString());
+            foreach (XYListItem item in xYImage.Items)
             {
                 // Each item carries the Name, ID, Width, Height and IsDefault that ReadImage reads.
                 XmlElement xmlElement = doc.CreateElement(nameof(XYImage) + "Items");
-                xmlElement.SetAttribute(nameof(items.ID), items.ID);
-                xmlElement.SetAttribute(nameof(items.Name), items.Name);
-                xmlElement.SetAttribute(nameof(items.Width), items.Width.ToString());
-                xmlElement.SetAttribute(nameof(items.Height), items.Height.ToString());
-                xmlElement.SetAttribute("IsDefault", items.IsDefault.ToString());
-                foreach (ActionData aciontData in items.ActionData)
+                xmlElement.SetAttribute(nameof(item.ID), item.ID);
+                xmlElement.SetAttribute(nameof(item.Name), item.Name);
+                xmlElement.SetAttribute(nameof(item.Width), item.Width.ToString());
+                xmlElement.SetAttribute(nameof(item.Height), item.Height.ToString());
+                xmlElement.SetAttribute("IsDefault", item.IsDefault.ToString());
+                foreach (ActionData aciontData in item.ActionData)
                 {
                     WriteTriger(aciontData, xmlElement, doc);
                 }
-                xml_listbox.AppendChild(xmlElement);
+                xml_image.AppendChild(xmlElement);
             }
-            xml_group.AppendChild(xml_listbox);
+            xml_group.AppendChild(xml_image);
         }
         private void WriteTextBox(XYTextBox xYTextBox, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_listbox = doc.CreateElement(nameof(XYTextBox));
-            xml_listbox.SetAttribute(nameof(xYTextBox.ID), xYTextBox.ID);
-            xml_listbox.SetAttribute(nameof(xYTextBox.Name), xYTextBox.Name);
-            xml_listbox.SetAttribute(nameof(xYTextBox.Enable), xYTextBox.Enable.ToString());
-            xml_listbox.SetAttribute(nameof(xYTextBox.Content), xYTextBox.Content.ToString());
-            xml_listbox.SetAttribute(nameof(xYTextBox.RecomputeDirty), xYTextBox.RecomputeDirty.ToString());
+            XmlElement xml_textBox = doc.CreateElement(nameof(XYTextBox));
+            xml_textBox.SetAttribute(nameof(xYTextBox.ID), xYTextBox.ID);
+            xml_textBox.SetAttribute(nameof(xYTextBox.Name), xYTextBox.Name);
+            xml_textBox.SetAttribute(nameof(xYTextBox.Enable), xYTextBox.Enable.ToString());
+            xml_textBox.SetAttribute(nameof(xYTextBox.Content), xYTextBox.Content.ToString());
+            xml_textBox.SetAttribute(nameof(xYTextBox.RecomputeDirty), xYTextBox.RecomputeDirty.ToString());
             foreach (XYListItem item in xYTextBox.Items)
             foreach (ActionData aciontData in item.ActionData)
             {
-                WriteTriger(aciontData, xml_listbox, doc);
+                WriteTriger(aciontData, xml_textBox, doc);
             }
-            xml_group.AppendChild(xml_listbox);
+            xml_group.AppendChild(xml_textBox);
         }
         /// <summary>
         /// 将当前所有的uicontrol写入到xmlUI文件
