@@ -208,13 +208,13 @@ namespace SybeZa.Win32DllImport
             //键盘按下与弹起对应的键码
             uint code, scanCode, key;
             // The virtual-key code of a letter is its upper case, of a digit the digit itself.
-            // Map type 0 turns it into a scan code.
+            // Map type VKEY_TO_SCANCODE turns it into a scan code.
             letter = char.ToUpperInvariant(letter);
-            code = (uint)MapVirtualKey((uint)letter, 0);
+            code = MapVirtualKey((uint)letter, (uint)MVK_MAP_TYPE.VKEY_TO_SCANCODE);
             // Bits 16–23 of lParam carry the scan code, and bit 0 gives a repeat count of one;
             // wParam carries the virtual-key code.
             scanCode = code << 16;
-            key = scanCode | ((uint)0x00000001);
+            key = scanCode | (uint)WH_KEYBOARD_LPARAM.KEYDOWN;
             //点击模拟
             PostMessage(handle, WM_KEYDOWN, (uint)letter, key);
             // 0xC0000000 sets bit 30 (key was down) and bit 31 (being released), as WM_KEYUP
@@ -255,9 +255,9 @@ namespace SybeZa.Win32DllImport
             IWin32Window thisWnd = SybeZa.Command.GeometryCommon.Geometry.MainWindow;
             if (thisWnd != null)
             {
-                // 0x100 is WM_KEYDOWN, 27 is VK_ESCAPE, and lParam 1 is a repeat count of one.
+                // 27 is VK_ESCAPE, and lParam KEYDOWN (1) is a repeat count of one.
                 // Only the key-down is posted, and nothing is sent when MainWindow is null.
-                PostMessage(thisWnd.Handle, (uint)0x100, 27, 1);
+                PostMessage(thisWnd.Handle, (uint)KEYBOARD_MSG.WM_KEYDOWN, 27, (uint)WH_KEYBOARD_LPARAM.KEYDOWN);
             }
         }
         #endregion
