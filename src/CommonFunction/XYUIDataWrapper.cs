@@ -134,9 +134,9 @@ namespace SybeZa.CommonFunction
             XYTextBox xytextBox = new XYTextBox() { ID = id, Name = name };
             // bool.Parse throws when the Enable attribute is missing or empty, so every text box
             // element must carry Enable and RecomputeDirty.
-            xytextBox.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xytextBox.Enable)));
+            xytextBox.Enable = bool.Parse(control.GetAttribute(nameof(xytextBox.Enable)));
             xytextBox.Content = xytextBox.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xytextBox.Content));
+                    control.GetAttribute(nameof(xytextBox.Content));
             bool recomputeDirty = bool.Parse(control.GetAttribute(nameof(xytextBox.RecomputeDirty)));
             xytextBox.RecomputeDirty = recomputeDirty;
             XmlNodeList actionlist = control.ChildNodes;
@@ -158,9 +158,9 @@ namespace SybeZa.CommonFunction
         private XYCheckBox ReadCheckBox(XmlElement control, string id, string name)
         {
             XYCheckBox xYCheckBox = new XYCheckBox() { ID = id, Name = name };
-            xYCheckBox.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xYCheckBox.Enable)));
+            xYCheckBox.Enable = bool.Parse(control.GetAttribute(nameof(xYCheckBox.Enable)));
             xYCheckBox.Content = xYCheckBox.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xYCheckBox.Content));
+                    control.GetAttribute(nameof(xYCheckBox.Content));
             XmlNode xml_item = control.FirstChild;
             XYListItem item = new XYListItem();
             if (xml_item?.Name == "Items")
@@ -182,12 +182,12 @@ namespace SybeZa.CommonFunction
             // The image is given the picture folder; items are added through the image's own Add
             // so width and height come from each child element.
             XYImage xyimage = new XYImage(_picDirection) { ID = id, Name = name };
-            xyimage.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xyimage.Enable)));
+            xyimage.Enable = bool.Parse(control.GetAttribute(nameof(xyimage.Enable)));
             xyimage.Content = xyimage.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xyimage.Content));
+                    control.GetAttribute(nameof(xyimage.Content));
             // DefaultContent is set to Content first and then overwritten by the DefaultContent
             // attribute, which becomes empty when the attribute is absent.
-            xyimage.DefaultContent = ((XmlElement)control).GetAttribute("DefaultContent");
+            xyimage.DefaultContent = control.GetAttribute("DefaultContent");
             XmlNodeList xml_list = control.ChildNodes;
             foreach (XmlElement xml_item in xml_list)
             {
@@ -213,9 +213,9 @@ namespace SybeZa.CommonFunction
         private XYRadioButtonGroup ReadRadioButtonGroup(XmlElement control, string id, string name)
         {
             XYRadioButtonGroup xYRadioButtonGroup = new XYRadioButtonGroup() { ID = id, Name = name };
-            xYRadioButtonGroup.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xYRadioButtonGroup.Enable)));
+            xYRadioButtonGroup.Enable = bool.Parse(control.GetAttribute(nameof(xYRadioButtonGroup.Enable)));
             xYRadioButtonGroup.Content = xYRadioButtonGroup.DefaultContent =
-                    ((XmlElement)control).GetAttribute(nameof(xYRadioButtonGroup.Content));
+                    control.GetAttribute(nameof(xYRadioButtonGroup.Content));
             XmlNodeList xml_radioButtons = control.ChildNodes;
             foreach (XmlElement xml_radioButton in xml_radioButtons)
             {
@@ -263,8 +263,8 @@ namespace SybeZa.CommonFunction
 
             ActionType actionType;
             bool reCompute;
-            string sActionType = (xml_item as XmlElement).GetAttribute(nameof(ActionData.actionType));
-            string sreCompute = (xml_item as XmlElement).GetAttribute(nameof(ActionData.reCompute));
+            string sActionType = xml_item.GetAttribute(nameof(ActionData.actionType));
+            string sreCompute = xml_item.GetAttribute(nameof(ActionData.reCompute));
             // Matching is exact and case sensitive; any unknown or missing action name becomes
             // none, which TrigerAction ignores.
             switch (true)
@@ -306,7 +306,7 @@ namespace SybeZa.CommonFunction
             // The target is resolved against controls already loaded, so a trigger must name a
             // control that appears earlier in the file or is reachable through an earlier EN
             // trigger; otherwise data is null.
-            var data = this.GetXYControlByID((xml_item as XmlElement).GetAttribute(nameof(ActionData.data)));
+            var data = this.GetXYControlByID(xml_item.GetAttribute(nameof(ActionData.data)));
             ActionData triger = new ActionData()
             {
                 actionType = actionType,
@@ -327,9 +327,9 @@ namespace SybeZa.CommonFunction
         private XYListBox ReadListBox(XmlElement control, string id, string name)
         {
             XYListBox xyListBox = new XYListBox() { ID = id, Name = name };
-            xyListBox.Enable = bool.Parse(((XmlElement)control).GetAttribute(nameof(xyListBox.Enable)));
+            xyListBox.Enable = bool.Parse(control.GetAttribute(nameof(xyListBox.Enable)));
             // Unlike the other readers, DefaultContent is not set from Content here.
-            xyListBox.Content = ((XmlElement)control).GetAttribute(nameof(xyListBox.Content));
+            xyListBox.Content = control.GetAttribute(nameof(xyListBox.Content));
             XmlNodeList xml_childrens = control.ChildNodes;
             foreach (XmlElement xml_children in xml_childrens)
             {
@@ -436,7 +436,7 @@ namespace SybeZa.CommonFunction
                 return;
             // foreach over XmlElement throws InvalidCastException on comments or whitespace nodes,
             // so group and control levels must contain elements only.
-            foreach (XmlElement xml_group in ((XmlNode)root).ChildNodes)
+            foreach (XmlElement xml_group in root.ChildNodes)
             {
                 string groupName = xml_group.GetAttribute(nameof(XYGroupBox.Name));
                 string groupID = xml_group.GetAttribute(nameof(XYGroupBox.ID));
@@ -509,7 +509,7 @@ namespace SybeZa.CommonFunction
             if (xYListBox.SelectedLID != "")
             {
                 XYListItem xYListItem =
-                    (XYListItem)xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
+                    xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
                 if (xYListItem != null)
                 {
                     foreach (ActionData triger in xYListItem.ActionData)
@@ -521,7 +521,7 @@ namespace SybeZa.CommonFunction
             XYListItem tmpItem;
             // Matches the item by display name, not ID; with no match the old selection stays in
             // place.
-            tmpItem = (XYListItem)xYListBox.Items.ListItems.Find(a => a.Name.Equals(content));
+            tmpItem = xYListBox.Items.ListItems.Find(a => a.Name.Equals(content));
             if (tmpItem != null)
             {
                 xYListBox.SelectedLID = tmpItem.ID;
@@ -545,20 +545,16 @@ namespace SybeZa.CommonFunction
             switch (true)
             {
                 case true when xyControl is XYCheckBox && data is bool:
-                    bool content = (bool)data;
-                    UpdateCheckBox((XYCheckBox)xyControl, content);
+                    UpdateCheckBox((XYCheckBox)xyControl, (bool)data);
                     break;
                 case true when xyControl is XYTextBox && data is string:
-                    string content2 = (string)data;
-                    UpdateTextBox((XYTextBox)xyControl, content2);
+                    UpdateTextBox((XYTextBox)xyControl, (string)data);
                     break;
                 case true when xyControl is XYRadioButton && data is bool:
-                    bool content3 = (bool)data;
-                    UpdateRadioButton((XYRadioButton)xyControl, content3);
+                    UpdateRadioButton((XYRadioButton)xyControl, (bool)data);
                     break;
                 case true when xyControl is XYListBox && data is string:
-                    string content4 = (string)data;
-                    UpdateListBox((XYListBox)xyControl, content4);
+                    UpdateListBox((XYListBox)xyControl, (string)data);
                     break;
                 default:
                     break;
@@ -668,10 +664,10 @@ namespace SybeZa.CommonFunction
 
                 // Priority: the requested ID, then the first IsDefault item, then the first item.
                 // An empty list throws at index 0.
-                if (((XYListItems)xyControl.Items).ListItems.FindAll(a => ((XYListItem)a).IsDefault).Count > 0)
-                    comboBox.SelectedItem = ((XYListItems)xyControl.Items).ListItems.Find(a => ((XYListItem)a).IsDefault);
+                if (xyControl.Items.ListItems.FindAll(a => a.IsDefault).Count > 0)
+                    comboBox.SelectedItem = xyControl.Items.ListItems.Find(a => a.IsDefault);
                 else
-                    comboBox.SelectedItem = ((XYListItems)xyControl.Items).ListItems[0];
+                    comboBox.SelectedItem = xyControl.Items.ListItems[0];
             }
             return;
         }
@@ -690,9 +686,7 @@ namespace SybeZa.CommonFunction
         /// <param name="triger"></param>
         private void TrigerAction(ActionData triger)
         {
-            // reCompute is read but has no effect on the action performed.
-            string sreCompute = nameof(ActionData.reCompute);
-            bool reCompute = triger.reCompute;
+            // reCompute has no effect on the action performed.
             XYControl xyControl = (XYControl)triger.data;
             // Expand and EN both enable, CLose and DN both disable; Show and UnShow do nothing. A
             // null target (not found when the trigger was read) is skipped.
@@ -764,7 +758,7 @@ namespace SybeZa.CommonFunction
             if (xYListBox.SelectedLID != "")
             {
                 XYListItem xYListItem =
-                    (XYListItem)xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
+                    xYListBox.Items.ListItems.Find(a => a.ID.Equals(xYListBox.SelectedLID));
                 if (xYListItem != null)
                 {
                     foreach (ActionData triger in xYListItem.ActionData)
@@ -776,7 +770,7 @@ namespace SybeZa.CommonFunction
             XYListItem tmpItem;
             // Selects the item whose name equals the list's own Name attribute, the initial
             // selection written in the XML.
-            tmpItem = (XYListItem)xYListBox.Items.ListItems.Find(a => a.Name.Equals(xYListBox.Items.Name));
+            tmpItem = xYListBox.Items.ListItems.Find(a => a.Name.Equals(xYListBox.Items.Name));
             if (tmpItem != null)
             {
                 xYListBox.SelectedLID = tmpItem.ID;
@@ -891,14 +885,14 @@ namespace SybeZa.CommonFunction
 
         private void WriteRadioButtonGroup(XYRadioButtonGroup xYRadioButtonGroup, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_radioButton = doc.CreateElement(nameof(XYRadioButtonGroup));
-            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.ID), xYRadioButtonGroup.ID);
-            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.Name), xYRadioButtonGroup.Name);
-            xml_radioButton.SetAttribute(nameof(xYRadioButtonGroup.Enable), xYRadioButtonGroup.Enable.ToString());
-            xml_group.AppendChild(xml_radioButton);
+            XmlElement xml_radioButtonGroup = doc.CreateElement(nameof(XYRadioButtonGroup));
+            xml_radioButtonGroup.SetAttribute(nameof(xYRadioButtonGroup.ID), xYRadioButtonGroup.ID);
+            xml_radioButtonGroup.SetAttribute(nameof(xYRadioButtonGroup.Name), xYRadioButtonGroup.Name);
+            xml_radioButtonGroup.SetAttribute(nameof(xYRadioButtonGroup.Enable), xYRadioButtonGroup.Enable.ToString());
+            xml_group.AppendChild(xml_radioButtonGroup);
             foreach (XYControl xyControl in xYRadioButtonGroup.Controls)
             {
-                WriteRadioButton((XYRadioButton)xyControl, xml_radioButton, doc);
+                WriteRadioButton((XYRadioButton)xyControl, xml_radioButtonGroup, doc);
             }
         }
         private void WriteListBox(XYListBox xYListBox, XmlElement xml_group, XmlDocument doc)
@@ -950,7 +944,7 @@ namespace SybeZa.CommonFunction
                 // saved file.
                 if (xYListItem.GetType().Equals(typeof(XYListItem)))
                 {
-                    WriteListItem((XYListItem)xYListItem, xml_listitems, doc);
+                    WriteListItem(xYListItem, xml_listitems, doc);
                 }
             }
             xml_listbox.AppendChild(xml_listitems);
@@ -1012,43 +1006,43 @@ namespace SybeZa.CommonFunction
         }
         private void WriteImage(XYImage xYImage, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_listbox = doc.CreateElement(nameof(XYImage));
-            xml_listbox.SetAttribute(nameof(xYImage.ID), xYImage.ID);
-            xml_listbox.SetAttribute(nameof(xYImage.Name), xYImage.Name);
-            xml_listbox.SetAttribute(nameof(xYImage.Enable), xYImage.Enable.ToString());
-            xml_listbox.SetAttribute(nameof(xYImage.Content), xYImage.Content);
-            xml_listbox.SetAttribute(nameof(xYImage.DefaultContent), xYImage.DefaultContent.ToString());
-            foreach (XYListItem items in xYImage.Items)
+            XmlElement xml_image = doc.CreateElement(nameof(XYImage));
+            xml_image.SetAttribute(nameof(xYImage.ID), xYImage.ID);
+            xml_image.SetAttribute(nameof(xYImage.Name), xYImage.Name);
+            xml_image.SetAttribute(nameof(xYImage.Enable), xYImage.Enable.ToString());
+            xml_image.SetAttribute(nameof(xYImage.Content), xYImage.Content);
+            xml_image.SetAttribute(nameof(xYImage.DefaultContent), xYImage.DefaultContent.ToString());
+            foreach (XYListItem item in xYImage.Items)
             {
                 // Each item carries the Name, ID, Width, Height and IsDefault that ReadImage reads.
                 XmlElement xmlElement = doc.CreateElement(nameof(XYImage) + "Items");
-                xmlElement.SetAttribute(nameof(items.ID), items.ID);
-                xmlElement.SetAttribute(nameof(items.Name), items.Name);
-                xmlElement.SetAttribute(nameof(items.Width), ((XYListItem)items).Width.ToString());
-                xmlElement.SetAttribute(nameof(items.Height), ((XYListItem)items).Height.ToString());
-                xmlElement.SetAttribute("IsDefault", ((XYListItem)items).IsDefault.ToString());
-                foreach (ActionData aciontData in items.ActionData)
+                xmlElement.SetAttribute(nameof(item.ID), item.ID);
+                xmlElement.SetAttribute(nameof(item.Name), item.Name);
+                xmlElement.SetAttribute(nameof(item.Width), item.Width.ToString());
+                xmlElement.SetAttribute(nameof(item.Height), item.Height.ToString());
+                xmlElement.SetAttribute("IsDefault", item.IsDefault.ToString());
+                foreach (ActionData aciontData in item.ActionData)
                 {
                     WriteTriger(aciontData, xmlElement, doc);
                 }
-                xml_listbox.AppendChild(xmlElement);
+                xml_image.AppendChild(xmlElement);
             }
-            xml_group.AppendChild(xml_listbox);
+            xml_group.AppendChild(xml_image);
         }
         private void WriteTextBox(XYTextBox xYTextBox, XmlElement xml_group, XmlDocument doc)
         {
-            XmlElement xml_listbox = doc.CreateElement(nameof(XYTextBox));
-            xml_listbox.SetAttribute(nameof(xYTextBox.ID), xYTextBox.ID);
-            xml_listbox.SetAttribute(nameof(xYTextBox.Name), xYTextBox.Name);
-            xml_listbox.SetAttribute(nameof(xYTextBox.Enable), xYTextBox.Enable.ToString());
-            xml_listbox.SetAttribute(nameof(xYTextBox.Content), xYTextBox.Content.ToString());
-            xml_listbox.SetAttribute(nameof(xYTextBox.RecomputeDirty), xYTextBox.RecomputeDirty.ToString());
+            XmlElement xml_textBox = doc.CreateElement(nameof(XYTextBox));
+            xml_textBox.SetAttribute(nameof(xYTextBox.ID), xYTextBox.ID);
+            xml_textBox.SetAttribute(nameof(xYTextBox.Name), xYTextBox.Name);
+            xml_textBox.SetAttribute(nameof(xYTextBox.Enable), xYTextBox.Enable.ToString());
+            xml_textBox.SetAttribute(nameof(xYTextBox.Content), xYTextBox.Content.ToString());
+            xml_textBox.SetAttribute(nameof(xYTextBox.RecomputeDirty), xYTextBox.RecomputeDirty.ToString());
             foreach (XYListItem item in xYTextBox.Items)
             foreach (ActionData aciontData in item.ActionData)
             {
-                WriteTriger(aciontData, xml_listbox, doc);
+                WriteTriger(aciontData, xml_textBox, doc);
             }
-            xml_group.AppendChild(xml_listbox);
+            xml_group.AppendChild(xml_textBox);
         }
         /// <summary>
         /// 将当前所有的uicontrol写入到xmlUI文件
