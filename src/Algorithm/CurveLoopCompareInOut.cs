@@ -70,9 +70,6 @@ namespace SybeZa.Algorithm
             }
             else
             {
-                var curveCountA = loopA.CurveLoop.Count();
-                var curvecountB = loopB.CurveLoop.Count();
-
                 //如果一个点包含了一组不在同一个面上的点
                 // Both ways are tested: B's points in A, then A's points in B. Points on the
                 // other loop's outline (a shared edge or corner) decide nothing and are left out.

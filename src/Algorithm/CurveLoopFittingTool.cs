@@ -133,7 +133,7 @@ namespace SybeZa.Algorithm
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     var pointList = tmpCurve.Tessellate().ToList();
                     var resultDistance = pointList[0].DistanceTo(endPoint);
@@ -209,7 +209,7 @@ namespace SybeZa.Algorithm
                 }
                 return curveLoop;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 CurveLoop curveLoop = new CurveLoop();
                 foreach (var tmpCurve in curveList)
@@ -218,7 +218,7 @@ namespace SybeZa.Algorithm
                     {
                         curveLoop.Append(tmpCurve);
                     }
-                    catch (Exception e2)
+                    catch (Exception)
                     {
                     }
                 }
@@ -248,7 +248,7 @@ namespace SybeZa.Algorithm
                         inputCurveLoop.Append(curve);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }

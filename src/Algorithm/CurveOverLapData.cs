@@ -151,12 +151,6 @@ namespace SybeZa.Algorithm
                 var distance = center0.DistanceTo(center1);
                 if (distance < 1e-4)
                 {
-                    var startPoint = (arc0.GetEndPoint(0) - center0).Normalize();
-                    var endPoint = (arc0.GetEndPoint(1) - center0).Normalize();
-
-                    var arcStartPoint = (arc1.GetEndPoint(0) - center0).Normalize();
-                    var arcEndPoint = (arc1.GetEndPoint(1) - center0).Normalize();
-
                     // The other arc must lie on the same circle: same plane and radius within 1e-3.
                     if (arc0.Normal.CrossProduct(arc1.Normal).GetLength() > 1e-3 ||
                         Math.Abs(arc0.Radius - arc1.Radius) > 1e-3)
@@ -164,9 +158,6 @@ namespace SybeZa.Algorithm
                         return false;
                     }
 
-                    var cosA0 = startPoint.DotProduct(endPoint);
-                    var cosA1 = startPoint.DotProduct(arcStartPoint);
-                    var cosA2 = startPoint.DotProduct(arcEndPoint);
                     // An arc running the other way counts only when reverse overlap counts.
                     if (IsCareResverseOverLap == false &&
                         arc0.Normal.DotProduct(arc1.Normal).IsEqual_double(1) == false)
