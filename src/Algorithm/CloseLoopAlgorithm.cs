@@ -268,8 +268,7 @@ namespace SybeZa.Algorithm
                 var line = curve as Line;
                 XYZ startPoint = line.GetEndPoint(0);
                 XYZ endPoint = line.GetEndPoint(1);
-                List<entity2> entitys = new List<entity2>() { new lineseg2(new point2(startPoint.X, startPoint.Y), new point2(endPoint.X, endPoint.Y)) };
-                return entitys;
+                return new List<entity2>() { new lineseg2(new point2(startPoint.X, startPoint.Y), new point2(endPoint.X, endPoint.Y)) };
             }
             else if (curve is Arc)
             {

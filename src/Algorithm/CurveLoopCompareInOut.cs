@@ -172,8 +172,7 @@ namespace SybeZa.Algorithm
             // is made in plan (so a pitched loop keeps the point over it). Larger loops come first,
             // so the last one holding the point is the innermost.
             var tesSelectedPoint = point + XYZ.BasisZ * 1000;
-            var onlyWithoutHoleResult = CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList.OrderByDescending(a => a.OutLoop.CurveLoopArea).ToList(), tesSelectedPoint);
-            return onlyWithoutHoleResult;
+            return CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList.OrderByDescending(a => a.OutLoop.CurveLoopArea).ToList(), tesSelectedPoint);
         }
 
         /// <summary>

@@ -121,15 +121,13 @@ namespace SybeZa.Algorithm
                     if (resultDistance < tmpCurve.GetEndPoint(1).DistanceTo(endPoint))
                     {
                         {
-                            var resultList = new List<Curve> { inputCurve.Clone() };
-                            return resultList;
+                            return new List<Curve> { inputCurve.Clone() };
                         }
                     }
                     else
                     {
                         {
-                            var resultList = new List<Curve> { inputCurve.CreateReversed() };
-                            return resultList;
+                            return new List<Curve> { inputCurve.CreateReversed() };
                         }
                     }
                 }

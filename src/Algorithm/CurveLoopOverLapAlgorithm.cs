@@ -553,9 +553,7 @@ namespace SybeZa.Algorithm
                 }
             }
             // The result is the curves not covered by any overlap from the faces that remain.
-            List<Curve> returnCurveList = validAnalysePlanarFaces.SelectMany(a => a.GetNotOverLapCurveList()).ToList();
-
-            return returnCurveList;
+            return validAnalysePlanarFaces.SelectMany(a => a.GetNotOverLapCurveList()).ToList();
         }
 
         /// <summary>

@@ -94,15 +94,13 @@ namespace SybeZa.Algorithm
                 .Where((a, i) => i == 0 || !a.IsAlmostEqualTo(points[i - 1])).ToList();
 
             // 相邻的点
-            var lines = result.Take(isClosed ? result.Count : result.Count - 1).Select((a, i) =>
+            return result.Take(isClosed ? result.Count : result.Count - 1).Select((a, i) =>
             {
                 // The last point wraps around to index 0 to close the polygon; e.g. 4 points give
                 // segments 0-1, 1-2, 2-3 and 3-0.
                 int j = i == result.Count - 1 ? 0 : i + 1;
                 return Line.CreateBound(result[i], result[j]);
             }).ToList();
-
-            return lines;
         }
 
         /// <summary>
@@ -659,9 +657,7 @@ namespace SybeZa.Algorithm
             {
                 // Any failure in the area computation returns 0, so a bad loop adds nothing to the
                 // total.
-                double result = ExporterIFCUtils.ComputeAreaOfCurveLoops(new List<CurveLoop> { loop });
-
-                return result;
+                return ExporterIFCUtils.ComputeAreaOfCurveLoops(new List<CurveLoop> { loop });
             }
             catch(Exception)
             {
