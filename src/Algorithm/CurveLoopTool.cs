@@ -35,7 +35,7 @@ namespace SybeZa.Algorithm
                 }
 
                 // 为圆弧直接返回
-                if (item is Arc && Math.PI * 2 - ((item as Arc).GetEndParameter(1) - (item as Arc).GetEndParameter(0)) > 1e-6)
+                if (item is Arc && Math.PI * 2 - (item.GetEndParameter(1) - item.GetEndParameter(0)) > 1e-6)
                 {
                     simpleCurveList.Add(item);
                     continue;
