@@ -258,10 +258,10 @@ namespace SybeZa.Algorithm
                         // to the neighbouring edges and is skipped.
                         if (true == FuzzyJudgement.DoubleEqual(Math.PI,
                             (concavePolygon[i + 1] - p0).AngleTo(normalCheckNegtive) +
-                            (p1 - p0).AngleTo(normalCheckNegtive), 0.000001) &&
+                            (p1 - p0).AngleTo(normalCheckNegtive), FuzzyJudgement.Tolerance) &&
                             true == FuzzyJudgement.DoubleEqual(Math.PI,
                             (concavePolygon[j - 1] - p1).AngleTo(-1 * normalCheckNegtive) +
-                            (p0 - p1).AngleTo(-1 * normalCheckNegtive), 0.000001))
+                            (p0 - p1).AngleTo(-1 * normalCheckNegtive), FuzzyJudgement.Tolerance))
                         {
                             // 相切剪枝
                             continue;
