@@ -235,10 +235,10 @@ namespace SybeZa.Algorithm
         public static double PointDistanceToCurveLoop(XYZ point, CurveLoop curveloop)
         {
             //点到线的距离，但是前提是这个点必须是线上的垂足，这个点不是Curveloop的垂足
-            var pointList = curveloop.Select(a => a.Distance(point)).ToList();
-            if (pointList.Count() >= 1)
+            var distanceList = curveloop.Select(a => a.Distance(point)).ToList();
+            if (distanceList.Count() >= 1)
             {
-                return pointList.Min();
+                return distanceList.Min();
             }
 
             return double.MaxValue;

@@ -95,10 +95,10 @@ namespace SybeZa.Algorithm
         public static CurveLoop ConnectCurveListToCurveLoop(List<Curve> inputCurveList)
         {
             //Repair the input curveList
-            var outCurveLoop = ConnectCurveList(inputCurveList);
-            var outCurve = new CurveLoop();
-            outCurveLoop.ForEach(a => outCurve.Append(a));
-            return outCurve;
+            var outCurveList = ConnectCurveList(inputCurveList);
+            var outCurveLoop = new CurveLoop();
+            outCurveList.ForEach(a => outCurveLoop.Append(a));
+            return outCurveLoop;
         }
 
         /// <summary>
@@ -270,9 +270,9 @@ namespace SybeZa.Algorithm
                 var firstPoint = endPointList[0];
                 for (int i = 0; i < endPointList.Count - 2; i++)
                 {
-                    var tmpCurve0 = endPointList[i + 1] - firstPoint;
-                    var tmpCurve1 = endPointList[i + 2] - firstPoint;
-                    var tmpResult = tmpCurve0.CrossProduct(tmpCurve1);
+                    var tmpVector0 = endPointList[i + 1] - firstPoint;
+                    var tmpVector1 = endPointList[i + 2] - firstPoint;
+                    var tmpResult = tmpVector0.CrossProduct(tmpVector1);
                     xyzSum += planeLine.DotProduct(tmpResult);
                 }
                 xyzSum /= 2;

@@ -162,12 +162,12 @@ namespace SybeZa.Algorithm
             }
 
             //重复调用DFS_ProcessParentAndChildren,这里不能使用Parent，因为Parent有顺序的问题
-            var currentHasParents = currentNode.SubNode.Any();
-            if (currentHasParents)
+            var currentHasChildren = currentNode.SubNode.Any();
+            if (currentHasChildren)
             {
-                foreach (var childTmpHole in currentNode.SubNode)
+                foreach (var childTmpNode in currentNode.SubNode)
                 {
-                    DFS_ProcessParentAndChildren(curveLoopHasHoles, childTmpHole);
+                    DFS_ProcessParentAndChildren(curveLoopHasHoles, childTmpNode);
                 }
             }
             return;

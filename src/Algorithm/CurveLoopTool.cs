@@ -195,7 +195,7 @@ namespace SybeZa.Algorithm
                         //
 
                         Line myLine = Line.CreateBound(p0, p1);
-                        bool tryCreateLineSucc = false;
+                        bool tryCreateLineFailed = false;
                         // The inner vertices between i and j are checked; a vertex on the chord
                         // sets the flag and the candidate is dropped.
                         for (int k = i + 1; k < j; ++k)
@@ -213,11 +213,11 @@ namespace SybeZa.Algorithm
                                 //    |                     |
                                 //    *-------------------->*
                                 //
-                                tryCreateLineSucc = true;
+                                tryCreateLineFailed = true;
                                 break;
                             }
                         }
-                        if(true == tryCreateLineSucc)
+                        if(true == tryCreateLineFailed)
                         {
                             continue;
                         }

@@ -63,8 +63,8 @@ namespace SybeZa.Algorithm
             var isChange = false;
             foreach (var otherCurve in otherCurveLoop)
             {
-                var resultParameterRegion = TryProcessCurve(otherCurve);
-                if (resultParameterRegion)
+                var isOverLap = TryProcessCurve(otherCurve);
+                if (isOverLap)
                 {
                     isChange = true;
                 }
@@ -238,12 +238,12 @@ namespace SybeZa.Algorithm
                 return new List<Curve> { MainCurve.Clone() };
             }
 
-            var isInitMin = MainCurve.GetEndParameter(0);
-            var isInitMax = 0 + MainCurve.GetEndParameter(1);
+            var initMin = MainCurve.GetEndParameter(0);
+            var initMax = 0 + MainCurve.GetEndParameter(1);
             // Zero-width sentinels at both ends let the loop find uncovered pieces at the start
             // and the end of the curve.
-            paramterList.Add(new Tuple<double, double>(isInitMin, isInitMin));
-            paramterList.Add(new Tuple<double, double>(isInitMax, isInitMax));
+            paramterList.Add(new Tuple<double, double>(initMin, initMin));
+            paramterList.Add(new Tuple<double, double>(initMax, initMax));
             // Regions are sorted by start; overlapping ones are merged as the loop walks them.
             paramterList = paramterList.OrderBy(a => a.Item1).ToList();
 
