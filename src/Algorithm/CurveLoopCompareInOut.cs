@@ -70,9 +70,6 @@ namespace SybeZa.Algorithm
             }
             else
             {
-                var curveCountA = loopA.CurveLoop.Count();
-                var curvecountB = loopB.CurveLoop.Count();
-
                 //如果一个点包含了一组不在同一个面上的点
                 // Both ways are tested: B's points in A, then A's points in B. Points on the
                 // other loop's outline (a shared edge or corner) decide nothing and are left out.
@@ -175,8 +172,7 @@ namespace SybeZa.Algorithm
             // is made in plan (so a pitched loop keeps the point over it). Larger loops come first,
             // so the last one holding the point is the innermost.
             var tesSelectedPoint = point + XYZ.BasisZ * 1000;
-            var onlyWithoutHoleResult = CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList.OrderByDescending(a => a.OutLoop.CurveLoopArea).ToList(), tesSelectedPoint);
-            return onlyWithoutHoleResult;
+            return CurveLoopCompareInOut.GetLastCurveLoopHasHoleConstainsPoint(withOutHoleList.OrderByDescending(a => a.OutLoop.CurveLoopArea).ToList(), tesSelectedPoint);
         }
 
         /// <summary>
@@ -239,10 +235,10 @@ namespace SybeZa.Algorithm
         public static double PointDistanceToCurveLoop(XYZ point, CurveLoop curveloop)
         {
             //点到线的距离，但是前提是这个点必须是线上的垂足，这个点不是Curveloop的垂足
-            var pointList = curveloop.Select(a => a.Distance(point)).ToList();
-            if (pointList.Count() >= 1)
+            var distanceList = curveloop.Select(a => a.Distance(point)).ToList();
+            if (distanceList.Count() >= 1)
             {
-                return pointList.Min();
+                return distanceList.Min();
             }
 
             return double.MaxValue;

@@ -95,10 +95,10 @@ namespace SybeZa.Algorithm
         public static CurveLoop ConnectCurveListToCurveLoop(List<Curve> inputCurveList)
         {
             //Repair the input curveList
-            var outCurveLoop = ConnectCurveList(inputCurveList);
-            var outCurve = new CurveLoop();
-            outCurveLoop.ForEach(a => outCurve.Append(a));
-            return outCurve;
+            var outCurveList = ConnectCurveList(inputCurveList);
+            var outCurveLoop = new CurveLoop();
+            outCurveList.ForEach(a => outCurveLoop.Append(a));
+            return outCurveLoop;
         }
 
         /// <summary>
@@ -121,19 +121,17 @@ namespace SybeZa.Algorithm
                     if (resultDistance < tmpCurve.GetEndPoint(1).DistanceTo(endPoint))
                     {
                         {
-                            var resultList = new List<Curve> { inputCurve.Clone() };
-                            return resultList;
+                            return new List<Curve> { inputCurve.Clone() };
                         }
                     }
                     else
                     {
                         {
-                            var resultList = new List<Curve> { inputCurve.CreateReversed() };
-                            return resultList;
+                            return new List<Curve> { inputCurve.CreateReversed() };
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     var pointList = tmpCurve.Tessellate().ToList();
                     var resultDistance = pointList[0].DistanceTo(endPoint);
@@ -209,7 +207,7 @@ namespace SybeZa.Algorithm
                 }
                 return curveLoop;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 CurveLoop curveLoop = new CurveLoop();
                 foreach (var tmpCurve in curveList)
@@ -218,7 +216,7 @@ namespace SybeZa.Algorithm
                     {
                         curveLoop.Append(tmpCurve);
                     }
-                    catch (Exception e2)
+                    catch (Exception)
                     {
                     }
                 }
@@ -248,7 +246,7 @@ namespace SybeZa.Algorithm
                         inputCurveLoop.Append(curve);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
@@ -272,9 +270,9 @@ namespace SybeZa.Algorithm
                 var firstPoint = endPointList[0];
                 for (int i = 0; i < endPointList.Count - 2; i++)
                 {
-                    var tmpCurve0 = endPointList[i + 1] - firstPoint;
-                    var tmpCurve1 = endPointList[i + 2] - firstPoint;
-                    var tmpResult = tmpCurve0.CrossProduct(tmpCurve1);
+                    var tmpVector0 = endPointList[i + 1] - firstPoint;
+                    var tmpVector1 = endPointList[i + 2] - firstPoint;
+                    var tmpResult = tmpVector0.CrossProduct(tmpVector1);
                     xyzSum += planeLine.DotProduct(tmpResult);
                 }
                 xyzSum /= 2;

@@ -1,7 +1,8 @@
 using Autodesk.Revit.DB;
-using HWCommonTool4ZK;
-using HWUITask;
-using HWUITask.Geometry;
+using Autodesk.Revit.DB.IFC;
+using HWCommonTool.CommonUtil;
+using SybeZa.ExtensionsSet;
+using SybeZa.GeometricTool;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,327 +10,659 @@ using System.Linq;
 namespace SybeZa.Algorithm
 {
     /// <summary>
-    /// curveloop的交集和并集合
+    /// 曲线环的几何操作等算法
     /// </summary>
-    public class ParameterRegion
+    public class CurveLoopTool
     {
-        public double MinValue { get; set; }
-        public double MaxValue { get; set; }
-        public Curve OverLapCurve { get; set; }
-        public ParameterRegion(double parameter0, double parameter1, Curve overLap)
-        {
-            // The constructor sorts its arguments, so MinValue is never greater than MaxValue.
-            if (parameter0 < parameter1)
-            {
-                MinValue = parameter0;
-                MaxValue = parameter1;
-            }
-            else
-            {
-                MinValue = parameter1;
-                MaxValue = parameter0;
-            }
-            OverLapCurve = overLap;
-        }
-    }
-    /// <summary>
-    /// 跟踪当前曲线的OverLap数据
-    /// </summary>
-    public class CurveOverLapData
-    {
-
-        public bool IsCareResverseOverLap { get; set; }
-        public bool IsFull { get; set; }
-        public Curve MainCurve { get; set; }
-        public List<ParameterRegion> ParameterRegionList { get; set; }
-        public double Length { get; set; }
-        public double MaxParameter { get; set; }
-        public double MinParameter { get; set; }
-
-        public CurveOverLapData(Curve mainCurve, bool isCareResverseOverLap = true)
-        {
-            MainCurve = mainCurve;
-            IsCareResverseOverLap = isCareResverseOverLap;
-            ParameterRegionList = new List<ParameterRegion>();
-            // Upper bound of the parameter range. For a curve starting at 0 this is the end
-            // parameter.
-            MaxParameter = MainCurve.GetEndParameter(1) + MainCurve.GetEndParameter(0);
-            MinParameter = 0;
-            IsFull = false;
-        }
-
-        public bool TryProcessCurveLoop(CurveLoop otherCurveLoop)
-        {
-            var isChange = false;
-            foreach (var otherCurve in otherCurveLoop)
-            {
-                var resultParameterRegion = TryProcessCurve(otherCurve);
-                if (resultParameterRegion)
-                {
-                    isChange = true;
-                }
-            }
-            return isChange;
-        }
-
-        public bool TryProcessCurve(Curve otherCurve)
-        {
-            //绘制常规的曲线
-            if (MainCurve is Line && otherCurve is Line)
-            {
-                try
-                {
-                    {
-                        var tryStartToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(0), 1e-4);
-                        var tryStartToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(1), 1e-4);
-
-                        var tryEndToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(0), 1e-4);
-                        var tryEndToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(1), 1e-4);
-
-                        // Both ends match within 1e-4, so the other line covers this one exactly and
-                        // the whole curve counts as overlapped; a reversed copy only when reverse
-                        // overlap counts.
-                        if ((tryStartToStart && tryEndToEnd) || (IsCareResverseOverLap && tryStartToEnd && tryEndToStart))
-                        {
-                            ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
-                            MaxParameter = MinParameter;
-                            IsFull = true;
-                            return true;
-                        }
-                    }
-                }
-                catch
-                {
-
-                }
-
-                var curveLine0 = MainCurve as Line;
-                var curveLine1 = otherCurve as Line;
-                var isSameDirection = CurveLoopFittingTool.IsSameDirection(curveLine0.Direction, curveLine1.Direction);
-                if (isSameDirection == false)
-                {
-                    return false;
-                }
-                var result0 = CurveLoopFittingTool.IsSameDirection(curveLine0.Direction, curveLine1.Direction, 1);
-                if (result0 == false) return false;
-
-                var direction = curveLine1.Evaluate(0, true) - curveLine0.Evaluate(0, false);
-                // Collinear means the other line's start lies within 0.0001 of this line.
-                var projectDistance = curveLine0.Direction.CrossProduct(direction).GetLength();
-                if (projectDistance < 0.0001)
-                {
-                    // The other line's ends projected onto this bound line, so clamped to [0, Length].
-                    var tmpParameters = new double[2];
-                    var tmpCounter = 0;
-                    for (int i = 0; i < 2; i++)
-                    {
-                        var intersectionResult = curveLine0.Project(curveLine1.GetEndPoint(i));
-                        if (intersectionResult != null)
-                        {
-                            tmpParameters[i] = intersectionResult.Parameter;
-                            tmpCounter++;
-                        }
-                    }
-
-                    if (tmpCounter == 2 && Math.Abs(tmpParameters[1] - tmpParameters[0]) > 1e-6)
-                    {
-                        if (IsCareResverseOverLap == false && GalmeRixFunctions.IsEqual_double(-1, curveLine0.Direction.DotProduct(curveLine1.Direction)))
-                        {
-                            return false;
-                        }
-                        ParameterRegionList.Add(new ParameterRegion(tmpParameters[0], tmpParameters[1], otherCurve));
-                        return true;
-                    }
-                }
-            }
-            else if (MainCurve is Arc && otherCurve is Arc)
-            {
-                var arc0 = MainCurve as Arc;
-                var arc1 = otherCurve as Arc;
-                var center0 = arc0.Center;
-                var center1 = arc1.Center;
-                var distance = center0.DistanceTo(center1);
-                if (distance < 1e-4)
-                {
-                    var startPoint = (arc0.GetEndPoint(0) - center0).Normalize();
-                    var endPoint = (arc0.GetEndPoint(1) - center0).Normalize();
-
-                    var arcStartPoint = (arc1.GetEndPoint(0) - center0).Normalize();
-                    var arcEndPoint = (arc1.GetEndPoint(1) - center0).Normalize();
-
-                    // The other arc must lie on the same circle: same plane and radius within 1e-3.
-                    if (arc0.Normal.CrossProduct(arc1.Normal).GetLength() > 1e-3 ||
-                        Math.Abs(arc0.Radius - arc1.Radius) > 1e-3)
-                    {
-                        return false;
-                    }
-
-                    var cosA0 = startPoint.DotProduct(endPoint);
-                    var cosA1 = startPoint.DotProduct(arcStartPoint);
-                    var cosA2 = startPoint.DotProduct(arcEndPoint);
-                    // An arc running the other way counts only when reverse overlap counts.
-                    if (IsCareResverseOverLap == false &&
-                        arc0.Normal.DotProduct(arc1.Normal).IsEqual_double(1) == false)
-                    {
-                        return false;
-                    }
-                    //完全覆盖 (this arc's ends, middle and quarter points all lie on the other arc; a
-                    // circle's two ends are one point)
-                    if (new[] { arc0.GetEndPoint(0), arc0.Evaluate(0.25, true), arc0.Evaluate(0.5, true), arc0.Evaluate(0.75, true), arc0.GetEndPoint(1) }.All(p => arc1.Distance(p) < 1e-4))
-                    {
-                        ParameterRegionList.Add(new ParameterRegion(MainCurve.GetEndParameter(0), MainCurve.GetEndParameter(1), otherCurve));
-                        this.MaxParameter = this.MinParameter;
-                        this.IsFull = true;
-                        return true;
-                    }
-                    {
-                        // The shared stretch runs between the ends of either arc that lie on both
-                        // arcs, taken as this arc's parameters; its middle lies on both arcs (two
-                        // halves of a circle meet only at their ends).
-                        var shared = new[] { arc1.GetEndPoint(0), arc1.GetEndPoint(1), arc0.GetEndPoint(0), arc0.GetEndPoint(1) }
-                            .Where(p => arc0.Distance(p) < 1e-4 && arc1.Distance(p) < 1e-4).Select(p => arc0.Project(p).Parameter).ToList();
-                        if (shared.Count < 2 || shared.Max() - shared.Min() < 1e-6 || arc1.Distance(arc0.Evaluate((shared.Max() + shared.Min()) / 2, false)) > 1e-4)
-                        {
-                            return false;
-                        }
-                        ParameterRegionList.Add(new ParameterRegion(shared.Min(), shared.Max(), otherCurve));
-                        return true;
-                    }
-
-                }
-            }
-
-            return false;
-        }
-
         /// <summary>
-        /// 计算出结果
+        /// 分解复杂曲线类型列表转为简单曲线类型列表
+        /// 复杂曲线：椭圆，椭圆弧，样条曲线，NURBS
+        /// 简单曲线：线，圆弧
         /// </summary>
-        public void ReCalculateOverlapLength()
-        {
-            // Length is what the recorded regions leave uncovered: the whole curve when there are
-            // none, zero when together they cover it, and then the curve is full too.
-            var notOverLapCurveList = GetNotOverLapCurveList();
-            this.Length = notOverLapCurveList.Sum(a => a.Length);
-            IsFull = IsFull || notOverLapCurveList.Count == 0;
-        }
-
-        public List<Curve> GetOverLapCurveList()
-        {
-            var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
-
-            var curveList = new List<Curve>();
-
-            // One curve per recorded region (a fully covered curve records its whole range).
-            {
-                foreach (var tmpParameter in paramterList)
-                {
-                    var OverCurve0 = MainCurve.Clone();
-                    OverCurve0.MakeBound(tmpParameter.Item1, tmpParameter.Item2);
-                    curveList.Add(OverCurve0);
-                }
-            }
-            return curveList;
-        }
-
-        /// <summary>
-        /// 获取没有覆盖的线段
-        /// </summary>
+        /// <param name="complexCurveList"></param>
         /// <returns></returns>
-        public List<Curve> GetNotOverLapCurveList()
+        public static List<Curve> ConvertComplexCurveListToSimple(IEnumerable<Curve> complexCurveList)
         {
-            var paramterList = this.ParameterRegionList.Select(a => new Tuple<double, double>(a.MinValue, a.MaxValue)).ToList();
-            var curveList = new List<Curve>();
-            // A closed curve (a circle, unbound) with nothing over it comes back whole; its ends are
-            // one point, so the walk below would take it for a sliver.
-            if (!MainCurve.IsBound && paramterList.Count == 0)
+            var simpleCurveList = new List<Curve>();
+
+            foreach (var item in complexCurveList)
             {
-                return new List<Curve> { MainCurve.Clone() };
+                // 直线及无界曲线直接返回
+                if (item is Line || item.IsBound == false)
+                {
+                    simpleCurveList.Add(item);
+                    continue;
+                }
+
+                // 为圆弧直接返回
+                if (item is Arc && Math.PI * 2 - (item.GetEndParameter(1) - item.GetEndParameter(0)) > 1e-6)
+                {
+                    simpleCurveList.Add(item);
+                    continue;
+                }
+
+                // 复杂曲线转简单曲线
+                List<Line> lines = ConvertComplexCurveToLines(item);
+
+                // 如果还是空的
+                if (lines.Count == 0)
+                {
+                    simpleCurveList.Add(item);
+                    continue;
+                }
+
+                foreach (Line _Line in lines)
+                {
+                    simpleCurveList.Add(_Line);
+                }
             }
 
-            var isInitMin = MainCurve.GetEndParameter(0);
-            var isInitMax = 0 + MainCurve.GetEndParameter(1);
-            // Zero-width sentinels at both ends let the loop find uncovered pieces at the start
-            // and the end of the curve.
-            paramterList.Add(new Tuple<double, double>(isInitMin, isInitMin));
-            paramterList.Add(new Tuple<double, double>(isInitMax, isInitMax));
-            // Regions are sorted by start; overlapping ones are merged as the loop walks them.
-            paramterList = paramterList.OrderBy(a => a.Item1).ToList();
+            return simpleCurveList;
+        }
 
+        /// <summary>
+        /// 分解曲线环到简单的线或者弧
+        /// 复杂曲线：椭圆，椭圆弧，样条曲线，NURBS
+        /// 简单曲线：线，圆弧
+        /// </summary>
+        /// <param name="complexCurveLoop"></param>
+        /// <returns></returns>
+        public static CurveLoop ConvertComplexCurveLoopToSimple(CurveLoop complexCurveLoop)
+        {
+            return CurveLoop.Create(ConvertComplexCurveListToSimple(complexCurveLoop.ToList()));
+        }
+
+        /// <summary>
+        /// 转换复杂的曲线 --》转换为线
+        /// </summary>
+        /// <param name="complexCurve"></param>
+        /// <returns></returns>
+        public static List<Line> ConvertComplexCurveToLines(Curve complexCurve)
+        {
+            if(complexCurve is null || complexCurve.Length < 0.01)
             {
-                for (int i = 0; i < paramterList.Count - 1; i++)
+                return new List<Line>();
+            }
+
+            // A closed curve drops its last point where it repeats the first (a circle's does not)
+            // and the lambda below closes back to the first point; an open curve keeps its points
+            // and is not closed.
+            var isClosed = complexCurve.GetEndPoint(0).IsAlmostEqualTo(complexCurve.GetEndPoint(1));
+            var points = complexCurve.Tessellate();
+            var result = points
+                .Take(points.Count - (isClosed && points.Last().IsAlmostEqualTo(points[0]) ? 1 : 0))
+                .Where((a, i) => i == 0 || !a.IsAlmostEqualTo(points[i - 1])).ToList();
+
+            // 相邻的点
+            return result.Take(isClosed ? result.Count : result.Count - 1).Select((a, i) =>
+            {
+                // The last point wraps around to index 0 to close the polygon; e.g. 4 points give
+                // segments 0-1, 1-2, 2-3 and 3-0.
+                int j = i == result.Count - 1 ? 0 : i + 1;
+                return Line.CreateBound(result[i], result[j]);
+            }).ToList();
+        }
+
+        /// <summary>
+        /// 将一个凹多边形转换为一系列凸多边形
+        /// </summary>
+        /// <param name="points">凹多边形的顶点数组</param>
+        /// <param name="planeNormal">这个多边形所在平面的法向方向</param>
+        /// <returns>一系列凸多边形</returns>
+        public static List<List<XYZ>> SplitConcavePolygonToConvexList(List<XYZ> points, XYZ planeNormal)
+        {
+            // 创建一个以第一个点开始的凹多边形
+            List<XYZ> concavePolygon = new List<XYZ>();
+            // The first point is added again at the end, so concavePolygon has points.Count + 1
+            // entries and index points.Count is the start point.
+            concavePolygon.AddRange(points);
+            concavePolygon.Add(points[0]);
+
+            // 多边形绕turnNormal逆时针；凹点处的转角与之相反
+            int count = points.Count;
+            double area = Enumerable.Range(0, count).Sum(k => points[k].CrossProduct(points[(k + 1) % count]).DotProduct(planeNormal));
+            XYZ turnNormal = area < 0 ? planeNormal.Negate() : planeNormal;
+            Func<int, bool> isReflex = k => (points[k] - points[(k + count - 1) % count])
+                .CrossProduct(points[(k + 1) % count] - points[k]).DotProduct(turnNormal) < -1e-9;
+
+            // 枚举查找分割点开始工作的起点
+            for (int i = 0; i < points.Count; i++)
+            {
+                // 遍历可能的点
+                //
+                //   *------------*
+                //   |        *   |
+                //   |      /     |
+                //   |    v       |
+                //   |            |
+                //   |            |
+                //   *------------*
+                //
+
+                // 这里i的值为1，意味着j从points[2]开始，表示尝试连接[0] -> [2];
+                // 如果这两个点不成功，那么j增加到下一个点points[3]，继续尝试连接[0]->[3];
+                // 直到最后一个点尝试成功，那么直线[0]->[i]就是一个有效的分割线
+                //
+                XYZ p0 = concavePolygon[i];
+
+                // Every later vertex is tried; the repeated start point at the end is not.
+                for (int j = i + 2; j < concavePolygon.Count - 1; j++)
                 {
-                    if (paramterList[i + 1].Item1 <= paramterList[i].Item2)
+                    XYZ p1 = concavePolygon[j];
+                    // A chord splits only at a reflex vertex; a vertex repeated at p0's place gives
+                    // no chord.
+                    if (false == (isReflex(i) || isReflex(j)) || true == p1.IsAlmostEqualTo(p0))
                     {
-                        // The covered stretch carries on to the farther of the two ends.
-                        paramterList[i + 1] = new Tuple<double, double>(paramterList[i + 1].Item1, Math.Max(paramterList[i + 1].Item2, paramterList[i].Item2));
-                        continue; //没有覆盖范围的情况
+                        //
+                        //   *-------------------->*
+                        //   |               ^    |
+                        //   |               |    |
+                        //   |               |    |
+                        //   |               |    |
+                        //   |               |    |
+                        //   *-------------------->*
+                        //
+                        // (点p1在已有的线上，所以我们需要想办法通过其他点将这根线分开)
+                        continue;
                     }
 
-                    try
+                    if (true == Line.CreateBound(p0, points[(i + 1) % points.Count]).IsOn(p1, FuzzyJudgement.Tolerance) ||
+                        true == Line.CreateBound(p0, points[(i + points.Count - 1) % points.Count]).IsOn(p1, FuzzyJudgement.Tolerance))
                     {
-                        var p0 = MainCurve.Evaluate(paramterList[i].Item2, false);
-                        var p2 = MainCurve.Evaluate(paramterList[i + 1].Item1, false);
-                        // Gaps shorter than 1e-3 are skipped, so tiny slivers do not become
-                        // curves.
-                        if (p0.DistanceTo(p2) < 1e-3)
+
+                        //
+                        //   *-------------------->*
+                        //   |                     |
+                        //   X                     |
+                        //   ^                     |
+                        //   |                     |
+                        //   |                     |
+                        //   *-------------------->*
+                        //
+                        // (两个点p0和p1在已有的线附件，所以我们需要将线的两端剪短)
+                        continue;
+                    }
+
+                    // This is never true here, since j starts at i + 2.
+                    if(1 == j - i)
+                    {
+                        continue;
+                    }
+
+                    {
+                        //
+                        // 尝试画一条线p0->p1
+                        //
+
+                        Line myLine = Line.CreateBound(p0, p1);
+                        bool tryCreateLineFailed = false;
+                        // The inner vertices between i and j are checked; a vertex on the chord
+                        // sets the flag and the candidate is dropped.
+                        for (int k = i + 1; k < j; ++k)
+                        {
+                            if (true == myLine.IsOn(points[k], FuzzyJudgement.Tolerance))
+                            {
+                                //
+                                // 画线尝试失败(因为我们之前创建了一个以p[0]或者p[last]结束的闭合星星，所以这个管线如果是和p[0]或者p[last]相连是符合拆分条件的)
+                                //
+                                //    *-------------------->*
+                                //    |                     |
+                                //    |                     |
+                                //    |                     |
+                                //    |            ---------|-->*
+                                //    |                     |
+                                //    *-------------------->*
+                                //
+                                tryCreateLineFailed = true;
+                                break;
+                            }
+                        }
+                        if(true == tryCreateLineFailed)
                         {
                             continue;
                         }
 
-                        if (MainCurve is Line)
-                        {
-                            var NotOverCurve0 = MainCurve.Clone();
-                            NotOverCurve0.MakeBound(paramterList[i].Item2, paramterList[i + 1].Item1);
-                            curveList.Add(NotOverCurve0);
-                        }
+                        // 检测一下，我连接线经过的点的质心是否在这个多边形内部
+                        // 否则这个两点之间的线环绕的线不存在交叉路径的情况下将不是一个有效的拆分线
+                        // 
+                        // 由于均不存在立体的情况，所以将法向方向摆正以后，内部分析可以等效到2D情况下进行分析
+                        //
+                        //     pj中点 -- * -- pi中点
+                        //      
+                        //                   p2
+                        //                   |
+                        //                   |      /-> pi中线垂直方向
+                        //                   |     /
+                        //                   |    /
+                        //                   |   /
+                        //                   |  /
+                        //      * ___________| /
+                        //     p1
+                        //     ^\
+                        //     |     \
+                        //     |        \
+                        //     |          \-> p1p2的垂直方向
+                        //     |
+                        //    pi
+                        //     <== pi中点的中线方向
 
-                        if (MainCurve is Arc)
+                        // 检测向方向是否叉乘内质心方向，内质心方向是否在现有面的内部
+                        XYZ normalCheckNegtive = ((
+                            // p1p2的垂直方向
+                            planeNormal.CrossProduct((p1 - p0).Normalize())) -
+                            // * pi中线垂直方向
+                            (((p0 + p1) / 2.0) - (concavePolygon[i + 1] + concavePolygon[j - 1]) / 2.0).Normalize()
+                            ).Normalize();
+
+                        // When both angle sums equal pi within 1e-6, the chord counts as tangent
+                        // to the neighbouring edges and is skipped.
+                        if (true == FuzzyJudgement.DoubleEqual(Math.PI,
+                            (concavePolygon[i + 1] - p0).AngleTo(normalCheckNegtive) +
+                            (p1 - p0).AngleTo(normalCheckNegtive), FuzzyJudgement.Tolerance) &&
+                            true == FuzzyJudgement.DoubleEqual(Math.PI,
+                            (concavePolygon[j - 1] - p1).AngleTo(-1 * normalCheckNegtive) +
+                            (p0 - p1).AngleTo(-1 * normalCheckNegtive), FuzzyJudgement.Tolerance))
                         {
-                            // Angles are measured about the arc centre in its own X/Y directions.
-                            var arc0 = MainCurve as Arc;
-                            var startAngle = Math.Atan2((p0 - arc0.Center).DotProduct(arc0.YDirection), (p0 - arc0.Center).DotProduct(arc0.XDirection));
-                            var endAngle = Math.Atan2((p2 - arc0.Center).DotProduct(arc0.YDirection), (p2 - arc0.Center).DotProduct(arc0.XDirection));
-                            var NotOverCurve0 = Arc.Create(arc0.Center, (arc0.Radius), startAngle, endAngle, arc0.XDirection, arc0.YDirection);
-                            curveList.Add(NotOverCurve0);
+                            // 相切剪枝
+                            continue;
                         }
                     }
-                    catch
+
                     {
-                        // If evaluation or arc creation fails, the piece is cut from the main
-                        // curve by parameter instead.
-                        var NotOverCurve0 = MainCurve.Clone();
-                        NotOverCurve0.MakeBound(paramterList[i].Item2, paramterList[i + 1].Item1);
-                        curveList.Add(NotOverCurve0);
+                        //
+                        // 分割线从p0进入多边形内部，且不与其它边相交
+                        // (the chord must leave p0 into the polygon and cross no edge that does not
+                        // end at p0 or p1)
+                        //
+                        XYZ nextDir = points[(i + 1) % count] - p0;
+                        if (nextDir.AngleOnPlaneTo(p1 - p0, turnNormal) >= nextDir.AngleOnPlaneTo(points[(i + count - 1) % count] - p0, turnNormal) ||
+                            Enumerable.Range(0, count).Any(k => k != i && k != j && (k + 1) % count != i && (k + 1) % count != j &&
+                            Line.CreateBound(p0, p1).Intersect(Line.CreateBound(points[k], points[(k + 1) % count])) != SetComparisonResult.Disjoint))
+                        {
+                            continue;
+                        }
                     }
+
+                    // 沿分割线拆成两个多边形，再分别拆分
+                    List<XYZ> NewPolygon1 = points.Skip(i).Take(j - i + 1).ToList();
+                    List<XYZ> NewPolygon2 = points.Skip(j).Concat(points.Take(i + 1)).ToList();
+
+                    List<List<XYZ>> _ReturnPolygon = new List<List<XYZ>>();
+                    _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon1, planeNormal));
+                    _ReturnPolygon.AddRange(SplitConcavePolygonToConvexList(NewPolygon2, planeNormal));
+
+                    return _ReturnPolygon;
                 }
             }
 
-            return curveList;
+            // When no split is found, the input is returned as one polygon, without the repeated
+            // start point.
+            return new List<List<XYZ>> { points };
         }
 
         /// <summary>
-        /// 获取同另外一个线交过的线段列表
+        /// 判断点是否在曲线环内部
         /// </summary>
+        /// <param name="point"></param>
+        /// <param name="curveLoop"></param>
         /// <returns></returns>
-        public List<Curve> GetOverLapCurveListOnAnotherCurve()
+        public static bool PointIsInLoop(XYZ point, CurveLoop curveLoop, bool bContainPtOnCurveloopSide = false)
         {
-            var curveList = new List<Curve>();
-            foreach (var tmpParameter in ParameterRegionList)
+            try
             {
-                // The shared piece, in this curve's direction: the region is the other curve's
-                // projection onto this one, so both bounds are clamped to this curve's end.
+                // A point on any edge (within the bounds of an arc) counts as inside.
+                if (true == curveLoop.Any(a => FuzzyJudgement.DoubleEqual(a.Distance(point), 0.0)))
                 {
-                    var OverCurve0 = MainCurve.Clone();
-                    OverCurve0.MakeBound(Math.Min(tmpParameter.MinValue, OverCurve0.GetEndParameter(1)), Math.Min(tmpParameter.MaxValue, OverCurve0.GetEndParameter(1)));
-                    curveList.Add(OverCurve0);
+                    // 点落在曲线环上
+                    return true;
+                }
+
+                // Takes the first curve not parallel to Z; if every curve is parallel, First
+                // throws and the catch returns false.
+                XYZ xaxis = curveLoop.First((a) => 
+                ((a.GetEndPoint(0) - a.GetEndPoint(1)).CrossProduct(XYZ.BasisZ)).GetLength() != 0)
+                    .ComputeDerivatives(0, false).BasisX.Normalize();
+
+                XYZ upDir = XYZ.BasisZ;
+                XYZ rightDir = upDir.CrossProduct(xaxis);
+
+                // The frame is centred on the tested point, so after the inverse transform the
+                // point sits at the origin and the rays run along the local axes.
+                Transform mytrans = Transform.CreateTranslation(point);
+                mytrans.BasisX = rightDir;
+                mytrans.BasisY = upDir;
+                mytrans.BasisZ = xaxis;
+
+                curveLoop = TransformCurveLoop(curveLoop, mytrans.Inverse);
+
+                // Even-odd rule on the outline in the frame's plane (local X and Z; the height Y
+                // is left out, so a point above or below the loop is tested as if on it). The ray
+                // runs from the point along local +X, across the first edge's direction: an edge
+                // crosses it when its ends lie on either side of the line Z = 0 (an end on the
+                // line counts as above it), so a ray through a vertex counts once.
+                List<XYZ> outlinePoints = curveLoop.SelectMany(a => a.Tessellate().Skip(1)).ToList();
+                bool isInside = false;
+                for (int i = 0, j = outlinePoints.Count - 1; i < outlinePoints.Count; j = i++)
+                {
+                    XYZ a = outlinePoints[j], b = outlinePoints[i];
+                    if ((a.Z >= 0) != (b.Z >= 0) && a.X + (b.X - a.X) * (0 - a.Z) / (b.Z - a.Z) > 0)
+                    {
+                        isInside = !isInside;
+                    }
+                }
+                return isInside;
+            }
+            catch(Exception)
+            {
+                // 求交失败
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 曲线环所在平面的法向，不成平面时返回null
+        /// </summary>
+        /// <param name="curveLoop"></param>
+        /// <returns></returns>
+        public static XYZ CalculatePlaneDirection(CurveLoop curveLoop)
+        {
+            try
+            {
+                return curveLoop.GetPlane().Normal;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 将曲线环list转换为坐标系变换后的list
+        /// </summary>
+        /// <param name="_TupleCurveLoopList"></param>
+        /// <param name="transform"></param>
+        /// <returns></returns>
+        public static List<Loop_LoopsData> TransformTupleCurveLoopList(List<Loop_LoopsData> _TupleCurveLoopList, Transform transform)
+        {
+            List<Loop_LoopsData> _CurveLoopTuple_InverByWorkPlane = new List<Loop_LoopsData>();
+
+            foreach (Loop_LoopsData _CurveLoopTuple in _TupleCurveLoopList)
+            {
+                // New loops are built for each input, so the inputs are left unchanged.
+                Loop_LoopsData _CurveLoopTuple_InverByOrigPlane = new Loop_LoopsData(null, new List<CurveLoop>());
+
+                CurveLoop _Curveloop_InverByOrigPlane = TransformCurveLoop(_CurveLoopTuple.outLoop, transform);
+                _CurveLoopTuple_InverByOrigPlane.outLoop = _Curveloop_InverByOrigPlane;
+
+                IList<CurveLoop> _CurveLoopList_inner = _CurveLoopTuple.inLoops.Select(
+                    _CurveLoop => TransformCurveLoop(_CurveLoop, transform)).ToList();
+
+                _CurveLoopTuple_InverByOrigPlane.inLoops.AddRange(_CurveLoopList_inner);
+
+                _CurveLoopTuple_InverByWorkPlane.Add(_CurveLoopTuple_InverByOrigPlane);
+            }
+            return _CurveLoopTuple_InverByWorkPlane;
+        }
+
+        /// <summary>
+        /// 计算变换后得到的交点
+        /// </summary>
+        /// <param name="point"></param>
+        /// <param name="line"></param>
+        /// <returns></returns>
+        private static XYZ GetProjectResultToBoundCurve_Vectical(XYZ point, Curve line)
+        {
+            // 本来应该用光线法，但是没有法向量的时候用不了
+            // 所以用strict = true的ProejctToThisLine
+            var resultProjectStrict = line.Project(point);
+
+            // A zero vector from the strict projection is taken as a miss, so the non-strict one
+            // is tried; a real hit at the origin is treated the same way.
+            if (resultProjectStrict.XYZPoint.IsZeroLength())
+            {
+                // 再用非strict的ProjectToThisLine
+                var resultProjectNonStrict = line.Project(point);
+
+                if (resultProjectNonStrict.XYZPoint.IsZeroLength() == false)
+                {
+                    return resultProjectNonStrict.XYZPoint;
                 }
             }
 
-            return curveList;
+            return resultProjectStrict.XYZPoint;        // 如果为空那么就出现问题，后续函数会处理这个问题
+        }
+        private static XYZ GetProjectResultToBoundCurve(XYZ point, Curve line)
+        {
+            IntersectionResult tempResult = line.Project(point);
+
+            //Sets found these intersecting the curve. 
+            //Both are null if no intersection or curve is co-planar.
+            if (tempResult.XYZPoint != null)
+            {
+                // Null is returned when the projection has no point; callers must check for it.
+                return tempResult.XYZPoint;
+            }
+
+            return null;
         }
 
+        /// <summary>
+        /// 获取曲线在点的切线方向
+        /// </summary>
+        /// <param name="curve"></param>
+        /// <param name="pointOnCurve"></param>
+        /// <returns></returns>
+        private static XYZ GetCurveTangentDirection(Curve curve, XYZ pointOnCurve)
+        {
+            // 曲线溢出曲线环 则直接返回 说明曲线环错误
+            double distanceFromCenter = pointOnCurve.DistanceTo(curve.Evaluate(0.5, true));
 
+            // Half the approximate length serves as a radius around the curve's middle; points
+            // farther away fall back to the frame tangent without the bend correction.
+            double radius = curve.ApproximateLength / 2;
 
-    }  //end of class
-}   //end of namespace
+            if (radius < distanceFromCenter - 1e-6)
+            {
+                return new FrameInfo(null, curve, pointOnCurve, false).Tangent;
+            }
+
+            // 求相切线方向
+            if (curve.IsBound == false)
+            {
+                // For unbound curves the tangent is a finite difference over a 0.0002 step in
+                // normalized parameter.
+                return (curve.Evaluate(0.5002, true) - curve.Evaluate(0.5, true)).Normalize();
+            }
+            
+            // 圆心在curve弯曲的一边，根据弯曲方向求得矢量方向
+            XYZ center = curve.RawDirection().CrossProduct(
+                    curve.Evaluate(0.5003, true) - curve.Evaluate(0.5, true)).Normalize();
+
+            var frameInfo = new FrameInfo(null, curve, pointOnCurve, false);
+
+            // 切线方向
+            return frameInfo.Normal.CrossProduct(center).Normalize();
+        }
+
+        /// <summary>
+        /// 对曲线环的合集顺时针排序
+        /// </summary>
+        /// <param name="tupleLoos"></param>
+        /// <param name="normal"></param>
+        /// <returns></returns>
+        public static List<Loop_LoopsData> ConvertTupleCurveLoopListToTimeSequence(List<Loop_LoopsData> tupleLoos, XYZ normal)
+        {
+            List<Loop_LoopsData> _Return = new List<Loop_LoopsData>();
+
+            foreach (Loop_LoopsData _loops in tupleLoos)
+            {
+                List<CurveLoop> _loopList = new List<CurveLoop> { _loops.outLoop };
+                _loopList.AddRange(_loops.inLoops);
+
+                List<CurveLoop> _loopResult = ConvertLoopsToTimeSequence(_loopList, normal);
+
+                // Element 0 is the outer loop, since it went into the list first, and the rest are
+                // holes, so order is kept.
+                _Return.Add(new Loop_LoopsData(_loopResult[0], _loopResult.Skip(1).ToList()));
+            }
+
+            return _Return;
+        }
+
+        /// <summary>
+        /// 对曲线环们顺时针排序
+        /// </summary>
+        /// <param name="loops"></param>
+        /// <param name="normal"></param>
+        /// <returns></returns>
+        public static List<CurveLoop> ConvertLoopsToTimeSequence(List<CurveLoop> loops, XYZ normal)
+        {
+            return loops.Select(a => ConvertLoopToTimeSequence(a, normal)).ToList();
+        }
+
+        /// <summary>
+        /// 对曲线环顺时针排序
+        /// </summary>
+        /// <param name="loop"></param>
+        /// <param name="normal"></param>
+        /// <returns></returns>
+        public static CurveLoop ConvertLoopToTimeSequence(CurveLoop loop, XYZ normal)
+        {
+            try
+            {
+                // Counterclockwise loops are flipped in place, so the caller's loop changes too;
+                // the result is clockwise about normal.
+                if (loop.IsCounterclockwise(normal))
+                {
+                    loop.Flip();
+                }
+
+                return loop;
+            }
+            catch(Exception)
+            {
+                // When the winding cannot be found, the loop is returned unchanged.
+                return loop;
+            }
+        }
+
+        /// <summary>
+        /// 变换曲线环
+        /// </summary>
+        /// <param name="cl"></param>
+        /// <param name="transfrom"></param>
+        /// <returns></returns>
+        public static CurveLoop TransformCurveLoop(CurveLoop cl, Transform transfrom)
+        {
+            // Every branch makes the same call; the basis checks do not change the result.
+            if (transfrom.BasisX.IsAlmostEqualTo(transfrom.BasisY))
+            {
+                return CurveLoop.CreateViaTransform(cl, transfrom);
+            }
+            else if (transfrom.BasisX.IsAlmostEqualTo(transfrom.BasisZ))
+            {
+                return CurveLoop.CreateViaTransform(cl, transfrom);
+            }
+            else if (transfrom.BasisZ.IsAlmostEqualTo(transfrom.BasisY))
+            {
+                return CurveLoop.CreateViaTransform(cl, transfrom);
+            }
+
+            return CurveLoop.CreateViaTransform(cl, transfrom);
+        }
+
+        /// <summary>
+        /// 变换曲线，只移动距离
+        /// </summary>
+        /// <param name="cl"></param>
+        /// <param name="height"></param>
+        /// <returns></returns>
+        public static CurveLoop TransformCurveLoop(CurveLoop cl, double height)
+        {
+            // The shift runs along the plane's normal axis when it is Y or X; in every other case
+            // it runs along Z.
+            if (cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisY) ||
+                cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisY.Negate()))
+            {
+                return CurveLoop.CreateViaTransform(cl,
+                        Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisY.Multiply(height))));
+            }
+            else if(cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisX) ||
+                cl.GetPlane().Normal.IsAlmostEqualTo(XYZ.BasisX.Negate()))
+            {
+                return CurveLoop.CreateViaTransform(cl,
+                        Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisX.Multiply(height))));
+            }
+
+            return CurveLoop.CreateViaTransform(cl,
+                       Transform.CreateTranslation(XYZ.Zero.Add(XYZ.BasisZ.Multiply(height))));
+        }
+
+        /// <summary>
+        /// 复制曲线环，避免沙发板曲线环多个墙执行出错事件
+        /// </summary>
+        /// <param name="cl"></param>
+        /// <returns></returns>
+        public static CurveLoop CloneCurveLoop(CurveLoop cl)
+        {
+            // Each curve is cloned, so later flips or transforms of the copy leave the source loop
+            // unchanged.
+            return CurveLoop.Create(cl.Select(a => a.Clone()).ToList());
+        }
+
+        /// <summary>
+        /// 计算拿到的曲线环alist中所有的面积和
+        /// </summary>
+        /// <param name="tupleLoops"></param>
+        /// <returns></returns>
+        public static double CalculateTupleLoopsArea(List<Loop_LoopsData> tupleLoops)
+        {
+            return tupleLoops.Select(CalcualteTupleLoopArea).Sum();
+        }
+
+        /// <summary>
+        /// 计算Tuple曲线环的面积，包括带洞面积计算
+        /// </summary>
+        /// <param name="tupleLoop"></param>
+        /// <returns></returns>
+        public static double CalcualteTupleLoopArea(Loop_LoopsData tupleLoop)
+        {
+            // Holes are subtracted from the outer area; e.g. an outer area of 100 with holes of 10
+            // and 5 gives 85.
+            if (tupleLoop.inLoops.Count == 0)
+            {
+                return CalCulateArea(tupleLoop.outLoop);
+            }
+
+            double area = 0.0;
+
+            foreach (CurveLoop cl in tupleLoop.inLoops)
+            {
+                area -= CalCulateArea(cl);
+            }
+
+            area += CalCulateArea(tupleLoop.outLoop);
+
+            return area;
+        }
+
+        /// <summary>
+        /// 计算曲线环的面积
+        /// </summary>
+        /// <param name="loop"></param>
+        /// <returns></returns>
+        public static double CalCulateArea(CurveLoop loop)
+        {
+            try
+            {
+                // Any failure in the area computation returns 0, so a bad loop adds nothing to the
+                // total.
+                return ExporterIFCUtils.ComputeAreaOfCurveLoops(new List<CurveLoop> { loop });
+            }
+            catch(Exception)
+            {
+                return 0.0;
+            }
+        }
+    }
+}
