@@ -47,7 +47,7 @@ namespace SybeZa.Algorithm.Topo
     /// <summary>
     /// 坐标转换
     /// </summary>
-    public class GalmeRixform
+    public class HWTransform
     {
         /// <summary>
         /// 三维坐标系转换
