@@ -139,7 +139,6 @@ namespace SybeZa.Algorithm.Topo
             m_rootInnerLoop = new List<List<TopoEdge>>();
             for (int ii = 0; ii < m_edgeLoops.Count; ii++)
             {
-                EdgeLoop edgeLoop = m_edgeLoops[ii];
                 bool bRet = m_entitys.Exists(e => e.Contains(m_edgeLoops[ii].CurLoop));
                 for (int jj = 0; !bRet && jj < m_entitys.Count; jj++)
                 {

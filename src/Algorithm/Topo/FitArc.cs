@@ -149,7 +149,6 @@ namespace SybeZa.Algorithm.Topo
         /// </summary>
         private void TwoEdgeFitArcDo(FitEdge firstEdge, FitEdge secEdge, ref Arc curArc)
         {
-            bool bFind = false;
             XYZ preCenter = null;
             double radius = 0.0;
             try
@@ -239,7 +238,7 @@ namespace SybeZa.Algorithm.Topo
             XYZ line2RotateDir = transform.OfVector(line2Dir);
             Autodesk.Revit.DB.Line crossLine = Autodesk.Revit.DB.Line.CreateBound(line2MoveStart.Subtract(line2RotateDir * 1000), line2MoveStart.Add(line2RotateDir * 1000));
             IntersectionResultArray intersectionResultArray;
-            SetComparisonResult setInter = vertLine.Intersect(crossLine, out intersectionResultArray);
+            vertLine.Intersect(crossLine, out intersectionResultArray);
             if (intersectionResultArray != null && intersectionResultArray.Size > 0)
             {
                 XYZ pt = intersectionResultArray.get_Item(0).XYZPoint;
@@ -251,7 +250,7 @@ namespace SybeZa.Algorithm.Topo
                     if (Math.Abs(nDis - pt.DistanceTo(ptList[i])) > 0.0635001d)
                         bIn = false;
                 }
-                Arc arc = m_arc = Arc.Create(line1.GetEndPoint(0), line2.GetEndPoint(1), line1EndPt);
+                m_arc = Arc.Create(line1.GetEndPoint(0), line2.GetEndPoint(1), line1EndPt);
                 if (preCenter != null)
                 {
                    nDis = preCenter.DistanceTo(pt);

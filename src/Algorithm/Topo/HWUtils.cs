@@ -75,7 +75,7 @@ namespace SybeZa.Algorithm.Topo
             Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(dirZ, lines.Last().GetEndPoint(0)));
             foreach (TLine line in lines)
             {
-                Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(line, destSketchPlane);
+                doc.Create.NewModelCurve(line, destSketchPlane);
             }
         }
 
@@ -130,7 +130,7 @@ namespace SybeZa.Algorithm.Topo
             // The original curves are drawn on the plane, not the tessellated lines.
             foreach (Curve curve in curves)
             {
-                Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(curve, destSketchPlane);
+                doc.Create.NewModelCurve(curve, destSketchPlane);
             }
         }
 
@@ -167,7 +167,6 @@ namespace SybeZa.Algorithm.Topo
             TTransform transform;
             List<TLine> newLines = new List<TLine>();
             double area = 0.0;
-            int i = 0;
             foreach (Curve p in curves)
             {
                 if (p as TLine != null)
@@ -236,7 +235,6 @@ namespace SybeZa.Algorithm.Topo
         public static List<TLine> Tesselate2Lines(List<Curve> curves)
         {
             List<TLine> srcLines = new List<TLine>();
-            bool bFit = false;
             List<TLine> lines = new List<TLine>();
             foreach (Curve curve in curves)
             {

@@ -90,7 +90,6 @@ namespace SybeZa.Algorithm.Topo
         List<TLine> Curve2LengthLine(List<Curve> curves)
         {
             List<TLine> lines = new List<TLine>();
-            bool bFit = false;
 
             foreach (Curve curve in curves)
             {
@@ -99,7 +98,6 @@ namespace SybeZa.Algorithm.Topo
                     lines.Add(curve as TLine);
                     continue;
                 }
-                bFit = true;
                 // An arc gives two lines, any other curve (or a drawn circle) its chords.
                 if (curve is Arc arc && arc.IsBound) Curve2Line(arc, lines);
                 else HWUtils.Curve2Lines(curve, lines);

@@ -147,7 +147,7 @@ namespace SybeZa.Algorithm.Topo
                     continue;
                 Autodesk.Revit.DB.Line curLine = Autodesk.Revit.DB.Line.CreateBound(edge.EdgeKey.start, edge.EdgeKey.end);
                 IntersectionResultArray intersectionArray;
-                SetComparisonResult comparelResult = line.Intersect(curLine, out intersectionArray);
+                line.Intersect(curLine, out intersectionArray);
                 if (intersectionArray != null && intersectionArray.Size > 0)
                 {
                     XYZ ptCross = intersectionArray.get_Item(0).XYZPoint;
