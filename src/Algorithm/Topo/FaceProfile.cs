@@ -95,7 +95,7 @@ namespace SybeZa.Algorithm.Topo
                           foreach (IntersectionResult presult in presultArray)
                           {
                               // Only intersection points that lie on this curve count as a touch.
-                              if ((presult as IntersectionResult != null) && (!curve.IsOutside(presult.XYZPoint)))
+                              if ((presult != null) && (!curve.IsOutside(presult.XYZPoint)))
                               {
                                   return true;
                               }
