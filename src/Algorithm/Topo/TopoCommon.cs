@@ -38,9 +38,7 @@ namespace SybeZa.Algorithm.Topo
             //向量模相乘
             double mod_v1v2 = Math.Sqrt(dir1.X * dir1.X + dir1.Y * dir1.Y) * Math.Sqrt(dir2.X * dir2.X + dir2.Y * dir2.Y);
             //向量夹角
-            double rad = Math.Acos(v1v2 / mod_v1v2);
-
-            return rad;
+            return Math.Acos(v1v2 / mod_v1v2);
         }
 
         /// <summary>

@@ -35,8 +35,7 @@ namespace SybeZa.Algorithm.Topo
 
         private double CrossProduct(XY dir)
         {
-            double cross_prod = m_x * dir.Y - m_y * dir.X;
-            return cross_prod;
+            return m_x * dir.Y - m_y * dir.X;
         }
         public double GetLength()
         {
