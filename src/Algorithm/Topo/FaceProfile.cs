@@ -54,14 +54,14 @@ namespace SybeZa.Algorithm.Topo
             List<XYZ> xyzArray = curve.Tessellate();
             for (int k = 0; k < xyzArray.Count - 1; ++k)
             {
-                XYZ xYZ = xyzArray[k];
+                XYZ pt1 = xyzArray[k];
                 XYZ pt2 = xyzArray[k + 1];
-                if (!xYZ.IsAlmostEqualTo(pt2))
+                if (!pt1.IsAlmostEqualTo(pt2))
                 {
-                    TLine l = TLine.CreateBound(xYZ, (curve is Arc arc && arc.Radius.IsAlmostEquals(0.0)) ? (pt2 + xYZ) * 0.5 : pt2);
+                    TLine l = TLine.CreateBound(pt1, (curve is Arc arc && arc.Radius.IsAlmostEquals(0.0)) ? (pt2 + pt1) * 0.5 : pt2);
                     // A chord is stored as is when the cross-product Z is non-negative, and
                     // reversed otherwise.
-                    if ((pt2 - xYZ).Normalize().CrossProduct(l.GetEndPoint(1) - xYZ).Z >= 0.0)
+                    if ((pt2 - pt1).Normalize().CrossProduct(l.GetEndPoint(1) - pt1).Z >= 0.0)
                     {
                         m_locLines.Add(l);
                         m_points.Add(l.GetEndPoint(0));

@@ -272,11 +272,11 @@ namespace SybeZa.Algorithm.Topo
             if (!curve.IsBound) xyzArray.Add(xyzArray[0]);
             for (int k = 0; k < xyzArray.Count - 1; ++k)
             {
-                XYZ xYZ = xyzArray[k];
+                XYZ pt1 = xyzArray[k];
                 XYZ pt2 = xyzArray[k + 1];
-                if (!xYZ.IsAlmostEqualTo(pt2))
+                if (!pt1.IsAlmostEqualTo(pt2))
                 {
-                    TLine l = TLine.CreateBound(xYZ, pt2);
+                    TLine l = TLine.CreateBound(pt1, pt2);
                     if (!l.Length.IsAlmostEquals(0.0, 1E-09))
                     {
                         lines.Add(l);
@@ -355,16 +355,16 @@ namespace SybeZa.Algorithm.Topo
             {
                 return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
             });
-            foreach (List<TLine> lines2 in lineX)
+            foreach (List<TLine> group in lineX)
             {
-                lines2.Sort((s, v) =>
+                group.Sort((s, v) =>
                 {
                     return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
                 });
-                int si = outLines.FindIndex(p => lines2.Contains(p));
+                int si = outLines.FindIndex(p => group.Contains(p));
                 int ei = si;
                 XYZ dir = outLines[si].Direction;
-                List<XYZ> ends = lines2.SelectMany(p => new[] { p.GetEndPoint(0), p.GetEndPoint(1) }).OrderBy(p => p.DotProduct(dir)).ToList();
+                List<XYZ> ends = group.SelectMany(p => new[] { p.GetEndPoint(0), p.GetEndPoint(1) }).OrderBy(p => p.DotProduct(dir)).ToList();
                 // The range is removed from the top index down so the lower indexes stay valid,
                 // then the merged line is inserted at si.
                 for (int k = ei; k >= si; --k)
