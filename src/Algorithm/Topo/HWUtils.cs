@@ -75,7 +75,7 @@ namespace SybeZa.Algorithm.Topo
             Autodesk.Revit.DB.SketchPlane destSketchPlane = Autodesk.Revit.DB.SketchPlane.Create(doc, SybeZa.CommonFunction.Utils.ExUtils.CreatePlane(dirZ, lines.Last().GetEndPoint(0)));
             foreach (TLine line in lines)
             {
-                Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(line, destSketchPlane);
+                doc.Create.NewModelCurve(line, destSketchPlane);
             }
         }
 
@@ -130,7 +130,7 @@ namespace SybeZa.Algorithm.Topo
             // The original curves are drawn on the plane, not the tessellated lines.
             foreach (Curve curve in curves)
             {
-                Autodesk.Revit.DB.ModelCurve modelCurve = doc.Create.NewModelCurve(curve, destSketchPlane);
+                doc.Create.NewModelCurve(curve, destSketchPlane);
             }
         }
 
@@ -167,7 +167,6 @@ namespace SybeZa.Algorithm.Topo
             TTransform transform;
             List<TLine> newLines = new List<TLine>();
             double area = 0.0;
-            int i = 0;
             foreach (Curve p in curves)
             {
                 if (p as TLine != null)
@@ -236,7 +235,6 @@ namespace SybeZa.Algorithm.Topo
         public static List<TLine> Tesselate2Lines(List<Curve> curves)
         {
             List<TLine> srcLines = new List<TLine>();
-            bool bFit = false;
             List<TLine> lines = new List<TLine>();
             foreach (Curve curve in curves)
             {
@@ -274,11 +272,11 @@ namespace SybeZa.Algorithm.Topo
             if (!curve.IsBound) xyzArray.Add(xyzArray[0]);
             for (int k = 0; k < xyzArray.Count - 1; ++k)
             {
-                XYZ xYZ = xyzArray[k];
+                XYZ pt1 = xyzArray[k];
                 XYZ pt2 = xyzArray[k + 1];
-                if (!xYZ.IsAlmostEqualTo(pt2))
+                if (!pt1.IsAlmostEqualTo(pt2))
                 {
-                    TLine l = TLine.CreateBound(xYZ, pt2);
+                    TLine l = TLine.CreateBound(pt1, pt2);
                     if (!l.Length.IsAlmostEquals(0.0, 1E-09))
                     {
                         lines.Add(l);
@@ -357,16 +355,16 @@ namespace SybeZa.Algorithm.Topo
             {
                 return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
             });
-            foreach (List<TLine> lines2 in lineX)
+            foreach (List<TLine> group in lineX)
             {
-                lines2.Sort((s, v) =>
+                group.Sort((s, v) =>
                 {
                     return (v.GetEndPoint(0) - v.GetEndPoint(1)).Normalize().CrossProduct((s.GetEndPoint(1) - v.GetEndPoint(1)).Normalize()).GetLength().CompareTo(0.0);
                 });
-                int si = outLines.FindIndex(p => lines2.Contains(p));
+                int si = outLines.FindIndex(p => group.Contains(p));
                 int ei = si;
                 XYZ dir = outLines[si].Direction;
-                List<XYZ> ends = lines2.SelectMany(p => new[] { p.GetEndPoint(0), p.GetEndPoint(1) }).OrderBy(p => p.DotProduct(dir)).ToList();
+                List<XYZ> ends = group.SelectMany(p => new[] { p.GetEndPoint(0), p.GetEndPoint(1) }).OrderBy(p => p.DotProduct(dir)).ToList();
                 // The range is removed from the top index down so the lower indexes stay valid,
                 // then the merged line is inserted at si.
                 for (int k = ei; k >= si; --k)

@@ -38,9 +38,7 @@ namespace SybeZa.Algorithm.Topo
             //向量模相乘
             double mod_v1v2 = Math.Sqrt(dir1.X * dir1.X + dir1.Y * dir1.Y) * Math.Sqrt(dir2.X * dir2.X + dir2.Y * dir2.Y);
             //向量夹角
-            double rad = Math.Acos(v1v2 / mod_v1v2);
-
-            return rad;
+            return Math.Acos(v1v2 / mod_v1v2);
         }
 
         /// <summary>
@@ -147,7 +145,7 @@ namespace SybeZa.Algorithm.Topo
                     continue;
                 Autodesk.Revit.DB.Line curLine = Autodesk.Revit.DB.Line.CreateBound(edge.EdgeKey.start, edge.EdgeKey.end);
                 IntersectionResultArray intersectionArray;
-                SetComparisonResult comparelResult = line.Intersect(curLine, out intersectionArray);
+                line.Intersect(curLine, out intersectionArray);
                 if (intersectionArray != null && intersectionArray.Size > 0)
                 {
                     XYZ ptCross = intersectionArray.get_Item(0).XYZPoint;
