@@ -29,7 +29,7 @@ namespace SybeZa
 
         public static double mmToRevit(this double value)
         {
-            value /= 304.8;
+            value /= Config.ft2mm;
             return value;
         }
         /// <summary>
@@ -39,12 +39,12 @@ namespace SybeZa
         public static double mmToRevit(this int value)
         {
             double result= (double)value;
-            result /= 304.8;
+            result /= Config.ft2mm;
             return result;
         }
         public static double RevitTomm(this double value)
         {
-            value *= 304.8;
+            value *= Config.ft2mm;
             return value;
         }
         public static XYZ mmToRevit(XYZ input)
@@ -220,12 +220,12 @@ namespace SybeZa
         /// </summary>
         public static double mm2ToRevit(this double value)
         {
-            value /= 304.8 * 304.8;
+            value /= Config.ft2mm * Config.ft2mm;
             return value;
         }
         public static double RevitTomm2(this double value)
         {
-            value *= 304.8 * 304.8;
+            value *= Config.ft2mm * Config.ft2mm;
             return value;
         }
         public static double m3ToRevit(this double value)
