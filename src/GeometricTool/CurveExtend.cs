@@ -54,7 +54,7 @@ namespace SybeZa.GeometricTool
                 // An endpoint is added only when it is not already in the list and lies off the
                 // first line. Its distance from the start is the sort key, like the first line's
                 // 0 and Length.
-                if (!pts.Exists(p => p.Item1.DistanceTo(spti) < 0.001) && !OperatePositionInLine(spti, line, out XYZ sptSpt))
+                if (!pts.Exists(p => p.Item1.DistanceTo(spti) < LineEx.SameLine) && !OperatePositionInLine(spti, line, out XYZ sptSpt))
                 {
                     pts.Add(new Tuple<XYZ, double>(spti, spti.DistanceTo(spt)));
                     bFind = true;
@@ -63,7 +63,7 @@ namespace SybeZa.GeometricTool
                     if (!ept.IsAlmostEqualTo(sptSpt))
                         return null;
                 }
-                if (!pts.Exists(p => p.Item1.DistanceTo(epti) < 0.001) && !OperatePositionInLine(epti, line, out XYZ eptSpt))
+                if (!pts.Exists(p => p.Item1.DistanceTo(epti) < LineEx.SameLine) && !OperatePositionInLine(epti, line, out XYZ eptSpt))
                 {
                     pts.Add(new Tuple<XYZ, double>(epti, epti.DistanceTo(spt)));
                     bFind = true;
@@ -1244,7 +1244,7 @@ return new List<Arc> { arc1, subArc };
         /// lies on the segment within tol.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool OperatePositionInLine(XYZ pt, Line line, out XYZ ptOnLine, double tol = 1e-6)
+        public static bool OperatePositionInLine(XYZ pt, Line line, out XYZ ptOnLine, double tol = MathTool.Epsilon)
         {
             var spt = line.GetEndPoint(0);
             var dir = line.Direction;
@@ -1265,8 +1265,8 @@ return new List<Arc> { arc1, subArc };
             degree = (spt - center).AngleOnPlaneTo(pt - center, arc.Normal);
             var sweep = arc.Length / arc.Radius;
             ptOnArc = arc.Project(pt).XYZPoint;
-            return degree <= sweep + 1e-9 && Math.Abs(pt.DistanceTo(center) - arc.Radius) <= 1e-6
-                && Math.Abs((pt - center).DotProduct(arc.Normal)) <= 1e-6;
+            return degree <= sweep + 1e-9 && Math.Abs(pt.DistanceTo(center) - arc.Radius) <= MathTool.Epsilon
+                && Math.Abs((pt - center).DotProduct(arc.Normal)) <= MathTool.Epsilon;
         }
 
         /// <summary>

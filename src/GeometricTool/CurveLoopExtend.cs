@@ -129,7 +129,7 @@ namespace SybeZa.GeometricTool
                                 // radius tolerance is 1e-6 in internal units.
                                 if (firstArc.Center.IsAlmostEqualTo(nextArc.Center)
                                     && firstArc.Normal.IsAlmostEqualTo(nextArc.Normal)
-                                    && Math.Abs(firstArc.Radius - nextArc.Radius) < 1e-6)
+                                    && Math.Abs(firstArc.Radius - nextArc.Radius) < MathTool.Epsilon)
                                 {
                                     // 两段圆弧同心同半径
                                     listCurveTemp.Add(nextArc);
@@ -150,7 +150,7 @@ namespace SybeZa.GeometricTool
                 if (listCurveList.Count > 1 && (listCurveList[0][0] is Line lineFirst && listCurveList.Last()[0] is Line lineLast
                     && (lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction) || lineFirst.Direction.IsAlmostEqualTo(lineLast.Direction.Negate()))
                     || listCurveList[0][0] is Arc arcFirst && listCurveList.Last()[0] is Arc arcLast && arcFirst.Center.IsAlmostEqualTo(arcLast.Center)
-                    && arcFirst.Normal.IsAlmostEqualTo(arcLast.Normal) && Math.Abs(arcFirst.Radius - arcLast.Radius) < 1e-6))
+                    && arcFirst.Normal.IsAlmostEqualTo(arcLast.Normal) && Math.Abs(arcFirst.Radius - arcLast.Radius) < MathTool.Epsilon))
                 {
                     listCurveList[0].InsertRange(0, listCurveList.Last());
                     listCurveList.RemoveAt(listCurveList.Count - 1);
