@@ -65,7 +65,7 @@ namespace SybeZa.GeometricTool
                     Curve firstCurve = curves[iFirst];
 
                     // 当前曲线已经被合并过，跳过
-                    if (bool.Parse(listMerged[iFirst] + string.Empty))
+                    if (listMerged[iFirst])
                         continue;
 
                     listMerged[iFirst] = true;
@@ -82,7 +82,7 @@ namespace SybeZa.GeometricTool
                             Curve nextCurve = curves[iNextOne];
 
                             // 当前曲线已经被合并过，跳过
-                            if (bool.Parse(listMerged[iNextOne] + string.Empty))
+                            if (listMerged[iNextOne])
                             {
                                 continue;
                             }
@@ -117,7 +117,7 @@ namespace SybeZa.GeometricTool
                             Curve nextCurve = curves[iNextOne];
 
                             // 当前曲线已经被合并过，跳过
-                            if (bool.Parse(listMerged[iNextOne] + string.Empty))
+                            if (listMerged[iNextOne])
                             {
                                 continue;
                             }
