@@ -110,10 +110,6 @@ namespace SybeZa.GeometricTool
                 var arc = arcs.FirstOrDefault();
                 if (arc == null)
                     return null;
-                var center = arc.Center;
-                var sourSpt = center + arc.XDirection * arc.Radius;
-                var sourDir = arc.XDirection;
-                var nomal = arc.Normal;
                 //先获得所有点
                 var spt = arc.GetEndPoint(0);
                 var ept = arc.GetEndPoint(1);
@@ -383,7 +379,6 @@ return new List<Arc> { arc1, subArc };
                     throw new Exception("线不在同一个平面上");
 
                 var mide1 = arc1.Evaluate(0.5, true);
-                var mide2 = arc2.Evaluate(0.5, true);
 
                 var L1 = Line.CreateBound(arc1.Center, mide1);
                 IntersectionResultArray r1;
@@ -672,7 +667,7 @@ return new List<Arc> { arc1, subArc };
             // A curve already at Zval is returned unchanged.
             if (Math.Abs(spt.Z - Zval) < 1e-9 && Math.Abs(ept.Z - Zval) < 1e-9)
                 return curve;
-            if (curve is Line line)
+            if (curve is Line)
                 return Line.CreateBound(new XYZ(spt.X, spt.Y, Zval), new XYZ(ept.X, ept.Y, Zval));
             if (curve is Arc)
             {
@@ -766,8 +761,7 @@ return new List<Arc> { arc1, subArc };
                 + (-dStart_Revit / oldLength) * ept);
             var p2 = ((1 + dEnd_Revit / oldLength) * ept
                 + (-dEnd_Revit / oldLength) * spt);
-            var line_1 = Line.CreateBound(p1, p2);
-            return line_1;
+            return Line.CreateBound(p1, p2);
         }
 
         /// <summary>
@@ -776,7 +770,6 @@ return new List<Arc> { arc1, subArc };
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<Curve> SplitCurveByListCurves(Curve curve, Plane plane, List<Curve> listCurves)
         {
-            var result = new List<Curve>();
             Curve proj = null;
             List<XYZ> listPt;
             // When the curve has no projection on the plane, it is returned whole, unsplit.
@@ -791,7 +784,7 @@ return new List<Arc> { arc1, subArc };
                     continue;
                 if (proji.Intersect(proj, out IntersectionResultArray re) != SetComparisonResult.Overlap)
                     continue;
-                var reArr = re.Cast<IntersectionResult>().ToList().ToList();
+                var reArr = re.Cast<IntersectionResult>().ToList();
                 if (reArr.Count == 0)
                 {
 
@@ -803,8 +796,7 @@ return new List<Arc> { arc1, subArc };
                 }
 
             }
-            result = SplitCurveByListPts(curve, listPt);
-            return result;
+            return SplitCurveByListPts(curve, listPt);
         }
 
         /// <summary>
@@ -825,13 +817,12 @@ return new List<Arc> { arc1, subArc };
                 listPt.Add(curve.GetEndPoint(1));
                 foreach (var item in listCurves)
                 {
-                    Curve proj = curve;
                     var proji = item.BeProjectedByCurve(XYZ.Zero, XYZ.BasisZ).Cast<Curve>().ToList().FirstOrDefault();
                     if (proji == null)
                         continue;
-                    if (proji.Intersect(proj, out IntersectionResultArray re) != SetComparisonResult.Overlap)
+                    if (proji.Intersect(curve, out IntersectionResultArray re) != SetComparisonResult.Overlap)
                         continue;
-                    var reArr = re.Cast<IntersectionResult>().ToList().ToList();
+                    var reArr = re.Cast<IntersectionResult>().ToList();
                     if (reArr.Count == 0)
                     {
                         continue;
@@ -1093,8 +1084,6 @@ return new List<Arc> { arc1, subArc };
         {
             var _5mm = MathTool.mmToRevit(5);
 
-            List<XYZ> pts = new List<XYZ>();
-
             var line = listLines[0];
 
             var spt = line.GetEndPoint(0);
@@ -1102,11 +1091,8 @@ return new List<Arc> { arc1, subArc };
 
             var pt_projects = new List<Tuple<XYZ, XYZ, double>>();
 
-            var lines = new List<Line>();
             foreach (var item in listLines)
             {
-                pts.Add(item.GetEndPoint(0));
-                pts.Add(item.GetEndPoint(1));
                 var proj = item.Project(line.Evaluate(0.5, false));
                 if (pt_projects.Exists(p => p.Item1.DistanceTo(proj.XYZPoint) < _5mm) == true)
                     continue;
@@ -1122,18 +1108,13 @@ return new List<Arc> { arc1, subArc };
 
             foreach (var item in pt_projects)
             {
-                Line lineK = null;
                 if (spt.DistanceTo(item.Item2) > _5mm)
                 {
-                    lineK = Line.CreateBound(spt, item.Item2);
-                    lines.Add(lineK);
                     spt = item.Item2;
                     continue;
                 }
                 if (ept.DistanceTo(item.Item2) > _5mm)
                 {
-                    lineK = Line.CreateBound(item.Item2, ept);
-                    lines.Add(lineK);
                     ept = item.Item2;
                     continue;
                 }
