@@ -534,21 +534,21 @@ return new List<Arc> { arc1, subArc };
                 // different signs means spt→ept runs the other way round the source arc. In that
                 // case the complementary arc is built from a tessellated point on the opposite
                 // side. A start angle of 0 (spt is the source start) is not reversed order.
-                bool flag = a1 != 0 && Math.Sign(a1) != Math.Sign(a2);
-                if (flag)
+                bool bReversed = a1 != 0 && Math.Sign(a1) != Math.Sign(a2);
+                if (bReversed)
                 {
                     // When ept sits within about 5e-3 rad of the source end, the sign flip is
                     // treated as rounding and not as reversed order.
                     if (Math.Abs(a2) < 5e-3)
                     {
-                        flag = false;
+                        bReversed = false;
                         //看第三象限
                         if (a3 >= 0)
                         {
                             ept = sourArc.Evaluate(1, true);
                         }
                     }
-                    if (flag)
+                    if (bReversed)
                     {
                         // Sub-arcs whose ends lie closer to the source ends, along the arc, than
                         // the minimum arc length are rejected with null.
@@ -1041,13 +1041,13 @@ return new List<Arc> { arc1, subArc };
             var pt_spt = (pt - spt);
             var dis = pt_spt.DotProduct(n);
 
-            var faceLength = MathTool.mmToRevit(dol_mm);
+            var tol = MathTool.mmToRevit(dol_mm);
             // The point passes when its projection along the line falls within dol_mm millimetres
             // beyond either end. Its perpendicular distance is not checked.
-            if (dis < -faceLength)
+            if (dis < -tol)
                 return false;
 
-            return dis <= length0 + faceLength;
+            return dis <= length0 + tol;
         }
 
         /// <summary>
