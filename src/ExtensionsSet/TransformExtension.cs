@@ -12,43 +12,40 @@ namespace SybeZa.ExtensionsSet
         {
             // Throws when the transform includes a reflection.
             trans.CheckHasReflection();
-            bool flag = true;
+            bool bUnchanged = true;
             // The line is returned unchanged only when every basis vector matches BasisZ and the
             // origin Z is 0.
             for (int i = 0; i < 3; i++)
             {
                 if (trans.get_Basis(i).IsAlmostEqualTo(trans.BasisZ) == false)
                 {
-                    flag = false;
+                    bUnchanged = false;
                 }
                 else
                 {
                     XYZ origin = trans.Origin;
-                    bool flag2 = origin.Z == 0.0;
 
-                    if (flag2 == false)
+                    if (origin.Z != 0.0)
                     {
-                        flag = false;
+                        bUnchanged = false;
                     }
                 }
             }
 
-            bool flag3 = flag == true;
-            if (flag3)
+            if (bUnchanged)
             {
                 return l;
             }
-            XYZ endPoint = l.GetEndPoint(0);
-            XYZ endPoint2 = l.GetEndPoint(1);
-            bool flag4 = endPoint.IsAlmostEqualTo(endPoint2);
-            if (flag4)
+            XYZ lineStart = l.GetEndPoint(0);
+            XYZ lineEnd = l.GetEndPoint(1);
+            if (lineStart.IsAlmostEqualTo(lineEnd))
             {
                 // Coincident endpoints are nudged apart by 1e-5 along the direction so CreateBound
                 // can still build a line.
-                endPoint2 += l.Direction * 1.0E-05;
+                lineEnd += l.Direction * 1.0E-05;
             }
-            XYZ start = trans.OfPoint(endPoint);
-            XYZ end = trans.OfPoint(endPoint2);
+            XYZ start = trans.OfPoint(lineStart);
+            XYZ end = trans.OfPoint(lineEnd);
             try
             {
                 return Line.CreateBound(start, end);
