@@ -17,9 +17,7 @@ namespace SybeZa.ExtensionsSet
             List<Curve> output = new List<Curve>();
             src.ToList().ForEach(x => output.Add(x.Clone()));
 
-            CurveLoop result = CurveLoop.Create(output);
-
-            return result;
+            return CurveLoop.Create(output);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace SybeZa.ExtensionsSet
             Line targetTempLine = Line.CreateUnbound(otherLine.Origin, otherLine.Direction);
 
             IntersectionResultArray result;
-            SetComparisonResult setRes = tempLine.Intersect(targetTempLine, out result);
+            tempLine.Intersect(targetTempLine, out result);
 
             // When the extended lines meet, e.g. crossing lines, this returns 0.
             if (result != null)
@@ -292,8 +292,7 @@ namespace SybeZa.ExtensionsSet
             if (_vVector.IsAlmostEqualTo(Vector) || _vVector.Negate().IsAlmostEqualTo(Vector))
                 throw new ApplicationException("线条无法偏移！");
 
-            Transform ElementMove = default;
-            ElementMove = Autodesk.Revit.DB.Transform.CreateTranslation(Vector);//生成角度与形参1相同的平移转置矩阵。
+            Transform ElementMove = Autodesk.Revit.DB.Transform.CreateTranslation(Vector);//生成角度与形参1相同的平移转置矩阵。
             return line.Transform(ElementMove);
         }
 

@@ -16,8 +16,7 @@ namespace SybeZa.ExtensionsSet
             try
             {
                 _partIds = part.GetSourceElementIds();
-                bool state = _partIds != null;
-                if (state)
+                if (_partIds != null)
                 {
                     if (_partIds.Count > 0)
                     {

@@ -45,8 +45,7 @@ namespace SybeZa.ExtensionsSet
 
         public static double ToDouble(this string s)
         {
-            double result = double.Parse(s);
-            return result;
+            return double.Parse(s);
         }
         /// <summary>
         /// Returns the digits that end the text as an integer, or -1 when there are none. "A12B3"

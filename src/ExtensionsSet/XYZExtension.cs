@@ -29,9 +29,7 @@ namespace SybeZa.ExtensionsSet
         /// </summary>
         public static bool IsColinearTo(this XYZ line, XYZ other, double tol = Math.PI / 180)
         {
-            XYZ lineDir = line;
-            XYZ otherDir = other;
-            XYZ crossResult = lineDir.CrossProduct(otherDir);
+            XYZ crossResult = line.CrossProduct(other);
             return crossResult.IsZeroLength();
         }
         /// <summary>
