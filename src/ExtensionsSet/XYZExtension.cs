@@ -27,18 +27,18 @@ namespace SybeZa.ExtensionsSet
         /// The tolerance parameter is not used; colinearity depends only on the cross product being
         /// zero length.
         /// </summary>
-        public static bool IsColinearTo(this XYZ line, XYZ other, double tol = Math.PI / 180)
+        public static bool IsColinearTo(this XYZ vector, XYZ other, double tol = Math.PI / 180)
         {
-            XYZ crossResult = line.CrossProduct(other);
+            XYZ crossResult = vector.CrossProduct(other);
             return crossResult.IsZeroLength();
         }
         /// <summary>
         /// This is true only for unit-length inputs, where a cross product length of 1 means
         /// perpendicular.
         /// </summary>
-        public static bool IsverticalTo(this XYZ line, XYZ other, double tol)
+        public static bool IsverticalTo(this XYZ vector, XYZ other, double tol)
         {
-            XYZ crossResult = line.CrossProduct(other);
+            XYZ crossResult = vector.CrossProduct(other);
             return Math.Abs(crossResult.GetLength() - 1.0) < tol;
         }
         public static XYZ BasisXYZ
