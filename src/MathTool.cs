@@ -33,12 +33,12 @@ namespace SybeZa
             return value;
         }
         /// <summary>
-        /// The int value is cast to double before dividing, so fractions survive: 1000 → 3.2808…,
+        /// The int value is converted to double before dividing, so fractions survive: 1000 → 3.2808…,
         /// not 3.
         /// </summary>
         public static double mmToRevit(this int value)
         {
-            double result= (double)value;
+            double result= value;
             result /= Config.ft2mm;
             return result;
         }

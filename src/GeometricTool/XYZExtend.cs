@@ -21,7 +21,7 @@ namespace SybeZa.GeometricTool
                 case 2:
                     return pt.Z;
                 default:
-                    return (double)0;
+                    return 0;
             }
         }
         /// <summary>

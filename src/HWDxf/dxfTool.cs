@@ -615,11 +615,10 @@ namespace HWDxf
         {
             List<Face> result = new List<Face>();
             // Applies the same empty-solid and volume threshold as the element overload.
-            Solid fs = fi as Solid;
-            if (fs == null || fs.Faces.Size == 0 || fs.Volume < 0.0001)
+            if (fi == null || fi.Faces.Size == 0 || fi.Volume < 0.0001)
                 return result;
 
-            FaceArray fas = fs.Faces;
+            FaceArray fas = fi.Faces;
             foreach (Face item in fas)
             {
                 result.Add(item);
