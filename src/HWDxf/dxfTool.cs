@@ -59,7 +59,6 @@ namespace HWDxf
         {
             double x = ToMM(point.X);
             double y = ToMM(point.Y);
-            double z = ToMM(point.Z);
             netDxf.Entities.Text my_text = new netDxf.Entities.Text(text, new Vector2(x, y), height);
             my_text.Color = default_color;
             _doc.Entities.Add(my_text);
@@ -159,17 +158,14 @@ namespace HWDxf
         }
 
         /// <summary>
-        /// Only the origin point and the three basis vectors are drawn, each from the plane origin;
-        /// the far corner points computed here are not used.
+        /// Only the origin point and the three basis vectors are drawn, each from the plane origin.
         /// </summary>
         public void Add(Plane ol, AciColor Color = null)
         {
             XYZ lt = ol.Origin;
             XYZ rt = ol.Origin.Add(ol.XVec);
-            XYZ rd = rt.Add(ol.YVec);
             XYZ ld = lt.Add(ol.YVec);
             XYZ lt_ = lt.Add(ol.Normal);
-            XYZ rd_ = rd.Add(ol.Normal);
             Add(lt, Color);
             Add(Autodesk.Revit.DB.Line.CreateBound(lt, rt), Color);
             Add(Autodesk.Revit.DB.Line.CreateBound(lt, ld), Color);
@@ -345,10 +341,9 @@ namespace HWDxf
         /// </summary>
         public void Add(XYZ arccenter, double r)
         {
-            XYZ center = arccenter;
-            double centerx = ToMM(center.X);
-            double centery = ToMM(center.Y);
-            double centerz = ToMM(center.Z);
+            double centerx = ToMM(arccenter.X);
+            double centery = ToMM(arccenter.Y);
+            double centerz = ToMM(arccenter.Z);
             netDxf.Vector3 centerpt = new Vector3(centerx, centery, centerz);
             double radius = ToMM(r);
 
@@ -461,8 +456,7 @@ namespace HWDxf
             double x = ToMM(pt.X);
             double y = ToMM(pt.Y);
             double z = ToMM(pt.Z);
-            netDxf.Entities.PolylineVertex result = new PolylineVertex(x, y, z);
-            return result;
+            return new PolylineVertex(x, y, z);
 
         }
 
