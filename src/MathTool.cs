@@ -378,8 +378,7 @@ namespace SybeZa
         }
         public float Length()
         {
-            float length = (float)Math.Sqrt(m_x * m_x + m_y * m_y + m_z * m_z);
-            return length;
+            return (float)Math.Sqrt(m_x * m_x + m_y * m_y + m_z * m_z);
         }
     }
     #endregion
