@@ -54,7 +54,7 @@ namespace SybeZa.GeometricTool
                 // An endpoint is added only when it is not already in the list and lies off the
                 // first line. Its distance from the start is the sort key, like the first line's
                 // 0 and Length.
-                if (!pts.Exists(p => p.Item1.DistanceTo(spti) < 0.001) && !OperatePositionInLine(spti, line, out XYZ sptSpt))
+                if (!pts.Exists(p => p.Item1.DistanceTo(spti) < LineEx.SameLine) && !OperatePositionInLine(spti, line, out XYZ sptSpt))
                 {
                     pts.Add(new Tuple<XYZ, double>(spti, spti.DistanceTo(spt)));
                     bFind = true;
@@ -63,7 +63,7 @@ namespace SybeZa.GeometricTool
                     if (!ept.IsAlmostEqualTo(sptSpt))
                         return null;
                 }
-                if (!pts.Exists(p => p.Item1.DistanceTo(epti) < 0.001) && !OperatePositionInLine(epti, line, out XYZ eptSpt))
+                if (!pts.Exists(p => p.Item1.DistanceTo(epti) < LineEx.SameLine) && !OperatePositionInLine(epti, line, out XYZ eptSpt))
                 {
                     pts.Add(new Tuple<XYZ, double>(epti, epti.DistanceTo(spt)));
                     bFind = true;
@@ -110,10 +110,6 @@ namespace SybeZa.GeometricTool
                 var arc = arcs.FirstOrDefault();
                 if (arc == null)
                     return null;
-                var center = arc.Center;
-                var sourSpt = center + arc.XDirection * arc.Radius;
-                var sourDir = arc.XDirection;
-                var nomal = arc.Normal;
                 //先获得所有点
                 var spt = arc.GetEndPoint(0);
                 var ept = arc.GetEndPoint(1);
@@ -383,7 +379,6 @@ return new List<Arc> { arc1, subArc };
                     throw new Exception("线不在同一个平面上");
 
                 var mide1 = arc1.Evaluate(0.5, true);
-                var mide2 = arc2.Evaluate(0.5, true);
 
                 var L1 = Line.CreateBound(arc1.Center, mide1);
                 IntersectionResultArray r1;
@@ -539,21 +534,21 @@ return new List<Arc> { arc1, subArc };
                 // different signs means spt→ept runs the other way round the source arc. In that
                 // case the complementary arc is built from a tessellated point on the opposite
                 // side. A start angle of 0 (spt is the source start) is not reversed order.
-                bool flag = a1 != 0 && Math.Sign(a1) != Math.Sign(a2);
-                if (flag)
+                bool bReversed = a1 != 0 && Math.Sign(a1) != Math.Sign(a2);
+                if (bReversed)
                 {
                     // When ept sits within about 5e-3 rad of the source end, the sign flip is
                     // treated as rounding and not as reversed order.
                     if (Math.Abs(a2) < 5e-3)
                     {
-                        flag = false;
+                        bReversed = false;
                         //看第三象限
                         if (a3 >= 0)
                         {
                             ept = sourArc.Evaluate(1, true);
                         }
                     }
-                    if (flag)
+                    if (bReversed)
                     {
                         // Sub-arcs whose ends lie closer to the source ends, along the arc, than
                         // the minimum arc length are rejected with null.
@@ -672,7 +667,7 @@ return new List<Arc> { arc1, subArc };
             // A curve already at Zval is returned unchanged.
             if (Math.Abs(spt.Z - Zval) < 1e-9 && Math.Abs(ept.Z - Zval) < 1e-9)
                 return curve;
-            if (curve is Line line)
+            if (curve is Line)
                 return Line.CreateBound(new XYZ(spt.X, spt.Y, Zval), new XYZ(ept.X, ept.Y, Zval));
             if (curve is Arc)
             {
@@ -766,8 +761,7 @@ return new List<Arc> { arc1, subArc };
                 + (-dStart_Revit / oldLength) * ept);
             var p2 = ((1 + dEnd_Revit / oldLength) * ept
                 + (-dEnd_Revit / oldLength) * spt);
-            var line_1 = Line.CreateBound(p1, p2);
-            return line_1;
+            return Line.CreateBound(p1, p2);
         }
 
         /// <summary>
@@ -776,7 +770,6 @@ return new List<Arc> { arc1, subArc };
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<Curve> SplitCurveByListCurves(Curve curve, Plane plane, List<Curve> listCurves)
         {
-            var result = new List<Curve>();
             Curve proj = null;
             List<XYZ> listPt;
             // When the curve has no projection on the plane, it is returned whole, unsplit.
@@ -791,7 +784,7 @@ return new List<Arc> { arc1, subArc };
                     continue;
                 if (proji.Intersect(proj, out IntersectionResultArray re) != SetComparisonResult.Overlap)
                     continue;
-                var reArr = re.Cast<IntersectionResult>().ToList().ToList();
+                var reArr = re.Cast<IntersectionResult>().ToList();
                 if (reArr.Count == 0)
                 {
 
@@ -803,8 +796,7 @@ return new List<Arc> { arc1, subArc };
                 }
 
             }
-            result = SplitCurveByListPts(curve, listPt);
-            return result;
+            return SplitCurveByListPts(curve, listPt);
         }
 
         /// <summary>
@@ -825,13 +817,12 @@ return new List<Arc> { arc1, subArc };
                 listPt.Add(curve.GetEndPoint(1));
                 foreach (var item in listCurves)
                 {
-                    Curve proj = curve;
                     var proji = item.BeProjectedByCurve(XYZ.Zero, XYZ.BasisZ).Cast<Curve>().ToList().FirstOrDefault();
                     if (proji == null)
                         continue;
-                    if (proji.Intersect(proj, out IntersectionResultArray re) != SetComparisonResult.Overlap)
+                    if (proji.Intersect(curve, out IntersectionResultArray re) != SetComparisonResult.Overlap)
                         continue;
-                    var reArr = re.Cast<IntersectionResult>().ToList().ToList();
+                    var reArr = re.Cast<IntersectionResult>().ToList();
                     if (reArr.Count == 0)
                     {
                         continue;
@@ -1050,13 +1041,13 @@ return new List<Arc> { arc1, subArc };
             var pt_spt = (pt - spt);
             var dis = pt_spt.DotProduct(n);
 
-            var faceLength = MathTool.mmToRevit(dol_mm);
+            var tol = MathTool.mmToRevit(dol_mm);
             // The point passes when its projection along the line falls within dol_mm millimetres
             // beyond either end. Its perpendicular distance is not checked.
-            if (dis < -faceLength)
+            if (dis < -tol)
                 return false;
 
-            return dis <= length0 + faceLength;
+            return dis <= length0 + tol;
         }
 
         /// <summary>
@@ -1093,8 +1084,6 @@ return new List<Arc> { arc1, subArc };
         {
             var _5mm = MathTool.mmToRevit(5);
 
-            List<XYZ> pts = new List<XYZ>();
-
             var line = listLines[0];
 
             var spt = line.GetEndPoint(0);
@@ -1102,11 +1091,8 @@ return new List<Arc> { arc1, subArc };
 
             var pt_projects = new List<Tuple<XYZ, XYZ, double>>();
 
-            var lines = new List<Line>();
             foreach (var item in listLines)
             {
-                pts.Add(item.GetEndPoint(0));
-                pts.Add(item.GetEndPoint(1));
                 var proj = item.Project(line.Evaluate(0.5, false));
                 if (pt_projects.Exists(p => p.Item1.DistanceTo(proj.XYZPoint) < _5mm) == true)
                     continue;
@@ -1122,18 +1108,13 @@ return new List<Arc> { arc1, subArc };
 
             foreach (var item in pt_projects)
             {
-                Line lineK = null;
                 if (spt.DistanceTo(item.Item2) > _5mm)
                 {
-                    lineK = Line.CreateBound(spt, item.Item2);
-                    lines.Add(lineK);
                     spt = item.Item2;
                     continue;
                 }
                 if (ept.DistanceTo(item.Item2) > _5mm)
                 {
-                    lineK = Line.CreateBound(item.Item2, ept);
-                    lines.Add(lineK);
                     ept = item.Item2;
                     continue;
                 }
@@ -1244,7 +1225,7 @@ return new List<Arc> { arc1, subArc };
         /// lies on the segment within tol.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool OperatePositionInLine(XYZ pt, Line line, out XYZ ptOnLine, double tol = 1e-6)
+        public static bool OperatePositionInLine(XYZ pt, Line line, out XYZ ptOnLine, double tol = MathTool.Epsilon)
         {
             var spt = line.GetEndPoint(0);
             var dir = line.Direction;
@@ -1265,8 +1246,8 @@ return new List<Arc> { arc1, subArc };
             degree = (spt - center).AngleOnPlaneTo(pt - center, arc.Normal);
             var sweep = arc.Length / arc.Radius;
             ptOnArc = arc.Project(pt).XYZPoint;
-            return degree <= sweep + 1e-9 && Math.Abs(pt.DistanceTo(center) - arc.Radius) <= 1e-6
-                && Math.Abs((pt - center).DotProduct(arc.Normal)) <= 1e-6;
+            return degree <= sweep + 1e-9 && Math.Abs(pt.DistanceTo(center) - arc.Radius) <= MathTool.Epsilon
+                && Math.Abs((pt - center).DotProduct(arc.Normal)) <= MathTool.Epsilon;
         }
 
         /// <summary>

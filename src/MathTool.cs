@@ -29,22 +29,22 @@ namespace SybeZa
 
         public static double mmToRevit(this double value)
         {
-            value /= 304.8;
+            value /= Config.ft2mm;
             return value;
         }
         /// <summary>
-        /// The int value is cast to double before dividing, so fractions survive: 1000 → 3.2808…,
+        /// The int value is converted to double before dividing, so fractions survive: 1000 → 3.2808…,
         /// not 3.
         /// </summary>
         public static double mmToRevit(this int value)
         {
-            double result= (double)value;
-            result /= 304.8;
+            double result= value;
+            result /= Config.ft2mm;
             return result;
         }
         public static double RevitTomm(this double value)
         {
-            value *= 304.8;
+            value *= Config.ft2mm;
             return value;
         }
         public static XYZ mmToRevit(XYZ input)
@@ -220,12 +220,12 @@ namespace SybeZa
         /// </summary>
         public static double mm2ToRevit(this double value)
         {
-            value /= 304.8 * 304.8;
+            value /= Config.ft2mm * Config.ft2mm;
             return value;
         }
         public static double RevitTomm2(this double value)
         {
-            value *= 304.8 * 304.8;
+            value *= Config.ft2mm * Config.ft2mm;
             return value;
         }
         public static double m3ToRevit(this double value)
@@ -378,8 +378,7 @@ namespace SybeZa
         }
         public float Length()
         {
-            float length = (float)Math.Sqrt(m_x * m_x + m_y * m_y + m_z * m_z);
-            return length;
+            return (float)Math.Sqrt(m_x * m_x + m_y * m_y + m_z * m_z);
         }
     }
     #endregion
