@@ -147,7 +147,6 @@ namespace SybeZa.Algorithm
 
                     // The curve just added starts where the previous curve ends (their corner), so
                     // the chain stays closed; the first curve starts at its corner with the last curve.
-                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(1);
                     //上一个的endpoint相接
                     if (newCurves.Count - 2 >= 0)
                     {
@@ -235,7 +234,6 @@ namespace SybeZa.Algorithm
                         return false; //增加一个新的切线
                     }
 
-                    var curStartPoint = newCurves[newCurves.Count - 1].GetEndPoint(1);
                     //上一个的endpoint相接
                     if (newCurves.Count - 2 >= 0)
                     {
