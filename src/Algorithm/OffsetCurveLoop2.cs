@@ -21,7 +21,7 @@ namespace SybeZa.Algorithm
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool CalculateExtendIntersectPoint(Plane plane, XYZ faceNomal, CurveUnit2 curUnit, CurveUnit2 nexUnit, ref XYZ curEndPoint)
         {
-            bool flag;
+            bool isIntersected;
             if (curUnit.m_OffsetedCurve is Line && nexUnit.m_OffsetedCurve is Line)
             {
                 XYZ curDir, nexDir;
@@ -52,17 +52,17 @@ namespace SybeZa.Algorithm
                 if (result == SetComparisonResult.Overlap)
                 {
                     curEndPoint = results.get_Item(0).XYZPoint;
-                    flag = true;
+                    isIntersected = true;
                 }
                 else
                 {
-                    flag = false;
+                    isIntersected = false;
                 }
             }
             else if (curUnit.m_OffsetedCurve == null || nexUnit.m_OffsetedCurve == null)
             {
                 // A curve that is neither line nor arc has no offset curve (see CurveUnit2) and meets nothing.
-                flag = false;
+                isIntersected = false;
             }
             else
             {
@@ -71,12 +71,12 @@ namespace SybeZa.Algorithm
                 Curve curExt = curUnit.m_OffsetedCurve.Clone(), nexExt = nexUnit.m_OffsetedCurve.Clone();
                 curExt.MakeUnbound();
                 nexExt.MakeUnbound();
-                flag = curExt.Intersect(nexExt, out IntersectionResultArray results) == SetComparisonResult.Overlap;
+                isIntersected = curExt.Intersect(nexExt, out IntersectionResultArray results) == SetComparisonResult.Overlap;
                 XYZ end = curEndPoint;
-                if (flag)
+                if (isIntersected)
                     curEndPoint = results.Cast<IntersectionResult>().Select(r => r.XYZPoint).OrderBy(p => p.DistanceTo(end)).First();
             }
-            return flag;
+            return isIntersected;
         }
 
         // The curve rebuilt to start at the given corner: a line, or an arc through its own middle.
@@ -349,8 +349,8 @@ namespace SybeZa.Algorithm
         {
             // Returns total length, positive when the loop runs counterclockwise about Z and
             // negative otherwise.
-            bool flag = loop != null && loop.IsCounterclockwise(XYZ.BasisZ);
-            return flag ? loop.GetExactLength() : -loop.GetExactLength();
+            bool isCounterclockwise = loop != null && loop.IsCounterclockwise(XYZ.BasisZ);
+            return isCounterclockwise ? loop.GetExactLength() : -loop.GetExactLength();
         }
         #region 计算偏移距离
         /// <summary>
@@ -359,9 +359,8 @@ namespace SybeZa.Algorithm
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static double CalOffsetDistance(double height, double slope)
         {
-            bool flag = slope != 0.0;
             double result;
-            if (flag)
+            if (slope != 0.0)
             {
                 result = height / ((double)1.0 / 100.0 * slope);
             }
@@ -380,9 +379,8 @@ namespace SybeZa.Algorithm
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int doubleCmp(double d)
         {
-            bool flag = d > -0.001 && d < 0.001;
             int result;
-            if (flag)
+            if (d > -0.001 && d < 0.001)
             {
                 result = 0;
             }
@@ -410,14 +408,12 @@ namespace SybeZa.Algorithm
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CurveUnit2(Curve curve, double offset, XYZ nomal)
         {
-            bool flag = curve is Line;
-            if (flag)
+            if (curve is Line)
             {
                 XYZ dir = ((Line)curve).Direction;
                 XYZ offsetdir = dir.CrossProduct(nomal).Normalize();
-                bool flag2 = offset > 0.0;
                 Line line;
-                if (flag2)
+                if (offset > 0.0)
                 {
                     line = Line.CreateBound(curve.GetEndPoint(0) + offsetdir * offset, curve.GetEndPoint(1) + offsetdir * offset);
                 }
@@ -431,15 +427,13 @@ namespace SybeZa.Algorithm
             }
             else
             {
-                bool flag4 = curve is Arc;
-                if (flag4)
+                if (curve is Arc)
                 {
                     Arc arc = (Arc)curve;
                     // Each point moves along tangent × normal, as a line's ends do.
                     Func<double, XYZ> offsetPoint = t => arc.Evaluate(t, true) + arc.ComputeDerivatives(t, true).BasisX.CrossProduct(nomal).Normalize() * offset;
                     Arc offsetedArc = Arc.Create(offsetPoint(0), offsetPoint(1), offsetPoint(0.5));
-                    bool flag5 = offsetedArc == null;
-                    if (flag5)
+                    if (offsetedArc == null)
                     {
                         throw new Exception(string.Format("偏移后的弧线为空"));
                     }
