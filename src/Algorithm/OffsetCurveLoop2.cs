@@ -362,7 +362,7 @@ namespace SybeZa.Algorithm
             double result;
             if (slope != 0.0)
             {
-                result = height / ((double)1.0 / 100.0 * slope);
+                result = height / (1.0 / 100.0 * slope);
             }
             else
             {
