@@ -144,7 +144,7 @@ namespace SybeZa.Algorithm
 
         public static bool RayIntersectLineseg(Line rayLine, Line otherLine, out XYZ intersect)
         {
-            SetComparisonResult res = rayLine.Intersect(otherLine, out IntersectionResultArray arr);
+            rayLine.Intersect(otherLine, out IntersectionResultArray arr);
             if (arr != null)
             {
                 var result = new List<XYZ>();
@@ -205,7 +205,6 @@ namespace SybeZa.Algorithm
             if (lineL.Intersect(lineR, out IntersectionResultArray array) == SetComparisonResult.Overlap)
             {
                 XYZ start0 = lineL.GetEndPoint(0).Round();
-                XYZ end0 = lineL.GetEndPoint(1).Round();
 
                 if (start0.IsAlmostEqualTo(lineR.GetEndPoint(0)))
                 {
