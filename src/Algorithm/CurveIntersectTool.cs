@@ -177,11 +177,11 @@ namespace SybeZa.Algorithm
                 return null;
             }
 
-            int num0 = results.Size;
-            if (num0 > 0)
+            int count = results.Size;
+            if (count > 0)
             {
                 var lst = new List<XYZ>();
-                for (int i = 0; i < num0; i++)
+                for (int i = 0; i < count; i++)
                 {
                     lst.Add(results.get_Item(i).XYZPoint);
                 }
