@@ -233,7 +233,6 @@ namespace SybeZa.Algorithm
                 var ptCount = loop.Sum(m => m.Tessellate().Take(m.Tessellate().Count - 1).Count());
 
                 tupleData = new CurveLoopOverlapData(loop, inputCurve, normal);
-                var proinputAs = tupleData.ProinputAs;
                 var ranges = tupleData.SingleLineOverlapRanges;
                 var overlapType = tupleData.OverlapType;
 
@@ -408,7 +407,7 @@ namespace SybeZa.Algorithm
                     // null result.
                     newCurve.MakeBound(raw1, raw2);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -457,7 +456,7 @@ namespace SybeZa.Algorithm
 
                 return intersectXYZs;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             // Null only when an exception is caught. An empty loop or no crossings gives an empty
@@ -508,7 +507,7 @@ namespace SybeZa.Algorithm
 
                 return Line.CreateUnbound(uniquePoint, commonDireciton);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
                 return null;
             }
