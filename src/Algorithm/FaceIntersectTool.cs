@@ -43,8 +43,8 @@ namespace SybeZa.Algorithm
             Line boundLine = PlaneIntersect(planeA, planeB);
             // A zero cross product means the normals are parallel. PlaneIntersect returns null in
             // that case, so this branch returns an empty list and the face loops are never read.
-            bool formIntersect = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
-            if (formIntersect)
+            bool isParallel = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
+            if (isParallel)
             {
                 if (boundLine != null)
                 {
@@ -101,8 +101,8 @@ namespace SybeZa.Algorithm
             // Works like the face version, but the loops are used directly, with no split into
             // outer loop and holes.
             Line boundLine = PlaneIntersect(planeA, planeB);
-            bool formIntersect = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
-            if (formIntersect)
+            bool isParallel = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
+            if (isParallel)
             {
                 if (boundLine != null)
                 {
@@ -138,13 +138,13 @@ namespace SybeZa.Algorithm
         /// </summary>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static List<Tuple<double, double>> ClaclulateRangeInPlanarFace(List<Loop_LoopsData> tupleLoops_A,
+        private static List<Tuple<double, double>> ClaclulateRangeInPlanarFace(List<Loop_LoopsData> tupleLoops,
             Line boundLine, XYZ normal)
         {
             // Each outer loop's ranges less the ranges inside its holes.
             List<Tuple<double, double>> returnValue = new List<Tuple<double, double>>();
 
-            foreach (Loop_LoopsData outLoopData in tupleLoops_A)
+            foreach (Loop_LoopsData outLoopData in tupleLoops)
             {
                 var ranges = GetCurveLoopOverLapAndIntersectCurveRanges(outLoopData.outLoop, boundLine, normal);
                 var ins = outLoopData.inLoops;
