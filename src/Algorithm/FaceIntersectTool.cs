@@ -208,8 +208,7 @@ namespace SybeZa.Algorithm
             var rangLoop = GetCurveLoopOverLapCurveRanges(loop, inputCurve, normal);
             var rangeLine = GetCurveLoopIntersectCurveRanges(loop, inputCurve, normal);
 
-            var returnValue = rangLoop.Concat(rangeLine).ToList();
-            return returnValue;
+            return rangLoop.Concat(rangeLine).ToList();
         }
 
         /// <summary>
@@ -528,8 +527,7 @@ namespace SybeZa.Algorithm
             {
                 // Only the first result is used. Two unbound lines that are not parallel meet at
                 // one point.
-                var point = intersectResults.get_Item(0).XYZPoint;
-                return point;
+                return intersectResults.get_Item(0).XYZPoint;
             }
             return null;
         }
@@ -546,8 +544,7 @@ namespace SybeZa.Algorithm
             // Without a transform, the face's own coordinates are used.
             XYZ tpXYZ = transform == null ? planarFace.Origin : transform.OfPoint(planarFace.Origin);
             XYZ tpXYZ2 = transform == null ? planarFace.FaceNormal : transform.OfVector(planarFace.FaceNormal);
-            Plane tmpPlane = Plane.CreateByNormalAndOrigin(tpXYZ2, tpXYZ);
-            return tmpPlane;
+            return Plane.CreateByNormalAndOrigin(tpXYZ2, tpXYZ);
         }
 
         /// <summary>
@@ -561,9 +558,7 @@ namespace SybeZa.Algorithm
         {
             var curveLoops = GetPlanarFaceOriginTupleCurveLoops(planarFace);
 
-            var returnValue = transform == null ? curveLoops : TransformTupleCurveLoops(curveLoops, transform);
-
-            return returnValue;
+            return transform == null ? curveLoops : TransformTupleCurveLoops(curveLoops, transform);
         }
 
         /// <summary>
@@ -640,8 +635,7 @@ namespace SybeZa.Algorithm
                 return null;
             }
             // Creates a new loop, so the source loop stays unchanged.
-            CurveLoop returnValue = CurveLoop.CreateViaTransform(cl, transfrom);
-            return returnValue;
+            return CurveLoop.CreateViaTransform(cl, transfrom);
         }
     }
 }
