@@ -542,9 +542,9 @@ namespace SybeZa.Algorithm
         public static Plane GetPlanarFaceRealPlane(PlanarFace planarFace, Transform transform = null)
         {
             // Without a transform, the face's own coordinates are used.
-            XYZ tpXYZ = transform == null ? planarFace.Origin : transform.OfPoint(planarFace.Origin);
-            XYZ tpXYZ2 = transform == null ? planarFace.FaceNormal : transform.OfVector(planarFace.FaceNormal);
-            return Plane.CreateByNormalAndOrigin(tpXYZ2, tpXYZ);
+            XYZ origin = transform == null ? planarFace.Origin : transform.OfPoint(planarFace.Origin);
+            XYZ normal = transform == null ? planarFace.FaceNormal : transform.OfVector(planarFace.FaceNormal);
+            return Plane.CreateByNormalAndOrigin(normal, origin);
         }
 
         /// <summary>
