@@ -315,7 +315,7 @@ namespace SybeZa.Algorithm
 
                 // Both shared parameters are looked up by GUID. If a wall lacks either one,
                 // FindParameter yields null, AsDouble throws, and the sentinel is returned.
-                double baoWaiUpParameter = wall.FindParameter(new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"))
+                wall.FindParameter(new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"))
                     .AsDouble();
                 double baoWaiDownParameter = wall.FindParameter(new Guid("B8596E71-7F5C-4919-8151-5AA128B24622"))
                     .AsDouble();
