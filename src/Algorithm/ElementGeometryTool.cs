@@ -129,16 +129,14 @@ namespace SybeZa.Algorithm
 
             var myCloops = new List<CurveLoop>() { profileLoop1, profileLoop2 };
 
-            Solid mySolid;
             // Only the loft call is guarded. Any failure there is logged and null is returned, and
             // GetElementInfoListByBoundingBox_InCurDocument treats null as "no elements".
             try
             {
                 // Lofting two parallel rectangles of equal size produces a closed box solid. The
                 // invalid ids mean no material and no graphics style are assigned.
-                mySolid = GeometryCreationUtilities.CreateLoftGeometry(myCloops,
+                return GeometryCreationUtilities.CreateLoftGeometry(myCloops,
                     new SolidOptions(ElementId.InvalidElementId, ElementId.InvalidElementId));
-                return mySolid;
             }
             catch (Exception e)
             {
@@ -293,8 +291,7 @@ namespace SybeZa.Algorithm
             // BasisZ of the derivatives is the face normal, and it is the same at every point.
             UV uv = new((planarFace.GetBoundingBox().Min.U + planarFace.GetBoundingBox().Max.U) * 0.5,
                 (planarFace.GetBoundingBox().Min.V + planarFace.GetBoundingBox().Max.V) * 0.5);
-            XYZ result = planarFace.ComputeDerivatives(uv).BasisZ;
-            return result;
+            return planarFace.ComputeDerivatives(uv).BasisZ;
         }
 
         /// <summary>
@@ -324,8 +321,7 @@ namespace SybeZa.Algorithm
                 double wallHeighOffsetBottom = wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
                 // Bottom = base level elevation + base offset − the down parameter, all in
                 // internal feet. Example: level 10.0, offset 0.5, down 0.2 gives 10.3.
-                double wallEleZval = levelElevation + wallHeighOffsetBottom - baoWaiDownParameter;
-                return wallEleZval;
+                return levelElevation + wallHeighOffsetBottom - baoWaiDownParameter;
             }
             catch (Exception e)
             {
@@ -360,8 +356,7 @@ namespace SybeZa.Algorithm
                     double levelElevation = topLevel.Elevation;
 
                     // 墙的真实标高   =  约束标高 + 顶部偏移
-                    double wallEleZval = levelElevation + wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDoubleX();
-                    return wallEleZval;
+                    return levelElevation + wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDoubleX();
                 }
                 else
                 {
@@ -382,8 +377,7 @@ namespace SybeZa.Algorithm
 
                         // Top = level elevation + base offset + "无连接高度" − the up parameter.
                         // Example: level 3.0, offset 0.5, height 9.0, up 0.3 gives 12.2.
-                        double wallEleZval = topLevel.Elevation + heightOffset + wallHeight - baoWaiUpParameter;
-                        return wallEleZval;
+                        return topLevel.Elevation + heightOffset + wallHeight - baoWaiUpParameter;
                     }
 
                     return -1000000;
@@ -843,9 +837,7 @@ namespace SybeZa.Algorithm
             ptNodes.Sort((x, y) => x.Item2.CompareTo(y.Item2));
 
             //宽度不合理——来自包围盒的相对分割,防止zero值的出现
-            double doorWidth = ptNodes[ptNodes.Count - 1].Item2 - ptNodes[0].Item2;
-
-            return doorWidth;
+            return ptNodes[ptNodes.Count - 1].Item2 - ptNodes[0].Item2;
         }
 
         /// <summary>
@@ -879,8 +871,7 @@ namespace SybeZa.Algorithm
             var dialog = GetRectOpeningShape(open);
             // Width is the straight distance between the two bottom corners, rounded to 5
             // decimals. Example: (0,0,1) to (3,0,1) gives 3.0.
-            var returnWidth = Math.Round(dialog.Item1.DistanceTo(dialog.Item2), 5);
-            return returnWidth;
+            return Math.Round(dialog.Item1.DistanceTo(dialog.Item2), 5);
         }
 
         public static double GetRectOpeningHeight(Opening open)
@@ -888,8 +879,7 @@ namespace SybeZa.Algorithm
             var dialog = GetRectOpeningShape(open);
             // Height is the vertical difference only. Example: bottom Z 1.0 and top Z 5.0 give
             // 4.0.
-            var returnHeight = Math.Round(dialog.Item3.Z - dialog.Item1.Z, 5);
-            return returnHeight;
+            return Math.Round(dialog.Item3.Z - dialog.Item1.Z, 5);
         }
 
         /// <summary>
@@ -1022,12 +1012,11 @@ namespace SybeZa.Algorithm
 
             // The offsets pad each side separately. Example: X from 2 to 6 with xOffset 1 gives 1
             // to 7.
-            var result = new BoundingBoxXYZ
+            return new BoundingBoxXYZ
             {
                 Min = new XYZ(box.Min.X - xOffset, box.Min.Y - yOffset, box.Min.Z - zOffset),
                 Max = new XYZ(box.Max.X + xOffset, box.Max.Y + yOffset, box.Max.Z + zOffset)
             };
-            return result;
         }
 
         /// <summary>
@@ -1396,15 +1385,12 @@ namespace SybeZa.Algorithm
             Transform bbTransform = null, double dXOffset = 0, double dYOffset = 0, double dZOffset = 0,
             List<BuiltInCategory> categorys = null) where T : Element
         {
-            List<T> returnList = new List<T>();
-
             //取缩放范围偏移量测试点
             BoundingBoxXYZ bb = searchElement.get_BoundingBox(null);
             // Pass Transform.Identity explicitly to run the transformed-box pass. A null transform
             // skips it.
-            returnList = GetRelativeElements_ByBB<T>(doc, bb, searchElement.Id, bbTransform, dXOffset, dYOffset, dZOffset,
+            return GetRelativeElements_ByBB<T>(doc, bb, searchElement.Id, bbTransform, dXOffset, dYOffset, dZOffset,
                 categorys);
-            return returnList;
         }
 
         /// <summary>
