@@ -700,56 +700,56 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static double GetWindowDoorWidth(FamilyInstance windoor)
         {
-            object dialog;
+            double width;
             /////取宽度/////
             //试验1:取  type  width长度
             if (windoor.Symbol != null && windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
+                width = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
                 // A width of 0.001 feet or less is treated as unset, so the next source is tried.
-                if ((double)dialog > 0.001)
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验0:取  instrance开门宽度  WINDOW_WIDTH
             if (windoor.get_Parameter(BuiltInParameter.WINDOW_WIDTH) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验A:取 instrance开门宽度 
             if (windoor.get_Parameter(BuiltInParameter.DOOR_WIDTH) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验B:取  type 窗宽度长度 "宽度" WINDOW_WIDTH 
             if (windoor.Symbol != null && windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验C:取  type 门宽度长度 "宽度" DOOR_WIDTH 
             if (windoor.Symbol.get_Parameter(BuiltInParameter.DOOR_WIDTH) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.Symbol.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
@@ -758,10 +758,10 @@ namespace SybeZa.Algorithm
             {
                 // A host without a "宽度" parameter contributes 0, which falls through to the final
                 // 0.
-                dialog = host.LookupParameter("宽度")?.AsDouble() ?? 0;
-                if ((double)dialog > 0.001)
+                width = host.LookupParameter("宽度")?.AsDouble() ?? 0;
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
@@ -776,35 +776,35 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static double GetWindowDoorHeight(FamilyInstance windoor)
         {
-            object dialog;
+            double height;
             /////取高度/////
             //试验1:取  type  WINDOW_HEIGHT
             if (windoor.Symbol != null && windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_HEIGHT) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_HEIGHT).AsDouble();
-                if ((double)dialog > 0.001)
+                height = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_HEIGHT).AsDouble();
+                if (height > 0.001)
                 {
-                    return (double)dialog;
+                    return height;
                 }
             }
 
             //试验0:取  instrance  GENERIC_DISTANCE
             if (windoor.get_Parameter(BuiltInParameter.GENERIC_DISTANCE) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.GENERIC_DISTANCE).AsDouble();
-                if ((double)dialog > 0.001)
+                height = windoor.get_Parameter(BuiltInParameter.GENERIC_DISTANCE).AsDouble();
+                if (height > 0.001)
                 {
-                    return (double)dialog;
+                    return height;
                 }
             }
 
             //试验A:取 instrance开门高度 
             if (windoor.get_Parameter(BuiltInParameter.DOOR_HEIGHT) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.DOOR_HEIGHT).AsDouble();
-                if ((double)dialog > 0.001)
+                height = windoor.get_Parameter(BuiltInParameter.DOOR_HEIGHT).AsDouble();
+                if (height > 0.001)
                 {
-                    return (double)dialog;
+                    return height;
                 }
             }
 
