@@ -868,18 +868,18 @@ namespace SybeZa.Algorithm
 
         public static double GetRectOpeningWidth(Opening open)
         {
-            var dialog = GetRectOpeningShape(open);
+            var corners = GetRectOpeningShape(open);
             // Width is the straight distance between the two bottom corners, rounded to 5
             // decimals. Example: (0,0,1) to (3,0,1) gives 3.0.
-            return Math.Round(dialog.Item1.DistanceTo(dialog.Item2), 5);
+            return Math.Round(corners.Item1.DistanceTo(corners.Item2), 5);
         }
 
         public static double GetRectOpeningHeight(Opening open)
         {
-            var dialog = GetRectOpeningShape(open);
+            var corners = GetRectOpeningShape(open);
             // Height is the vertical difference only. Example: bottom Z 1.0 and top Z 5.0 give
             // 4.0.
-            return Math.Round(dialog.Item3.Z - dialog.Item1.Z, 5);
+            return Math.Round(corners.Item3.Z - corners.Item1.Z, 5);
         }
 
         /// <summary>
