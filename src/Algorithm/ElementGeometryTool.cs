@@ -534,7 +534,7 @@ namespace SybeZa.Algorithm
                         continue;
                     }
 
-                    List_FamilyInstance.Add(curInsertElem as FamilyInstance);
+                    List_FamilyInstance.Add(curInsertElem);
                 }
             }
             catch (Exception e)
@@ -605,7 +605,7 @@ namespace SybeZa.Algorithm
                         continue;
                     }
 
-                    List_FamilyInstance.Add(curInsertElem as FamilyInstance);
+                    List_FamilyInstance.Add(curInsertElem);
                 }
             }
             catch (Exception e)
