@@ -169,18 +169,18 @@ namespace SybeZa.Algorithm
                 var filter = GetBoundingBoxFilter(boundingBoxXYZ);
 
                 // 由于BoundingBox查询有限制，只能有非均匀缩放的2D图元不会查询出，所以增加一个solid相交查询
-                var filter2 =
+                var collector =
                     new FilteredElementCollector(curDocument).WherePasses(new ElementIntersectsSolidFilter(boundingBoxXYZSolid));
 
                 // Three tests must all pass: the element intersects the box solid, its bounding
                 // box touches the outline, and it passes the caller's elementFilter.
-                var element = filter2.WherePasses(new LogicalAndFilter(filter, elementFilter));
+                var elements = collector.WherePasses(new LogicalAndFilter(filter, elementFilter));
 
                 // LinkElementId = new ElementId(-1) 表示当前文档模型
                 List<Element> finalResult = new List<Element>();
-                foreach (Element element1 in element.ToElements())
+                foreach (Element element in elements.ToElements())
                 {
-                    finalResult.Add(element1);
+                    finalResult.Add(element);
                 }
 
                 foreach (Element ele in finalResult)
@@ -225,14 +225,14 @@ namespace SybeZa.Algorithm
             // The collector is scoped to view.Id, so only elements visible in that view are
             // considered. Element types and view-specific elements are excluded before
             // elementFilter runs.
-            var element = new FilteredElementCollector(curDocument, view.Id).WhereElementIsViewIndependent()
+            var elements = new FilteredElementCollector(curDocument, view.Id).WhereElementIsViewIndependent()
            .WhereElementIsNotElementType().WherePasses(elementFilter);
 
             // LinkElementId = new ElementId(-1) 表示当前文档模型
             List<Element> finalResult = new List<Element>();
-            foreach (Element element1 in element.ToElements())
+            foreach (Element element in elements.ToElements())
             {
-                finalResult.Add(element1);
+                finalResult.Add(element);
             }
 
             foreach (Element ele in finalResult)
@@ -1455,15 +1455,15 @@ namespace SybeZa.Algorithm
                             continue;
                         }
 
-                        if (doc.GetElement(item.Id) is T elementCollector)
+                        if (doc.GetElement(item.Id) is T element)
                         {
                             // Duplicates and the searched element itself are left out. The
                             // duplicate check scans the list each time, so the cost grows with the
                             // square of the result count.
-                            if (!returnList.Select(i => i.Id).Contains(elementCollector.Id) &&
-                                elementCollector.Id != searchId)
+                            if (!returnList.Select(i => i.Id).Contains(element.Id) &&
+                                element.Id != searchId)
                             {
-                                returnList.Add(elementCollector);
+                                returnList.Add(element);
                             }
                         }
                     }
