@@ -107,7 +107,7 @@ namespace SybeZa.Algorithm
                 && ((Categorys = categorys) == null))
             {
                 //default
-                BuiltInCategory[] categorys0 = new BuiltInCategory[]
+                BuiltInCategory[] defaultCategorys = new BuiltInCategory[]
                 { BuiltInCategory.OST_Walls,
                   BuiltInCategory.OST_Floors,
                   BuiltInCategory.OST_Columns,
@@ -126,7 +126,7 @@ namespace SybeZa.Algorithm
                   BuiltInCategory.OST_StairsTreads,
                   BuiltInCategory.OST_StairsRuns
                 };
-                Categorys = categorys0.ToList();
+                Categorys = defaultCategorys.ToList();
             }
             this.IsIngoreElement = isIngoreElement;
             // A null range means no limit, which lets the range check in the search be skipped
