@@ -12,16 +12,16 @@ namespace SybeZa.Algorithm
         {
             // baseV takes the minimum X, Y and Z separately, so it is a bounding-box corner and
             // need not be a vertex.
-            var lstCurves = loop.ToList().Select(a => a.GetEndPoint(0)).ToList();
-            var lstxs = lstCurves.Select(a => a.X).ToList();
+            var startPoints = loop.ToList().Select(a => a.GetEndPoint(0)).ToList();
+            var lstxs = startPoints.Select(a => a.X).ToList();
             lstxs.Sort();
-            var lstys = lstCurves.Select(a => a.Y).ToList();
+            var lstys = startPoints.Select(a => a.Y).ToList();
             lstys.Sort();
-            var lszs = lstCurves.Select(a => a.Z).ToList();
+            var lszs = startPoints.Select(a => a.Z).ToList();
             lszs.Sort();
             XYZ baseV = new XYZ(lstxs.First(), lstys.First(), lszs.First());
 
-            List<VexterNode> lstCLS = new List<VexterNode>();
+            List<VexterNode> nodes = new List<VexterNode>();
 
             // 先乱序
             foreach (var curve in loop)
@@ -30,19 +30,19 @@ namespace SybeZa.Algorithm
                 {
                     // Shared endpoints of neighbouring curves are stored once; the style kept
                     // comes from the first curve that reaches the point.
-                    var findVexter = lstCLS.FirstOrDefault(p => p.m_Vector.IsAlmostEqualTo(baseVx));
+                    var findVexter = nodes.FirstOrDefault(p => p.m_Vector.IsAlmostEqualTo(baseVx));
                     if (findVexter != null)
                     {
                         continue;
                     }
                     VexterNode node = new VexterNode(baseVx, curve.LineStyle());
-                    lstCLS.Add(node);
+                    nodes.Add(node);
                 }
             }
 
             // 排序 (vertices as far from the corner, e.g. two corners of a square, by X then Y, so
             // the order does not depend on where or which way the loop runs)
-            m_VexterNodes = lstCLS.OrderBy(p => p.m_Vector.DistanceTo(baseV).Round(6)).ThenBy(p => p.m_Vector.X.Round(6)).ThenBy(p => p.m_Vector.Y.Round(6)).ToList();
+            m_VexterNodes = nodes.OrderBy(p => p.m_Vector.DistanceTo(baseV).Round(6)).ThenBy(p => p.m_Vector.X.Round(6)).ThenBy(p => p.m_Vector.Y.Round(6)).ToList();
         }
 
         public bool Compare(LoopGeomtory other, bool isContainsReflect)
