@@ -94,17 +94,17 @@ namespace SybeZa.Algorithm
             IntersectionResult insert1 = curve.Project(pt1);
             IntersectionResult insert2 = curve.Project(pt2);
             bool sign = false;
-            Curve line = null;
+            Curve subCurve = null;
             sign = insert1.Parameter > insert2.Parameter;
             if (curve.GetType() == typeof(Line))
             {
                 if (sign)
                 {
-                    line = Line.CreateBound(insert2.XYZPoint, insert1.XYZPoint);
+                    subCurve = Line.CreateBound(insert2.XYZPoint, insert1.XYZPoint);
                 }
                 else
                 {
-                    line = Line.CreateBound(insert1.XYZPoint, insert2.XYZPoint);
+                    subCurve = Line.CreateBound(insert1.XYZPoint, insert2.XYZPoint);
                 }
             }
             else if (curve.GetType() == typeof(Arc))
@@ -112,9 +112,9 @@ namespace SybeZa.Algorithm
                 // The parameter midpoint is a third point that fixes which side of the circle the
                 // rebuilt arc lies on.
                 XYZ pt3 = curve.Evaluate((insert1.Parameter + insert2.Parameter) / 2, false);
-                line = Arc.Create(insert1.XYZPoint, insert2.XYZPoint, pt3);
+                subCurve = Arc.Create(insert1.XYZPoint, insert2.XYZPoint, pt3);
             }
-            return line;
+            return subCurve;
         }
     }
 }
