@@ -57,7 +57,7 @@ namespace SybeZa.Algorithm
         public static void MergeCurveListToCurveLoop(this CurveLoop loop, List<Curve> merged)
         {
             var check = CurveLoop.Create(merged);
-            if (check.Any(c => loop.All(e => e.Distance(c.GetEndPoint(0)) > 1e-6))) return;
+            if (check.Any(c => loop.All(e => e.Distance(c.GetEndPoint(0)) > MathTool.Epsilon))) return;
             loop.CurveLoopClear();
             foreach (var curve in check)
             {

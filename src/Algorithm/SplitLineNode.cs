@@ -31,7 +31,7 @@ namespace SybeZa.Algorithm
         }
 
         /// <summary>
-        /// Uses a tighter tolerance (0.000001) than PreCurveNode. With no points on xLine, the box
+        /// Uses a tighter tolerance (MathTool.Epsilon) than PreCurveNode. With no points on xLine, the box
         /// collapses to the origin.
         /// </summary>
         public void CalculateMinMaxPoint(Line xLine, Line yLine, XYZ origin)
@@ -40,7 +40,7 @@ namespace SybeZa.Algorithm
             foreach (IntersectPoint point in this.IntersectList)
             {
                 bool isIntersect = false;
-                if (xLine.Distance(point.Point) < 0.000001)
+                if (xLine.Distance(point.Point) < MathTool.Epsilon)
                 {
                     isIntersect = true;
                 }
