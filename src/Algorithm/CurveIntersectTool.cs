@@ -67,20 +67,20 @@ namespace SybeZa.Algorithm
                 // 平行的几种情况
                 if (Math.Abs(baseLine.Distance(rLine.Origin)) < minDistance || baseLine.IsAlmostEqualInfinityTo(rLine))
                 {
-                    var lst1 = baseLine.InfinityIntersect(rLine).Where(a => baseLine.Distance(a) < minDistance).ToList();
+                    var sharedPoints = baseLine.InfinityIntersect(rLine).Where(a => baseLine.Distance(a) < minDistance).ToList();
 
                     // Two, three or four shared points on the base line all mean the lines overlap.
-                    if (lst1.Count() == 2)
+                    if (sharedPoints.Count() == 2)
                     {
                         intersectPoint = null;
                         return LineIntersectState.LineAlapLine;
                     }
-                    else if (lst1.Count == 4)
+                    else if (sharedPoints.Count == 4)
                     {
                         intersectPoint = null;
                         return LineIntersectState.LineAlapLine;
                     }
-                    else if (lst1.Count == 3)
+                    else if (sharedPoints.Count == 3)
                     {
                         intersectPoint = null;
                         return LineIntersectState.LineAlapLine;
