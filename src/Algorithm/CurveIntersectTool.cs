@@ -67,20 +67,20 @@ namespace SybeZa.Algorithm
                 // 平行的几种情况
                 if (Math.Abs(baseLine.Distance(rLine.Origin)) < minDistance || baseLine.IsAlmostEqualInfinityTo(rLine))
                 {
-                    var lst1 = baseLine.InfinityIntersect(rLine).Where(a => baseLine.Distance(a) < minDistance).ToList();
+                    var sharedPoints = baseLine.InfinityIntersect(rLine).Where(a => baseLine.Distance(a) < minDistance).ToList();
 
                     // Two, three or four shared points on the base line all mean the lines overlap.
-                    if (lst1.Count() == 2)
+                    if (sharedPoints.Count() == 2)
                     {
                         intersectPoint = null;
                         return LineIntersectState.LineAlapLine;
                     }
-                    else if (lst1.Count == 4)
+                    else if (sharedPoints.Count == 4)
                     {
                         intersectPoint = null;
                         return LineIntersectState.LineAlapLine;
                     }
-                    else if (lst1.Count == 3)
+                    else if (sharedPoints.Count == 3)
                     {
                         intersectPoint = null;
                         return LineIntersectState.LineAlapLine;
@@ -144,7 +144,7 @@ namespace SybeZa.Algorithm
 
         public static bool RayIntersectLineseg(Line rayLine, Line otherLine, out XYZ intersect)
         {
-            SetComparisonResult res = rayLine.Intersect(otherLine, out IntersectionResultArray arr);
+            rayLine.Intersect(otherLine, out IntersectionResultArray arr);
             if (arr != null)
             {
                 var result = new List<XYZ>();
@@ -177,11 +177,11 @@ namespace SybeZa.Algorithm
                 return null;
             }
 
-            int num0 = results.Size;
-            if (num0 > 0)
+            int count = results.Size;
+            if (count > 0)
             {
                 var lst = new List<XYZ>();
-                for (int i = 0; i < num0; i++)
+                for (int i = 0; i < count; i++)
                 {
                     lst.Add(results.get_Item(i).XYZPoint);
                 }
@@ -205,7 +205,6 @@ namespace SybeZa.Algorithm
             if (lineL.Intersect(lineR, out IntersectionResultArray array) == SetComparisonResult.Overlap)
             {
                 XYZ start0 = lineL.GetEndPoint(0).Round();
-                XYZ end0 = lineL.GetEndPoint(1).Round();
 
                 if (start0.IsAlmostEqualTo(lineR.GetEndPoint(0)))
                 {

@@ -129,16 +129,14 @@ namespace SybeZa.Algorithm
 
             var myCloops = new List<CurveLoop>() { profileLoop1, profileLoop2 };
 
-            Solid mySolid;
             // Only the loft call is guarded. Any failure there is logged and null is returned, and
             // GetElementInfoListByBoundingBox_InCurDocument treats null as "no elements".
             try
             {
                 // Lofting two parallel rectangles of equal size produces a closed box solid. The
                 // invalid ids mean no material and no graphics style are assigned.
-                mySolid = GeometryCreationUtilities.CreateLoftGeometry(myCloops,
+                return GeometryCreationUtilities.CreateLoftGeometry(myCloops,
                     new SolidOptions(ElementId.InvalidElementId, ElementId.InvalidElementId));
-                return mySolid;
             }
             catch (Exception e)
             {
@@ -171,18 +169,18 @@ namespace SybeZa.Algorithm
                 var filter = GetBoundingBoxFilter(boundingBoxXYZ);
 
                 // 由于BoundingBox查询有限制，只能有非均匀缩放的2D图元不会查询出，所以增加一个solid相交查询
-                var filter2 =
+                var collector =
                     new FilteredElementCollector(curDocument).WherePasses(new ElementIntersectsSolidFilter(boundingBoxXYZSolid));
 
                 // Three tests must all pass: the element intersects the box solid, its bounding
                 // box touches the outline, and it passes the caller's elementFilter.
-                var element = filter2.WherePasses(new LogicalAndFilter(filter, elementFilter));
+                var elements = collector.WherePasses(new LogicalAndFilter(filter, elementFilter));
 
                 // LinkElementId = new ElementId(-1) 表示当前文档模型
                 List<Element> finalResult = new List<Element>();
-                foreach (Element element1 in element.ToElements())
+                foreach (Element element in elements.ToElements())
                 {
-                    finalResult.Add(element1);
+                    finalResult.Add(element);
                 }
 
                 foreach (Element ele in finalResult)
@@ -227,14 +225,14 @@ namespace SybeZa.Algorithm
             // The collector is scoped to view.Id, so only elements visible in that view are
             // considered. Element types and view-specific elements are excluded before
             // elementFilter runs.
-            var element = new FilteredElementCollector(curDocument, view.Id).WhereElementIsViewIndependent()
+            var elements = new FilteredElementCollector(curDocument, view.Id).WhereElementIsViewIndependent()
            .WhereElementIsNotElementType().WherePasses(elementFilter);
 
             // LinkElementId = new ElementId(-1) 表示当前文档模型
             List<Element> finalResult = new List<Element>();
-            foreach (Element element1 in element.ToElements())
+            foreach (Element element in elements.ToElements())
             {
-                finalResult.Add(element1);
+                finalResult.Add(element);
             }
 
             foreach (Element ele in finalResult)
@@ -293,8 +291,7 @@ namespace SybeZa.Algorithm
             // BasisZ of the derivatives is the face normal, and it is the same at every point.
             UV uv = new((planarFace.GetBoundingBox().Min.U + planarFace.GetBoundingBox().Max.U) * 0.5,
                 (planarFace.GetBoundingBox().Min.V + planarFace.GetBoundingBox().Max.V) * 0.5);
-            XYZ result = planarFace.ComputeDerivatives(uv).BasisZ;
-            return result;
+            return planarFace.ComputeDerivatives(uv).BasisZ;
         }
 
         /// <summary>
@@ -315,7 +312,7 @@ namespace SybeZa.Algorithm
 
                 // Both shared parameters are looked up by GUID. If a wall lacks either one,
                 // FindParameter yields null, AsDouble throws, and the sentinel is returned.
-                double baoWaiUpParameter = wall.FindParameter(new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"))
+                wall.FindParameter(new Guid("F630D228-054A-467D-A9EE-C9C4856D55D7"))
                     .AsDouble();
                 double baoWaiDownParameter = wall.FindParameter(new Guid("B8596E71-7F5C-4919-8151-5AA128B24622"))
                     .AsDouble();
@@ -324,8 +321,7 @@ namespace SybeZa.Algorithm
                 double wallHeighOffsetBottom = wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
                 // Bottom = base level elevation + base offset − the down parameter, all in
                 // internal feet. Example: level 10.0, offset 0.5, down 0.2 gives 10.3.
-                double wallEleZval = levelElevation + wallHeighOffsetBottom - baoWaiDownParameter;
-                return wallEleZval;
+                return levelElevation + wallHeighOffsetBottom - baoWaiDownParameter;
             }
             catch (Exception e)
             {
@@ -360,8 +356,7 @@ namespace SybeZa.Algorithm
                     double levelElevation = topLevel.Elevation;
 
                     // 墙的真实标高   =  约束标高 + 顶部偏移
-                    double wallEleZval = levelElevation + wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDoubleX();
-                    return wallEleZval;
+                    return levelElevation + wall.get_Parameter(BuiltInParameter.WALL_TOP_OFFSET).AsDoubleX();
                 }
                 else
                 {
@@ -382,8 +377,7 @@ namespace SybeZa.Algorithm
 
                         // Top = level elevation + base offset + "无连接高度" − the up parameter.
                         // Example: level 3.0, offset 0.5, height 9.0, up 0.3 gives 12.2.
-                        double wallEleZval = topLevel.Elevation + heightOffset + wallHeight - baoWaiUpParameter;
-                        return wallEleZval;
+                        return topLevel.Elevation + heightOffset + wallHeight - baoWaiUpParameter;
                     }
 
                     return -1000000;
@@ -540,7 +534,7 @@ namespace SybeZa.Algorithm
                         continue;
                     }
 
-                    List_FamilyInstance.Add(curInsertElem as FamilyInstance);
+                    List_FamilyInstance.Add(curInsertElem);
                 }
             }
             catch (Exception e)
@@ -611,7 +605,7 @@ namespace SybeZa.Algorithm
                         continue;
                     }
 
-                    List_FamilyInstance.Add(curInsertElem as FamilyInstance);
+                    List_FamilyInstance.Add(curInsertElem);
                 }
             }
             catch (Exception e)
@@ -706,56 +700,56 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static double GetWindowDoorWidth(FamilyInstance windoor)
         {
-            object dialog;
+            double width;
             /////取宽度/////
             //试验1:取  type  width长度
             if (windoor.Symbol != null && windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
+                width = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
                 // A width of 0.001 feet or less is treated as unset, so the next source is tried.
-                if ((double)dialog > 0.001)
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验0:取  instrance开门宽度  WINDOW_WIDTH
             if (windoor.get_Parameter(BuiltInParameter.WINDOW_WIDTH) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验A:取 instrance开门宽度 
             if (windoor.get_Parameter(BuiltInParameter.DOOR_WIDTH) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验B:取  type 窗宽度长度 "宽度" WINDOW_WIDTH 
             if (windoor.Symbol != null && windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
             //试验C:取  type 门宽度长度 "宽度" DOOR_WIDTH 
             if (windoor.Symbol.get_Parameter(BuiltInParameter.DOOR_WIDTH) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
-                if ((double)dialog > 0.001)
+                width = windoor.Symbol.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsDouble();
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
@@ -764,10 +758,10 @@ namespace SybeZa.Algorithm
             {
                 // A host without a "宽度" parameter contributes 0, which falls through to the final
                 // 0.
-                dialog = host.LookupParameter("宽度")?.AsDouble() ?? 0;
-                if ((double)dialog > 0.001)
+                width = host.LookupParameter("宽度")?.AsDouble() ?? 0;
+                if (width > 0.001)
                 {
-                    return (double)dialog;
+                    return width;
                 }
             }
 
@@ -782,35 +776,35 @@ namespace SybeZa.Algorithm
         /// <returns></returns>
         public static double GetWindowDoorHeight(FamilyInstance windoor)
         {
-            object dialog;
+            double height;
             /////取高度/////
             //试验1:取  type  WINDOW_HEIGHT
             if (windoor.Symbol != null && windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_HEIGHT) != null)
             {
-                dialog = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_HEIGHT).AsDouble();
-                if ((double)dialog > 0.001)
+                height = windoor.Symbol.get_Parameter(BuiltInParameter.WINDOW_HEIGHT).AsDouble();
+                if (height > 0.001)
                 {
-                    return (double)dialog;
+                    return height;
                 }
             }
 
             //试验0:取  instrance  GENERIC_DISTANCE
             if (windoor.get_Parameter(BuiltInParameter.GENERIC_DISTANCE) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.GENERIC_DISTANCE).AsDouble();
-                if ((double)dialog > 0.001)
+                height = windoor.get_Parameter(BuiltInParameter.GENERIC_DISTANCE).AsDouble();
+                if (height > 0.001)
                 {
-                    return (double)dialog;
+                    return height;
                 }
             }
 
             //试验A:取 instrance开门高度 
             if (windoor.get_Parameter(BuiltInParameter.DOOR_HEIGHT) != null)
             {
-                dialog = windoor.get_Parameter(BuiltInParameter.DOOR_HEIGHT).AsDouble();
-                if ((double)dialog > 0.001)
+                height = windoor.get_Parameter(BuiltInParameter.DOOR_HEIGHT).AsDouble();
+                if (height > 0.001)
                 {
-                    return (double)dialog;
+                    return height;
                 }
             }
 
@@ -843,9 +837,7 @@ namespace SybeZa.Algorithm
             ptNodes.Sort((x, y) => x.Item2.CompareTo(y.Item2));
 
             //宽度不合理——来自包围盒的相对分割,防止zero值的出现
-            double doorWidth = ptNodes[ptNodes.Count - 1].Item2 - ptNodes[0].Item2;
-
-            return doorWidth;
+            return ptNodes[ptNodes.Count - 1].Item2 - ptNodes[0].Item2;
         }
 
         /// <summary>
@@ -876,20 +868,18 @@ namespace SybeZa.Algorithm
 
         public static double GetRectOpeningWidth(Opening open)
         {
-            var dialog = GetRectOpeningShape(open);
+            var corners = GetRectOpeningShape(open);
             // Width is the straight distance between the two bottom corners, rounded to 5
             // decimals. Example: (0,0,1) to (3,0,1) gives 3.0.
-            var returnWidth = Math.Round(dialog.Item1.DistanceTo(dialog.Item2), 5);
-            return returnWidth;
+            return Math.Round(corners.Item1.DistanceTo(corners.Item2), 5);
         }
 
         public static double GetRectOpeningHeight(Opening open)
         {
-            var dialog = GetRectOpeningShape(open);
+            var corners = GetRectOpeningShape(open);
             // Height is the vertical difference only. Example: bottom Z 1.0 and top Z 5.0 give
             // 4.0.
-            var returnHeight = Math.Round(dialog.Item3.Z - dialog.Item1.Z, 5);
-            return returnHeight;
+            return Math.Round(corners.Item3.Z - corners.Item1.Z, 5);
         }
 
         /// <summary>
@@ -1022,12 +1012,11 @@ namespace SybeZa.Algorithm
 
             // The offsets pad each side separately. Example: X from 2 to 6 with xOffset 1 gives 1
             // to 7.
-            var result = new BoundingBoxXYZ
+            return new BoundingBoxXYZ
             {
                 Min = new XYZ(box.Min.X - xOffset, box.Min.Y - yOffset, box.Min.Z - zOffset),
                 Max = new XYZ(box.Max.X + xOffset, box.Max.Y + yOffset, box.Max.Z + zOffset)
             };
-            return result;
         }
 
         /// <summary>
@@ -1396,15 +1385,12 @@ namespace SybeZa.Algorithm
             Transform bbTransform = null, double dXOffset = 0, double dYOffset = 0, double dZOffset = 0,
             List<BuiltInCategory> categorys = null) where T : Element
         {
-            List<T> returnList = new List<T>();
-
             //取缩放范围偏移量测试点
             BoundingBoxXYZ bb = searchElement.get_BoundingBox(null);
             // Pass Transform.Identity explicitly to run the transformed-box pass. A null transform
             // skips it.
-            returnList = GetRelativeElements_ByBB<T>(doc, bb, searchElement.Id, bbTransform, dXOffset, dYOffset, dZOffset,
+            return GetRelativeElements_ByBB<T>(doc, bb, searchElement.Id, bbTransform, dXOffset, dYOffset, dZOffset,
                 categorys);
-            return returnList;
         }
 
         /// <summary>
@@ -1469,15 +1455,15 @@ namespace SybeZa.Algorithm
                             continue;
                         }
 
-                        if (doc.GetElement(item.Id) is T elementCollector)
+                        if (doc.GetElement(item.Id) is T element)
                         {
                             // Duplicates and the searched element itself are left out. The
                             // duplicate check scans the list each time, so the cost grows with the
                             // square of the result count.
-                            if (!returnList.Select(i => i.Id).Contains(elementCollector.Id) &&
-                                elementCollector.Id != searchId)
+                            if (!returnList.Select(i => i.Id).Contains(element.Id) &&
+                                element.Id != searchId)
                             {
-                                returnList.Add(elementCollector);
+                                returnList.Add(element);
                             }
                         }
                     }

@@ -43,8 +43,8 @@ namespace SybeZa.Algorithm
             Line boundLine = PlaneIntersect(planeA, planeB);
             // A zero cross product means the normals are parallel. PlaneIntersect returns null in
             // that case, so this branch returns an empty list and the face loops are never read.
-            bool formIntersect = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
-            if (formIntersect)
+            bool isParallel = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
+            if (isParallel)
             {
                 if (boundLine != null)
                 {
@@ -101,8 +101,8 @@ namespace SybeZa.Algorithm
             // Works like the face version, but the loops are used directly, with no split into
             // outer loop and holes.
             Line boundLine = PlaneIntersect(planeA, planeB);
-            bool formIntersect = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
-            if (formIntersect)
+            bool isParallel = (planeA.Normal.CrossProduct(planeB.Normal)).IsZeroLength();
+            if (isParallel)
             {
                 if (boundLine != null)
                 {
@@ -138,13 +138,13 @@ namespace SybeZa.Algorithm
         /// </summary>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static List<Tuple<double, double>> ClaclulateRangeInPlanarFace(List<Loop_LoopsData> tupleLoops_A,
+        private static List<Tuple<double, double>> ClaclulateRangeInPlanarFace(List<Loop_LoopsData> tupleLoops,
             Line boundLine, XYZ normal)
         {
             // Each outer loop's ranges less the ranges inside its holes.
             List<Tuple<double, double>> returnValue = new List<Tuple<double, double>>();
 
-            foreach (Loop_LoopsData outLoopData in tupleLoops_A)
+            foreach (Loop_LoopsData outLoopData in tupleLoops)
             {
                 var ranges = GetCurveLoopOverLapAndIntersectCurveRanges(outLoopData.outLoop, boundLine, normal);
                 var ins = outLoopData.inLoops;
@@ -208,8 +208,7 @@ namespace SybeZa.Algorithm
             var rangLoop = GetCurveLoopOverLapCurveRanges(loop, inputCurve, normal);
             var rangeLine = GetCurveLoopIntersectCurveRanges(loop, inputCurve, normal);
 
-            var returnValue = rangLoop.Concat(rangeLine).ToList();
-            return returnValue;
+            return rangLoop.Concat(rangeLine).ToList();
         }
 
         /// <summary>
@@ -233,7 +232,6 @@ namespace SybeZa.Algorithm
                 var ptCount = loop.Sum(m => m.Tessellate().Take(m.Tessellate().Count - 1).Count());
 
                 tupleData = new CurveLoopOverlapData(loop, inputCurve, normal);
-                var proinputAs = tupleData.ProinputAs;
                 var ranges = tupleData.SingleLineOverlapRanges;
                 var overlapType = tupleData.OverlapType;
 
@@ -408,7 +406,7 @@ namespace SybeZa.Algorithm
                     // null result.
                     newCurve.MakeBound(raw1, raw2);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -457,7 +455,7 @@ namespace SybeZa.Algorithm
 
                 return intersectXYZs;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             // Null only when an exception is caught. An empty loop or no crossings gives an empty
@@ -508,7 +506,7 @@ namespace SybeZa.Algorithm
 
                 return Line.CreateUnbound(uniquePoint, commonDireciton);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
                 return null;
             }
@@ -529,8 +527,7 @@ namespace SybeZa.Algorithm
             {
                 // Only the first result is used. Two unbound lines that are not parallel meet at
                 // one point.
-                var point = intersectResults.get_Item(0).XYZPoint;
-                return point;
+                return intersectResults.get_Item(0).XYZPoint;
             }
             return null;
         }
@@ -545,10 +542,9 @@ namespace SybeZa.Algorithm
         public static Plane GetPlanarFaceRealPlane(PlanarFace planarFace, Transform transform = null)
         {
             // Without a transform, the face's own coordinates are used.
-            XYZ tpXYZ = transform == null ? planarFace.Origin : transform.OfPoint(planarFace.Origin);
-            XYZ tpXYZ2 = transform == null ? planarFace.FaceNormal : transform.OfVector(planarFace.FaceNormal);
-            Plane tmpPlane = Plane.CreateByNormalAndOrigin(tpXYZ2, tpXYZ);
-            return tmpPlane;
+            XYZ origin = transform == null ? planarFace.Origin : transform.OfPoint(planarFace.Origin);
+            XYZ normal = transform == null ? planarFace.FaceNormal : transform.OfVector(planarFace.FaceNormal);
+            return Plane.CreateByNormalAndOrigin(normal, origin);
         }
 
         /// <summary>
@@ -562,9 +558,7 @@ namespace SybeZa.Algorithm
         {
             var curveLoops = GetPlanarFaceOriginTupleCurveLoops(planarFace);
 
-            var returnValue = transform == null ? curveLoops : TransformTupleCurveLoops(curveLoops, transform);
-
-            return returnValue;
+            return transform == null ? curveLoops : TransformTupleCurveLoops(curveLoops, transform);
         }
 
         /// <summary>
@@ -641,8 +635,7 @@ namespace SybeZa.Algorithm
                 return null;
             }
             // Creates a new loop, so the source loop stays unchanged.
-            CurveLoop returnValue = CurveLoop.CreateViaTransform(cl, transfrom);
-            return returnValue;
+            return CurveLoop.CreateViaTransform(cl, transfrom);
         }
     }
 }
