@@ -3,7 +3,7 @@ namespace SybeZa
     /// <summary>
     /// 事务类型
     /// </summary>
-    public enum EGalmeRixaction
+    public enum ETransaction
     {
         /// <summary>
         /// 线管放置
