@@ -157,7 +157,7 @@ namespace SybeZa.Tests
             Assert.True(P(2, 0).IsAlmostEqualTo(rebuilt.First().GetEndPoint(1)));
             Assert.IsType<Arc>(rebuilt.Last());
             Assert.Equal(ECurve.eArc, stored.curves.Last().eCurve);
-            Assert.Equal(new GalmeRixform(Transform.CreateTranslation(P(5, 0))), new GalmeRixform(Transform.Identity));
+            Assert.Equal(new HWTransform(Transform.CreateTranslation(P(5, 0))), new HWTransform(Transform.Identity));
             var circle = CurveLoop.Create(new List<Curve> { Arc.Create(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(12, 10)), 2, 0, 2 * Math.PI) });
             Assert.Equal(4 * Math.PI, new HWCurveLoop(circle, origin).GetCurveLoop(origin, Transform.Identity).GetExactLength(), 6);
         }

@@ -206,14 +206,14 @@ namespace JALLATIX.Geo
     /// <summary>
     /// 可转化HW.Transform坐标系
     /// </summary>
-    public class GalmeRixform
+    public class HWTransform
     {
         public HWXYZ Origin { get; set; }
         public HWXYZ BasisZ { get; set; }
         public HWXYZ BasisY { get; set; }
         public HWXYZ BasisX { get; set; }
 
-        public GalmeRixform(Transform transform)
+        public HWTransform(Transform transform)
         {
             Origin = new HWXYZ(transform.Origin);
             BasisZ = new HWXYZ(transform.BasisZ);
@@ -221,7 +221,7 @@ namespace JALLATIX.Geo
             BasisX = new HWXYZ(transform.BasisX);
         }
 
-        public GalmeRixform()
+        public HWTransform()
         {
         }
 
@@ -237,7 +237,7 @@ namespace JALLATIX.Geo
         }
         public override bool Equals(object obj)
         {
-            GalmeRixform other = obj as GalmeRixform;
+            HWTransform other = obj as HWTransform;
             if (other == null) return false;
 
             bool cond1 = other.BasisX.ToString() == BasisX.ToString();
