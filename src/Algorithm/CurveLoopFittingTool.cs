@@ -148,7 +148,7 @@ namespace SybeZa.Algorithm
                         pointList[pointList.Count - 1] = endPoint;
                     }
 
-                    return new List<Curve> { GalmeRixFunctions.PointListToCurve(pointList) };
+                    return new List<Curve> { TransFunctions.PointListToCurve(pointList) };
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace SybeZa.Algorithm
                 {
                     var closeCurveLoop = CurveLoop.CreateViaCopy(inputCurveLoop);
                     var clonedCurveList = closeCurveLoop.Select(a => a.Clone()).ToList();
-                    GalmeRixFunctions.CloseCurves(ref clonedCurveList);
+                    TransFunctions.CloseCurves(ref clonedCurveList);
                     // The input loop is changed in place: it is cleared and refilled with the
                     // closed copies. If closing fails, the loop is left as it was.
                     inputCurveLoop.CurveLoopClear();

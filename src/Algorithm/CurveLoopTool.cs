@@ -80,11 +80,11 @@ namespace SybeZa.Algorithm
                 try
                 {
                     {
-                        var tryStartToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(0), 1e-4);
-                        var tryStartToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(1), 1e-4);
+                        var tryStartToStart = TransFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(0), 1e-4);
+                        var tryStartToEnd = TransFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(0), otherCurve.GetEndPoint(1), 1e-4);
 
-                        var tryEndToStart = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(0), 1e-4);
-                        var tryEndToEnd = GalmeRixFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(1), 1e-4);
+                        var tryEndToStart = TransFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(0), 1e-4);
+                        var tryEndToEnd = TransFunctions.IsEqual_XYZ(MainCurve.GetEndPoint(1), otherCurve.GetEndPoint(1), 1e-4);
 
                         // Both ends match within 1e-4, so the other line covers this one exactly and
                         // the whole curve counts as overlapped; a reversed copy only when reverse
@@ -133,7 +133,7 @@ namespace SybeZa.Algorithm
 
                     if (tmpCounter == 2 && Math.Abs(tmpParameters[1] - tmpParameters[0]) > 1e-6)
                     {
-                        if (IsCareResverseOverLap == false && GalmeRixFunctions.IsEqual_double(-1, curveLine0.Direction.DotProduct(curveLine1.Direction)))
+                        if (IsCareResverseOverLap == false && TransFunctions.IsEqual_double(-1, curveLine0.Direction.DotProduct(curveLine1.Direction)))
                         {
                             return false;
                         }

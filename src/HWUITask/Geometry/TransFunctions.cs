@@ -6,7 +6,7 @@ namespace HWUITask.Geometry
     /// <summary>
     /// Helpers that turn point lists and curve lists into curves.
     /// </summary>
-    public static partial class GalmeRixFunctions
+    public static partial class TransFunctions
     {
         /// <summary>
         /// The curve through a list of points taken along a line or an arc (e.g. a tessellation):
