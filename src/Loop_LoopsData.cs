@@ -153,7 +153,7 @@ namespace SybeZa
                 }
                 // Called for its side effect: a loop with no plane throws, and the catch turns
                 // that into false.
-                var data = inputCurveLoop.GetPlane();
+                inputCurveLoop.GetPlane();
                 if (!curves.IsClosed(false) && !isOpenValid)
                 {
                     return false;

@@ -44,7 +44,7 @@ namespace SybeZa.LogTool
 
                 sw.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (sw != null)
                 {
@@ -72,7 +72,7 @@ namespace SybeZa.LogTool
                 sw.Flush();
                 sw.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (sw != null)
                 {

@@ -196,7 +196,7 @@ namespace JALLATIX.Geo
                 curves.ForEach(p => curvess.Add(p.GetCurve(CoordinateSystemOrgion, CoordinateSystemTrans)));
                 return CurveLoop.Create(curvess);
             }
-            catch (Exception e1)
+            catch (Exception)
             {
                 return null;
             }
