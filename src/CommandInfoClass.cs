@@ -117,8 +117,7 @@ namespace SybeZa
         /// <param name="info"></param>
         public void AddItemToGroup(HWCommandInfo info)
         {
-            bool check = ItemList == null;
-            if (check)
+            if (ItemList == null)
             {
                 ItemList = new List<HWCommandInfo>();
             }
@@ -164,8 +163,7 @@ namespace SybeZa
         /// <returns></returns>
         public static HWCommandMgr Instance()
         {
-            bool check = _instance == null;
-            if (check)
+            if (_instance == null)
             {
                 _instance = new HWCommandMgr();
             }

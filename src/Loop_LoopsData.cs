@@ -277,13 +277,11 @@ namespace SybeZa
             // Log("x", "A", "B") gives "Remark:x Class 【 A 】 Funtion 【 B 】". An empty name omits
             // its part.
             string txt = "Remark:" + message;
-            bool flag = className != "";
-            if (flag)
+            if (className != "")
             {
                 txt = txt + " Class 【 " + className + " 】";
             }
-            bool flag2 = functionName != "";
-            if (flag2)
+            if (functionName != "")
             {
                 txt = txt + " Funtion 【 " + functionName + " 】";
             }
@@ -309,9 +307,7 @@ namespace SybeZa
                 }
                 XYZ curveEnd_2 = curve2.GetEndPoint(0);
                 XYZ curveEnd_1 = curve1.GetEndPoint(1);
-                bool check = curveEnd_2.IsAlmostEqualTo(curveEnd_1);
-                bool check2 = !check;
-                if (check2)
+                if (!curveEnd_2.IsAlmostEqualTo(curveEnd_1))
                 {
                     // A gap is closed by moving curve1's end onto curve2's start; an arc keeps its
                     // mid point.

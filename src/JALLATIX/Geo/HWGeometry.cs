@@ -55,8 +55,7 @@ namespace JALLATIX.Geo
 
         public override string ToString()
         {
-            string res = $"({X},{Y},{Z})";
-            return res;
+            return $"({X},{Y},{Z})";
         }
     }
 
