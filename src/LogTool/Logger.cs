@@ -47,13 +47,13 @@ namespace SybeZa.LogTool
 
         protected virtual void WriteLine(string line, bool writeToFile)
         {
-            string text2 = System.DateTime.Now.ToString("H:mm:ss.fffffff") + "  ";
-            text2 += line;
-            text2 += Environment.NewLine;
+            string entry = System.DateTime.Now.ToString("H:mm:ss.fffffff") + "  ";
+            entry += line;
+            entry += Environment.NewLine;
 
             if (writeToFile)
             {
-                WriteToFile(text2);
+                WriteToFile(entry);
             }
 
         }
@@ -63,13 +63,13 @@ namespace SybeZa.LogTool
             if (System.IO.File.Exists(LOG_PATH))
             {
                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(LOG_PATH);
-                long num = fileInfo.Length;
+                long fileLength = fileInfo.Length;
                 // The length in characters is doubled to estimate bytes; this is only approximate,
                 // because the file is written as UTF-8.
-                int num2 = line.Length * 2;
+                int lineBytes = line.Length * 2;
                 // Once the file exceeds 10 MB (10485760 bytes), or this line would push it past
                 // that, the file is deleted and restarted, losing all earlier entries.
-                if (num > 10485760L || (long)num2 > 10485760L - num)
+                if (fileLength > 10485760L || lineBytes > 10485760L - fileLength)
                 {
                     fileInfo.Delete();
                 }
