@@ -107,7 +107,7 @@ namespace SybeZa.ImportUnit
             ImportUnit unit = GetImportDisplayUnits(linkType);
             // Factor from feet to the import unit: 1 ft = 304.8 mm = 0.3048 m. ft_in and every
             // other unit give 1.0.
-            return unit == ImportUnit.mm ? 304.8 :
+            return unit == ImportUnit.mm ? Config.ft2mm :
                    unit == ImportUnit.m ? 0.3048 : 1.0;
         }
     }
@@ -134,7 +134,7 @@ namespace SybeZa.ImportUnit
             }
             else if (unit == ImportUnit.mm)
             {
-                return (input * 1.0 / 304.8).RU();
+                return (input * 1.0 / Config.ft2mm).RU();
             }
             else if (unit == ImportUnit.m)
             {
@@ -176,7 +176,7 @@ namespace SybeZa.ImportUnit
             }
             else if (unit == ImportUnit.mm)
             {
-                return (item * 1.0 / 304.8).RU();
+                return (item * 1.0 / Config.ft2mm).RU();
             }
             else if (unit == ImportUnit.m)
             {

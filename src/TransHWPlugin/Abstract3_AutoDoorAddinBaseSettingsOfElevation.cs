@@ -8,6 +8,6 @@ namespace TransHWPlugin
         /// <summary>
         /// How far (feet) a neighbour search reaches beyond an element's box: 1 mm, so touching elements are found.
         /// </summary>
-        public static double nrc = 1 / 304.8;
+        public static double nrc = 1 / Config.ft2mm;
     }
 }
