@@ -190,18 +190,18 @@ namespace SybeZa
                     ret = true;
                     break;
                 }
-                bool facAreaNotLessThan1 = false;
+                bool facAreaNotLessThanMin = false;
                 if (minArea < 0.001)
                 {
-                    facAreaNotLessThan1 = true;
+                    facAreaNotLessThanMin = true;
                 }
                 else
                 {
                     // The area is measured on the filtered curves. If dropping short curves breaks
                     // continuity, CurveLoop.Create throws and the result is false.
-                    facAreaNotLessThan1 = CurveLoop.Create(curves).GetExactArea() > minArea;
+                    facAreaNotLessThanMin = CurveLoop.Create(curves).GetExactArea() > minArea;
                 }
-                return facAreaNotLessThan1 && ret;
+                return facAreaNotLessThanMin && ret;
             }
             catch (Exception)
             {
