@@ -82,16 +82,16 @@ namespace SybeZa
         }
 
         /// <summary>
-        /// A null lease means the object never expires, so remote clients do not lose it after the
-        /// default lease time.
-        /// </summary>
-        /// <summary>
         /// Called through a proxy only to reach the remote object.
         /// </summary>
         public void Test()
         {
         }
 
+        /// <summary>
+        /// A null lease means the object never expires, so remote clients do not lose it after the
+        /// default lease time.
+        /// </summary>
         public override object InitializeLifetimeService()
         {
             return null;
