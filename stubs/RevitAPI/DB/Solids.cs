@@ -503,7 +503,6 @@ namespace Autodesk.Revit.DB
             this.transform = new Transform(transform);
         }
 
-        public GeometryElement GetSymbolGeometry() => symbol;
         public GeometryElement GetInstanceGeometry() => symbol.GetTransformed(transform);
 
         internal override GeometryObject TransformedBy(Transform t) => new GeometryInstance(symbol, t.Multiply(transform));

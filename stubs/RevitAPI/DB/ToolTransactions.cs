@@ -17,9 +17,6 @@ namespace Autodesk.Revit.DB
 
         internal int OpenSubTransactions { get; set; }
 
-        /// <summary>Only read by the library: 1 while a transaction is open, else 0.</summary>
-        public int IsMode => IsModifiable ? 1 : 0;
-
         internal void Journal(Action undo)
         {
             if (journal != null && !undoing) journal.Add(undo);
