@@ -28,7 +28,6 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document, string name) { this.document = document; Name = name; }
         public string Name { get; }
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status == TransactionStatus.Started;
         public FailureHandlingOptions GetFailureHandlingOptions() => options.Copy();
         public void SetFailureHandlingOptions(FailureHandlingOptions options) { this.options = options.Copy(); }
 

@@ -412,12 +412,6 @@ namespace Autodesk.Revit.DB
             return CurveMath.AreaVector(curves).DotProduct(normal) > 0;
         }
 
-        public bool HasPlane()
-        {
-            try { GetPlane(); return true; }
-            catch (RvtInvalidOp) { return false; }
-        }
-
         public Plane GetPlane()
         {
             if (curves.Count == 0) throw new RvtInvalidOp("The curve loop is empty.");

@@ -23,8 +23,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal FieldBuilder(string name, Type valueType) { Name = name; ValueType = valueType; }
         internal string Name { get; }
         internal Type ValueType { get; }
-        public string Documentation { get; private set; } = "";
-        public FieldBuilder SetDocumentation(string documentation) { Documentation = documentation; return this; }
     }
 
     public partial class SchemaBuilder
@@ -92,7 +90,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public AccessLevel WriteAccessLevel { get; }
         public static Schema Lookup(Guid guid) => session.TryGetValue(guid, out Schema s) ? s : null;
         public Field GetField(string fieldName) => fields.FirstOrDefault(f => f.FieldName == fieldName);
-        public IList<Field> ListFields() => fields.ToList();
     }
 
     // A schema's values for one element. A default-made entity is not valid.

@@ -63,19 +63,6 @@ namespace Autodesk.Revit.DB
         public TypeBinding(CategorySet categories) : base(categories) { }
     }
 
-    // Before the first MoveNext the iterator stands on the first entry (Key is null for an empty map).
-    public partial class DefinitionBindingMapIterator
-    {
-        readonly IList<KeyValuePair<Definition, Binding>> items;
-        int index = -1;
-        internal DefinitionBindingMapIterator(IList<KeyValuePair<Definition, Binding>> items) { this.items = items; }
-        int At => Math.Max(index, 0);
-        public Definition Key => At < items.Count ? items[At].Key : null;
-        public Binding Current => At < items.Count ? items[At].Value : null;
-        public bool MoveNext() => ++index < items.Count;
-        public void Reset() => index = -1;
-    }
-
     public partial class BindingMap
     {
         readonly Document document;
@@ -87,7 +74,6 @@ namespace Autodesk.Revit.DB
         public int Size => items.Count;
         public bool Contains(Definition key) => IndexOf(key) >= 0;
         public Binding get_Item(Definition key) => IndexOf(key) is int i && i >= 0 ? items[i].Value.Copy() : null;
-        public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(items.ToList());
 
         void Check(Definition key, Binding item)
         {
@@ -173,7 +159,6 @@ namespace Autodesk.Revit.DB
         internal readonly List<Definition> Items = new List<Definition>();
         internal Definitions(DefinitionGroup group) { this.group = group; }
 
-        public int Size => Items.Count;
         public Definition get_Item(string name) => Items.FirstOrDefault(d => d.Name == name);
         [IndexerName("Definition")]
         public Definition this[string name] => get_Item(name);
@@ -209,10 +194,7 @@ namespace Autodesk.Revit.DB
         internal readonly List<DefinitionGroup> Items = new List<DefinitionGroup>();
         internal DefinitionGroups(DefinitionFile file) { this.file = file; }
 
-        public int Size => Items.Count;
         public DefinitionGroup get_Item(string name) => Items.FirstOrDefault(g => g.Name == name);
-        [IndexerName("Group")]
-        public DefinitionGroup this[string name] => get_Item(name);
 
         public DefinitionGroup Create(string name)
         {

@@ -366,8 +366,6 @@ namespace Autodesk.Revit.DB
         public XYZ MinimumPoint { get; set; }
         public XYZ MaximumPoint { get; set; }
 
-        public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
-
         public void AddPoint(XYZ point)
         {
             GeomTol.NotNull(point, "point");

@@ -101,7 +101,6 @@ namespace Autodesk.Revit.DB
         readonly List<Connector> items;
         internal ConnectorSet(IEnumerable<Connector> connectors) { items = connectors.ToList(); }
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public ConnectorSetIterator ForwardIterator() => new ConnectorSetIterator(items);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -113,7 +112,6 @@ namespace Autodesk.Revit.DB
         internal ConnectorSetIterator(List<Connector> items) { this.items = items; }
         public bool MoveNext() => ++index < items.Count;
         public object Current => index >= 0 && index < items.Count ? items[index] : null;
-        public void Reset() { index = -1; }
     }
 
     public partial class ConnectorManager

@@ -152,7 +152,6 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector WhereElementIsNotElementType() { elements = elements.Where(e => !(e is ElementType)).ToList(); return this; }
         public IList<Element> ToElements() => elements.ToList();
         public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
-        public Element FirstElement() => elements.FirstOrDefault();
         public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -121,7 +121,6 @@ namespace Autodesk.Revit.DB
         public abstract BoundingBoxUV GetBoundingBox();
         public abstract IntersectionResult Project(XYZ point);
         public abstract Surface GetSurface();
-        public Mesh Triangulate() => Triangulate(0.5);
 
         public Mesh Triangulate(double levelOfDetail)
         {
@@ -363,7 +362,6 @@ namespace Autodesk.Revit.DB
         public FaceArray Faces => faces;
 
         public double Volume => faces.items.Sum(f => f.VolumeTerm);
-        public double SurfaceArea => faces.items.Sum(f => f.Area);
 
         internal override GeometryObject TransformedBy(Transform t) => new Solid(faces.items.Select(f => f.TransformedFace(t)).ToList());
     }

@@ -58,7 +58,6 @@ namespace Autodesk.Revit.DB
     public partial class ParameterSet : ApiArray<Parameter>
     {
         internal ParameterSet(IEnumerable<Parameter> parameters) { items.AddRange(parameters); }
-        public bool IsEmpty => items.Count == 0;
         public ParameterSetIterator ForwardIterator() => new ParameterSetIterator(items);
     }
 
@@ -68,7 +67,6 @@ namespace Autodesk.Revit.DB
         int index = -1;
         internal ParameterSetIterator(List<Parameter> items) { this.items = items; }
         public bool MoveNext() => ++index < items.Count;
-        public void Reset() => index = -1;
         public object Current => index >= 0 && index < items.Count ? items[index] : null;
     }
 

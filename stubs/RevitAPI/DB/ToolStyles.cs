@@ -42,9 +42,7 @@ namespace Autodesk.Revit.DB
                 .Select(c => new Category(c, Names.TryGetValue(c, out string n) ? n : c.ToString().Substring(4)) { Owner = document }).ToList();
         }
 
-        public int Size => top.Count;
         public Category get_Item(BuiltInCategory categoryId) => Find(new ElementId(categoryId));
-        public Category get_Item(string name) => top.FirstOrDefault(c => c.Name == name);
         public IEnumerator GetEnumerator() => top.GetEnumerator();
 
         internal Category Find(ElementId id)
@@ -76,9 +74,7 @@ namespace Autodesk.Revit.DB
     public partial class CategoryNameMap : IEnumerable
     {
         readonly List<Category> items = new List<Category>();
-        public int Size => items.Count;
         public bool Contains(string key) => items.Any(c => c.Name == key);
-        public Category get_Item(string key) => items.FirstOrDefault(c => c.Name == key);
         internal void Add(Category c) => items.Add(c);
         internal void Remove(Category c) => items.Remove(c);
         public IEnumerator GetEnumerator() => items.GetEnumerator();
@@ -138,7 +134,6 @@ namespace Autodesk.Revit.DB
             Owner.CheckModifiable();
         }
 
-        public bool get_Visible(View view) => !view.GetCategoryHidden(Id);
         public void set_Visible(View view, bool visible) => view.SetCategoryHidden(Id, !visible);
 
         public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType) =>
@@ -174,7 +169,6 @@ namespace Autodesk.Revit.DB
             return new LinePatternElement(document, linePattern);
         }
 
-        public LinePattern GetLinePattern() => new LinePattern(Name);
     }
 
     public partial class Color

@@ -175,7 +175,6 @@ namespace Autodesk.Revit.DB
             return status = TransactionStatus.Started;
         }
 
-        public TransactionStatus Commit() => Close(TransactionStatus.Committed);
         public TransactionStatus Assimilate() => Close(TransactionStatus.Committed);
 
         public TransactionStatus RollBack()
@@ -319,17 +318,11 @@ namespace Autodesk.Revit.DB
         internal IEnumerable<FailureMessageAccessor> Remaining => messages.Where(m => !m.Deleted);
 
         public IList<FailureMessageAccessor> GetFailureMessages() => Remaining.ToList();
-        public FailureSeverity GetSeverity() => Remaining.Select(m => m.GetSeverity()).DefaultIfEmpty(FailureSeverity.None).Max();
 
         public void DeleteWarning(FailureMessageAccessor failure)
         {
             if (failure.GetSeverity() != FailureSeverity.Warning) throw new Exceptions.ArgumentException("The failure is not a warning.", "failure");
             failure.Deleted = true;
-        }
-
-        public void DeleteAllWarnings()
-        {
-            foreach (FailureMessageAccessor m in Remaining.Where(m => m.GetSeverity() == FailureSeverity.Warning).ToList()) m.Deleted = true;
         }
 
         // Resolves what has a resolution; the stand-in's failures have none, so nothing changes. A failure

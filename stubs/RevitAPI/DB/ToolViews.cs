@@ -119,12 +119,6 @@ namespace Autodesk.Revit.DB
             foreach (ElementId id in elementIds) Change(hiddenElements, id, true);
         }
 
-        public void UnhideElements(ICollection<ElementId> elementIds)
-        {
-            Document.CheckModifiable();
-            foreach (ElementId id in elementIds) Change(hiddenElements, id, false);
-        }
-
         void Change(HashSet<ElementId> set, ElementId id, bool add)
         {
             if (set.Contains(id) == add) return;
@@ -156,7 +150,6 @@ namespace Autodesk.Revit.DB
         }
 
         public void SaveOrientationAndLock() { Document.CheckModifiable(); IsLocked = true; Document.Journal(() => IsLocked = false); }
-        public void Unlock() { Document.CheckModifiable(); IsLocked = false; Document.Journal(() => IsLocked = true); }
     }
 
     public partial class ViewPlan : View

@@ -11,7 +11,6 @@ namespace Autodesk.Revit.DB
         public ForgeTypeId() : this("") { }
         public ForgeTypeId(string typeId) { TypeId = typeId ?? ""; }
         public string TypeId { get; }
-        public bool Empty() => TypeId.Length == 0;
         public bool Equals(ForgeTypeId other) => !(other is null) && other.TypeId == TypeId;
         public override bool Equals(object obj) => Equals(obj as ForgeTypeId);
         public override int GetHashCode() => TypeId.GetHashCode();
@@ -95,7 +94,6 @@ namespace Autodesk.Revit.DB
         public DisplayUnitType DisplayUnits { get; set; }
         public double Accuracy { get; set; } = 1;
         public ForgeTypeId GetUnitTypeId() => unit;
-        public void SetUnitTypeId(ForgeTypeId unitTypeId) => unit = unitTypeId;
     }
 
     public partial class Units
@@ -109,7 +107,6 @@ namespace Autodesk.Revit.DB
             options[SpecTypeId.Angle] = new FormatOptions(UnitTypeId.Degrees) { Accuracy = 0.01 };
         }
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => options[specTypeId];
-        public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions formatOptions) => options[specTypeId] = formatOptions;
     }
 
     public static partial class UnitFormatUtils
