@@ -1,6 +1,5 @@
-// Stand-in for the host's (Revit 2021) document basics that the family, shared-parameter and storage tools
-// call and other areas of the stand-in may hold as well: transactions opened by name, categories by id,
-// material classes, view family types, and the OR and family-type filters.
+// Stand-in for the host's (Revit 2021) document basics, written from the library's calls: transactions
+// opened by name, categories by id, material classes, view family types, and the OR and family-type filters.
 using System;
 using System.Collections;
 using System.Collections.Generic;

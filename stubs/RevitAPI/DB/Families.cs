@@ -1,5 +1,5 @@
 // Stand-in for the host's (Revit 2021) families, family instances, element locations, host objects and walls,
-// written from the library's calls: the shared core that the other parts of the stand-in grow.
+// written from the library's calls, and the creation document's placing of a family instance at a point.
 using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.DB

@@ -1,6 +1,6 @@
 // Stand-in for the host's (Revit 2021) element search by solid and in a view, links, imports, groups and
-// model-curve arrays, written from the library's calls. A solid filter passes an element whose solids
-// share volume with the given (convex, planar-faced) solid; a view shows the model elements it hides neither by element nor by category.
+// model-curve arrays, written from the library's calls, and the namespaces the library only imports. A solid
+// filter passes an element whose solids share volume with the given (convex, planar-faced) solid.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Stand-in for the host's (Revit 2021) undo journal, sub-transactions, transaction groups, failure handling
-// and Performance Adviser, written from the library's calls. While a transaction or group is open the
+// Stand-in for the host's (Revit 2021) undo journal, element deletion, sub-transactions, transaction groups,
+// failure handling and Performance Adviser, written from the library's calls. While a transaction or group is open the
 // document keeps one undo step per change; rolling back replays them backwards. Failures posted in a
 // transaction go to its failures preprocessor on Commit; an error left unresolved rolls the transaction back.
 using System;

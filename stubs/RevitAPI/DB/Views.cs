@@ -1,6 +1,6 @@
 // Stand-in for the host's (Revit 2021) views, written from the library's calls: view family types that a
 // new document holds, plan, 3D and section views, templates, the active view, category and element hiding
-// per view, a view's sketch plane, and collecting what a view shows.
+// per view, a view's sketch plane, collecting what a view shows, and the user's selection.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,7 +1,8 @@
 // Stand-in for the host's (Revit 2021) walls, wall types, wall openings and hosted instances, written from
 // the library's calls: a wall's solid is rebuilt from its location line, type width and level parameters,
 // or from the vertical profile (outline and opening loops) it was made from; its inserts are the instances
-// and openings it hosts; a family instance shows its symbol's geometry at its placement.
+// and openings it hosts; a family instance shows its symbol's geometry at its placement. Also shared
+// parameters bound to an element, and the swept profile of a framing instance along a line.
 using System;
 using System.Collections.Generic;
 using System.Linq;
