@@ -100,14 +100,14 @@ namespace Autodesk.Revit.DB
         public Color LineColor
         {
             get => lineColor;
-            set { Change(); Color old = lineColor; Owner.Journal(() => lineColor = old); lineColor = value; }
+            set { CheckModifiable(); Color old = lineColor; Owner.Journal(() => lineColor = old); lineColor = value; }
         }
 
         public int? GetLineWeight(GraphicsStyleType graphicsStyleType) => weights.TryGetValue(graphicsStyleType, out int w) ? w : (int?)null;
 
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType)
         {
-            Change();
+            CheckModifiable();
             if (lineWeight < 1 || lineWeight > 16) throw new Exceptions.ArgumentOutOfRangeException("lineWeight");
             Keep(weights, graphicsStyleType, lineWeight);
         }
@@ -116,7 +116,7 @@ namespace Autodesk.Revit.DB
 
         public void SetLinePatternId(ElementId linePatternId, GraphicsStyleType graphicsStyleType)
         {
-            Change();
+            CheckModifiable();
             if (!(Owner.GetElement(linePatternId) is LinePatternElement)) throw new Exceptions.ArgumentException("This is not a line pattern.", "linePatternId");
             Keep(patterns, graphicsStyleType, linePatternId);
         }
@@ -128,7 +128,7 @@ namespace Autodesk.Revit.DB
             map[key] = value;
         }
 
-        void Change()
+        void CheckModifiable()
         {
             if (Owner == null) throw new Exceptions.InvalidOperationException("The category is not taken from the document's settings.");
             Owner.CheckModifiable();

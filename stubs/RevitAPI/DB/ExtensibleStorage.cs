@@ -104,7 +104,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Schema { get; }
         public bool IsValid() => Schema != null;
 
-        Field Own(Field field, Type type)
+        Field CheckField(Field field, Type type)
         {
             if (!IsValid() || field == null || field.Schema != Schema) throw new Exceptions.ArgumentException("The field does not belong to this entity's schema.", "field");
             if (field.ValueType != type) throw new Exceptions.ArgumentException("The field holds " + field.ValueType.Name + ", not " + type.Name + ".", "field");
@@ -113,14 +113,14 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public void Set<FieldType>(Field field, FieldType value)
         {
-            Own(field, typeof(FieldType));
+            CheckField(field, typeof(FieldType));
             if (value == null) throw new Exceptions.ArgumentNullException("value");
             values[field.FieldName] = value;
         }
 
         public FieldType Get<FieldType>(Field field)
         {
-            Own(field, typeof(FieldType));
+            CheckField(field, typeof(FieldType));
             if (values.TryGetValue(field.FieldName, out object v)) return (FieldType)v;
             object empty = typeof(FieldType) == typeof(string) ? "" : typeof(FieldType) == typeof(ElementId) ? ElementId.InvalidElementId
                 : typeof(FieldType) == typeof(XYZ) ? (object)XYZ.Zero : null;

@@ -233,7 +233,7 @@ namespace Autodesk.Revit.DB
             return l;
         }
 
-        private int N(double tol) => Math.Max(c0.Segments(tol), c1.Segments(tol));
+        private int Segments(double tol) => Math.Max(c0.Segments(tol), c1.Segments(tol));
 
         public override XYZ Evaluate(UV point) => c0.Evaluate(point.U, true) * (1 - point.V) + c1.Evaluate(point.U, true) * point.V;
 
@@ -261,7 +261,7 @@ namespace Autodesk.Revit.DB
         {
             double[] gx = { -0.9061798459386640, -0.5384693101056831, 0, 0.5384693101056831, 0.9061798459386640 };
             double[] gw = { 0.2369268850561891, 0.4786286704993665, 0.5688888888888889, 0.4786286704993665, 0.2369268850561891 };
-            int n = Math.Max(8, N(1e-3));
+            int n = Math.Max(8, Segments(1e-3));
             double sum = 0;
             for (int i = 0; i < n; i++)
                 for (int a = 0; a < 5; a++)
@@ -294,12 +294,12 @@ namespace Autodesk.Revit.DB
             return new Mesh(verts, tris);
         }
 
-        internal override Mesh MakeMesh(double level) => Grid(N(1e-5 + GeomTol.ShortCurve * (1 - level)), out _);
+        internal override Mesh MakeMesh(double level) => Grid(Segments(1e-5 + GeomTol.ShortCurve * (1 - level)), out _);
 
         public override IntersectionResult Project(XYZ point)
         {
             GeomTol.NotNull(point, "point");
-            var m = Grid(N(1e-5), out List<UV> uvs);
+            var m = Grid(Segments(1e-5), out List<UV> uvs);
             double best = double.MaxValue;
             XYZ bp = null; UV buv = null;
             foreach (var t in m.triangles)
