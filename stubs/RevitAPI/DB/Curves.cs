@@ -344,8 +344,7 @@ namespace Autodesk.Revit.DB
             double s = x.GetLength();
             if (s < 1e-12 || Math.Abs(y.GetLength() - s) > 1e-9 * s || Math.Abs(x.DotProduct(y)) > 1e-9 * s * s)
                 throw new RvtArg("The transform is not conformal.", "transform");
-            var a = new Arc(t.OfPoint(center), radius * s, x / s, y / s, t0, t1) { bound = bound };
-            return a;
+            return new Arc(t.OfPoint(center), radius * s, x / s, y / s, t0, t1) { bound = bound };
         }
 
         internal override Curve Reversed() => new Arc(center, radius, xDir, -yDir, -t1, -t0) { bound = bound };
