@@ -14,7 +14,7 @@ namespace netDxf.Entities
         {
             w.Write(0, type);
             w.Write(8, TableWriter.EntityLayer);
-            if (Color != null) w.Write(62, (int)Color.Index);
+            if (Color != null) w.Write(62, Color.Index);
         }
     }
 }
