@@ -16,8 +16,6 @@ namespace Autodesk.Revit.UI
 
 namespace Autodesk.Revit.UI
 {
-    using System.Collections.Generic;
-
     public partial class UIApplication
     {
         public UIDocument ActiveUIDocument { get; set; }
