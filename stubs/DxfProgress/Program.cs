@@ -67,8 +67,7 @@ namespace DxfProgress
                         _barisShutDown = finished
                     };
                     reports.SendFrame(SerializerTool.SerializeStringFromObject(report));
-                    string answer;
-                    if (!reports.TryReceiveFrameString(TimeSpan.FromMilliseconds(ProcessTool.PROGRESS_TIMEOUT), out answer))
+                    if (!reports.TryReceiveFrameString(TimeSpan.FromMilliseconds(ProcessTool.PROGRESS_TIMEOUT), out _))
                         break; // the host no longer answers
                 }
             }
