@@ -150,9 +150,9 @@ namespace SybeZa.Tests
             var origin = P(10, 10);
             var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(P(10, 10), P(12, 10)), Arc.Create(P(12, 10), P(10, 10), P(11, 11)) });
             var serializer = new XmlSerializer(typeof(HWCurveLoop));
-            var text = new StringWriter();
-            serializer.Serialize(text, new HWCurveLoop(loop, origin));
-            var stored = (HWCurveLoop)serializer.Deserialize(new StringReader(text.ToString()));
+            var writer = new StringWriter();
+            serializer.Serialize(writer, new HWCurveLoop(loop, origin));
+            var stored = (HWCurveLoop)serializer.Deserialize(new StringReader(writer.ToString()));
             CurveLoop rebuilt = stored.GetCurveLoop(XYZ.Zero, Transform.Identity);
             Assert.True(P(2, 0).IsAlmostEqualTo(rebuilt.First().GetEndPoint(1)));
             Assert.IsType<Arc>(rebuilt.Last());

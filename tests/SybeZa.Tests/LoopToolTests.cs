@@ -40,8 +40,8 @@ namespace SybeZa.Tests
             AssertSegment(data.GetOverLapCurveList().Single(), P(2, 0), P(2, 1));
             // Every edge covered by a longer edge of a neighbour: the loop is full.
             var middle = new CurveLoopOverlapData(square);
-            foreach (CurveLoop n in new[] { Poly(P(2, -1), P(4, -1), P(4, 3), P(2, 3)), Poly(P(-2, -1), P(0, -1), P(0, 3), P(-2, 3)), Poly(P(-1, 2), P(3, 2), P(3, 4), P(-1, 4)), Poly(P(-1, -2), P(3, -2), P(3, 0), P(-1, 0)) })
-                middle.TryProcessCurveLoop(n);
+            foreach (CurveLoop neighbour in new[] { Poly(P(2, -1), P(4, -1), P(4, 3), P(2, 3)), Poly(P(-2, -1), P(0, -1), P(0, 3), P(-2, 3)), Poly(P(-1, 2), P(3, 2), P(3, 4), P(-1, 4)), Poly(P(-1, -2), P(3, -2), P(3, 0), P(-1, 0)) })
+                middle.TryProcessCurveLoop(neighbour);
             middle.ReCalculateOverlapLength();
             middle.UpdateData();
             Assert.True(middle.IsFull && middle.GetNotOverLapCurveList().Count == 0);

@@ -95,8 +95,8 @@ namespace SybeZa.Tests
 
             var trans = new Transaction(doc, "own");
             Assert.True(HWTransaction.SetTransactionSilently(ref trans));
-            var hw = trans.GetFailureHandlingOptions().SetFailuresPreprocessor(new HWFailuresPreprocessor());
-            trans.SetFailureHandlingOptions(hw);
+            var options = trans.GetFailureHandlingOptions().SetFailuresPreprocessor(new HWFailuresPreprocessor());
+            trans.SetFailureHandlingOptions(options);
             trans.Start();
             doc.PostFailure(new FailureMessage(Minor));
             Assert.Equal(TransactionStatus.Committed, trans.Commit());

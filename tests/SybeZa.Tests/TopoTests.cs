@@ -77,8 +77,8 @@ namespace SybeZa.Tests
             // FitArc and InnerLoopProfile, which no public call reaches yet. A D (a side, a half
             // circle of r 5 in 16 chords, two sides) is fitted as side, arc, side, side; a square
             // keeps its lines.
-            var topo = typeof(HWUtils).Assembly;
-            System.Func<XYZ[], List<Curve>> fitArc = p => (List<Curve>)topo.GetType("SybeZa.Algorithm.Topo.FitArc").GetMethod("MakeFitArc")
+            var assembly = typeof(HWUtils).Assembly;
+            System.Func<XYZ[], List<Curve>> fitArc = p => (List<Curve>)assembly.GetType("SybeZa.Algorithm.Topo.FitArc").GetMethod("MakeFitArc")
                 .Invoke(null, new object[] { Poly(p).Cast<Line>().ToList(), 0.0 });
             var halfCircle = Enumerable.Range(0, 17).Select(i => P(10 + 5 * System.Math.Sin(i * System.Math.PI / 16), 5 - 5 * System.Math.Cos(i * System.Math.PI / 16)));
             var fitted = fitArc(halfCircle.Prepend(P(0, 0)).Append(P(0, 10)).ToArray());
@@ -87,7 +87,7 @@ namespace SybeZa.Tests
             Assert.Equal(4, fitArc(new[] { P(0, 0), P(1, 0), P(1, 1), P(0, 1) }).OfType<Line>().Count());
             // Loops 10 ft apart with parallel sides are not related: each is its own, smaller first.
             var far = Edges(Poly(P(0, 10), P(2, 10), P(2, 12), P(0, 12)));
-            object inner = System.Activator.CreateInstance(topo.GetType("SybeZa.Algorithm.Topo.InnerLoopProfile"), new List<List<TopoEdge>> { far, Edges(square) });
+            object inner = System.Activator.CreateInstance(assembly.GetType("SybeZa.Algorithm.Topo.InnerLoopProfile"), new List<List<TopoEdge>> { far, Edges(square) });
             inner.GetType().GetMethod("Do").Invoke(inner, null);
             Assert.NotSame(far, ((List<List<TopoEdge>>)inner.GetType().GetProperty("OutLoops").GetValue(inner))[0]);
         }
